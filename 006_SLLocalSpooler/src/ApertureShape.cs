@@ -1,0 +1,13 @@
+namespace SLLocalSpooler
+{
+    /// <summary>
+    /// Aperture shapes offered to the spooler.
+    /// </summary>
+    public enum ApertureShape
+    {
+        Round,
+        Rect,
+        Oblong,
+        Macro
+    }
+}
