@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Geom.PolyBool;
 using System.Runtime.Serialization;
 using Geom.Algorithms;
-using P2T = Poly2Tri;
 
 namespace Geom
 {
@@ -187,6 +186,7 @@ namespace Geom
 			}
 			return this;
 		}
+		public int Reverse () { return Reverse (0); }
 		public int Reverse (int trackingIdx) {
 			List<PolyPnt> newPnts = new List<PolyPnt>(Count);
 			for (int i = Count - 1; i >= 0; --i) {
@@ -393,9 +393,9 @@ namespace Geom
 		}
 		public PolyPnt GetPreviousStartPnt(int crn) {
 			int prev = crn;
-			// Qbezctrl and Normal bits are masked out so only the span-shape flags pick the step
+			// Qbezctrl and Corner bits are masked out so only the span-shape flags pick the step
 			// size; any combination not listed throws.
-			switch (_pnts [crn].Flags & ~(CrnFlags.Qbezctrl | CrnFlags.Normal)) {
+			switch (_pnts [crn].Flags & ~(CrnFlags.Qbezctrl | CrnFlags.Corner)) {
 			case CrnFlags.Corner:
 			case CrnFlags.Bezbeg:
 			case CrnFlags.Bezbeg | CrnFlags.Bezctl:
@@ -425,7 +425,7 @@ namespace Geom
 		}
 		public PolyPnt GetNextStartPnt(int crn) {
 			int next = crn;
-			switch (_pnts [crn].Flags & ~(CrnFlags.Qbezctrl | CrnFlags.Normal)) {
+			switch (_pnts [crn].Flags & ~(CrnFlags.Qbezctrl | CrnFlags.Corner)) {
 			case CrnFlags.Corner:
 			case CrnFlags.Bezend:
 			case CrnFlags.Bezend | CrnFlags.Bezctl:

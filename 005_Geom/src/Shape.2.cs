@@ -58,6 +58,8 @@ namespace Geom
         DirW = 4,
         /// <summary>The given point is not on the South side.</summary>
         DirS = 8,
+        /// <summary>Side names for the directions above (OutCode is not persisted).</summary>
+        Left = DirW, Right = DirE, Top = DirN, Bottom = DirS,
     }
 
     /// <summary>
@@ -75,5 +77,13 @@ namespace Geom
         Mm,
         /// <summary>Native units</summary>
         Native,
+        /// <summary>Micrometer</summary>
+        Micron,
+        /// <summary>Inch, displayed with a fraction (8 1/2in)</summary>
+        InchFrac,
+        /// <summary>The current display units, UnitFuncs.DisplayUnits</summary>
+        Display,
+        /// <summary>Schematic units, tenths of an inch (as DbBase.SchToUnit)</summary>
+        Sch,
     }
 }

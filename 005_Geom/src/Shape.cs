@@ -21,6 +21,8 @@ namespace Geom
 
 		public virtual Rct Bounds(int margin) { throw new NotImplementedException(); }
 
+		public Rct Bounds() { return Bounds(0); }
+
 		public virtual int Distance(Shape obj2) { throw new NotImplementedException(); }
 
 		public virtual Seg ClosestApproach(Shape obj2) { throw new NotImplementedException(); }
