@@ -10,7 +10,7 @@ namespace Framework
     {
         #region Properties
 
-        public virtual Units CurrentUnits { get { return Units.Inches; } }
+        public virtual Units CurrentUnits { get { return Units.In; } }
 
         //---------
         // The UID system is used by both by CadFramework: This is used by oversized objects indexing

@@ -5,12 +5,6 @@ using System.Windows.Threading;
 
 namespace Framework
 {
-    public interface IMessageListener
-    {
-        void ReceiveMessage(CadMsg msg);
-    }
-
-
     public static class Dispatcher
     {
         private const int JOURNAL_LIMIT = 25;

@@ -3,6 +3,8 @@ using System.Windows.Controls;
 
 namespace Framework
 {
+    public class Dlg { }
+
     public enum CtlJust
     {
         Right,

@@ -1,5 +1,4 @@
 using System;
-using System.Cad;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -9,6 +8,76 @@ using System.Xml.Linq;
 
 namespace Framework
 {
+    /// <summary>
+    /// One option of a rules deck, loaded from an element named by its tag, with Label and
+    /// Default children. Values are kept as text; subclasses check them in Error.
+    /// </summary>
+    public abstract class OptionBase : INotifyPropertyChanged
+    {
+        private string _currentValue;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string OptionTag { get; private set; }
+        public string Label { get; private set; }
+        public string DefaultValue { get; set; }
+
+        /// <summary>
+        /// Set for options from the deck's ComputedParams; these are not saved with a design.
+        /// </summary>
+        public bool IsComputed { get; set; }
+
+        /// <summary>
+        /// Raises PropertyChanged only when the value changes.
+        /// </summary>
+        public string CurrentValue
+        {
+            get { return _currentValue; }
+            set
+            {
+                if (_currentValue == value) return;
+                _currentValue = value;
+                OnPropertyChanged("CurrentValue");
+            }
+        }
+
+        /// <summary>
+        /// Why the current value is not allowed, or "" when it is.
+        /// </summary>
+        public virtual string Error
+        {
+            get { return ""; }
+        }
+
+        /// <summary>
+        /// A missing Label shows the tag; a missing Default is "".
+        /// </summary>
+        public virtual bool LoadOption(XElement root)
+        {
+            OptionTag = root.Name.LocalName;
+            XElement label = root.Element("Label");
+            Label = (label == null || string.IsNullOrEmpty(label.Value)) ? OptionTag : label.Value;
+            XElement defaultValue = root.Element("Default");
+            DefaultValue = defaultValue == null ? "" : defaultValue.Value;
+            SetCurrentValueToDefault();
+            return true;
+        }
+
+        public virtual void SetCurrentValueToDefault()
+        {
+            CurrentValue = DefaultValue;
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
+
     public class StringOption : OptionBase
     {
         public void SetStringValue(string value)

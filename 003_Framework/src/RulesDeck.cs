@@ -1,6 +1,5 @@
 using Geom;
 using System;
-using System.Cad;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

@@ -7,16 +7,12 @@ using System.Xml.Linq;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Windows;
-using Framework.Properties;
 using Framework.Undo;
 using System.Runtime.Serialization;
 using CadCore;
 using Geom;
 
-using Clip = ClipperLib;
-using Pol = System.Collections.Generic.List<ClipperLib.IntPoint>;
 using Framework.CadObject.Sch;
-using Framework.LibraryManager;
 namespace Framework.CadObject
 {
     /// <summary>
@@ -67,7 +63,7 @@ namespace Framework.CadObject
                 }
                 // ChangeValue receives the old value and a setter that restores it, so the change
                 // can be undone through this same property.
-                this.ChangeValue(SysPropId.CompRefDes, _refDes, () => { _refDes = value; }, (string oldVal) => { this.RefDes = oldVal; });
+                this.ChangeValue((int)SysPropId.CompRefDes, _refDes, () => { _refDes = value; }, (string oldVal) => { this.RefDes = oldVal; });
             }
         }
         [DbColumn(DbColumnType.Pnt)]
@@ -80,7 +76,7 @@ namespace Framework.CadObject
             }
             set
             {
-                this.ChangeValue(SysPropId.CompLocation, _location, () => { _location = value; }, (Pnt oldVal) => { this.Location = oldVal; });
+                this.ChangeValue((int)SysPropId.CompLocation, _location, () => { _location = value; }, (Pnt oldVal) => { this.Location = oldVal; });
 
             }
         }
@@ -91,7 +87,7 @@ namespace Framework.CadObject
             get { return _rotation; }
             set
             {
-                this.ChangeValue(SysPropId.CompRotation, _rotation, () => { _rotation = value; }, (double oldVal) => { this.Rotation = oldVal; });
+                this.ChangeValue((int)SysPropId.CompRotation, _rotation, () => { _rotation = value; }, (double oldVal) => { this.Rotation = oldVal; });
 
             }
         }
@@ -102,7 +98,7 @@ namespace Framework.CadObject
             get { return _backSide; }
             set
             {
-                this.ChangeValue(SysPropId.CompFlipped, _backSide, () => { _backSide = value; }, (bool oldVal) => { this.BackSide = Convert.ToBoolean(oldVal); });
+                this.ChangeValue((int)SysPropId.CompFlipped, _backSide, () => { _backSide = value; }, (bool oldVal) => { this.BackSide = Convert.ToBoolean(oldVal); });
 
             }
         }
@@ -287,7 +283,7 @@ namespace Framework.CadObject
             base.Serialize(elem);
             // Coordinates are written in mils. Rot and Bot use the current culture's default
             // ToString.
-            Units u = Units.Mils;
+            Units u = Units.Mil;
             elem.Add(new XAttribute("RefDes", RefDes),
                 new XAttribute("X", UnitFuncs.ToString(Location.X, u)),
                 new XAttribute("Y", UnitFuncs.ToString(Location.Y, u)),
@@ -421,7 +417,7 @@ namespace Framework.CadObject
         {
             // The undo step is recorded before undo is paused. The whole move, including track
             // updates, then undoes as one step back to the old location.
-            CadFramework.CurrentController.AddUndoOperation(Uid, SysPropId.CompMoveTo, Location, (Pnt oldVal) => { MoveTo(oldVal, reconn); }, this);
+            CadFramework.CurrentController.AddUndoOperation(Uid, (int)SysPropId.CompMoveTo, Location, (Pnt oldVal) => { MoveTo(oldVal, reconn); }, this);
             var oldPause = CadFramework.CurrentController.UndoPaused;
             CadFramework.CurrentController.UndoPaused = true;
             // A copy is stored, so later changes to the caller's point do not move the component.
@@ -498,8 +494,8 @@ namespace Framework.CadObject
                                     trk.SetCornerLoc(0, new Pnt(pad.WorldLocation));
                                     // Only pads with no drill change the layer of the attached
                                     // track corner. Drilled pads leave track layers alone, and
-                                    // corners with Layer.None are never changed.
-                                    if (pad.Drill == 0 && trk.GetCornerLayer(0) != Layer.None)
+                                    // corners with Layer.Rats are never changed.
+                                    if (pad.Drill == 0 && trk.GetCornerLayer(0) != Layer.Rats)
                                     {
                                         trk.SetCornerLayer(0, pad.Layer);
                                     }
@@ -509,7 +505,7 @@ namespace Framework.CadObject
                                     trk.SetCornerLoc(trk.Count - 1, new Pnt(pad.WorldLocation));
                                     // At the track end, the corner layer is read and set at Count
                                     // - 2, not at the last corner.
-                                    if (pad.Drill == 0 && trk.GetCornerLayer(trk.Count-2) != Layer.None)
+                                    if (pad.Drill == 0 && trk.GetCornerLayer(trk.Count-2) != Layer.Rats)
                                     {
                                         trk.SetCornerLayer(trk.Count-2, pad.Layer);
                                     }
@@ -536,11 +532,11 @@ namespace Framework.CadObject
                                 int endIndex = -1;
                                 for (int i = 0; i < pnts.Count; ++i)
                                 {
-                                    if ((pnts[i].Flags & PolyPntFlag.ArcStart) == PolyPntFlag.ArcStart)
+                                    if ((pnts[i].Flags & CrnFlags.Arcbeg) == CrnFlags.Arcbeg)
                                     {
                                         startIndex = i;
                                     }
-                                    else if ((pnts[i].Flags & PolyPntFlag.ArcEnd) == PolyPntFlag.ArcEnd)
+                                    else if ((pnts[i].Flags & CrnFlags.Arcend) == CrnFlags.Arcend)
                                     {
                                         endIndex = i;
                                     }
@@ -599,7 +595,7 @@ namespace Framework.CadObject
             {
                 Pad newPad = new Pad();
                 newPad.Name = (i + 1).ToString();
-                Pnt p = new Pnt(Geom.Geom.InchToUnit(0.1 * i), 0.0);
+                Pnt p = new Pnt(Geom.Geom.InchToUnit(0.1 * i), 0);
                 newPad.Location = p;
                 newPad.Width = Geom.Geom.InchToUnit(0.052);
                 newPad.Height = Geom.Geom.InchToUnit(0.052);
@@ -654,7 +650,7 @@ namespace Framework.CadObject
             {
                 Pad newPad = new Pad();
                 newPad.Name = (i + 1).ToString();
-                Pnt p = new Pnt(Geom.Geom.MmToUnit(1.0 * i), 0.0);
+                Pnt p = new Pnt(Geom.Geom.MmToUnit(1.0 * i), 0);
                 newPad.Location = p;
                 newPad.Width = Geom.Geom.MmToUnit(0.35);
                 newPad.Height = Geom.Geom.MmToUnit(1.0);
@@ -747,7 +743,7 @@ namespace Framework.CadObject
             {
                 Pad newPad = new Pad();
                 newPad.Name = (i + 1).ToString();
-                Pnt p = new Pnt(Geom.Geom.InchToUnit(0.05 * i), 0.0);
+                Pnt p = new Pnt(Geom.Geom.InchToUnit(0.05 * i), 0);
                 newPad.Location = p;
                 newPad.Width = Geom.Geom.InchToUnit(0.025);
                 newPad.Height = Geom.Geom.InchToUnit(0.1);

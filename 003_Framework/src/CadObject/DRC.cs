@@ -110,8 +110,8 @@ namespace Framework.CadObject
         /// </summary>
         private void CheckShapeShape(DbBase obj1, DbBase obj2, Shape shape1, Shape shape2, Layer layer1, Layer layer2)
         {
-            // Only layer2 is filtered here. The callers have already rejected layer1 == Unknown.
-            if (layer2 == Layer.Unknown || (layer2 > Layer.EndCopperLayers && layer2 != Layer.AllLayers))
+            // Only layer2 is filtered here. The callers have already rejected layer1 == Rats.
+            if (layer2 == Layer.Rats || (layer2 > Layer.Bot && layer2 != Layer.AllLayers))
                 return;
 
             var poly1 = obj1 as PcbPoly;
@@ -177,7 +177,7 @@ namespace Framework.CadObject
                 layer1 = obj1.Layer;
             }
 
-            if (layer1 == Layer.Unknown)
+            if (layer1 == Layer.Rats)
                 return;
 
             foreach (var qto in gatherList)
@@ -384,7 +384,7 @@ namespace Framework.CadObject
                 }
 
                 vhLayer = route.GetCornerLayer(crnIdx);
-                if (vhLayer == Layer.Unknown)
+                if (vhLayer == Layer.Rats)
                     continue;
 
                 var width = route.GetCornerWidth(crnIdx);
@@ -602,7 +602,7 @@ namespace Framework.CadObject
 
             if (boardShape is Circle)
             {
-                foreach (var pt in shapePoly)
+                foreach (PolyPnt pt in shapePoly)
                 {
                     // For a round outline, a positive distance means outside. Inside points return
                     // zero or less, so the distance is negated to get the clearance.
@@ -625,7 +625,7 @@ namespace Framework.CadObject
                 // against each outline edge. The break only leaves the inner loop, so isOutside
                 // must be checked by the caller.
                 for (var idx1 = 0; idx1 < boardOutline.Corners.Count - 1; idx1++)
-                    foreach (var pt in shapePoly)
+                    foreach (PolyPnt pt in shapePoly)
                     {
                         if (!pt.InPoly(boardOutline.Corners))
                         {
@@ -872,7 +872,7 @@ namespace Framework.CadObject
                 {
                     for (var crnIdx = 0; crnIdx < route.Count - 1; crnIdx++)
                     {
-                        if (route.GetCornerLayer(crnIdx) != Layer.Unknown) continue;
+                        if (route.GetCornerLayer(crnIdx) != Layer.Rats) continue;
                         if (route.GetCornerConnected(crnIdx)) continue;
 
                         var violation = new PcbViolation(null)

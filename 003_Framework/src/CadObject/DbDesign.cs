@@ -692,10 +692,10 @@ namespace Framework.CadObject
             {
                 var section = part.Sections.GetSection(i);
                 section[SysPropId.SchPartNum] = pt.Name; //prop shared between all sections
-                foreach (var prop in pt.Props)
+                foreach (Prop prop in pt.Props)
                     section[prop.Name] = prop.Value;
             }
-            foreach (var prop in pt.Props)
+            foreach (Prop prop in pt.Props)
                 part[prop.Name] = prop.Value;
             return part;
         }

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Runtime.Serialization;
-using Framework.ObjectData;
 
 namespace Framework.CadObject
 {

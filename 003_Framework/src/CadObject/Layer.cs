@@ -1,16 +1,5 @@
 namespace Framework.CadObject
 {
-	/// <summary>
-	/// Layer values are stored as a byte and their numeric order matters: Top through Bot form one
-	/// contiguous copper range that range checks elsewhere rely on, so new copper layers must go
-	/// inside it.
-	/// </summary>
-	public enum Layer : byte { AllLayers=0, Top=1, In1=2, In2=3, In3=4, In4=5, In5=6, In6=7, In7=8, In8=9,
-							    In9=10, In10=11, In11=12, In12=13, In13=14, In14=15, In15=16, In16=17, In17=18, In18=19,
-							    In19=20, In20=21, In21=22, In22=23, In23=24, In24=25, In25=26, In26=27, In27=28, In28=29,
-							    Bot=30, SmTop=31, SmBot=32, SsTop=33, SsBot=34, FpSurface=35, FpPlane=36, FpSilk=37, FpPaste=38, FpMask=39,
-								FpFab=40, FpAssy=41, FpCourt=42, AsTop=43, AsBot=44, SpTop=45, SpBot=46, FpHeight=47, Fab1=48, Fab2=49, Rats=50 };
-
 	public static class LayerFuncs
 	{
 
@@ -124,6 +113,8 @@ namespace Framework.CadObject
 					return Layer.Fab2;
 				case "FpSurface":
 					return Layer.FpSurface;
+				case "FpInner":
+					return Layer.FpInner;
 				case "FpPlane":
 					return Layer.FpPlane;
 				case "FpMask":
@@ -149,7 +140,7 @@ namespace Framework.CadObject
 		/// Swaps each top/bottom pair; inner layers, AllLayers and the footprint and fab layers map
 		/// to themselves.
 		/// </summary>
-		public static Layer GetOppositeLayer(Layer layer)
+		public static Layer GetOppositeLayer(this Layer layer)
 		{
 			switch(layer)
 			{

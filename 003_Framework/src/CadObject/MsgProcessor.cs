@@ -22,7 +22,9 @@ namespace Framework
         Guest = 1,
         ReadOnly = 2,
         ReadWrite = 3,
-        Locked = 4
+        Locked = 4,
+        ReadOnlySample = 5,
+        CheckedOut = 6
     }
 
     /// <summary>

@@ -569,9 +569,9 @@ namespace Framework.CadObject
 		public override bool Serialize(XElement elem)
 		{
 			base.Serialize(elem);
-			// Sizes are written in inches, while DeSerialize reads them with Thou as the unit
+			// Sizes are written in inches, while DeSerialize reads them with Mil as the unit
 			// argument.
-			Units units=Units.Inches; // Special situation to save resolution
+			Units units=Units.In; // Special situation to save resolution
 			elem.Add(new XAttribute("Name",Name));
 			elem.Add(new XAttribute("Width",UnitFuncs.ToString(Width,units)));
 			elem.Add(new XAttribute("Height",UnitFuncs.ToString(Height,units)));
@@ -586,11 +586,11 @@ namespace Framework.CadObject
 		{
 			base.DeSerialize(elem,uidMap);
 			Name=(string)elem.Attribute("Name");
-			Width=UnitFuncs.Parse((string)elem.Attribute("Width"),Units.Thou);
-			Height=UnitFuncs.Parse((string)elem.Attribute("Height"),Units.Thou);
+			Width=UnitFuncs.Parse((string)elem.Attribute("Width"),Units.Mil);
+			Height=UnitFuncs.Parse((string)elem.Attribute("Height"),Units.Mil);
 			// Drill is set before Layer, so the Drill setter's move to Top for undrilled pads is
 			// then replaced by the saved layer.
-			Drill=UnitFuncs.Parse((string)elem.Attribute("Drill"),Units.Thou);
+			Drill=UnitFuncs.Parse((string)elem.Attribute("Drill"),Units.Mil);
 			// A drilled pad saves "AllLayers", which parses back to AllLayers.
 			Layer=LayerFuncs.ParseLayerName((string)elem.Attribute("Layer"));
 			Rotation = double.Parse((string)elem.Attribute("Rot"));

@@ -188,7 +188,7 @@ namespace Framework.CadObject
             foreach (Prop prop in Props)
             {
                 string propStr;
-                CadCore.SysProp sysProp = CadCore.SystemProps.GetSysProp(prop.Name);
+                SysProp sysProp = SystemProps.GetSysProp(prop.Name);
                 if (sysProp != null)
                 {
                     propStr = sysProp.Description;

@@ -550,7 +550,7 @@ namespace Framework.CadObject
     /// </summary>
     public void DefaultSettings()
     {
-      this[SysPropId.PcbCurrentUnits] = Units.English;
+      this[SysPropId.PcbCurrentUnits] = Units.In;
       this[SysPropId.PcbCurrentLayer] = Layer.Top;
       this[SysPropId.PcbGridSize] = new Pnt(Geom.Geom.InchToUnit(.05), Geom.Geom.InchToUnit(.05));
       this[SysPropId.PcbHiContrast] = false;
@@ -612,14 +612,14 @@ namespace Framework.CadObject
       this[SysPropId.PcbRouterGrid1] = Geom.Geom.InchToUnit(.025);
       this[SysPropId.PcbRouterGrid2] = Geom.Geom.InchToUnit(.025);
 
-      CadColor[] colorList = new CadColor[(int)Layer.NumTypes];
-      int[] traceWidth = new int[(int)Layer.NumTypes];
-      bool[] isPlane = new bool[(int)Layer.NumTypes];
-      bool[] allowRouting = new bool[(int)Layer.NumTypes];
-      RouterLayerDirection[] layerDir = new RouterLayerDirection[(int)Layer.NumTypes];
+      CadColor[] colorList = new CadColor[(int)Layer.LastLayer];
+      int[] traceWidth = new int[(int)Layer.LastLayer];
+      bool[] isPlane = new bool[(int)Layer.LastLayer];
+      bool[] allowRouting = new bool[(int)Layer.LastLayer];
+      RouterLayerDirection[] layerDir = new RouterLayerDirection[(int)Layer.LastLayer];
       RouterLayerDirection firstDir = RouterLayerDirection.Horz;
 
-      for (int i = 0; i < (int)Layer.NumTypes; i++)
+      for (int i = 0; i < (int)Layer.LastLayer; i++)
       {
         // Starting color for every layer; layers not assigned below keep it.
         colorList[i] = new CadColor(0, 0, 0, 0);
@@ -642,58 +642,46 @@ namespace Framework.CadObject
       }
 
       colorList[(int)Layer.Top] = new CadColor(200, 255, 255, 0);             //      Yellow
-      colorList[(int)Layer.Smd] = new CadColor(200, 255, 0, 0);             //      Red
-      colorList[(int)Layer.Mid] = new CadColor(200, 0, 109, 255);             //      Blue
-      colorList[(int)Layer.Ly02] = new CadColor(200, 0, 191, 0);             //      Green
-      colorList[(int)Layer.Ly03] = new CadColor(200, 128, 0, 255);             //      Purple
-      colorList[(int)Layer.Ly04] = new CadColor(200, 0, 168, 250);             //      SkyBlue
-      colorList[(int)Layer.Ly05] = new CadColor(200, 255, 128, 0);             //      Orange
-      colorList[(int)Layer.Ly06] = new CadColor(200, 0, 0, 255);             //      DarkBlue
-      colorList[(int)Layer.Ly07] = new CadColor(200, 153, 98, 0);             //      Brown
-      colorList[(int)Layer.Ly08] = new CadColor(200, 136, 202, 0);             //      YellowGreen
-      colorList[(int)Layer.Ly09] = new CadColor(200, 0, 160, 90);             //      SeaGreen
-      colorList[(int)Layer.Ly10] = new CadColor(200, 160, 0, 140);             //      VioletRed
-      colorList[(int)Layer.Ly11] = new CadColor(200, 100, 80, 170);             //      SlateBlue
-      colorList[(int)Layer.Ly12] = new CadColor(200, 0, 180, 170);             //      Turquoise
-      colorList[(int)Layer.Ly13] = new CadColor(200, 100, 180, 170);             //      PaleTurquoise
-      colorList[(int)Layer.Ly14] = new CadColor(200, 200, 180, 170);             //      PaleVioletRed
-      colorList[(int)Layer.Ly15] = new CadColor(200, 100, 0, 170);             //      Violet
-      colorList[(int)Layer.Ly16] = new CadColor(200, 0, 80, 170);             //      RoyalBlue
-      colorList[(int)Layer.Ly17] = new CadColor(200, 100, 80, 100);             //      DarkKhaki
-      colorList[(int)Layer.Ly18] = new CadColor(200, 100, 80, 100);             //      DarkViolet
-      colorList[(int)Layer.Ly19] = new CadColor(200, 200, 80, 100);             //      DarkSalmon
-      colorList[(int)Layer.Ly20] = new CadColor(200, 0, 180, 0);             //      DarkGreen
-      colorList[(int)Layer.Ly21] = new CadColor(200, 0, 80, 100);             //      DarkSlateGrey
-      colorList[(int)Layer.Ly22] = new CadColor(200, 0, 80, 200);             //      LightBlue
-      colorList[(int)Layer.Ly23] = new CadColor(200, 200, 0, 50);             //      MediumVioletRed
-      colorList[(int)Layer.Ly24] = new CadColor(200, 100, 0, 150);             //      MediumOrchid
-      colorList[(int)Layer.Ly25] = new CadColor(200, 0, 0, 150);             //      MediumPurple
-      colorList[(int)Layer.Ly26] = new CadColor(200, 200, 150, 170);           //      MediumVioletRed
-      colorList[(int)Layer.Ly27] = new CadColor(200, 100, 150, 170);           //      Mediumorch
-      colorList[(int)Layer.Ly28] = new CadColor(200, 0, 150, 170);             //      Mediumpur
-      colorList[(int)Layer.Ly29] = new CadColor(200, 200, 200, 70);             //      Khaki
+      colorList[(int)Layer.In1] = new CadColor(200, 0, 191, 0);             //      Green
+      colorList[(int)Layer.In2] = new CadColor(200, 128, 0, 255);             //      Purple
+      colorList[(int)Layer.In3] = new CadColor(200, 0, 168, 250);             //      SkyBlue
+      colorList[(int)Layer.In4] = new CadColor(200, 255, 128, 0);             //      Orange
+      colorList[(int)Layer.In5] = new CadColor(200, 0, 0, 255);             //      DarkBlue
+      colorList[(int)Layer.In6] = new CadColor(200, 153, 98, 0);             //      Brown
+      colorList[(int)Layer.In7] = new CadColor(200, 136, 202, 0);             //      YellowGreen
+      colorList[(int)Layer.In8] = new CadColor(200, 0, 160, 90);             //      SeaGreen
+      colorList[(int)Layer.In9] = new CadColor(200, 160, 0, 140);             //      VioletRed
+      colorList[(int)Layer.In10] = new CadColor(200, 100, 80, 170);             //      SlateBlue
+      colorList[(int)Layer.In11] = new CadColor(200, 0, 180, 170);             //      Turquoise
+      colorList[(int)Layer.In12] = new CadColor(200, 100, 180, 170);             //      PaleTurquoise
+      colorList[(int)Layer.In13] = new CadColor(200, 200, 180, 170);             //      PaleVioletRed
+      colorList[(int)Layer.In14] = new CadColor(200, 100, 0, 170);             //      Violet
+      colorList[(int)Layer.In15] = new CadColor(200, 0, 80, 170);             //      RoyalBlue
+      colorList[(int)Layer.In16] = new CadColor(200, 100, 80, 100);             //      DarkKhaki
+      colorList[(int)Layer.In17] = new CadColor(200, 100, 80, 100);             //      DarkViolet
+      colorList[(int)Layer.In18] = new CadColor(200, 200, 80, 100);             //      DarkSalmon
+      colorList[(int)Layer.In19] = new CadColor(200, 0, 180, 0);             //      DarkGreen
+      colorList[(int)Layer.In20] = new CadColor(200, 0, 80, 100);             //      DarkSlateGrey
+      colorList[(int)Layer.In21] = new CadColor(200, 0, 80, 200);             //      LightBlue
+      colorList[(int)Layer.In22] = new CadColor(200, 200, 0, 50);             //      MediumVioletRed
+      colorList[(int)Layer.In23] = new CadColor(200, 100, 0, 150);             //      MediumOrchid
+      colorList[(int)Layer.In24] = new CadColor(200, 0, 0, 150);             //      MediumPurple
+      colorList[(int)Layer.In25] = new CadColor(200, 200, 150, 170);           //      MediumVioletRed
+      colorList[(int)Layer.In26] = new CadColor(200, 100, 150, 170);           //      Mediumorch
+      colorList[(int)Layer.In27] = new CadColor(200, 0, 150, 170);             //      Mediumpur
+      colorList[(int)Layer.In28] = new CadColor(200, 200, 200, 70);             //      Khaki
       colorList[(int)Layer.Bot] = new CadColor(200, 255, 255, 255);         //      White
-      colorList[(int)Layer.PinDrill] = new CadColor(200, 127, 127, 127);         //      Gray
-      colorList[(int)Layer.BoardOutline] = new CadColor(255, 255, 255, 0);           //      Yellow
-      colorList[(int)Layer.Route] = new CadColor(200, 127, 127, 0);           //      Olive
-      colorList[(int)Layer.Power] = new CadColor(200, 0, 180, 0);             //      Green
-      colorList[(int)Layer.Ground] = new CadColor(200, 0, 80, 0);             //      DarkGreen
-      colorList[(int)Layer.RefDes] = new CadColor(200, 180, 0, 180);         //      MediumOrchid
-      colorList[(int)Layer.Detail] = new CadColor(200, 100, 0, 100);         //      Purple
-      colorList[(int)Layer.Grid] = new CadColor(254, 147, 106, 149);         //      PaleVioletRed
-      colorList[(int)Layer.HiContrast] = new CadColor(254, 106, 149, 136);         //      Violet
-      colorList[(int)Layer.Text] = new CadColor(200, 255, 255, 255);         //      White
 
-      for (int i = 0; i < (int)Layer.NumTypes; i++)
+      for (int i = 0; i < (int)Layer.LastLayer; i++)
       {
         // The stored name is the enum member name, so renaming a Layer member changes the name
         // stored for that layer.
         this[SysPropId.PcbLayerName, i] = ((Layer)i).ToString();
         this[SysPropId.PcbLayerColor, i] = colorList[i];
 
-        // Trace width, plane flag, router enable and direction are stored only for layers up to
-        // Layer.Mid. Layers after it get no entry for these.
-        if (i <= (int)Layer.Mid)
+        // Trace width, plane flag, router enable and direction are stored only for the copper
+        // layers up to Layer.Bot. Layers after it get no entry for these.
+        if (i <= (int)Layer.Bot)
         {
           this[SysPropId.PcbLayerTraceWidth, i] = traceWidth[i];
           this[SysPropId.PcbLayerIsPlane, i] = isPlane[i];

@@ -7,9 +7,7 @@ using System.Text;
 using System.Windows;
 using System.Xml.Linq;
 
-using Utils;
 using Geom;
-using Undo;
 using Framework.Undo;
 
 namespace Framework.CadObject
@@ -463,7 +461,7 @@ namespace Framework.CadObject
 			base.Serialize(elem);
 			// Width and spacing are written in the current units. DeSerialize parses them with
 			// Mils as the default unit.
-			const Units units = Units.CurUnits;
+			const Units units = Units.Display;
 
 			elem.Add(new XAttribute("Name", Name));
 			elem.Add(new XAttribute("Width", Geom.UnitFuncs.ToString(Width, units)));
@@ -498,10 +496,10 @@ namespace Framework.CadObject
 			Name = (string)elem.Attribute("Name");
 			XAttribute widthAttr = elem.Attribute("Width");
 			if (widthAttr != null)
-				Width = Geom.UnitFuncs.Parse(widthAttr.Value, Units.Mils);
+				Width = Geom.UnitFuncs.Parse(widthAttr.Value, Units.Mil);
 			XAttribute spaceAttr = elem.Attribute("Space");
 			if (spaceAttr != null)
-				Spacing = Geom.UnitFuncs.Parse(spaceAttr.Value, Units.Mils);
+				Spacing = Geom.UnitFuncs.Parse(spaceAttr.Value, Units.Mil);
 
 			// We must skip uid mapping for our children because the parent mapping
 			// does not get completed until we return.  Skip uid mapping is a global setting
@@ -578,7 +576,7 @@ namespace Framework.CadObject
 					};
 
 					// Ignore segments without a layer.
-					if (primCheck._layer == Layer.None)
+					if (primCheck._layer == Layer.Rats)
 						continue;
 
 					// Set when the new segment was absorbed into an existing found segment, in
@@ -715,7 +713,7 @@ namespace Framework.CadObject
 
 				// Get the current trace layer.
 				Layer layer = route.GetCornerLayer(ii);
-				if (layer == Layer.None)
+				if (layer == Layer.Rats)
 				{
 					// An unrouted segment breaks the route into separate groups. The next call
 					// resumes after it.
@@ -1001,7 +999,7 @@ namespace Framework.CadObject
 						// For an unrouted segment, the corner is marked connected when the route's
 						// start and end pads fell into the same group through other copper. Both
 						// end ties must be pads in the map, or the lookup throws.
-						if (route.GetCornerLayer(crnNum) == Layer.None)
+						if (route.GetCornerLayer(crnNum) == Layer.Rats)
 						{
 							Primitive prim1 = _padToPrimMap[route.Start];
 							Primitive prim2 = _padToPrimMap[route.End];

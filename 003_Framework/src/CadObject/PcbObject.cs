@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using ClipperLib;
 using Geom;
 
 namespace Framework.CadObject

@@ -285,7 +285,7 @@ namespace Framework.CadObject
     public override Shape GetGeometry(Int32 oversizeRad, Int32 segIdx = -1)
     {
       //Check if it is a circle
-      if (Type == PcbPolyType.BoardOutline && _poly.Count == 6 && _poly[0].Flags == CrnFlags.ArcStart)
+      if (Type == PcbPolyType.BoardOutline && _poly.Count == 6 && _poly[0].Flags == CrnFlags.Arcbeg)
       {
         Shape part2;
         if (oversizeRad != 0)
@@ -298,27 +298,27 @@ namespace Framework.CadObject
           part2 = new Poly(_poly);
         TransformToWorld(ref part2);
         Poly polyOffsetShape = part2 as Poly;
-        Arc arc = new Arc(polyOffsetShape);
+        Arc arc = new Arc(polyOffsetShape, 0);
         Circle result = new Circle(arc.Center, arc.Radius);
         return result;
       }
 
       if (_poly.Count == 3)
       {
-        if (_poly.Pnts.Any(pnt => pnt.Flags == CrnFlags.ArcStart))
+        if (_poly.Pnts.Any(pnt => pnt.Flags == CrnFlags.Arcbeg))
         {
-          if (_poly.Pnts.Any(pnt => pnt.Flags == CrnFlags.ArcCenter))
+          if (_poly.Pnts.Any(pnt => pnt.Flags == CrnFlags.Arcctr))
           {
-            if (_poly.Pnts.Any(pnt => pnt.Flags == CrnFlags.ArcEnd))
+            if (_poly.Pnts.Any(pnt => pnt.Flags == CrnFlags.Arcend))
             {
               Pnt arcStart = null;
               Pnt arcEnd = null;
               Pnt arcCenter = null;
               foreach (var pnt in _poly.Pnts)
               {
-                if ((pnt.Flags & CrnFlags.ArcStart) != 0)
+                if ((pnt.Flags & CrnFlags.Arcbeg) != 0)
                   arcStart = pnt;
-                else if ((pnt.Flags & CrnFlags.ArcCenter) != 0)
+                else if ((pnt.Flags & CrnFlags.Arcctr) != 0)
                   arcEnd = pnt;
                 else
                   arcCenter = pnt;
@@ -416,7 +416,6 @@ namespace Framework.CadObject
         case PcbPolyType.PourFill:
         case PcbPolyType.PourErase:
         case PcbPolyType.PourSpoke:
-        case PcbPolyType.Vector:
         default:
           // step to each corner, processing the regular corners and the beginning of arcs
           for (var idx = 0; idx < Count; )
@@ -466,14 +465,14 @@ namespace Framework.CadObject
                 }
                 ++idx;
                 break;
-              case CrnFlags.ArcCenter:
+              case CrnFlags.Arcctr:
                 if (idx + 2 < Count)
                 {
 
                   Arc arc;
-                  if (corners[idx + 1].Flags == CrnFlags.ArcStart)
+                  if (corners[idx + 1].Flags == CrnFlags.Arcbeg)
                   {
-                    if (corners[idx + 2].Flags == CrnFlags.ArcEnd)
+                    if (corners[idx + 2].Flags == CrnFlags.Arcend)
                     {
                       arc = new Arc(corners[idx + 1], corners[idx + 2], corners[idx]);
                     }
@@ -485,9 +484,9 @@ namespace Framework.CadObject
                   }
                   else
                   {
-                    if (corners[idx + 2].Flags == CrnFlags.ArcStart)
+                    if (corners[idx + 2].Flags == CrnFlags.Arcbeg)
                     {
-                      if (corners[idx + 1].Flags == CrnFlags.ArcEnd)
+                      if (corners[idx + 1].Flags == CrnFlags.Arcend)
                       {
                         arc = new Arc(corners[idx + 2], corners[idx + 1], corners[idx]);
                       }
@@ -517,11 +516,11 @@ namespace Framework.CadObject
                 else
                   ++idx;
                 break;
-              case CrnFlags.ArcStart:
+              case CrnFlags.Arcbeg:
                 bool isArc = true;
                 isArc &= ((idx + 2) < Count);
-                isArc &= corners[(idx + 1)].Flags == CrnFlags.ArcCenter;
-                isArc &= corners[(idx + 2)].Flags == CrnFlags.ArcEnd;
+                isArc &= corners[(idx + 1)].Flags == CrnFlags.Arcctr;
+                isArc &= corners[(idx + 2)].Flags == CrnFlags.Arcend;
                 if (!isArc) ++idx;
                 else
                 {
@@ -537,11 +536,11 @@ namespace Framework.CadObject
                   idx = idx + 3;// skip processing arc
                 }
                 break;
-              case CrnFlags.ArcEnd:
+              case CrnFlags.Arcend:
                 isArc = true;
                 isArc &= ((idx + 2) < Count);
-                isArc &= corners[(idx + 1)].Flags == CrnFlags.ArcCenter;
-                isArc &= corners[(idx + 2)].Flags == CrnFlags.ArcStart;
+                isArc &= corners[(idx + 1)].Flags == CrnFlags.Arcctr;
+                isArc &= corners[(idx + 2)].Flags == CrnFlags.Arcbeg;
                 if (!isArc) ++idx;
                 else
                 {

@@ -381,12 +381,12 @@ namespace Framework.CadObject
             elem.Add(new XAttribute("Rot", Rotation.ToString()));
             // Lengths are written in mil but read back in mm below, so a save then load pair only
             // agrees if UnitFuncs.Parse honours the unit text in the string.
-            elem.Add(new XAttribute("TextHeight", UnitFuncs.ToString(TextHeight, Units.mil)));
-            elem.Add(new XAttribute("LineWidth", UnitFuncs.ToString(LineWidth, Units.mil)));
+            elem.Add(new XAttribute("TextHeight", UnitFuncs.ToString(TextHeight, Units.Mil)));
+            elem.Add(new XAttribute("LineWidth", UnitFuncs.ToString(LineWidth, Units.Mil)));
             elem.Add(new XAttribute("Mirrored", Mirrored.ToString()));
             elem.Add(new XAttribute("Layer", Layer.ToString()));
-            elem.Add(new XAttribute("X", UnitFuncs.ToString(Location.X, Units.mil)));
-            elem.Add(new XAttribute("Y", UnitFuncs.ToString(Location.Y, Units.mil)));
+            elem.Add(new XAttribute("X", UnitFuncs.ToString(Location.X, Units.Mil)));
+            elem.Add(new XAttribute("Y", UnitFuncs.ToString(Location.Y, Units.Mil)));
             return true;
         }
 
@@ -404,12 +404,12 @@ namespace Framework.CadObject
             String = (string)elem.Attribute("String");
             // double.Parse uses the current culture, as does Rotation.ToString on save.
             Rotation = double.Parse((string)elem.Attribute("Rot"));
-            TextHeight = UnitFuncs.Parse((string)elem.Attribute("TextHeight"), Units.mm);
-            LineWidth = UnitFuncs.Parse((string)elem.Attribute("LineWidth"), Units.mm);
+            TextHeight = UnitFuncs.Parse((string)elem.Attribute("TextHeight"), Units.Mm);
+            LineWidth = UnitFuncs.Parse((string)elem.Attribute("LineWidth"), Units.Mm);
             Mirrored = bool.Parse((string)elem.Attribute("Mirrored"));
             Layer = LayerFuncs.ParseLayerName((string)elem.Attribute("Layer"));
-            int x = UnitFuncs.Parse((string)elem.Attribute("X"), Units.mm);
-            int y = UnitFuncs.Parse((string)elem.Attribute("Y"), Units.mm);
+            int x = UnitFuncs.Parse((string)elem.Attribute("X"), Units.Mm);
+            int y = UnitFuncs.Parse((string)elem.Attribute("Y"), Units.Mm);
             Location = new Pnt(x, y);
             return true;
         }

@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using Geom;
 using System.Xml.Linq;
 using CadCore;
-using ClipperLib;
 
 namespace Framework.CadObject
 {
@@ -76,7 +75,7 @@ namespace Framework.CadObject
             {
                 // PhysUnit values are held as a boxed int and written in DGN units; DeSerialize
                 // reads them back with UnitFuncs.Parse.
-                elem.Add(new XAttribute("Val", Geom.UnitFuncs.ToString((int)Value, Units.DGN)));
+                elem.Add(new XAttribute("Val", Geom.UnitFuncs.ToString((int)Value, Units.Native)));
             }
             else if (ctf != null && ReferenceEquals(ctf.PropType, typeof(PhysAreaUnit)))
             {
@@ -87,7 +86,7 @@ namespace Framework.CadObject
             else if (ctf != null && ReferenceEquals(ctf.PropType, typeof(Geom.Pnt)))
             {
                 var pnt = Value as Pnt;
-                elem.Add(new XAttribute("Val", pnt.ToString(Units.DGN)));
+                elem.Add(new XAttribute("Val", pnt.ToString(Units.Native)));
             }
             else
             {
@@ -130,7 +129,7 @@ namespace Framework.CadObject
                 else if (ReferenceEquals(ctf.PropType, typeof(PhysAreaUnit)))
                     Value = Double.Parse(val, CultureInfo.InvariantCulture);
                 else if (ReferenceEquals(ctf.PropType, typeof(Geom.Pnt)))
-                    Value = Geom.Pnt.Parse(val);
+                    Value = Geom.Pnt.Parse(val, Units.Native);
                 else if (ReferenceEquals(ctf.PropType, typeof(int)))
                     Value = int.Parse(val);
                 else if (ReferenceEquals(ctf.PropType, typeof(CadColor)))

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
-using Framework.ObjectData;
 using CadCore;
-using ObjectData;
 
 namespace Framework.CadObject
 {

@@ -9,7 +9,6 @@ using System.Runtime.Serialization;
 using CadCore;
 using Geom;
 using Framework.Undo;
-using Framework.UndoOps;
 
 namespace Framework.CadObject
 {
@@ -1115,7 +1114,7 @@ namespace Framework.CadObject
             // writes nothing at all rather than a half-filled element.
             base.Serialize(elem);
             
-            Units savedUnits = Units.Inches;
+            Units savedUnits = Units.In;
 
             // store full attributes
             elem.Add(new XAttribute("Start", Start.Uid),

@@ -244,6 +244,7 @@ namespace Framework.CadObject
         SchPortRotation,
         SchPortType,
         SchPortNetName,
+        CompMoveTo,
 
         /// <summary>
         /// Sentinel: the count of system property ids.

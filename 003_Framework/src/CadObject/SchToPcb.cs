@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CadCore.CadObject;
 using Framework.CadObject.Sch;
 using Geom;
-using ClipperLib;
 using Framework.Undo;
 
 namespace Framework.CadObject

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Geom = WpfGeom.Geometry;
 using CadCore;
 using Framework.CadObject.Sch;
 
@@ -25,7 +24,7 @@ namespace Framework.CadObject {
 
         /// <summary>
         /// Builds the table once, then the name map. The order matters: the map loop reads every
-        /// slot from 1 up to _Last, so all four preset slots left null in the initializer must be
+        /// slot from 1 up to LastSysProp, so all four preset slots left null in the initializer must be
         /// filled before that loop runs, or it throws NullReferenceException.
         /// </summary>
         static SystemProps() {
@@ -1800,6 +1799,15 @@ namespace Framework.CadObject {
                    Indexed = false,
                    BindTo = DbClassBits.SchPortBit
                 },
+                new SysProp() {                                 //198 CompMoveTo
+                   Id = SysPropId.CompMoveTo,
+                   PropString = "%%COMPMOVETO",
+                   Description = "Comp move" ,
+                   PropType = typeof(Geom.Pnt),
+                   ReadOnly = true,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbCompBit
+                },
             };
 
 
@@ -1837,7 +1845,7 @@ namespace Framework.CadObject {
                 BindTo = DbClassBits.PcbBoardBit
             };
             // This is the last of the four null slots to be filled. After this, every slot from 1
-            // up to _Last must be non-null for the map loop.
+            // up to LastSysProp must be non-null for the map loop.
             _sysProps[(int)SysPropId.PcbMmPresets] = new SysProp() {                          //109 PcbMmPresets
                 Id = SysPropId.PcbMmPresets,
                 PropString = "%%PCBMMPRESETS",
@@ -1850,13 +1858,13 @@ namespace Framework.CadObject {
 
             // The capacity is only a sizing hint for the dictionary. Keys use the default ordinal
             // comparer, so "%%refdes" and "%%REFDES" are different keys.
-            _nameMap = new Dictionary<string, SysProp>((int)SysPropId._Last);
+            _nameMap = new Dictionary<string, SysProp>((int)SysPropId.LastSysProp);
             // The loop starts at 1 so the sentinel's "%%BADPROP" never becomes a key. It relies on
-            // the array holding at least _Last entries; otherwise the indexer throws
+            // the array holding at least LastSysProp entries; otherwise the indexer throws
             // IndexOutOfRangeException. Assigning through the indexer means a repeated PropString
             // does not throw: the later entry silently replaces the earlier one, and the earlier
             // id can no longer be found by name.
-            for (int i = 1; i < (int)SysPropId._Last; i++)
+            for (int i = 1; i < (int)SysPropId.LastSysProp; i++)
                 _nameMap[_sysProps[i].PropString] = _sysProps[i];
         }
 
@@ -1876,10 +1884,10 @@ namespace Framework.CadObject {
         /// <param name="id">Enum id of the prop</param>
         /// <returns>system prop record</returns>
         public static SysProp GetSysProp(SysPropId id) {
-            // BadSysProp is rejected along with anything at or past _Last, so a valid result is
+            // BadSysProp is rejected along with anything at or past LastSysProp, so a valid result is
             // never the sentinel. The range check also catches integers cast to SysPropId that
             // match no declared member.
-            if (id <= SysPropId.BadSysProp || id >= SysPropId._Last)
+            if (id <= SysPropId.BadSysProp || id >= SysPropId.LastSysProp)
                 throw new DbGeneralException("System property id out of range.");
             // The lookup goes purely by position. It is correct only while the "index equals Id"
             // rule of the table holds.
@@ -1922,8 +1930,8 @@ namespace Framework.CadObject {
         /// <returns></returns>
         public static string Name(SysPropId id) {
             // Uses the same bounds as GetSysProp(SysPropId): the sentinel and any id at or beyond
-            // _Last throw rather than returning "%%BADPROP" or reading outside the table.
-            if (id <= SysPropId.BadSysProp || id >= SysPropId._Last)
+            // LastSysProp throw rather than returning "%%BADPROP" or reading outside the table.
+            if (id <= SysPropId.BadSysProp || id >= SysPropId.LastSysProp)
                 throw new DbGeneralException("System property id out of range.");
             // The result is the same string used as the key in the name map, so
             // GetSysPropId(Name(id)) gives back id as long as no later entry shares the same

@@ -248,17 +248,17 @@ namespace Framework.CadObject
 		public override bool Serialize(XElement elem)
 		{
 			base.Serialize(elem);
-			// Written in inches but read back with Thou as the unit argument of UnitFuncs.Parse.
-			elem.Add(new XAttribute("X",UnitFuncs.ToString(Location.X,Geom.Units.Inches)));
-			elem.Add(new XAttribute("Y",UnitFuncs.ToString(Location.Y,Geom.Units.Inches)));
+			// Written in inches but read back with Mil as the unit argument of UnitFuncs.Parse.
+			elem.Add(new XAttribute("X",UnitFuncs.ToString(Location.X,Geom.Units.In)));
+			elem.Add(new XAttribute("Y",UnitFuncs.ToString(Location.Y,Geom.Units.In)));
 			return true;
 		}
 
 		public override bool DeSerialize(XElement elem,Dictionary<int,Object> uidMap)
 		{
 			base.DeSerialize(elem,uidMap);
-			int x=UnitFuncs.Parse((string)elem.Attribute("X"),Geom.Units.Thou);
-			int y=UnitFuncs.Parse((string)elem.Attribute("Y"),Geom.Units.Thou);
+			int x=UnitFuncs.Parse((string)elem.Attribute("X"),Geom.Units.Mil);
+			int y=UnitFuncs.Parse((string)elem.Attribute("Y"),Geom.Units.Mil);
 			Location=new Pnt(x,y);
 			return true;
 		}

@@ -1,7 +1,3 @@
-using Core.CadGeometry;
-
-using WpfGeom;
-
 namespace Framework.CadObject.Sch
 {
 	public enum PinType { Passive, Input, Output, IO, Tristate, NC, Ground, Power }

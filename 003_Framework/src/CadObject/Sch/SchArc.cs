@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using CadCore;
-using CADFramework;
 using Framework.Undo;
 using Geom;
 using System.Xml.Linq;
@@ -157,7 +156,7 @@ namespace Framework.CadObject.Sch
 
          // Coordinates are written in mils but read back as inches in DeSerialize, so a file
          // written here is not read with the same values.
-         Units u = Units.Mils;
+         Units u = Units.Mil;
 
          elem.Add(new XAttribute("StartX", UnitFuncs.ToString(_arc.Start.X, u)));
          elem.Add(new XAttribute("StartY", UnitFuncs.ToString(_arc.Start.Y, u)));
@@ -171,12 +170,12 @@ namespace Framework.CadObject.Sch
       public override bool DeSerialize(XElement elem, Dictionary<int, object> uidMap)
       {
          base.DeSerialize(elem, uidMap);
-         int x = UnitFuncs.Parse((string)elem.Attribute("StartX"), Geom.Units.Inches);
-         int y = UnitFuncs.Parse((string)elem.Attribute("StartY"), Geom.Units.Inches);
-         int xe = UnitFuncs.Parse((string)elem.Attribute("EndX"), Geom.Units.Inches);
-         int ye = UnitFuncs.Parse((string)elem.Attribute("EndY"), Geom.Units.Inches);
-         int cx = UnitFuncs.Parse((string)elem.Attribute("CenterX"), Geom.Units.Inches);
-         int cy = UnitFuncs.Parse((string)elem.Attribute("CenterY"), Geom.Units.Inches);
+         int x = UnitFuncs.Parse((string)elem.Attribute("StartX"), Geom.Units.In);
+         int y = UnitFuncs.Parse((string)elem.Attribute("StartY"), Geom.Units.In);
+         int xe = UnitFuncs.Parse((string)elem.Attribute("EndX"), Geom.Units.In);
+         int ye = UnitFuncs.Parse((string)elem.Attribute("EndY"), Geom.Units.In);
+         int cx = UnitFuncs.Parse((string)elem.Attribute("CenterX"), Geom.Units.In);
+         int cy = UnitFuncs.Parse((string)elem.Attribute("CenterY"), Geom.Units.In);
          _arc = new Geom.Arc(new Geom.Pnt(x, y), new Geom.Pnt(xe, ye), new Geom.Pnt(cx, cy));
          return true;
       }

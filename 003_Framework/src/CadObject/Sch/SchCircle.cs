@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using CADFramework;
 using Framework.Undo;
 using Geom;
 using System.Xml.Linq;
@@ -151,7 +150,7 @@ namespace Framework.CadObject.Sch
          base.Serialize(elem);
 
          // Written in mils while DeSerialize reads inches, the same mismatch as SchArc.
-         Units u = Units.Mils;
+         Units u = Units.Mil;
 
          elem.Add(new XAttribute("XC", UnitFuncs.ToString(_circle.Center.X, u)));
          elem.Add(new XAttribute("YC", UnitFuncs.ToString(_circle.Center.Y, u)));
@@ -162,9 +161,9 @@ namespace Framework.CadObject.Sch
       public override bool DeSerialize(XElement elem, Dictionary<int, object> uidMap)
       {
          base.DeSerialize(elem, uidMap);
-         int x = UnitFuncs.Parse((string)elem.Attribute("XC"), Geom.Units.Inches);
-         int y = UnitFuncs.Parse((string)elem.Attribute("YC"), Geom.Units.Inches);
-         int r = UnitFuncs.Parse((string)elem.Attribute("Radius"), Geom.Units.Inches);
+         int x = UnitFuncs.Parse((string)elem.Attribute("XC"), Geom.Units.In);
+         int y = UnitFuncs.Parse((string)elem.Attribute("YC"), Geom.Units.In);
+         int r = UnitFuncs.Parse((string)elem.Attribute("Radius"), Geom.Units.In);
          _circle = new Geom.Circle(x, y, r);
          return true;
       }

@@ -205,10 +205,10 @@ namespace Framework.CadObject.Sch
          // Coordinates are stored as millimetre strings and read back by UnitFuncs.Parse.
          elem.Add(new object[]
         {
-          new XAttribute("StartX", _line.P1.X.ToString(Units.MM)),
-          new XAttribute("StartY", _line.P1.Y.ToString(Units.MM)),
-          new XAttribute("EndX", _line.P2.X.ToString(Units.MM)),
-          new XAttribute("EndY", _line.P2.Y.ToString(Units.MM))
+          new XAttribute("StartX", _line.P1.X.ToString(Units.Mm)),
+          new XAttribute("StartY", _line.P1.Y.ToString(Units.Mm)),
+          new XAttribute("EndX", _line.P2.X.ToString(Units.Mm)),
+          new XAttribute("EndY", _line.P2.Y.ToString(Units.Mm))
         });
          return true;
       }

@@ -31,7 +31,7 @@ namespace Framework.CadObject.Sch
             {
                 // The setter runs through ChangeValue with the old name captured, so a rename can
                 // be undone by assigning the old value back through this setter.
-                ChangeValue(Framework.SysPropId.SchPageTitle, _name, () => { _name = value; return; }, oldVal => Name = oldVal );
+                ChangeValue((int)SysPropId.SchPageTitle, _name, () => { _name = value; return; }, oldVal => Name = oldVal );
                 // Clients rebuild their tabs after each rename, because the page name is shown
                 // there.
                 CadFramework.Mapper.SendMessage("ResetClientTabs", null);

@@ -5,7 +5,6 @@ namespace Framework.CadObject.Sch {
   using System.ComponentModel;
   using System.Runtime.CompilerServices;
   using System.Xml.Linq;
-  using CadFramework = Framework.Base.CadFramework;
 
 public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
 
@@ -60,8 +59,8 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
       get { return _pinName; }
       set {
         ChangeValue(UndoId.Obj_PinName, _pinName,
-          Do: () => { _pinName = value; }, 
-          Undo: (string oldVal) => { PinName = oldVal; });
+          () => { _pinName = value; }, 
+          (string oldVal) => { PinName = oldVal; });
         // Raised after every assignment, even when the new value equals the old one.
         NotifyPropertyChanged("PinName");
       }
@@ -71,8 +70,8 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
     public string PinNum {
       get { return _pinNum; }
       set {ChangeValue(UndoId.Obj_PinNum, _pinNum,
-        Do: () => { _pinNum = value; },
-        Undo: (string oldVal) => { PinNum = oldVal; });
+        () => { _pinNum = value; },
+        (string oldVal) => { PinNum = oldVal; });
         NotifyPropertyChanged("PinNum");
       }
     }
@@ -82,8 +81,8 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
       get { return _nameOffset; }
       set {
         ChangeValue(UndoId.Obj_PinNameOffset, _nameOffset,
-          Do: () => { _nameOffset = value; },
-          Undo: (Geom.Pnt oldVal) => { NameOffset = oldVal; });
+          () => { _nameOffset = value; },
+          (Geom.Pnt oldVal) => { NameOffset = oldVal; });
       }
     }
 
@@ -92,8 +91,8 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
       get { return _numOffset; }
       set { 
         ChangeValue(UndoId.Obj_PinNumOffset, _numOffset,
-          Do: () => { _numOffset = value; },
-          Undo: (Geom.Pnt oldVal) => { NumOffset = oldVal; });
+          () => { _numOffset = value; },
+          (Geom.Pnt oldVal) => { NumOffset = oldVal; });
       }
     }
 
@@ -102,8 +101,8 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
       get { return _pinOri; }
       set {
         ChangeValue(UndoId.Obj_PinOri, _pinOri, 
-          Do: () => { _pinOri = value; },
-          Undo: (PinOri oldVal) => { PinOri = oldVal; });
+          () => { _pinOri = value; },
+          (PinOri oldVal) => { PinOri = oldVal; });
       }
     }
 
@@ -141,8 +140,8 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
       get { return _pinType; }
       set {
         ChangeValue(UndoId.Obj_PinType, _pinType,
-            Do: () => { _pinType = value; },
-            Undo: (PinType oldVal) => { PinType = oldVal; });
+            () => { _pinType = value; },
+            (PinType oldVal) => { PinType = oldVal; });
         NotifyPropertyChanged("PinType");
       }
     }
@@ -152,8 +151,8 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
       get { return _pinShape; }
       set {
         ChangeValue(UndoId.Obj_PinShape, _pinShape,
-          Do: () => { _pinShape = value; },
-          Undo: (PinShape oldVal) => { PinShape = oldVal; });
+          () => { _pinShape = value; },
+          (PinShape oldVal) => { PinShape = oldVal; });
         NotifyPropertyChanged("PinShape");
       }
     }

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
-using Framework.Geom;
+using Geom;
 using Framework.Undo;
 using CadCore;
-using Geom = Framework.Geom;
 
 namespace Framework.CadObject.Sch
 {
@@ -345,9 +344,9 @@ namespace Framework.CadObject.Sch
             for (int i = 0; i < this.Poly.Count; i++)
             {
                 XElement child = new XElement("Crn");
-                child.Add(new XAttribute("X", UnitFuncs.ToString(LocalPoly[i].X, Units.Inches)));
-                child.Add(new XAttribute("Y", UnitFuncs.ToString(LocalPoly[i].Y, Units.Inches)));
-                if (LocalPoly[i].Flags != CrnFlags.None)
+                child.Add(new XAttribute("X", UnitFuncs.ToString(LocalPoly[i].X, Units.In)));
+                child.Add(new XAttribute("Y", UnitFuncs.ToString(LocalPoly[i].Y, Units.In)));
+                if (LocalPoly[i].Flags != CrnFlags.Corner)
                 {
                     child.Add(new XAttribute("Flags", LocalPoly[i].Flags.ToString()));
                 }
@@ -360,8 +359,8 @@ namespace Framework.CadObject.Sch
             base.DeSerialize(elem, uidMap);
             foreach (var el in elem.Elements("Crn"))
             {
-                int x = UnitFuncs.Parse((String)el.Attribute("X"), Units.Unknown);
-                int y = UnitFuncs.Parse((String)el.Attribute("Y"), Units.Unknown);
+                int x = UnitFuncs.Parse((String)el.Attribute("X"), Units.Native);
+                int y = UnitFuncs.Parse((String)el.Attribute("Y"), Units.Native);
                 PolyPnt polyPnt = new PolyPnt(x, y);
                 string flags = (String)el.Attribute("Flags");
                 CrnFlags decodedFlags;

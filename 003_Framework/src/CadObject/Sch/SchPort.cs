@@ -1,5 +1,4 @@
 using CadCore;
-using Framework.CadDocument;
 using Geom;
 using Framework.Undo;
 using System;
@@ -33,15 +32,14 @@ namespace Framework.CadObject.Sch
             set
             {
                 // The undo action goes back through the property setter, so a restore is itself
-                // recorded like any other change. notify is false, so no change notification is
-                // raised here.
+                // recorded like any other change.
                 ChangeValue((int)SysPropId.SchPortLocation, this._location, () =>
                 {
                     this._location = value;
                 }, (Pnt oldVal) =>
                 {
                     this.Location = oldVal;
-                }, notify: false);
+                });
             }
         }
 
@@ -58,7 +56,7 @@ namespace Framework.CadObject.Sch
                 }, (double oldVal) =>
                 {
                     this.Rotation = oldVal;
-                }, notify: false);
+                });
             }
         }
 
@@ -67,7 +65,7 @@ namespace Framework.CadObject.Sch
             get { return _portType; }
             set
             {
-                // Same undo pattern; here notify is passed positionally as false.
+                // Same undo pattern; the trailing false is doNotCompress.
                 ChangeValue((int)SysPropId.SchPortType, _portType, () =>
                 {
                     this._portType = value;
@@ -90,7 +88,7 @@ namespace Framework.CadObject.Sch
                 }, (string oldVal) =>
                 {
                     this.NetName = oldVal;
-                }, notify: false);
+                });
             }
         }
 
@@ -366,8 +364,8 @@ namespace Framework.CadObject.Sch
             if (text != null)
                 text.String = "$%%SCHPORTNETNAME"; 
             // Attributes
-            int x = UnitFuncs.Parse((string)elem.Attribute( "X"), Units.Unit);
-            int y = UnitFuncs.Parse((string)elem.Attribute("Y"), Units.Unit);
+            int x = UnitFuncs.Parse((string)elem.Attribute( "X"), Units.Native);
+            int y = UnitFuncs.Parse((string)elem.Attribute("Y"), Units.Native);
             Location = new Pnt(x, y);
             // double.Parse throws when the Rot attribute is missing, because the cast of a missing
             // attribute yields null.

@@ -428,10 +428,10 @@ namespace Framework.CadObject.Sch
         {
             base.Serialize(elem);
             // Stored in internal units as X1/Y1 for the lower-left and X2/Y2 for the upper-right.
-            elem.Add(new XAttribute("X1", UnitFuncs.ToString(_rct.Left, Units.InternalU)),
-                     new XAttribute("Y1", UnitFuncs.ToString(_rct.Bottom, Units.InternalU)),
-                     new XAttribute("X2", UnitFuncs.ToString(_rct.Right, Units.InternalU)),
-                     new XAttribute("Y2", UnitFuncs.ToString(_rct.Top, Units.InternalU)));
+            elem.Add(new XAttribute("X1", UnitFuncs.ToString(_rct.Left, Units.Native)),
+                     new XAttribute("Y1", UnitFuncs.ToString(_rct.Bottom, Units.Native)),
+                     new XAttribute("X2", UnitFuncs.ToString(_rct.Right, Units.Native)),
+                     new XAttribute("Y2", UnitFuncs.ToString(_rct.Top, Units.Native)));
             return true;
         }
 

@@ -204,7 +204,7 @@ namespace Framework.CadObject.Sch
             }
             Shape shape = extents;
             TransformToWorld(ref shape);
-            return shape.Bounds(Units.User);
+            return shape.Bounds(0);
         }
 
 
@@ -389,8 +389,8 @@ namespace Framework.CadObject.Sch
             base.Serialize(elem);
             elem.Add(
                 new XAttribute("SectionName", SectionName),
-                new XAttribute("X", UnitFuncs.ToString(Location.X, Units.InternalU)),
-                new XAttribute("Y", UnitFuncs.ToString(Location.Y, Units.InternalU)),
+                new XAttribute("X", UnitFuncs.ToString(Location.X, Units.Native)),
+                new XAttribute("Y", UnitFuncs.ToString(Location.Y, Units.Native)),
                 new XAttribute("Rot", Rotation.ToString()),
                 new XAttribute("Req", Required.ToString()),
                 new XAttribute("SwapId", SwapId.ToString()));

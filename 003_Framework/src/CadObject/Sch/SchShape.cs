@@ -2,11 +2,7 @@ using System.Runtime.Serialization;
 using Geom;
 using System.Windows;
 using Framework.Undo;
-using CADFramework;
-using CadCore.CadObject;
 using CadCore;
-using Framework.Dispatch;
-using CadGeom;
 
 namespace Framework.CadObject.Sch
 {

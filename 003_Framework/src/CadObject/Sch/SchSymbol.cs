@@ -5,7 +5,8 @@ using System.Xml.Linq;
 using System.Linq;
 using Framework.CadObject.Sch;
 using Framework.Undo;
-using Framework.Geom;
+using CadCore;
+using Geom;
 
 namespace Framework.CadObject.Sch
 {
@@ -479,8 +480,8 @@ namespace Framework.CadObject.Sch
 
                     SchPoly newPoly = new SchPoly();
                     // Get polypnt
-                    newPoly.AddCorner(new Framework.Geom.PolyPnt(line.Start.X, line.Start.Y));
-                    PolyPnt crossPnt = new Framework.Geom.PolyPnt( line.End.X, line.End.Y);
+                    newPoly.AddCorner(new PolyPnt(line.Start.X, line.Start.Y));
+                    PolyPnt crossPnt = new PolyPnt( line.End.X, line.End.Y);
                     newPoly.AddCorner(crossPnt);
                     // Get list
                     List<SchLine> crossList = m_allLines[crossPnt];
@@ -492,7 +493,7 @@ namespace Framework.CadObject.Sch
                         usedLines.Add(line);
                         usedLines.Add(nextLine);
                         // Add next corner and add to list
-                        var nextCrn = new Framework.Geom.PolyPnt(nextLine.Start.X, nextLine.Start.Y);
+                        var nextCrn = new PolyPnt(nextLine.Start.X, nextLine.Start.Y);
                         // The next line may be drawn in either direction, so its far end is the
                         // one that differs from the shared point.
                         if (nextCrn != crossPnt)
@@ -501,7 +502,7 @@ namespace Framework.CadObject.Sch
                         }
                         else
                         {
-                            crossPnt = new Framework.Geom.PolyPnt(nextLine.End.X, nextLine.End.Y);
+                            crossPnt = new PolyPnt(nextLine.End.X, nextLine.End.Y);
                         }
                         newPoly.AddCorner(crossPnt);
                         // Get list

@@ -288,8 +288,8 @@ namespace Framework.CadObject.Sch
                 elem.Add(new XAttribute("SubNetRef", SubNet.Uid.ToString()));
             }
             // Save the location of the tie.
-            elem.Add(new XAttribute("X", UnitFuncs.ToString(Location.X, Units.Schematic)),
-                     new XAttribute("Y", UnitFuncs.ToString(Location.Y, Units.Schematic)));
+            elem.Add(new XAttribute("X", UnitFuncs.ToString(Location.X, Units.Native)),
+                     new XAttribute("Y", UnitFuncs.ToString(Location.Y, Units.Native)));
             return true;
         }
 
@@ -312,8 +312,8 @@ namespace Framework.CadObject.Sch
             }
             // The location is read back in screen units although it was written in schematic
             // units.
-            var x = UnitFuncs.Parse((string)elem.Attribute("X"), Units.Screen);
-            var y = UnitFuncs.Parse((string)elem.Attribute("Y"), Units.Screen);
+            var x = UnitFuncs.Parse((string)elem.Attribute("X"), Units.Native);
+            var y = UnitFuncs.Parse((string)elem.Attribute("Y"), Units.Native);
             Location = new Pnt(x, y);
 
             return true;

@@ -349,14 +349,14 @@ namespace Framework.CadObject.Sch
          List<SchPort> portList = new List<SchPort>();
          if (samplePort == null)
             return portList;
-         if (samplePort.PortType == PortPropType.Local)
+         if (samplePort.PortType == PortType.Label)
          {
             SchPage page = samplePort.GetPortPage();
             if (page != null)
             {
                foreach (SchPort port in page.Ports)
                {
-                  if ((port.PortType == PortPropType.Local) && (port.NetName == samplePort.NetName))
+                  if ((port.PortType == PortType.Label) && (port.NetName == samplePort.NetName))
                      portList.Add(port);
                }
             }
@@ -367,7 +367,7 @@ namespace Framework.CadObject.Sch
             {
                foreach (SchPort port in page.Ports)
                {
-                  if ((port.PortType != PortPropType.Local) && (port.NetName == samplePort.NetName))
+                  if ((port.PortType != PortType.Label) && (port.NetName == samplePort.NetName))
                      portList.Add(port);
                }
             }

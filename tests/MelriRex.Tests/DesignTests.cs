@@ -1,0 +1,127 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using CadCore;
+using Framework;
+using Framework.CadObject;
+using Framework.Undo;
+using Geom;
+using Xunit;
+
+// Designs of 003_Framework (WpfCadCore) without WPF. A whole DbDesign can be neither made nor loaded
+// here, and SchToPcb.Sync cannot run: each path sends through CadFramework.Mapper (new DbDesign(name),
+// DbDesign.FixupUids -> DbBase.BeginQueueChanges, SchPage.Name, Schematic.AddPart, Sync ->
+// BeginQueueChanges), and MessageMapper and Dispatcher.DispatchMessage need PresentationFramework.
+// The board part of a .cad file and the DRC are reached as DbDesign and PcbAppClass use them.
+[Collection("CadFramework")]
+public class DesignTests
+{
+    private static int Mil(double mils) => Geom.Geom.MilToUnit(mils);
+
+    private static Pad NewPad(string name, double xInch, int drill, Layer layer)
+    {
+        var pad = new Pad { Name = name, Width = Mil(50), Height = Mil(50), Drill = drill };
+        pad.Layer = layer;
+        pad.Location = new Pnt(Geom.Geom.InchToUnit(xInch), Geom.Geom.InchToUnit(1));
+        return pad;
+    }
+
+    [Fact]
+    public void BoardWrittenAsCadXmlReadsBack()
+    {
+        var board = new PcbBoard();
+        board.AddDefaultBoardOutline();
+        board.AddChild(NewPad("1", 1, Mil(25), Layer.Top));
+        board.AddChild(NewPad("2", 2, 0, Layer.Bot));
+        board.AddChild(new PcbText { String = "U1", Layer = Layer.SsTop, TextHeight = Mil(50), LineWidth = Mil(5), Location = new Pnt(Mil(100), Mil(200)) });
+        var courtyard = new PcbPoly { Type = PcbPolyType.Outline, Layer = Layer.FpInner, LineWidth = Mil(10) };
+        courtyard.LocalCorners = new Poly(new Rct(0, 0, Mil(400), Mil(200)));
+        board.AddChild(courtyard);
+        board[SysPropId.PcbLayerCount] = 4;
+
+        // Written and read as DbDesign.Serialize / DeSerialize do for the <Board> of a .cad file.
+        var file = new XElement("ElectronicDesign");
+        var boardElem = new XElement("Board");
+        board.Serialize(boardElem);
+        file.Add(boardElem);
+        var root = XElement.Parse(file.ToString());
+        var read = new PcbBoard();
+        read.DeSerialize(root.Element("Board"), new Dictionary<int, object>());
+
+        var again = new XElement("Board");
+        read.Serialize(again);
+        Assert.Equal(boardElem.ToString(), again.ToString());
+        var pads = read.ChildList.OfType<Pad>().ToList();
+        Assert.Equal(new[] { Layer.AllLayers, Layer.Bot }, pads.Select(p => p.Layer));
+        Assert.Equal(Mil(25), pads[0].Drill);
+        Assert.Equal(Layer.FpInner, read.ChildList.OfType<PcbPoly>().Single(p => p.Type == PcbPolyType.Outline).Layer);
+        Assert.Equal("U1", read.ChildList.OfType<PcbText>().Single().String);
+        Assert.Equal(4, read[SysPropId.PcbLayerCount]);
+    }
+
+    [Fact]
+    public void NewBoardKeepsLayerSettingsForCopperLayersOnly()
+    {
+        var board = new PcbBoard();
+
+        Assert.Equal("In1", board[SysPropId.PcbLayerName, (int)Layer.In1]);
+        Assert.Equal(new CadColor(200, 0, 191, 0), (CadColor?)board[SysPropId.PcbLayerColor, (int)Layer.In1]);
+        Assert.Equal(Geom.Geom.InchToUnit(.007), board[SysPropId.PcbLayerTraceWidth, (int)Layer.Bot]);
+        Assert.Null(board[SysPropId.PcbLayerTraceWidth, (int)Layer.SsTop]);
+        Assert.Equal("FpInner", board[SysPropId.PcbLayerName, (int)Layer.FpInner]);
+    }
+
+    [Fact]
+    public void DrcReportsPadsCloserThanTheDeckSpacing()
+    {
+        var v = RunDrc(NewPad("1", 1, Mil(25), Layer.Top), NewPad("2", 1.052, Mil(25), Layer.Top));
+
+        var spacing = Assert.Single(v, x => x.Category == ViolationCategory.Spacing);
+        Assert.Equal(new[] { "1", "2" }, new[] { spacing.Obj1, spacing.Obj2 }.Select(o => o.Name).OrderBy(n => n));
+        Assert.DoesNotContain(v, x => x.Category == ViolationCategory.MinDrill || x.Category == ViolationCategory.MaxDrill);
+    }
+
+    [Fact]
+    public void DrcLetsCloseSmdPadsOnOppositeSidesOrOneNetPass()
+    {
+        Assert.DoesNotContain(RunDrc(NewPad("1", 1, 0, Layer.Top), NewPad("2", 1.052, 0, Layer.Bot)), x => x.Category == ViolationCategory.Spacing);
+
+        var net = new PcbNet { Name = "GND" };
+        Assert.DoesNotContain(RunDrc(net, NewPad("1", 1, 0, Layer.Top), NewPad("2", 1.052, 0, Layer.Top)), x => x.Category == ViolationCategory.Spacing);
+    }
+
+    private static List<PcbViolation> RunDrc(params DbBase[] objects) => RunDrc(null, objects);
+
+    // As the application does it: a controller with undo and a spatial map that maps each added object,
+    // a manufacturer's rules deck, then PcbBoard.RunDrc(true) (PcbAppClass after loading a design).
+    private static List<PcbViolation> RunDrc(PcbNet net, params DbBase[] objects)
+    {
+        CadFramework.CurrentController = new BoardController();
+        try
+        {
+            CadFramework.AddRulesDeck(new RulesDeck("1") { MaxLayers = 2, MaxBdSizeDimA = int.MaxValue, MaxBdSizeDimB = int.MaxValue, MinSpace = Mil(5), MinDrillDiam = Mil(10), MaxDrillDiam = Mil(100) });
+            var board = new PcbBoard();
+            board.AddDefaultBoardOutline();
+            if (net != null) board.AddChild(net);
+            foreach (var o in objects)
+            {
+                board.AddChild(o);
+                if (net != null) ((Pad)o).SetNet(net);
+            }
+            board.RunDrc(true);
+            return board.Violations.ToList();
+        }
+        finally { CadFramework.CurrentController = null; }
+    }
+
+    private class BoardController : CadController
+    {
+        public BoardController()
+        {
+            Undo = new UndoManager();
+            SpatialMap.Init(new Rct(-Geom.Geom.InchToUnit(6), -Geom.Geom.InchToUnit(6), Geom.Geom.InchToUnit(11), Geom.Geom.InchToUnit(9)));
+        }
+
+        public override void ObjectAdded(ICadObject obj) { SpatialMap.AddObject(obj, obj.WorldBounds); }
+    }
+}
