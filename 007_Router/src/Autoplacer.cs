@@ -34,7 +34,7 @@ namespace Router {
          // board extent
          foreach(DbBase d in board.ChildList) {
             PcbPoly poly = d as PcbPoly;
-            if (poly != null && poly.Type == PcbPolyType.Board) {
+            if (poly != null && poly.Type == PcbPolyType.BoardOutline) {
                // Only the first board outline counts. With none, _boardExtent keeps its default
                // value.
                _boardExtent = poly.WorldBounds;
@@ -92,7 +92,7 @@ namespace Router {
          if (_compCount == 0) {
             return;
          }
-         Rct grow = _boardExtent;
+         Rct grow = new Rct(_boardExtent);
          // The quadtree area extends 10 inches past the board, so parts overhanging the outline
          // still fit.
          grow.Expand(Geom.Geom.InchToUnit(10));

@@ -99,10 +99,10 @@ namespace Router {
                         // add corner, set p0 to fanout
                         Pnt pnt = pad.WorldLocation;
                         int width = track.GetCornerWidth(0);
-                        // A zero width is replaced by the board's conductor width, or 0 if that
+                        // A zero width is replaced by the board's default trace width, or 0 if that
                         // property is unset.
                         if (width == 0) {
-                           width = ((int?) board[SysPropId.PcbConductorWidth]).GetValueOrDefault();
+                           width = ((int?) board[SysPropId.PcbDefaultTraceWidth]).GetValueOrDefault();
                            track.SetCornerWidth(0, width);
                         }
                            
@@ -111,7 +111,7 @@ namespace Router {
                         // of 40, a pad up and to the right of the center moves by (+20, +20).
                         int xdt = (pnt.X <= metrics.xCenter) ? -(metrics.xPitch/2) : (metrics.xPitch/2);
                         int ydt = (pnt.Y <= metrics.yCenter) ? -(metrics.yPitch/2) : (metrics.yPitch/2);
-                        Crn crn = new Crn(new Pnt(pnt.X+xdt,pnt.Y+ydt),width,Layer.Top,CornerFlags.Copper);
+                        Crn crn = new Crn(new Pnt(pnt.X+xdt,pnt.Y+ydt),width,Layer.Top,CornerFlags.NoFlags);
                         // Inserting at index 1 keeps the pad at corner 0 and places the escape
                         // point right after it.
                         track.InsertCorner(1, crn);

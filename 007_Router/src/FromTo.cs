@@ -24,7 +24,7 @@ namespace Router {
          SeedList = new List<SchWire>();
 
          // if to is 3-way junction, divert to a new guy
-         if (To.ClassId == ClassId.SchTie && To.WireCount == 3) {
+         if (To.ClassId == DbClassId.SchTie && To.WireCount == 3) {
             To.Hidden = true;
             NewTo = new SchTie() { Location = To.Location, Dragging = true };         
          }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 using Geom;
@@ -104,10 +104,10 @@ namespace Router
                 _quadTree.AddObject(sch, sch.WorldBounds);
             // separate pins into non-tie pins and tie pins
             var pinList = new List<SchTie>[5]; // arranged by pin orientation + tie pins
-            pinList[(int) SchPinOri.Left] = new List<SchTie>();
-            pinList[(int) SchPinOri.Right] = new List<SchTie>();
-            pinList[(int) SchPinOri.Up] = new List<SchTie>();
-            pinList[(int) SchPinOri.Down] = new List<SchTie>();
+            pinList[(int) PinOri.Left] = new List<SchTie>();
+            pinList[(int) PinOri.Right] = new List<SchTie>();
+            pinList[(int) PinOri.Top] = new List<SchTie>();
+            pinList[(int) PinOri.Bottom] = new List<SchTie>();
             pinList[4] = new List<SchTie>(); // tie pins
             foreach (DbBase db in _selList)
             {
@@ -129,7 +129,7 @@ namespace Router
             for (int k = 0; k < 5; k++)
             {
                 IEnumerable<SchTie> pinOrder;
-                if (k == (int) SchPinOri.Left || k == (int) SchPinOri.Up)
+                if (k == (int) PinOri.Left || k == (int) PinOri.Top)
                     // for left and top orientation; sort by position to reduce router complexity on top and left edges
                     pinOrder = pinList[k].OrderBy(pin => pin.Location.Y);
                 else
@@ -190,22 +190,22 @@ namespace Router
             foreach (FromTo ft in _fromToList)
             {
                 // A from-to whose From or To is a selected free tie gets no seed wires.
-                if (ft.From.Selected && ft.From.ClassId == DbClassId.Tie)
+                if (ft.From.Selected && ft.From.ClassId == DbClassId.SchTie)
                     continue;
-                if (ft.To.Selected && ft.To.ClassId == DbClassId.Tie)
+                if (ft.To.Selected && ft.To.ClassId == DbClassId.SchTie)
                     continue;
                 // also search using graph analysis
                 if (_subNetMap.ContainsKey(ft.SubNet))
                 {
                     List<SchWire> list = _subNetMap[ft.SubNet];
-                    foreach (SchWire w in list)
+                    foreach (SchWire wire in list)
                     {
                         // Seeds leave out rerouted wires, moved wires, and wires that touch the
                         // moving end, so the route only starts from wiring that stays in place.
-                        if (w.Visited || w.Selected || ReferenceEquals(w.Start, ft.From) || ReferenceEquals(w.End, ft.From))
+                        if (wire.Visited || wire.Selected || ReferenceEquals(wire.Start, ft.From) || ReferenceEquals(wire.End, ft.From))
                             // visited so as to not seed with same wire twice
                             continue;
-                        ft.SeedList.Add(w);
+                        ft.SeedList.Add(wire);
                     }
                 }
             }
@@ -230,7 +230,7 @@ namespace Router
                 _wireRouter.MapObject(db);
                 // Only symbols and ties are kept in the quad tree, because only they take part in
                 // the overlap checks.
-                if (db is SchSymbol || db.ClassId == DbClassId.Tie)
+                if (db is SchSymbol || db.ClassId == DbClassId.SchTie)
                     _quadTree.RemoveObject(db, db.WorldBounds);
             }
         }
@@ -242,7 +242,7 @@ namespace Router
                 // The selection is added back into the router at its current position. Pair this
                 // call with Unmap around each step of a drag.
                 _wireRouter.MapObject(db, false);
-                if (db is SchSymbol || db.ClassId == DbClassId.Tie)
+                if (db is SchSymbol || db.ClassId == DbClassId.SchTie)
                     _quadTree.AddObject(db, db.WorldBounds);
             }
         }
@@ -374,7 +374,7 @@ namespace Router
             {
                 switch (db.ClassId)
                 {
-                    case DbClassId.Line:
+                    case DbClassId.SchLine:
                         var line = db as SchLine;
                         if (line != null)
                         {
@@ -382,7 +382,7 @@ namespace Router
                             line.End = new Pnt(line.End + delta);
                         }
                         break;
-                    case DbClassId.Rect:
+                    case DbClassId.SchRect:
                         var rect = db as SchRect;
                         if (rect != null)
                         {
@@ -391,7 +391,7 @@ namespace Router
                             rect.LocalRect = r;
                         }
                         break;
-                    case DbClassId.Arc:
+                    case DbClassId.SchArc:
                         var arc = db as SchArc;
                         if (arc != null)
                         {
@@ -400,7 +400,7 @@ namespace Router
                             arc.LocalArc = a;
                         }
                         break;
-                    case DbClassId.Circle:
+                    case DbClassId.SchCircle:
                         var circle = db as SchCircle;
                         if (circle != null)
                         {
@@ -409,7 +409,7 @@ namespace Router
                             circle.LocalCircle = c;
                         }
                         break;
-                    case DbClassId.Poly:
+                    case DbClassId.SchPoly:
                         var poly = db as SchPoly;
                         if (poly != null)
                         {
@@ -418,7 +418,7 @@ namespace Router
                             poly.LocalPoly = p;
                         }
                         break;
-                    case DbClassId.Text:
+                    case DbClassId.SchText:
                         var text = db as SchText;
                         if (text != null)
                         {
@@ -437,7 +437,7 @@ namespace Router
                             text.Location = textLoc;
                         }
                         break;
-                    case DbClassId.Port:
+                    case DbClassId.SchPort:
                         var port = db as SchPort;
                         if (port != null)
                         {
@@ -448,7 +448,7 @@ namespace Router
                                 success = false;
                         }
                         break;
-                    case DbClassId.Section:
+                    case DbClassId.SchSection:
                         var section = db as SchSection;
                         if (section != null)
                         {
@@ -459,7 +459,7 @@ namespace Router
                                 success = false;
                         }
                         break;
-                    case DbClassId.Tie:
+                    case DbClassId.SchTie:
                         var tie = db as SchTie;
                         if (tie != null)
                         {
@@ -472,7 +472,7 @@ namespace Router
                                 success = false;
                         }
                         break;
-                    case DbClassId.Wire:
+                    case DbClassId.SchWire:
                         var wire = db as SchWire;
                         if (wire != null)
                         {

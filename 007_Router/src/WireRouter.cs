@@ -81,10 +81,10 @@ namespace Router {
                 int rowIdx = y * _mazeWidth;
                 for (int x = left; x <= right; x++) {
                     if (unblock) {
-                        _maze[rowIdx + x] &= (~SchMazeFlags.HVBlocked);
+                        _maze[rowIdx + x] &= (~SchMazeFlags.Blocked);
                     }
                     else {
-                        _maze[rowIdx + x] |= SchMazeFlags.HVBlocked;
+                        _maze[rowIdx + x] |= SchMazeFlags.Blocked;
                     }
                 }
             }
@@ -177,7 +177,7 @@ namespace Router {
         /// Recurses into sections. Text, labels, ports and connectors block only when they belong
         /// to something other than the page itself.
         /// </summary>
-        public void MapObject(DbBase obj, Boolean unmap) {
+        public void MapObject(DbBase obj, Boolean unmap = false) {
             switch (obj.ClassId) {
             case DbClassId.SchSection:
                 foreach (DbBase child in (obj as SchSection).ChildList) {
@@ -187,10 +187,7 @@ namespace Router {
             case DbClassId.SchPin:
                 BlockRect((obj as SchPin).WorldBounds, unmap);
                 break;
-            case DbClassId.SchNetLabel:
-            case DbClassId.SchConnector:
             case DbClassId.SchPort:
-            case DbClassId.SchOffPage:
             case DbClassId.SchText:
                 if (obj.Parent != null && obj.Parent is SchPage == false) {
                     BlockRect(obj.WorldBounds, unmap);
@@ -221,7 +218,7 @@ namespace Router {
             int idx;
             while (true) {
                 idx = y * _mazeWidth + x;
-                dirFlags = (_maze[idx] & SchMazeFlags.FromDir);
+                dirFlags = (_maze[idx] & SchMazeFlags.NEWS);
                 // An origin cell carries no back step, so the walk stops there.
                 if (dirFlags == SchMazeFlags.None) break;
                 switch (dirFlags) {
@@ -261,7 +258,7 @@ namespace Router {
             backDirection = SchMazeFlags.None;
             while (true) {
                 idx = y * _mazeWidth + x;
-                dirFlags = _maze[idx] & SchMazeFlags.FromDir;
+                dirFlags = _maze[idx] & SchMazeFlags.NEWS;
                 if (dirFlags == SchMazeFlags.None) break;
                 switch (dirFlags) {
                     case SchMazeFlags.E:
@@ -364,15 +361,15 @@ namespace Router {
                 // The blocked bit tested matches the axis of the step: east and west check
                 // HBlocked, north and south VBlocked.
                 if ((_maze[neighborIdx] & _blocked[i]) != SchMazeFlags.None) continue;
-                if ((current.Source && (_maze[neighborIdx] & SchMazeFlags.TargetDir) == SchMazeFlags.TargetDir)
-                    || (!current.Source && (_maze[neighborIdx] & SchMazeFlags.SourceDir) == SchMazeFlags.SourceDir)) {
+                if ((current.Source && (_maze[neighborIdx] & SchMazeFlags.Target) == SchMazeFlags.Target)
+                    || (!current.Source && (_maze[neighborIdx] & SchMazeFlags.Source) == SchMazeFlags.Source)) {
                     Backtrack(current.X, current.Y, neighborX, neighborY, result);
                     return true;
                 }
-                else if ((_maze[neighborIdx] & (SchMazeFlags.SourceDir | SchMazeFlags.TargetDir)) == SchMazeFlags.None) {
+                else if ((_maze[neighborIdx] & (SchMazeFlags.Source | SchMazeFlags.Target)) == SchMazeFlags.None) {
                     WaveCell newCell = new WaveCell(neighborX, neighborY, current.Source);
                     if (current.Source) {
-                        _maze[neighborIdx] |= (SchMazeFlags.SourceDir | _fromDir[i]);
+                        _maze[neighborIdx] |= (SchMazeFlags.Source | _fromDir[i]);
                         _pq[lo, _sourceBias[i]].Enqueue(newCell);
                         if (_expandingSource) {
                             _expandingCount++;
@@ -383,7 +380,7 @@ namespace Router {
                         }
                     }
                     else {
-                        _maze[neighborIdx] |= (SchMazeFlags.TargetDir | _fromDir[i]);
+                        _maze[neighborIdx] |= (SchMazeFlags.Target | _fromDir[i]);
                         _pq[hi, _targetBias[i]].Enqueue(newCell);
                         if (!_expandingSource) {
                             _expandingCount++;
@@ -404,7 +401,7 @@ namespace Router {
         void ResetMaze() {
             int len = _maze.Length;
             for (int i = 0; i < len; i++) {
-                _maze[i] &= SchMazeFlags.HVBlocked;
+                _maze[i] &= SchMazeFlags.Blocked;
             }
             _pq[lo, lo].Clear();
             _pq[lo, hi].Clear();
@@ -418,7 +415,7 @@ namespace Router {
             for (int y = 0; y < _mazeHeight; y++) {
                 rowIdx = y * _mazeWidth;
                 for (int x = 0; x < _mazeWidth; x++) {
-                    if ((_maze[rowIdx + x] & SchMazeFlags.HVBlocked) == SchMazeFlags.HVBlocked) {
+                    if ((_maze[rowIdx + x] & SchMazeFlags.Blocked) == SchMazeFlags.Blocked) {
                         view.AddDebugRect(new Rct(DbBase.SchToUnit(x), DbBase.SchToUnit(y), DbBase.SchToUnit(x + 1), DbBase.SchToUnit(y + 1)),
                             new CadCore.CadColor(100, 255, 0, 0));
                     }
@@ -451,7 +448,7 @@ namespace Router {
             for (int y = bottom; y <= top; y++) {
                 int rowIdx = y * _mazeWidth;
                 for (int x = left; x <= right; x++) {
-                    if ((_maze[rowIdx + x] & SchMazeFlags.HVBlocked) == SchMazeFlags.HVBlocked) return false;
+                    if ((_maze[rowIdx + x] & SchMazeFlags.Blocked) == SchMazeFlags.Blocked) return false;
                 }
             }
             return true;
@@ -651,10 +648,10 @@ namespace Router {
             }
 
             // The source and target cells carry no back step, which is what stops Backtrack.
-            _maze[sourceY * _mazeWidth + sourceX] |= SchMazeFlags.SourceDir;
+            _maze[sourceY * _mazeWidth + sourceX] |= SchMazeFlags.Source;
             sourceCell = new WaveCell(sourceX, sourceY, true);
             _pq[lo, hi].Enqueue(sourceCell);
-            _maze[targetY * _mazeWidth + targetX] |= SchMazeFlags.TargetDir;
+            _maze[targetY * _mazeWidth + targetX] |= SchMazeFlags.Target;
             targetCell = new WaveCell(targetX, targetY, false);
             _pq[hi, hi].Enqueue(targetCell);
             

@@ -4,7 +4,6 @@ using System.Linq;
 using Framework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
-using Framework.CadObject.Sch.Sym;
 using Geom;
 
 namespace Router {

@@ -71,9 +71,7 @@ namespace WpfDX.Shapes
             if (object.ReferenceEquals(vertices, null))
                 return base.GetVerticesSize();
 
-            // Size is taken from PolyVertex, not CubeVertex, so both structs must share one layout
-            // for the buffer size to match GetVertices.
-            return this.vertices.Length * System.Runtime.InteropServices.Marshal.SizeOf(typeof(PolyVertex));
+            return this.vertices.Length * System.Runtime.InteropServices.Marshal.SizeOf(typeof(CubeVertex));
         }
 
         public override int GetVerticesCount()

@@ -115,9 +115,7 @@ namespace WpfDX.Shapes
             if (object.ReferenceEquals(vertices, null))
                 return base.GetVerticesSize();
 
-            // Sized by PolyVertex; PrismVertex must share that layout for size and serialized data
-            // to agree.
-            return this.vertices.Length * System.Runtime.InteropServices.Marshal.SizeOf(typeof(PolyVertex));
+            return this.vertices.Length * System.Runtime.InteropServices.Marshal.SizeOf(typeof(PrismVertex));
         }
 
         public override int GetVerticesCount()

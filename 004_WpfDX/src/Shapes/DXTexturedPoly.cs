@@ -102,7 +102,7 @@ namespace WpfDX.Shapes
             if (object.ReferenceEquals(vertices, null))
                 return base.GetVerticesSize();
 
-            return this.vertices.Length * System.Runtime.InteropServices.Marshal.SizeOf(typeof(PolyVertex));
+            return this.vertices.Length * System.Runtime.InteropServices.Marshal.SizeOf(typeof(TexturedPolyVertex));
         }
 
         public override int GetVerticesCount()

@@ -151,17 +151,17 @@ namespace WpfDX.Texts
             switch (just)
             {
                 case TextJust.LowerLeft:
-                case TextJust.MiddleLeft:
+                case TextJust.CenterLeft:
                 case TextJust.UpperLeft:
                     // The left cases shift by half the width, the centre cases not at all, so the
                     // cases do not match their names.
                     return loc.X - width / 2;
                 case TextJust.LowerCenter:
-                case TextJust.MiddleCenter:
+                case TextJust.CenterCenter:
                 case TextJust.UpperCenter:
                     return loc.X;
                 case TextJust.LowerRight:
-                case TextJust.MiddleRight:
+                case TextJust.CenterRight:
                 case TextJust.UpperRight:
                     return loc.X - width;
             }
@@ -183,9 +183,9 @@ namespace WpfDX.Texts
                     // Lower cases shift by half the height and middle cases by the full height,
                     // with integer division, e.g. height 7 gives 3.
                     return loc.Y + height / 2;
-                case TextJust.MiddleLeft:
-                case TextJust.MiddleRight:
-                case TextJust.MiddleCenter:
+                case TextJust.CenterLeft:
+                case TextJust.CenterRight:
+                case TextJust.CenterCenter:
                     return loc.Y + height;
             }
             return loc.Y;
