@@ -241,7 +241,7 @@ namespace MelriRex
       MainWindow mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
       if (kit != null && mainWindow != null)
       {
-        var s = kit[SysPropId.WclassTitle] as String;
+        var s = kit[SysPropId.DesignName] as String;
         if (s != null)
         {
           if (_lastModifiedStatus)
@@ -249,7 +249,7 @@ namespace MelriRex
             s += "*";
           }
 
-          _filename = kit[SysPropId.Wclassfile] as String;
+          _filename = kit[SysPropId.DesignFilename] as String;
           if (!String.IsNullOrEmpty(_filename))
           {
             try
@@ -492,8 +492,8 @@ namespace MelriRex
             // The design is only constructed here; becoming the active design is assumed to happen
             // through the "DesignReady" message, which calls SetActiveDesign.
             var kit = new DbDesign(root);
-            kit[SysPropId.Wclassfile] = fileName;
-            kit[SysPropId.WclassTitle] = Path.GetFileNameWithoutExtension(fileName);
+            kit[SysPropId.DesignFilename] = fileName;
+            kit[SysPropId.DesignName] = Path.GetFileNameWithoutExtension(fileName);
             UpdateTitle();
             AddRecentFile(fileName);
             kit.PcbBoard.RunDrc(true);
@@ -656,11 +656,11 @@ namespace MelriRex
         var dbdesign = CadFramework.CurrentDesign.Design as DbDesign;
         // Here dbdesign is dereferenced before its null check on the next line, so the later
         // dbdesign != null test does not guard this read.
-        var filename = dbdesign[SysPropId.Wclassfile] as String;
+        var filename = dbdesign[SysPropId.DesignFilename] as String;
         // The prompt appears when there are unsaved edits, when the recorded file has disappeared
         // from disk, or, if allowNo is false, when the design has never been saved at all. Export
         // and publish pass false because they need a saved file.
-        if ((!allowNo && dbdesign != null && (dbdesign[SysPropId.Wclassfile] == null)) ||
+        if ((!allowNo && dbdesign != null && (dbdesign[SysPropId.DesignFilename] == null)) ||
             (AppPcbController != null && AppPcbController.HasUndoChanged) ||
             (AppSchController != null && AppSchController.HasUndoChanged) ||
             (CadFramework.CurrentController != null && CadFramework.CurrentController.HasUndoChanged) ||
@@ -685,7 +685,7 @@ namespace MelriRex
                 {
                   detailsClose.Add("ProjectGuid", dbdesign.ProjectGuid.ToString());
                   detailsClose.Add("Operation", "Close without saving");
-                  detailsClose.Add("Source", dbdesign[SysPropId.Wclassfile] == null ? "New" : "Existing");
+                  detailsClose.Add("Source", dbdesign[SysPropId.DesignFilename] == null ? "New" : "Existing");
                   detailsClose.Add("TimeSpent", dbdesign.TimeSinceLoaded.ToString(@"d\.hh\:mm\:ss"));
                   detailsClose.Add("PartCount", dbdesign.Schematic.PartList.Count.ToString());
                 }
@@ -817,7 +817,7 @@ namespace MelriRex
         case "BeginBusyCursor":
           var busyMainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
           _savedCursor = busyMainWindow.Cursor;
-          busyMainWindow.Cursor = Cursors.Wait;
+          busyMainWindow.Cursor = System.Windows.Input.Cursors.Wait;
           busyMainWindow.UpdateLayout();
           return true;
         case "EndBusyCursor":
@@ -928,7 +928,7 @@ namespace MelriRex
           newDesignWindow.fullTaxonomyCtrl1.taxonomyBrowser1.ClearManufacturerFilter();
           MiniPopupWnd.Hide();
           var cpnlKit = new DbDesign("NewProject");
-          cpnlKit[SysPropId.WclassTitle] = "NewProject";
+          cpnlKit[SysPropId.DesignName] = "NewProject";
           CadFramework.Mapper.SendMessage("PartCountChanged");
           cpnlKit.PcbBoard.RunDrc(true);
           return true;
@@ -948,7 +948,7 @@ namespace MelriRex
           {
             detailsGerber.Add("ProjectGuid", ps.ProjectGuid.ToString());
             detailsGerber.Add("Operation", "Generate Gerber");
-            detailsGerber.Add("Source", ps[SysPropId.Wclassfile] != null ? "Existing" : "New");
+            detailsGerber.Add("Source", ps[SysPropId.DesignFilename] != null ? "Existing" : "New");
             detailsGerber.Add("TimeSpent", ps.TimeSinceLoaded.ToString(@"d\.hh\:mm\:ss"));
             detailsGerber.Add("PartCount", ps.Schematic.PartList.Count.ToString());
           }
@@ -998,7 +998,7 @@ namespace MelriRex
             else
             {
               var questKit = new DbDesign(root);
-              questKit[SysPropId.WclassTitle] = outfile;
+              questKit[SysPropId.DesignName] = outfile;
             }
             stream.Close();
           }
@@ -1009,7 +1009,7 @@ namespace MelriRex
             var publishDlg = new PublishProjectDlg(null);
             publishDlg.Owner = System.Windows.Application.Current.MainWindow;
             var dbKit = CadFramework.CurrentDesign.Design as DbDesign;
-            publishDlg.ProjectTitleText.Text = (string)dbKit[SysPropId.WclassTitle];
+            publishDlg.ProjectTitleText.Text = (string)dbKit[SysPropId.DesignName];
             publishDlg.Owner = System.Windows.Application.Current.MainWindow as MainWindow;
 
             SendOrPostCallback cb = x =>
@@ -1121,7 +1121,7 @@ namespace MelriRex
           return true;
         case "FileSaveLocalDesign":
           var kitLocal = CadFramework.CurrentDesign.Design as DbDesign;
-          var filenameLocal = kitLocal[SysPropId.Wclassfile] as String;
+          var filenameLocal = kitLocal[SysPropId.DesignFilename] as String;
           // Saves in place only when the recorded file still exists and is writable. New designs,
           // deleted files and read-only backups all fall through to Save As.
           if (filenameLocal != null && File.Exists(filenameLocal) && (File.GetAttributes(filenameLocal) & FileAttributes.ReadOnly) != FileAttributes.ReadOnly)
@@ -1250,11 +1250,11 @@ namespace MelriRex
     {
       DbDesign kit = CadFramework.CurrentDesign.Design as DbDesign;
       SaveFileDialog saveFileDialog = new SaveFileDialog();
-      var filenameLocal = kit[SysPropId.Wclassfile] as String;
+      var filenameLocal = kit[SysPropId.DesignFilename] as String;
       // A design that has never been saved has no file path, so the title is used as the suggested
       // name. GetDirectoryName then yields an empty directory and no initial folder is set.
       if (filenameLocal == null || filenameLocal.Length == 0)
-        filenameLocal = kit[SysPropId.WclassTitle] as String;
+        filenameLocal = kit[SysPropId.DesignName] as String;
       saveFileDialog.FileName = Path.GetFileName(filenameLocal);
       saveFileDialog.Filter = "Design Files | *.cad";
       saveFileDialog.DefaultExt = "cad";
@@ -1324,8 +1324,8 @@ namespace MelriRex
           DbDesign kit = CadFramework.CurrentDesign.Design as DbDesign;
           // The file path and title are changed before the write is tried. If writing fails in the
           // catch below, the design still points at the new name.
-          kit[SysPropId.Wclassfile] = filename;
-          kit[SysPropId.WclassTitle] = Path.GetFileNameWithoutExtension(filename);
+          kit[SysPropId.DesignFilename] = filename;
+          kit[SysPropId.DesignName] = Path.GetFileNameWithoutExtension(filename);
           UpdateTitle();
 
           // write local file in canonical format

@@ -18,7 +18,6 @@ using MelriRex.Forms;
 using MelriRex.UpdateInfo;
 using System.Runtime.ExceptionServices;
 using WpfDX;
-using WpfDX.Device;
 using WpfDX.Exceptions;
 using SharpDX;
 using SharpDX.WPF;
@@ -322,7 +321,7 @@ namespace MelriRex
             }
             if (Application.Current != null && updateInfo.CheckingDlg != null)
             {
-                Dispatcher mainDispatcher = Application.Current.Dispatcher;
+                System.Windows.Threading.Dispatcher mainDispatcher = Application.Current.Dispatcher;
                 mainDispatcher.BeginInvoke((Action)updateInfo.CheckingDlg.Close);
             }
         }

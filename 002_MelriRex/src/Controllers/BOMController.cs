@@ -4,12 +4,9 @@ using Framework;
 using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
-using Framework.CadUtility;
-using Framework.IO;
 using Framework.Undo;
 using MelriRex.View.BOMView;
 using MelriRex.Widgets;
-using AppResources;
 
 
 namespace MelriRex.Controllers
@@ -116,7 +113,7 @@ namespace MelriRex.Controllers
                     // create the translation object
                     var o = new SchToPcb();
                     // perform the sync
-                    o.Sync(CurrentDesign.Design);
+                    o.Sync((DbDesign)CurrentDesign.Design);
                     // diplay any errors/warnings
                     if (o.ErrorList.Count > 0)
                     {

@@ -7,22 +7,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Framework;
 using Framework.CadObject;
-using Framework.CadObject.FreeObj;
-using Framework.CadObject.Part;
-using Framework.CadObject.Pcb;
 using Framework.CadObject.Sch;
-using Framework.Dispatch;
-using Framework.Widget;
 using Geom;
-using MelriRex.Dropdowns;
-using MelriRex.History;
-using MelriRex.Resources;
-using MelriRex.Tools.PcbDesign;
-using MelriRex.Tools.PcbDesign.PcbDesignTools;
 using MelriRex.View;
 using MelriRex.View.PcbDesignView;
 using MelriRex.Widgets;
-using Point = Geom.Pt;
 
 namespace MelriRex.Controllers
 {

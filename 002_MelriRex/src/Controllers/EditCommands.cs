@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using Framework.CadObject;
 using MelriRex;
-using SchMenuContext = Framework.CadObject.Sch.SchMenuContext;
-using WpfCadCore;
 
 namespace MelriRex.Controllers
 {

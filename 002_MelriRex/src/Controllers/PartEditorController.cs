@@ -4,7 +4,6 @@ using Framework.CadObject;
 using Framework.CadObject.Sch;
 using Framework.Undo;
 using Geom;
-using MelriRex.View.SymDesignView;
 using MelriRex.PartWiz;
 
 namespace MelriRex.Controllers

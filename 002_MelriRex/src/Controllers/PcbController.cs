@@ -2,19 +2,15 @@ using CadCore;
 using Framework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
-using Framework.Command;
 using Geom;
-using MelriRex.Commands;
 using MelriRex.ToolProcs.Pcb;
 using MelriRex.View;
 using MelriRex.View.Pcb3DView;
 using MelriRex.View.PcbDesignView;
 using Router;
-using Router.Diagnostics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Management;
 using System.Text;
 using System.Windows.Controls;
 using System.Xml.Linq;
@@ -82,7 +78,7 @@ namespace MelriRex.Controllers
 
                 case "DocActivate":
                     TimingManager.ClearAllTimers();
-                    Rct worldBounds = PcbBoard.BoardOutline;
+                    Rct worldBounds = PcbBoard.WorldBounds;
                     // Objects already selected in the document are put back into the selection and
                     // drag state when it becomes active again.
                     foreach (DbBase dbBase in PcbBoard.ChildList)
@@ -206,6 +202,7 @@ namespace MelriRex.Controllers
                     return true;
 
                 case "Can_DesignFanout":
+                case "Can_PlaceComps":
                     return true;
 
                 case "DesignFanout":

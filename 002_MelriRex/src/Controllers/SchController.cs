@@ -9,7 +9,6 @@ using MelriRex.ToolProcs.Sch;
 using System.Windows;
 using MelriRex.View;
 using System.Windows.Controls;
-using MelriRex.Resources;
 using MelriRex.Widgets;
 
 namespace MelriRex.Controllers
@@ -298,6 +297,7 @@ namespace MelriRex.Controllers
                 case ("Can_CachedPartsPane"):
                 case ("PortsPane"):
                 case ("Can_ChangeSidebarState"):
+                case ("Can_ShowNetlist"):
                     {
                         return true;
                     }
@@ -327,7 +327,7 @@ namespace MelriRex.Controllers
                         CadFramework.CurrentController.SuspendMapping = true;
 
                         var sch2pcb = new SchToPcb();
-                        sch2pcb.Sync(CadFramework.CurrentDesign.Design);
+                        sch2pcb.Sync((DbDesign)CadFramework.CurrentDesign.Design);
 
                         if (sch2pcb.ErrorList.Count > 0)
                         {

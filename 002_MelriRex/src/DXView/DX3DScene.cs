@@ -8,7 +8,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Framework.CadFramework;
+using Framework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Geom;
 using CadCore;
@@ -16,7 +17,6 @@ using SharpDX;
 using SharpDX.Direct3D11;
 using WpfDX;
 using WpfDX.Exceptions;
-using WpfDX.Memory;
 using WpfDX.Renderers;
 using WpfDX.Shapes;
 using SharpDX.WPF;
@@ -676,7 +676,7 @@ namespace MelriRex.DXView
             if (pcbController == null)
                 return null;
 
-            DbEditView editView = pcbController.CurrentView;
+            var editView = pcbController.CurrentView;
 
             Shape shape = pad.GetGeometry();
 

@@ -1,17 +1,10 @@
 using System.CodeDom;
-using System.Windows.Interactivity;
-using Framework.CadFramework;
-using Framework.Router;
+using Framework;
+using static Framework.CadFramework;
 using Geom;
-using MelriRex.DisplayList;
 using MelriRex.View;
 using WpfDX;
-using SharpDX;
-using SharpDX.Direct3D9;
 using SharpDX.WPF;
-using D3D11 = SharpDX.Direct3D11;
-using DXGI = SharpDX.DXGI;
-using DWrite = SharpDX.DirectWrite;
 
 namespace MelriRex.DXView
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.Contracts;
-using Framework.CadFramework;
-using MelriRex.DisplayList;
+using Framework;
+using static Framework.CadFramework;
 using MelriRex.View;
 using WpfDX;
 

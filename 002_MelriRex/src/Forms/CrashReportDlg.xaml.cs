@@ -4,7 +4,8 @@ using System.Windows;
 
 using MelriRex.REST;
 using MelriRex.Controls;
-using Framework.CadFramework;
+using Framework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 
 namespace MelriRex.Forms
@@ -30,7 +31,7 @@ namespace MelriRex.Forms
             DbDesign design = null;
             if (IncludeProjectCheck.IsChecked == true && IncludeProjectCheck.IsChecked == true)
             {
-                design = CadFramework.CurrentDesign.Design;
+                design = (DbDesign)CadFramework.CurrentDesign.Design;
             }
 
             if (!_crashReportSendingActive)

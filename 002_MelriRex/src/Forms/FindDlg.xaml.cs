@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Framework.CadObject;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Geom;
 using MelriRex.Controllers;
 using MelriRex.View.PcbDesignView;

@@ -5,7 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Framework.CadFramework;
+using Framework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using MelriRex.Widgets;
 

@@ -266,7 +266,7 @@ namespace MelriRex.Forms
             else //need to login again
             {
                 CadCore.BrandUtils.GetLoginCredentials(out id, out pw);
-                Dispatcher dispacher = Application.Current.Dispatcher;
+                System.Windows.Threading.Dispatcher dispacher = Application.Current.Dispatcher;
                 // ShowLoginDialog creates a window, so it must run on the UI thread; from another
                 // thread it is queued and this method returns at once.
                 if (dispacher.CheckAccess()) // is UI thread
@@ -313,7 +313,7 @@ namespace MelriRex.Forms
                 if (CadFramework.LoggedIn) return true;
             }
             //need to login again
-            Dispatcher dispacher = Application.Current.Dispatcher;
+            System.Windows.Threading.Dispatcher dispacher = Application.Current.Dispatcher;
             if (dispacher.CheckAccess()) // is UI thread
             {
                 ShowLoginDialog();

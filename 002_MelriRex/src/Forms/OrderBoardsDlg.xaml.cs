@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using Framework.Util;
 using Framework;
 using System.Web;
-using Framework.Controllers;
 
 namespace MelriRex.Forms
 {

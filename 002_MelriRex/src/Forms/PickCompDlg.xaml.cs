@@ -2,15 +2,9 @@ using System;
 using System.Windows;
 using Framework;
 using Framework.CadObject;
-using Framework.Library;
 using MelriRex.Controllers;
-using MelriRex.CsvImport;
 using MelriRex.Models;
-using MelriRex.Prism;
 using MelriRex.REST;
-using MelriRex.ViewModels;
-using WpfCadCore.DrawingModels;
-using WpfCadCore.Interface;
 using MessageBox = System.Windows.MessageBox;
 
 

@@ -6,10 +6,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Framework.CadObject;
 using MelriRex.Models;
-using MelriRex.PCBController;
 using MelriRex.REST;
 using Framework;
-using Framework.Library;
 using MessageBox = System.Windows.MessageBox;
 
 namespace MelriRex.Forms

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Framework;
-using Framework.Interfaces;
 using MelriRex.REST;
 
 namespace MelriRex.Forms

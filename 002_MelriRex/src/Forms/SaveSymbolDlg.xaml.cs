@@ -8,9 +8,8 @@ using System.Windows.Media.Animation;
 using System.Xml.Linq;
 using MelriRex.REST;
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using MelriRex.Widgets;
-using MelriRex.Misc;
 
 namespace MelriRex.Forms
 {

@@ -8,7 +8,7 @@ using Framework.CadObject;
 using Framework;
 using MelriRex.Controllers;
 using MelriRex.Widgets;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Geom;
 
 namespace MelriRex.Forms

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Framework;
-using WpfCadCore;
 using Geom;
 
 namespace MelriRex.Forms

@@ -1,7 +1,8 @@
 using System;
 using System.Windows.Forms;
 using System.Security.Cryptography;
-using Framework.CadFramework;
+using Framework;
+using static Framework.CadFramework;
 using System.Collections.Generic;
 using System.Management;
 

@@ -1,6 +1,6 @@
 namespace MelriRex.KeyboardShortcuts
 {
-  using MelriRex.Framework;
+  using Framework;
   using System.Windows.Input;
   using System.Windows.Media;
   using System.Windows;

@@ -53,8 +53,8 @@ namespace MelriRex.KeyboardShortcuts
       var graph = XGraphics.FromPdfPage(page);
 
       var uri = new Uri("pack://application:,,,/" + Assembly.GetExecutingAssembly().GetName().Name + ";component/KeyboardShortcuts/MelriRex_Shortcuts_Title.png");
-      var url = new BitmapImage(uri);
-      var img = XImage.FromBitmapSource(url);
+      var url = System.Windows.Application.GetResourceStream(uri).Stream;
+      var img = XImage.FromStream(url);
       graph.DrawImage(img, ImageXPoint, TextMargin);
 
       // Areas with no shortcuts are skipped, and a null Shortcuts list would throw here.

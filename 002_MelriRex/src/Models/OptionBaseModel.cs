@@ -1,5 +1,4 @@
 using Framework;
-using Framework.Html;
 using System;
 using System.ComponentModel;
 

@@ -1,11 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Framework;
-using MelriRex.AppNavigation;
-using MelriRex.Logic.AutoRouter;
-using MelriRex.Logic.TraceGenerationTools;
 using MelriRex.Properties;
-using WpfCadCore;
 
 
 namespace MelriRex.Panes

@@ -8,17 +8,14 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using CadCore;
-using CadWpfCore;
 using Framework;
 using Framework.CadObject;
-using Framework.CadObject.Gr;
 using Framework.CadObject.Sch;
 using Framework.Undo;
 using MelriRex.Controllers;
 using MelriRex.Forms;
 using MelriRex.PartWiz;
 using MelriRex.REST;
-using MelriRex.Resources;
 using MelriRex.Widgets;
 
 namespace MelriRex.PartEditor

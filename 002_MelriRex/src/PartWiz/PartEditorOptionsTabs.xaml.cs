@@ -7,8 +7,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 
 using Framework;
-using MelriRex.Documents;
-using MelriRex.Compile;
 
 namespace MelriRex.PartWiz
 {

@@ -1,5 +1,4 @@
 using System;
-using MelriRex.Resources;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.ComponentModel;

@@ -441,12 +441,12 @@ namespace MelriRex.PartWiz
                         {
                             // The selection is cleared before the click tool starts, so the tool
                             // begins with only the picked object in play.
-                            PartEditor.FpController.Select(null); // clear the FpController.SelectionList
+                            PartEditor.FpController.Select((DbBase)null); // clear the FpController.SelectionList
                             DecideClickTool(ticket, false);
                         }
                         else
                         {
-                            PartEditor.FpController.Select(null); // clear the FpController.SelectionList
+                            PartEditor.FpController.Select((DbBase)null); // clear the FpController.SelectionList
                         }
                     }
                     return true;
@@ -463,9 +463,9 @@ namespace MelriRex.PartWiz
                         if (ticket.BestObject != null)
                         {
                             PartEditor.FpController.Select(ticket.BestObject);
-                            PropForm dlg = new PropForm(PartEditor.FpController,
+                            PropForm dlg2 = new PropForm(PartEditor.FpController,
                                     PartEditor.FpController.SelectionList, true, true);
-                            dlg.ShowPropDialog();
+                            dlg2.ShowPropDialog();
                             CadFramework.Mapper.SendMessage(CadMessage.Cancel);
                             return true;
                         }
@@ -920,7 +920,7 @@ namespace MelriRex.PartWiz
             // serialized or sent.
             if (dlg2.FpName.Length == 0)
             {
-                MessageBox.Show(CadFramework.Rm.GetString("PartWiz2FpPage_PleaseSupplyAFootprintName."));
+                MessageBox.Show(CadFramework.Rm.GetString("PartWiz2FpPage_PleaseSupplyAFootprintName"));
                 return false;
             }
 

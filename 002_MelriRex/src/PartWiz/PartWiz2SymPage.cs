@@ -6,16 +6,11 @@ using System.Windows.Input;
 
 using System.Collections.Generic;
 using System.Xml.Linq;
-using MelriRex.Codes.Globals;
 using Geom;
 
 using Framework;
-using Framework.CadPart;
 using Framework.CadObject;
-using Framework.CadWindow;
 using Framework.CadObject.Sch;
-using Framework.CadRender;
-using Framework.Dx;
 
 using MelriRex.Controllers;
 using MelriRex.Forms;
@@ -28,7 +23,6 @@ using System.Text;
 
 using Geom;
 
-using MelriRex.Codes.Globals;
 
 
 
@@ -820,7 +814,7 @@ namespace MelriRex.PartWiz
 
             if (saveSymDlg.SymbolName.Length == 0)
             {
-                MessageBox.Show(CadFramework.Rm.GetString("PartWiz2SymPage_PleaseSupplyASymbolName."));
+                MessageBox.Show(CadFramework.Rm.GetString("PartWiz2SymPage_PleaseSupplyASymbolName"));
                 return false;
             }
 
@@ -1291,13 +1285,13 @@ namespace MelriRex.PartWiz
                                 if (ticket.BestObject != null)
                                 {
                                     WizRoot.SymbolController.ClearDraggingAndSelected();
-                                    WizRoot.SymbolController.Select(null);
+                                    WizRoot.SymbolController.Select((DbBase)null);
                                     DecideClickTool(ticket, false);
                                 }
                                 else
                                 {
                                     WizRoot.SymbolController.ClearDraggingAndSelected();
-                                    WizRoot.SymbolController.Select(null);
+                                    WizRoot.SymbolController.Select((DbBase)null);
                                 }
                             }
                         }

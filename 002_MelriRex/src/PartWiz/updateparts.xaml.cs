@@ -8,11 +8,7 @@ using System.Windows.Media.Animation;
 using MelriRex.Widgets;
 using MelriRex.REST;
 using System.Xml.Linq;
-using MelriRex.Barcode;
-using Framework.Msg;
 using Framework.CadObject;
-using Framework.Misc;
-using Framework.Graphics;
 using System.Security.Cryptography.X509Certificates;
 
 

@@ -4,11 +4,7 @@ using System.Linq;
 using System.Text;
 using Geom;
 using Framework;
-using Menus;
-using PdfSharp.Drawing;
 using System.Windows;
-using PDFExporter;
-using PDFExporter.Layouts;
 
 namespace MelriRex.REST
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Web;
-using MelriRex.REST.Documents;
 
 namespace MelriRex.REST {
     /// <summary>

@@ -24,7 +24,7 @@ namespace MelriRex.REST
     /// <param name="partData">The part file contents to save with the part</param>
     /// <param name="consumer">The delegate to handle the response</param>
     /// <param name="state">The look up context</param>
-    public NewCustomPartEndpoint(string partName, string partLabels, string partData, SendOrPostCallback consumer, object state)
+    public NewCustomPartEndpoint(string partName, string partLabels, string partData, SendOrPostCallback consumer, object state = null)
       : base(new Uri(MelriRexURL, "/api/custom-part"), "POST", "application/x-www-form-urlencoded", consumer, state) {
       _partName = partName;
       _partLabels = partLabels;

@@ -298,31 +298,31 @@ namespace MelriRex.Widgets
         switch (outCode)
         {
           case OutCode.Right:
-            this.LayoutRoot.Cursor = Cursors.SizeWE;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.SizeWE;
             break;
           case OutCode.Top:
-            this.LayoutRoot.Cursor = Cursors.SizeNS;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.SizeNS;
             break;
           case OutCode.Left:
-            this.LayoutRoot.Cursor = Cursors.SizeWE;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.SizeWE;
             break;
           case OutCode.Bottom:
-            this.LayoutRoot.Cursor = Cursors.SizeNS;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.SizeNS;
             break;
           case OutCode.Top | OutCode.Right:
-            this.LayoutRoot.Cursor = Cursors.SizeNESW;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.SizeNESW;
             break;
           case OutCode.Top | OutCode.Left:
-            this.LayoutRoot.Cursor = Cursors.SizeNWSE;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.SizeNWSE;
             break;
           case OutCode.Bottom | OutCode.Right:
-            this.LayoutRoot.Cursor = Cursors.SizeNWSE;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.SizeNWSE;
             break;
           case OutCode.Bottom | OutCode.Left:
-            this.LayoutRoot.Cursor = Cursors.SizeNESW;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.SizeNESW;
             break;
           default:
-            this.LayoutRoot.Cursor = Cursors.Arrow;
+            this.LayoutRoot.Cursor = System.Windows.Input.Cursors.Arrow;
             break;
         }
         // Stored in main-window coordinates so the first SizeWindow delta after a press starts

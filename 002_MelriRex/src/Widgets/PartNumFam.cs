@@ -45,6 +45,6 @@ namespace MelriRex.Widgets
         /// <summary>
         /// Props is never null: it is created here and has no setter.
         /// </summary>
-        internal CadObject.Props Props = new CadObject.Props();
+        internal Framework.CadObject.Props Props = new Framework.CadObject.Props();
     }
 }

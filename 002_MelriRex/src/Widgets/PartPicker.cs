@@ -11,6 +11,6 @@ namespace MelriRex.Widgets {
     /// <summary>
     /// Despite the parameter name, this receives a part type rather than a part number.
     /// </summary>
-    public delegate void PartTypeSelectedProc(CadObject.PartType pn);
+    public delegate void PartTypeSelectedProc(Framework.CadObject.PartType pn);
 
 }

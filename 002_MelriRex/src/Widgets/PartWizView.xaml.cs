@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Geom;
 using Framework.CadObject;
 using System.Diagnostics;
-using CadToolkit;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
@@ -1089,7 +1088,7 @@ namespace MelriRex.Widgets
         #endregion COMMON LOGIC: COORDINATE CONTROL
         #region COMMON LOGIC: DISPLAY AND WIDGET CONTROL
 
-        public void SetToolCursor(string cursorTypeName, string fadeText)
+        public void SetToolCursor(string cursorTypeName, string fadeText = "")
         {
             if (_cursorCtrl != null)
             {
@@ -2232,12 +2231,12 @@ namespace MelriRex.Widgets
                 Rectangle screenShape = new Rectangle();
                 screenShape.IsHitTestVisible = false;
                 double w = UnitsToScreen(rct.Width);
-                double h = UnitsToScreen(rct.Height);
+                double ht = UnitsToScreen(rct.Height);
                 screenShape.Width = w;
-                screenShape.Height = h;
+                screenShape.Height = ht;
                 Point sp0 = UnitsToScreen(rct.Center);
                 Canvas.SetLeft(screenShape, sp0.X - w / 2);
-                Canvas.SetTop(screenShape, sp0.Y - h / 2);
+                Canvas.SetTop(screenShape, sp0.Y - ht / 2);
                 if (pad.Hovered || pad.Selected)
                 {
                     screenShape.Fill = _hoveredCopperBrush;

@@ -205,7 +205,7 @@ namespace MelriRex.Widgets {
                 gs.Margin = new Thickness(-2.0, 0.0, 0.0, 0.0);
                 gs.HorizontalAlignment = HorizontalAlignment.Right;
                 gs.VerticalAlignment = VerticalAlignment.Stretch;
-                gs.Cursor = Cursors.SizeWE;
+                gs.Cursor = System.Windows.Input.Cursors.SizeWE;
                 CellGrid.Children.Add(gs);
             }
             _cols = cols;

@@ -6,7 +6,6 @@ using MelriRex.Controllers;
 using MelriRex.Forms;
 using Framework;
 using Framework.CadObject;
-using Framework.Support;
 
 namespace MelriRex.Widgets
 {

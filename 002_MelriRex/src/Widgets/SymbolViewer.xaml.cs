@@ -11,13 +11,10 @@ namespace MelriRex.Widgets
     using System.Windows.Media.Animation;
 
     using Controllers;
-    using Controller;
     using Framework;
     using Framework.CadObject;
-    using Framework.Drawables;
     using Framework.CadObject.Sch;
-    using Framework.CadFramework;
-    using Framework.Drawables.Dwg;
+    using static Framework.CadFramework;
 
 
     using System.Windows.Controls;
@@ -27,7 +24,6 @@ namespace MelriRex.Widgets
     using Cursors = System.Windows.Input.Cursors;
     using Rectangle = System.Windows.Shapes.Rectangle;
     using RadioButton = System.Windows.Controls.RadioButton;
-    using MelriRex.Resources;
 
     #endregion USING_DIRECTIVES
 

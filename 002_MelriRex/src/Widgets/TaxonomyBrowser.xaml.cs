@@ -15,10 +15,8 @@ using System.Xml.Linq;
 using CadCore;
 using Framework;
 using Framework.CadObject;
-using Framework.XCad;
 using MelriRex.Controllers;
 using MelriRex.Controls;
-using MelriRex.MainWindowout;
 
 namespace MelriRex.Widgets
 {

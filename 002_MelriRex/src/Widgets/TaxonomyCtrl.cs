@@ -10,12 +10,10 @@ using System.Windows.Media;
 using System.Windows;
 using Framework.CadObject;
 using Framework;
-using Framework.CadBase;
 using MelriRex.REST;
 using MelriRex.Helpers;
 using MelriRex.Widgets;
 using System.Web;
-using StringLibrary = Framework.CadFramework.StringLibrary;
 
 namespace MelriRex.Widgets
 {

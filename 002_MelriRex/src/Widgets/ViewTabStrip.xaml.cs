@@ -4,7 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using MelriRex.Framework;
+using Framework;
 
 namespace MelriRex.Widgets
 {

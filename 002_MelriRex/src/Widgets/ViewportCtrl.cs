@@ -5,14 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Framework.Lib;
 using Framework;
 using MelriRex.Controllers;
 using MelriRex.View;
-using PcbDesignDatum = Util.Pcb.ProjData.Design;
 using ContainerList = System.Collections.Generic.Stack<System.Windows.Controls.Panel>;
 using MelriRex.View.PcbDesignView;
-using Geom = Util.Geom;
 using System.Collections;
 
 

@@ -38,7 +38,7 @@ namespace MelriRex.Widgets
         /// <param name="id"></param>
         /// <param name="label"></param>
         /// <param name="accel"></param>
-        public void AddTextItem(string id, string label, string accel)
+        public void AddTextItem(string id, string label, string accel = null)
         {
             MenuItem mi = new MenuItem();
             // The Name doubles as the message id sent on click, so it must be a valid WPF element

@@ -246,6 +246,10 @@ namespace Framework.CadObject
         SchPortNetName,
         CompMoveTo,
 
+        PcbPadNoConnect,
+        DesignProductVersion,
+        Color,
+        HighlightColor,
         /// <summary>
         /// Sentinel: the count of system property ids.
         /// </summary>

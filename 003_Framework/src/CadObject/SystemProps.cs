@@ -1808,6 +1808,42 @@ namespace Framework.CadObject {
                    Indexed = false,
                    BindTo = DbClassBits.PcbCompBit
                 },
+                new SysProp() {                                 //199 PcbPadNoConnect
+                   Id = SysPropId.PcbPadNoConnect,
+                   PropString = "%%PCBPADNOCONNECT",
+                   Description = "No-connect pad" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbPadBit
+                },
+                new SysProp() {                                 //200 DesignProductVersion
+                   Id = SysPropId.DesignProductVersion,
+                   PropString = "%%DESIGNPRODUCTVERSION",
+                   Description = "Product version" ,
+                   PropType = typeof(string),
+                   ReadOnly = true,
+                   Indexed = false,
+                   BindTo = DbClassBits.DbDesignBit
+                },
+                new SysProp() {                                 //201 Color
+                   Id = SysPropId.Color,
+                   PropString = "%%COLOR",
+                   Description = "Color" ,
+                   PropType = typeof(CadColor),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbTextBit
+                },
+                new SysProp() {                                 //202 HighlightColor
+                   Id = SysPropId.HighlightColor,
+                   PropString = "%%HIGHLIGHTCOLOR",
+                   Description = "Highlight color" ,
+                   PropType = typeof(CadColor),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.SchWireBit | DbClassBits.SchPageBit | DbClassBits.SchematicBit
+                },
             };
 
 

@@ -3,13 +3,11 @@ using SharpDX.WPF;
 using System.Windows;
 using System.Windows.Controls;
 using Framework.CadObject;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework;
 using System.Collections.Generic;
 
 using Geom;
-using MelriRex.Messages;
-using SharpDX;
 using System.ComponentModel;
 
 namespace MelriRex.DXView.Pcb3DView

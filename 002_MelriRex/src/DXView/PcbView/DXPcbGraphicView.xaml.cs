@@ -3,11 +3,10 @@ using SharpDX.WPF;
 using System.Windows;
 using System.Windows.Controls;
 using Framework.CadObject;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework;
 using System.Collections.Generic;
 
-using SharpDX;
 using System.ComponentModel;
 using Geom;
 using CadCore;

@@ -7,10 +7,8 @@ using Framework;
 using CadCore;
 using Geom;
 using Framework.CadObject;
-using MelriRex.Cursors;
 using MelriRex.Widgets;
 using MelriRex.Controllers;
-using SchObjects;
 
 namespace MelriRex.DXView.SchView
 {

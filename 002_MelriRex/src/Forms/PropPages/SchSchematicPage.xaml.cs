@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
-using Utils;
 using CadCore;
 using Geom;
 using Framework;

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using CadCore;
-using Framework.CadFramework;
+using Framework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 using Geom;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 using MelriRex.REST;

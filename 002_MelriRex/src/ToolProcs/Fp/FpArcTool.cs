@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Controls;
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Geom;
 using MelriRex.Controllers;

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Geom;
 using MelriRex.Controllers;

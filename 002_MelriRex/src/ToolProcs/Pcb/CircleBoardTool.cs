@@ -1,11 +1,8 @@
 using CadCore;
 using Framework;
 using MelriRex.Widgets;
-using MelriRex.Commands;
 using MelriRex.Helpers;
-using MelriRex.Settings;
 using MelriRex.Controllers;
-using MelriRex.Gui;
 using Geom;
 using Framework.CadObject;
 using System.Windows.Controls;

@@ -4,11 +4,8 @@ using System.Linq;
 using CadCore;
 using Framework;
 using MelriRex.Widgets;
-using MelriRex.Commands;
 using MelriRex.Helpers;
-using MelriRex.Settings;
 using MelriRex.Controllers;
-using MelriRex.Gui;
 using Geom;
 using Framework.CadObject;
 

@@ -1,5 +1,6 @@
 using System.Windows;
 using Framework;
+using static Framework.CadFramework;
 using System.Collections.Generic;
 using Geom;
 using System.Threading;
@@ -777,7 +778,7 @@ namespace MelriRex.ToolProcs.Pcb
 							{
 								// Clears the selection before the click tool opens, so the tool
 								// starts with nothing selected.
-								doc.Select(null);
+								doc.Select((DbBase)null);
 								// Decide what type of click tool to invoke based on what we stepped on
 								DecideClickTool(ticket);
 							}

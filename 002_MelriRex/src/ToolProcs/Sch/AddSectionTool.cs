@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using MelriRex.Controllers.Schematic;
 using Framework.CadObject.Sch;
 using Framework;
 using Framework.Undo;

@@ -1,5 +1,5 @@
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 using MelriRex;

@@ -1,5 +1,5 @@
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 using Geom;
@@ -36,7 +36,7 @@ namespace MelriRex.ToolProcs.Sch
 		/// <param name="arc">The arc.</param>
 		/// <param name="fromBeginDrag"></param>
 		/// <param name="code"></param>
-		public SchArcTool(SchSelectTool selTool, SchArc arc, bool fromBeginDrag = false, PickCode code = PickCode.NONE)
+		public SchArcTool(SchSelectTool selTool, SchArc arc = null, bool fromBeginDrag = false, PickCode code = PickCode.NoPick)
 		{
 			_selTool = selTool;
 

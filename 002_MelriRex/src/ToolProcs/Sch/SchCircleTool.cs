@@ -1,5 +1,5 @@
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 using Geom;
@@ -26,7 +26,7 @@ namespace MelriRex.ToolProcs.Sch
 		/// <param name="selTool">The selection tool.</param>
 		/// <param name="circle">The circle.</param>
 		/// <param name="fromBeginDrag"></param>
-		public SchCircleTool(SchSelectTool selTool, SchCircle circle, bool fromBeginDrag = false)
+		public SchCircleTool(SchSelectTool selTool, SchCircle circle = null, bool fromBeginDrag = false)
 		{
 			_selTool = selTool;
 

@@ -1,8 +1,7 @@
 using System;
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
-using Framework.CadObject.Poly;
 using Framework.CadObject.Sch;
 using Geom;
 using MelriRex.Widgets;

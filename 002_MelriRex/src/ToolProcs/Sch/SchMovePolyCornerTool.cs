@@ -1,7 +1,6 @@
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
-using Framework.CadObject.Poly;
 using Framework.CadObject.Sch;
 using Geom;
 using MelriRex.Widgets;

@@ -198,8 +198,8 @@ namespace MelriRex.ToolProcs.Sch
 			// example, a centre at (3.4, 7.6) units with the cursor at (10, 10) snaps to (3, 8)
 			// and gives a shift of (7, 2).
 			Pnt moveVector = _bounds.Center;
-			moveVector.X = -Geom.Geom.Snap(moveVector.X, DbBase.SchToUnit(1.0));
-			moveVector.Y = -Geom.Geom.Snap(moveVector.Y, DbBase.SchToUnit(1.0));
+			moveVector.X = -Geom.Snap(moveVector.X, DbBase.SchToUnit(1.0));
+			moveVector.Y = -Geom.Snap(moveVector.Y, DbBase.SchToUnit(1.0));
 			moveVector += _selTool.View.CurrentGriddedLoc;
 
 			for (int i = 0; i < _pasteList.Count; i++)
@@ -776,8 +776,8 @@ namespace MelriRex.ToolProcs.Sch
 					// The pivot is the snapped cursor, but items are moved back by the unsnapped
 					// gridded location. The two match only when the grid falls on whole units.
 					Pnt pivot = _selTool.View.CurrentGriddedLoc;
-					pivot.X = Geom.Geom.Snap(pivot.X, DbBase.SchToUnit(1.0));
-					pivot.Y = Geom.Geom.Snap(pivot.Y, DbBase.SchToUnit(1.0));
+					pivot.X = Geom.Snap(pivot.X, DbBase.SchToUnit(1.0));
+					pivot.Y = Geom.Snap(pivot.Y, DbBase.SchToUnit(1.0));
 
 					#region Rotation about GriddedLoc
 					foreach (DbBase o in _pasteList)

@@ -32,7 +32,7 @@ namespace MelriRex.ToolProcs.Sch
         /// <param name="poly">Pass a null poly for creating a new one</param>
         /// <param name="fromBeginDrag">True if we got here via a drag. In that case, allow it to abrupty end
         /// on mouse up.</param>
-        public SchPolyTool(SchSelectTool selTool, SchPoly poly, bool fromBeginDrag = false)
+        public SchPolyTool(SchSelectTool selTool, SchPoly poly = null, bool fromBeginDrag = false)
         {
             _selTool = selTool;
             _poly = poly;

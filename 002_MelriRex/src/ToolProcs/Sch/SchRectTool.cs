@@ -30,7 +30,7 @@ namespace MelriRex.ToolProcs.Sch
         /// <param name="rect">Pass a null rect for creating a new one</param>
         /// <param name="fromBeginDrag">True if we got here via a drag. In that case, allow it to abrupty end
         /// on mouse up.</param>
-        public SchRectTool(SchSelectTool selTool, SchRect rect, OutCode outCode, bool fromBeginDrag = false)
+        public SchRectTool(SchSelectTool selTool, SchRect rect = null, OutCode outCode = OutCode.DirNone, bool fromBeginDrag = false)
         {
             _selTool = selTool;
             _outCode = outCode;

@@ -785,7 +785,7 @@ namespace MelriRex.ToolProcs.Sch
                 case "AddPart":
                     CadFramework.Mapper.SendMessage("Cancel");
                     Dispatcher.PushTool(new AddSectionTool(this, msg.Extra));
-                    CommonController ctrl = CadFramework.CurrentController;
+                    CommonController ctrl = (CommonController)CadFramework.CurrentController;
                     CadFramework.Mapper.SendMessage("TaxonomyPopupDisabled", true);
 
                     return true;
@@ -832,6 +832,8 @@ namespace MelriRex.ToolProcs.Sch
                 case "Can_VccPort":
                 case "Can_PartWizard":
                 case "Can_PwrButton":
+                case "Can_GenericGrid":
+                case "Can_Navigator":
                     return true;
 
                 case "SchAddText":

@@ -24,7 +24,7 @@ namespace MelriRex.ToolProcs.Sym {
 		private Geom.Rct _shapeExtents;
 		private Geom.Pnt _startPnt;
 
-		public AddPinTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchPin pin, 
+		public AddPinTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchPin pin = null, 
             bool fromBeginDrag = false) {
 				_prevTool = prevTool;
 				_doc = doc;

@@ -3,7 +3,7 @@ using MelriRex.Widgets;
 using Geom;
 using System;
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 

@@ -12,7 +12,6 @@ namespace MelriRex.ToolProcs.Sym
     using MelriRex.Controllers;
     using MelriRex.Forms;
     using Framework.CadObject.Sch;
-    using Framework.CadObject.Pcb;
     using DialogResult = System.Windows.Forms.DialogResult;
 
     /// <summary>
@@ -36,7 +35,7 @@ namespace MelriRex.ToolProcs.Sym
         private int _pickCorner;
 
 
-        public SymAddLineTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchLine line, PickTicket ticket, bool fromBeginDrag = false)
+        public SymAddLineTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchLine line = null, PickTicket ticket = null, bool fromBeginDrag = false)
         {
             _prevTool = prevTool;
 

@@ -2,7 +2,7 @@ using MelriRex.Controllers;
 using MelriRex.Widgets;
 using Geom;
 using Framework;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 
@@ -31,7 +31,7 @@ namespace MelriRex.ToolProcs.Sym {
         bool _bEndPointClicked;
 
         // constructor
-        public SymArcTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchArc arc, bool fromBeginDrag = false) {
+        public SymArcTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchArc arc = null, bool fromBeginDrag = false) {
             _prevTool = prevTool;
             _doc = doc;
             _view = view;

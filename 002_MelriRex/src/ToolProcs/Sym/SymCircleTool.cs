@@ -12,7 +12,6 @@ namespace MelriRex.ToolProcs.Sym
     using MelriRex.Controllers;
     using MelriRex.Forms;
     using Framework.CadObject.Sch;
-    using Framework.CadObject.Pcb;
     using DialogResult = System.Windows.Forms.DialogResult;
 
     /// <summary>
@@ -30,7 +29,7 @@ namespace MelriRex.ToolProcs.Sym
         private bool _fromDrag;                     // we started from a drag, so we are editing an existing entity
         private bool _bAddingNew;
 
-        public SymCircleTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchCircle circle, bool fromBeginDrag = false)
+        public SymCircleTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchCircle circle = null, bool fromBeginDrag = false)
         {
             _prevTool = prevTool;
 

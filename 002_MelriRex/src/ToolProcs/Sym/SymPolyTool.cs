@@ -13,7 +13,6 @@ namespace MelriRex.ToolProcs.Sym
     using MelriRex.Controllers;
     using MelriRex.Forms;
     using Framework.CadObject.Sch;
-    using Framework.CadObject.Pcb;
     using DialogResult = System.Windows.Forms.DialogResult;
 
 
@@ -37,7 +36,7 @@ namespace MelriRex.ToolProcs.Sym
         private bool _movingPoly;
         private int _currentCrn;
 
-        public SymPolyTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchPoly poly, bool fromBeginDrag = false)
+        public SymPolyTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchPoly poly = null, bool fromBeginDrag = false)
         {
             _prevTool = prevTool;
 

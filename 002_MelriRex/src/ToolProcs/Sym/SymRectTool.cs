@@ -22,7 +22,7 @@ namespace MelriRex.ToolProcs.Sym {
 		private bool _bAddingNew;
 		private Geom.OutCode _outCode;
 
-		public SymRectTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchRect rect, Geom.OutCode outCode,
+		public SymRectTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchRect rect = null, Geom.OutCode outCode = Geom.OutCode.DirNone,
 			bool fromBeginDrag = false) {
 				_prevTool = prevTool;
 				_doc = doc;

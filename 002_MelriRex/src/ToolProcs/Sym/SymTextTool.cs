@@ -13,7 +13,6 @@ namespace MelriRex.ToolProcs.Sym
     using MelriRex.Forms;
     using MelriRex.Widgets;
     using Framework.CadObject.Sch;
-    using Framework.CadObject.Pcb;
     using DialogResult = System.Windows.Forms.DialogResult;
 
     /// <summary>
@@ -29,7 +28,7 @@ namespace MelriRex.ToolProcs.Sym
         private bool _bAddingNew;              // true if it's a new text, false if we are editing
         private bool _fromDrag;                     // we started from a drag, so we are editing an existing entity
 
-        public SymTextTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchText txt, bool fromBeginDrag = false)
+        public SymTextTool(IHandleMessages prevTool, PartEditorController doc, PartWizView view, SchText txt = null, bool fromBeginDrag = false)
         {
             _prevTool = prevTool;
 

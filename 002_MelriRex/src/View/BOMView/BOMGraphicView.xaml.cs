@@ -1,7 +1,8 @@
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Forms;
-using Framework.CadFramework;
+using Framework;
+using static Framework.CadFramework;
 using MessageBox=System.Windows.MessageBox;
 using UserControl=System.Windows.Controls.UserControl;
 

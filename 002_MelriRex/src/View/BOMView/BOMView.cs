@@ -11,7 +11,6 @@ using Framework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 using MelriRex.Models.PartManagerModels;
-using MelriRex.Controller.SchController;
 using MelriRex.REST;
 
 namespace MelriRex.View.BOMView

@@ -1,5 +1,6 @@
 using System.ComponentModel;
-using Framework.CadFramework;
+using Framework;
+using static Framework.CadFramework;
 
 namespace MelriRex.View.BOMView
 {

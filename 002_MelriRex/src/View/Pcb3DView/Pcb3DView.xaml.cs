@@ -2,24 +2,16 @@ using System;
 using System.Windows;
 using System.Drawing.Text;
 using System.ComponentModel;
-using MelriRex.DXView.ViewModel;
-using MelriRex.DXView.Components;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using Point = System.Windows.Point;
 using Rectangle = System.Windows.Shapes.Rectangle;
 
 using Framework;
-using Framework.Msg;
 using Framework.CadObject;
 
-using Framework.Drawables;
-using Framework.CadDocument;
-using Framework.Drawables.Dxf;
-using Framework.CadFramework;
+using static Framework.CadFramework;
 
-using MelriRex.DXView.Primitives;
-using MelriRex.DXView.Components.Mesh;
 using System.Windows.Input;
 
 

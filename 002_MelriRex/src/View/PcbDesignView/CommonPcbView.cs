@@ -10,7 +10,6 @@ using Geom;
 using Framework;
 using MelriRex.Controllers;
 using CadCore;
-using CadUtility;
 using Framework.CadObject;
 using WpfDX;
 using MelriRex.DXView;

@@ -7,7 +7,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using CadCore;
 using Geom;
-using Framework.CadFramework;
+using Framework;
+using static Framework.CadFramework;
 
 namespace MelriRex.View.PcbDesignView
 {

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using CadCore;
 using Framework;
 using Framework.CadObject;
-using Framework.CadView;
 using Geom;
 using MelriRex.Controllers;
 using MelriRex.ToolProcs.Pcb;

@@ -13,37 +13,16 @@ using MelriRex.ToolProcs;
 using MelriRex.ToolProcs.Sch;
 
 using Framework;
-using Framework.Dialogs;
-using Framework.Dialogs.BomManager;
-using Framework.CadMode;
 using Framework.CadObject;
-using Framework.CadObject.Layout;
 using Framework.CadObject.Sch;
-using Framework.CmdMode;
-using Framework.DatabaseManager;
 
-using MelriRex.View.Generic;
 using MelriRex.View.SchDesignView;
-using Framework.CmdMode.MsgModes;
-using Framework.MsgBox;
 using WpfGeom;
-using Framework.CadObject.Sch.SchPath.UI;
-using WpfGeom.Drawing;
-using Framework.CadObject.Sch.BusPath.UI;
-using System.Web.UI;
-using Framework.CadObject.Sch.NetAlias.UI;
-using WpfCadCore.Graphics;
-using Framework.PopupMenu;
-using Framework.CadObject.Sch.ICPin.UI;
 using System.Windows.Media.Media3D;
 using MelriRex.DXView;
 using CadCore;
 using SharpDX.WPF;
 using WpfDX;
-using Framework.CadObject.Sch.SchPage.UI;
-using Framework.CadObject.Sch.Components.UI;
-using Framework.CadObject.Sch.GenericItem.UI;
-using Framework.CadObject.Sch.Text.UI;
 using WpfCadFramework;
 using SharpDX;
 #endregion

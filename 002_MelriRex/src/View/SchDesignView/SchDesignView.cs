@@ -5,20 +5,15 @@ using Framework;
 using static Framework.CadFramework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
-using Framework.CadUtility;
-using Framework.IO;
 using MelriRex.Controllers;
 using MelriRex.ToolProcs.Sch;
-using MelriRex.View.Common;
 using MelriRex.Widgets;
-using AppResources;
-using Framework.Report;
 using CadCore;
 
 
 namespace MelriRex.View.SchDesignView
 {
-    public class SchDesignView : Common.CommonSchDesignView
+    public class SchDesignView : CommonSchDesignView
     {
         public SchDesignView(Schematic schematic)
             : base(schematic)
