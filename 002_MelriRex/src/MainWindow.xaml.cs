@@ -90,7 +90,7 @@ namespace MelriRex
 			var rb = new RadioButton { Content = label, Tag = obj, Style = (Style)FindResource(typeof(ToggleButton)) };
 			if (color.HasValue)
 				rb.Background = color.Value.ToSolidBrush();
-			rb.Click += (s, e) => CadFramework.Mapper.SendMessage("ClientTab", MsgFlags.Selected, rb, label, rb.Tag);
+			rb.Click += (s, e) => CadFramework.Mapper.SendMessage("ClientTab", MsgFlags.Checked, rb, label, rb.Tag);
 			// The "+" tab has no sheet to offer a menu for.
 			rb.MouseRightButtonUp += (s, e) =>
 			{

@@ -722,7 +722,7 @@ namespace MelriRex
       {
         SchController schController = CadFramework.CurrentController as SchController;
         // Only the schematic currently shown gets the placeholder company name in its title block.
-        schController.Schematic[SysPropId.FullCompanyName] = "Your Company";
+        schController.Schematic[SysPropId.DesignCompany] = "Your Company";
         schController.Schematic.ActivePage.RefreshTitleBlock();
       }
 

@@ -64,7 +64,7 @@ namespace Framework
             set
             {
                 if (_currentView != null)
-                { CadFramework.Mapper.SendMessage("ViewDectivated", null); }
+                { CadFramework.Mapper.SendMessage("ViewDeactivate", null); }
 
                 _currentView = value;
 

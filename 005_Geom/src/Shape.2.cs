@@ -60,6 +60,8 @@ namespace Geom
         DirS = 8,
         /// <summary>Side names for the directions above (OutCode is not persisted).</summary>
         Left = DirW, Right = DirE, Top = DirN, Bottom = DirS,
+        /// <summary>Corners: the two side bits together (an empty code is the centre or inside).</summary>
+        LeftTop = DirW | DirN, RightTop = DirE | DirN, LeftBottom = DirW | DirS, RightBottom = DirE | DirS,
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ namespace SLLocalSpooler {
         public void CreateDrillFile(XElement el, string fileName, PcbBoard board, bool onlyNonPlated) {
             // Every via uses the board's minimum plated drill as its size; a missing property
             // gives 0.
-            int viaSize = ((int?)board[SysPropId.PthMinimumDrill]).GetValueOrDefault();
+            int viaSize = ((int?)board[SysPropId.PcbRulesMinDrillDiam]).GetValueOrDefault();
             foreach (DbBase obj in board.ChildList) {
                 if (obj is Comp) {
                     Comp comp = obj as Comp;
@@ -70,7 +70,7 @@ namespace SLLocalSpooler {
                         if (child is Pad) {
                             Pad pad = child as Pad;
                             if (pad.Drill > 0) {
-                                bool isNpth = ((bool?)pad[SysPropId.Npth]).GetValueOrDefault();
+                                bool isNpth = ((bool?)pad[SysPropId.PcbPadNonPlated]).GetValueOrDefault();
                                 // Exclusive or keeps a pad only when its NPTH flag equals
                                 // onlyNonPlated.
                                 if (!(isNpth ^ onlyNonPlated)) {
@@ -82,7 +82,7 @@ namespace SLLocalSpooler {
                 } else if (obj is Pad) {
                     Pad pad = obj as Pad;
                     if(pad.Drill > 0) {
-                        bool isNpth = ((bool?)pad[SysPropId.Npth]).GetValueOrDefault();
+                        bool isNpth = ((bool?)pad[SysPropId.PcbPadNonPlated]).GetValueOrDefault();
                         if (!(isNpth ^ onlyNonPlated)) {
                             AddDrill(pad.Drill, pad.WorldLocation);
                         }

@@ -14,7 +14,7 @@ namespace SLLocalSpooler {
         void createMatrixFile(string fileName) {
             // The layer count includes top and bottom, so two is taken off for inner layers; a
             // count below 2 is used as is.
-            _innerLayerCount = ((int?)_board[SysPropId.PcbBoardLayerCount]).GetValueOrDefault();
+            _innerLayerCount = ((int?)_board[SysPropId.PcbLayerCount]).GetValueOrDefault();
             if (_innerLayerCount >= 2) {
                 _innerLayerCount -= 2;
             }            

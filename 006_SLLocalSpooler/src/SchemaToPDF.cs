@@ -6,6 +6,7 @@ using Framework.CadObject;
 using Framework.CadObject.Sch;
 using Geom;
 using PdfSharp.Drawing;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 using CadColor = CadCore.CadColor;
 
@@ -27,6 +28,8 @@ namespace SLLocalSpooler
         /// </summary>
         public SchemaToPDF()
         {
+            // The Core build of PDFsharp finds the Windows fonts only when told to.
+            GlobalFontSettings.UseWindowsFontsUnderWindows = true;
             var installedFonts = new System.Drawing.Text.InstalledFontCollection();
             foreach (var f in installedFonts.Families)
             {
@@ -60,13 +63,13 @@ namespace SLLocalSpooler
             // it.
             double penWidth = (DbBase.SchToUnit(0.1)).ToMils();
 
-            CadCore.CadColor? dbColor = (CadCore.CadColor?)dbBase[SysPropId.Color];
+            CadCore.CadColor? dbColor = (CadCore.CadColor?)dbBase[SysPropId.SchLineColor];
             if (dbColor.HasValue)
             {
                 color = XColor.FromArgb(dbColor.Value.A, dbColor.Value.R, dbColor.Value.G, dbColor.Value.B);
             }
 
-            int? dbPenWidth = (int?)dbBase[SysPropId.PenWidth];
+            int? dbPenWidth = (int?)dbBase[SysPropId.SchLineWidth];
             if (dbPenWidth.HasValue)
             {
                 penWidth = ToMils(dbPenWidth.Value);
@@ -77,7 +80,7 @@ namespace SLLocalSpooler
 
         private XBrush GetBrush(DbBase dbBase)
         {
-            CadCore.CadColor? dbColor = (CadCore.CadColor?)dbBase[SysPropId.FillColor];
+            CadCore.CadColor? dbColor = (CadCore.CadColor?)dbBase[SysPropId.SchFillColor];
             if (dbColor.HasValue)
             {
                 XColor color = XColor.FromArgb(dbColor.Value.A, dbColor.Value.R, dbColor.Value.G, dbColor.Value.B);
@@ -115,7 +118,7 @@ namespace SLLocalSpooler
 
         private CadCore.CadColor GetTextColor(SchText schText)
         {
-            CadCore.CadColor? textColor = (CadCore.CadColor?)schText[SysPropId.TextColor];
+            CadCore.CadColor? textColor = (CadCore.CadColor?)schText[SysPropId.SchTextColor];
             if (textColor.HasValue)
             {
                 return textColor.Value;
@@ -129,7 +132,7 @@ namespace SLLocalSpooler
         private XBrush GetTextBrush(SchText schText)
         {
             XColor color = XColors.Black;
-            CadCore.CadColor? textColor = (CadCore.CadColor?)schText[SysPropId.TextColor];
+            CadCore.CadColor? textColor = (CadCore.CadColor?)schText[SysPropId.SchTextColor];
             if (textColor.HasValue)
             {
                 color = XColor.FromArgb(textColor.Value.A, textColor.Value.R, textColor.Value.G, textColor.Value.B);
@@ -153,23 +156,23 @@ namespace SLLocalSpooler
                     format.LineAlignment = XLineAlignment.Center;
                     format.Alignment = XStringAlignment.Far; break;
 
-                case TextJust.BottomCenter:
+                case TextJust.LowerCenter:
                     format.LineAlignment = XLineAlignment.Near;
                     format.Alignment = XStringAlignment.Center; break;
-                case TextJust.BottomLeft:
+                case TextJust.LowerLeft:
                     format.LineAlignment = XLineAlignment.Near;
                     format.Alignment = XStringAlignment.Near; break;
-                case TextJust.BottomRight:
+                case TextJust.LowerRight:
                     format.LineAlignment = XLineAlignment.Near;
                     format.Alignment = XStringAlignment.Far; break;
 
-                case TextJust.TopCenter:
+                case TextJust.UpperCenter:
                     format.LineAlignment = XLineAlignment.Far;
                     format.Alignment = XStringAlignment.Center; break;
-                case TextJust.TopLeft:
+                case TextJust.UpperLeft:
                     format.LineAlignment = XLineAlignment.Far;
                     format.Alignment = XStringAlignment.Near;  break;
-                case TextJust.TopRight:
+                case TextJust.UpperRight:
                     format.LineAlignment = XLineAlignment.Far;
                     format.Alignment = XStringAlignment.Far; break;
             }
@@ -389,7 +392,7 @@ namespace SLLocalSpooler
             // Unicode encoding, so struck text may then show without the strike.
             try
             {
-                normalFont = new XFont(font.Name, font.Size, XFontStyle.Regular, options);
+                normalFont = new XFont(font.FontFamily.Name, font.Size, XFontStyleEx.Regular, options);
             }
             catch
             {
@@ -398,7 +401,7 @@ namespace SLLocalSpooler
 
             try
             {
-                strikethroughFont = new XFont(font.Name, font.Size, XFontStyle.Strikeout, options);
+                strikethroughFont = new XFont(font.FontFamily.Name, font.Size, XFontStyleEx.Strikeout, options);
             }
             catch
             {
@@ -407,7 +410,7 @@ namespace SLLocalSpooler
 
             try
             {
-                normalFontSymbol = new XFont(fontSymbol.Name, fontSymbol.Size, XFontStyle.Regular, options);
+                normalFontSymbol = new XFont(fontSymbol.FontFamily.Name, fontSymbol.Size, XFontStyleEx.Regular, options);
             }
             catch
             {
@@ -416,7 +419,7 @@ namespace SLLocalSpooler
 
             try
             {
-                strikethroughFontSymbol = new XFont(fontSymbol.Name, fontSymbol.Size, XFontStyle.Strikeout, options);
+                strikethroughFontSymbol = new XFont(fontSymbol.FontFamily.Name, fontSymbol.Size, XFontStyleEx.Strikeout, options);
             }
             catch
             {
@@ -537,15 +540,15 @@ namespace SLLocalSpooler
             // shorten the pin line to leave room for the logic circle
             int shapeSize = DbBase.SchToUnit(0.25);
             Seg pinLine = pin.PinSeg;
-            if (pin.PinShape == PinShape.Logic || pin.PinShape == PinShape.InvertedLogic)
+            if (pin.PinShape == PinShape.Inverted || pin.PinShape == PinShape.InvertedClock)
             {
                 switch (pin.CookedPinOri)
                 {
-                    case PinOri.Up:
+                    case PinOri.Top:
                         // The end is pulled back by the circle's diameter, twice shapeSize, so the
                         // line stops at the edge of the logic bubble.
                         pinLine.P2.Y -= shapeSize * 2; break;
-                    case PinOri.Down:
+                    case PinOri.Bottom:
                         pinLine.P2.Y += shapeSize * 2; break;
                     case PinOri.Left:
                         pinLine.P2.X -= shapeSize * 2; break;
@@ -575,8 +578,8 @@ namespace SLLocalSpooler
             int rotationX = 0;
             int rotationY = 0;
 
-            TextJust justPinName = TextJust.TopLeft;
-            TextJust justPinNum = TextJust.TopLeft;
+            TextJust justPinName = TextJust.UpperLeft;
+            TextJust justPinNum = TextJust.UpperLeft;
 
             switch (pin.CookedPinOri)
             {
@@ -586,7 +589,7 @@ namespace SLLocalSpooler
                     rotationPinNum = 0;
                     rotationPinName = 0;
                     justPinName = TextJust.CenterLeft;
-                    justPinNum = TextJust.TopRight;
+                    justPinNum = TextJust.UpperRight;
                     break;
                 case PinOri.Right:
                     originPinNum = new Pnt(pin.OriginalPinSeg.P2.X + deltaX, pin.OriginalPinSeg.P1.Y + deltaYReverse);
@@ -594,23 +597,23 @@ namespace SLLocalSpooler
                     rotationPinNum = 0;
                     rotationPinName = 0;
                     justPinName = TextJust.CenterRight;
-                    justPinNum = TextJust.TopLeft;
+                    justPinNum = TextJust.UpperLeft;
                     break;
-                case PinOri.Up:
+                case PinOri.Top:
                     originPinNum = new Pnt(pin.OriginalPinSeg.P2.X - deltaX, pin.OriginalPinSeg.P1.Y + deltaYReverse);
                     originPinName = new Pnt(pin.OriginalPinSeg.P2.X + deltaY, pin.OriginalPinSeg.P2.Y + deltaXReverse);
                     rotationPinNum = -90;
                     rotationPinName = -90;
                     justPinName = TextJust.CenterLeft;
-                    justPinNum = TextJust.TopRight;
+                    justPinNum = TextJust.UpperRight;
                     break;
-                case PinOri.Down:
+                case PinOri.Bottom:
                     originPinNum = new Pnt(pin.OriginalPinSeg.P2.X + deltaX, pin.OriginalPinSeg.P1.Y + deltaYReverse);
                     originPinName = new Pnt(pin.OriginalPinSeg.P2.X - deltaY, pin.OriginalPinSeg.P2.Y + deltaXReverse);
                     rotationPinNum = -90;
                     rotationPinName = -90;
                     justPinName = TextJust.CenterRight;
-                    justPinNum = TextJust.TopLeft;
+                    justPinNum = TextJust.UpperLeft;
                     break;
             }
 
@@ -625,8 +628,8 @@ namespace SLLocalSpooler
 
             var color = new CadCore.CadColor(255, 32, 32, 32);
 
-            var numColor = (CadColor?)pin[SysPropId.PinNumColor];
-            var nameColor = (CadColor?)pin[SysPropId.PinNameColor];
+            var numColor = (CadColor?)pin[SysPropId.SchPinNumColor];
+            var nameColor = (CadColor?)pin[SysPropId.SchPinNameColor];
             if (nameColor.HasValue)
             {
                 SpoolText(pin.PinName, originPinName.X, originPinName.Y, rotationPinName, rotationX, rotationY, defaultFontHeight68, nameColor.Value, justPinName, origin);
@@ -659,7 +662,7 @@ namespace SLLocalSpooler
                 gfx.DrawRectangle(new XPen(XColor.FromArgb(color2.A, color2.R, color2.G, color2.B), penThickness), largeBounds);
 
                 // draw a cross on the tie
-                if (pin.PinType == PinType.NOCONNECT)
+                if (pin.PinType == PinType.NC)
                 {
                     XPoint centerXtie = largeBounds.Center;
 
@@ -698,7 +701,7 @@ namespace SLLocalSpooler
             //pin logic draw
             int pinShapesize = DbBase.SchToUnit(0.25);
 
-            if (pin.PinShape == PinShape.Logic || pin.PinShape == PinShape.InvertedLogic)
+            if (pin.PinShape == PinShape.Inverted || pin.PinShape == PinShape.InvertedClock)
             {
                 var center = new Circle();
                 // The direction is judged from the full PinSeg endpoints. A zero-length segment
@@ -728,9 +731,9 @@ namespace SLLocalSpooler
                     2 * center.Radius.ToMils(), 2 * center.Radius.ToMils());
 
                 Poly poly = null;
-                // The outer test admits only Logic and InvertedLogic, so of these two names only
-                // InvertedLogic can reach the triangle.
-                if (pin.PinShape == PinShape.Clock || pin.PinShape == PinShape.InvertedLogic)
+                // The outer test admits only Inverted and InvertedClock, so of these two names only
+                // InvertedClock can reach the triangle.
+                if (pin.PinShape == PinShape.Clock || pin.PinShape == PinShape.InvertedClock)
                 {
                     Pnt point1 = new Pnt();
                     Pnt point2 = new Pnt();   

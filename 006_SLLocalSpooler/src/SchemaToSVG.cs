@@ -93,7 +93,7 @@ namespace SLLocalSpooler
         void SpoolWire(SchWire wire)
         {
             CadColor? wireColor;
-            wireColor = (CadColor?)wire[SysPropId.WireColor];
+            wireColor = (CadColor?)wire[SysPropId.SchWireColor];
 
             if (wireColor != null) SVGobjects.Add(new SVG.Basic_Shapes.SVGPolyline(wire.Corners, wireColor.Value));
             else SVGobjects.Add(new SVG.Basic_Shapes.SVGPolyline(wire.Corners));
@@ -112,7 +112,7 @@ namespace SLLocalSpooler
             CadColor? nameColor, numColor;
             string name, num;
             int nameSize = 68, numSize = 68;
-            TextJust nameTextJust = TextJust.BottomRight, numTextJust = TextJust.BottomRight;
+            TextJust nameTextJust = TextJust.LowerRight, numTextJust = TextJust.LowerRight;
             int widthNum = 2 * Geom.Geom.MilToUnit((double)nameSize / 5.0);
             int widthName = 3 * Geom.Geom.MilToUnit((double)numSize / 5.0);
             int heightName = Geom.Geom.MilToUnit((double)nameSize / 5.0);
@@ -125,14 +125,14 @@ namespace SLLocalSpooler
             int nameY = 0;
             // For inverted pins the drawn segment is changed at P2 by one circle diameter (2 ×
             // offset), along the pin's orientation.
-            if (pin.PinShape == PinShape.Inv || pin.PinShape == PinShape.InvClk)
+            if (pin.PinShape == PinShape.Inverted || pin.PinShape == PinShape.InvertedClock)
             {
                 switch (pin.CookedPinOri)
                 {
-                    case PinOri.Up:
+                    case PinOri.Top:
                         pinSeg.P2.Y -= offset * 2;
                         break;
-                    case PinOri.Down:
+                    case PinOri.Bottom:
                         pinSeg.P2.Y += offset * 2;
                         break;
                     case PinOri.Left:
@@ -146,8 +146,8 @@ namespace SLLocalSpooler
             SVGpins.Add(new SVG.Basic_Shapes.SVGLine(pinSeg, "black"));
 
 
-            nameColor = (CadColor?)pin[SysPropId.PinNameColor];
-            numColor = (CadColor?)pin[SysPropId.PinNumColor];
+            nameColor = (CadColor?)pin[SysPropId.SchPinNameColor];
+            numColor = (CadColor?)pin[SysPropId.SchPinNumColor];
             // A "~" in the stored name or number is removed before drawing.
             name = pin.PinName.Replace("~", "");
             num = pin.PinNum.Replace("~", "");
@@ -162,7 +162,7 @@ namespace SLLocalSpooler
                     pntName = new Pnt(pin.OriginalPinSeg.P2.X + widthName, pin.OriginalPinSeg.P2.Y + heightName);
                     rotateNum = 0;
                     rotateName = 0;
-                    numTextJust = TextJust.BottomLeft;
+                    numTextJust = TextJust.LowerLeft;
                     nameTextJust = TextJust.CenterRight;
                     break;
                 case PinOri.Right:
@@ -170,23 +170,23 @@ namespace SLLocalSpooler
                     pntName = new Pnt(pin.OriginalPinSeg.P2.X - widthName, pin.OriginalPinSeg.P2.Y + heightName);
                     rotateNum = 0;
                     rotateName = 0;
-                    numTextJust = TextJust.BottomRight;
+                    numTextJust = TextJust.LowerRight;
                     nameTextJust = TextJust.CenterLeft;
                     break;
-                case PinOri.Up:
+                case PinOri.Top:
                     pntNum = new Pnt(pin.OriginalPinSeg.P2.X - widthNum, pin.OriginalPinSeg.P1.Y + heightNum);
                     pntName = new Pnt(pin.OriginalPinSeg.P2.X + widthName, pin.OriginalPinSeg.P2.Y + heightName);
                     rotateNum = -90;
                     rotateName = -90;
-                    numTextJust = TextJust.BottomLeft;
+                    numTextJust = TextJust.LowerLeft;
                     nameTextJust = TextJust.CenterRight;
                     break;
-                case PinOri.Down:
+                case PinOri.Bottom:
                     pntNum = new Pnt(pin.OriginalPinSeg.P2.X + widthNum, pin.OriginalPinSeg.P1.Y + heightNum);
                     pntName = new Pnt(pin.OriginalPinSeg.P2.X - widthName, pin.OriginalPinSeg.P2.Y + heightName);
                     rotateNum = -90;
                     rotateName = -90;
-                    numTextJust = TextJust.BottomRight;
+                    numTextJust = TextJust.LowerRight;
                     nameTextJust = TextJust.CenterLeft;
                     break;
             }
@@ -226,7 +226,7 @@ namespace SLLocalSpooler
                 CadColor wire_color = new CadColor(200, 200, 50, 50);
                 SVGobjects.Add(new SVG.Basic_Shapes.SVGRect(rect, wire_color));
                 // No-connect pins also get an X made of the square's two diagonals.
-                if (pin.PinType == PinType.NoConnect)
+                if (pin.PinType == PinType.NC)
                 {
                     Seg seg;
                     seg = new Seg(rect.Center.X - (rect.Width / 2), rect.Center.Y - (rect.Width / 2), rect.Center.X + (rect.Width / 2), rect.Center.Y + (rect.Width / 2));
@@ -246,7 +246,7 @@ namespace SLLocalSpooler
             int offsetRadius = DbBase.SchToUnit(0.25);
             // Here the circle is placed from pin.PinSeg, not from the local pinSeg changed above.
             // Its centre is one radius back from P2, toward P1.
-            if (pin.PinShape == PinShape.Inv || pin.PinShape == PinShape.InvClk)
+            if (pin.PinShape == PinShape.Inverted || pin.PinShape == PinShape.InvertedClock)
             {
                 Geom.Circle circle;
                 circle = new Circle();
@@ -275,9 +275,9 @@ namespace SLLocalSpooler
                 SVGpins.Add(new SVG.Basic_Shapes.SVGCircle(circle, colorCircle, thicknessCircle));
 
                 Poly polyShape = null;
-                // This block is only reached for Inv and InvClk, so of the clock shapes only
-                // InvClk gets the arrow here.
-                if (pin.PinShape == PinShape.Clk || pin.PinShape == PinShape.InvClk)
+                // This block is only reached for Inverted and InvertedClock, so of the clock shapes only
+                // InvertedClock gets the arrow here.
+                if (pin.PinShape == PinShape.Clock || pin.PinShape == PinShape.InvertedClock)
                 {
                     
                     Pnt pnt1 = new Pnt();

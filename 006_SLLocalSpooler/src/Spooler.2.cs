@@ -11,8 +11,6 @@ using Framework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
 using CadCore;
-using Geom = Framework.Geom;
-using Framework.CadObject.Ivl;
 using System.Web;
 using PdfSharp.Pdf;
 using PdfSharp.Drawing;
@@ -187,39 +185,39 @@ namespace SLLocalSpooler {
 		{
 			// A no-connect pad gets no copper on any layer. When soldermask is enabled it only
 			// gets a round mask cutout with radius half the drill plus the mask oversize.
-			bool noConnect = (pad[SysPropId.NoConnect] ?? false);
+			bool noConnect = (bool)(pad[SysPropId.PcbPadNoConnect] ?? false);
 			if(pad.IsPadOnLayer(Layer.Top) && !noConnect)
 			{
-				Geom.Shape shape = pad.GetGeometry();
+				Geom.Shape shape = pad.GetGeometry(0);
 				_layerData[(int)Layer.Top].Image.Add(new Feature(pad, shape, GetDCode(pad, shape, true)));
 			}
-			if(pad.IsPadOnLayer(Layer.Bottom) && !noConnect)
+			if(pad.IsPadOnLayer(Layer.Bot) && !noConnect)
 			{
-				Geom.Shape shape = pad.GetGeometry();
-				_layerData[(int)Layer.Bottom].Image.Add(new Feature(pad, shape, GetDCode(pad, shape, true)));
+				Geom.Shape shape = pad.GetGeometry(0);
+				_layerData[(int)Layer.Bot].Image.Add(new Feature(pad, shape, GetDCode(pad, shape, true)));
 			}
 			for(int i = 0; i < _innerLayerCount; ++i)
 			{
 				// Inner layers are indexed 2 through 1 + _innerLayerCount, so the Layer enum must
-				// put Inner1 at 2; Top and Bottom are handled above.
+				// put In1 at 2; Top and Bottom are handled above.
 				int layerNum = i + 2;
 				if(pad.IsPadOnLayer((Layer)layerNum) && !noConnect)
 				{
 					Geom.Shape shape;
 					// powerplane layers are oversized.
-					if(_design.PcbBoard[SysPropId.Layer_IsPower, layerNum] ?? false)
+					if((bool)(_design.PcbBoard[SysPropId.PcbLayerIsPlane, layerNum] ?? false))
 					{
 						shape = pad.GetGeometry(_planeOversizeRad);
 					}
 					else
 					{
-						shape = pad.GetGeometry();
+						shape = pad.GetGeometry(0);
 					}
 					_layerData[layerNum].Image.Add(new Feature(pad, shape, GetDCode(pad, shape, true)));
 				}
 			}
 
-			if(_design.PcbBoard[SysPropId.SolderMaskEnable] ?? false)
+			if((bool)(_design.PcbBoard[SysPropId.PcbAddSoldermask] ?? false))
 			{
 				if(pad.IsPadOnLayer(Layer.Top))
 				{
@@ -229,27 +227,27 @@ namespace SLLocalSpooler {
 						// is a circle around the drill hole and goes into the cutouts, not the
 						// image.
 						var soldermaskShape = new Geom.Circle(pad.WorldLocation, pad.Drill / 2 + _smOversizeRad);
-						_layerData[(int)Layer.LayerSoldermaskTop].Cutouts.Add(new Feature(pad, soldermaskShape,
+						_layerData[(int)Layer.SmTop].Cutouts.Add(new Feature(pad, soldermaskShape,
 							GetDCode(pad, soldermaskShape, true)));
 					}
 					else
 					{
 						Geom.Shape shape = pad.GetGeometry(_smOversizeRad);
-						_layerData[(int)Layer.LayerSoldermaskTop].Image.Add(new Feature(pad, shape, GetDCode(pad, shape, true)));
+						_layerData[(int)Layer.SmTop].Image.Add(new Feature(pad, shape, GetDCode(pad, shape, true)));
 					}
 				}
-				if(pad.IsPadOnLayer(Layer.Bottom))
+				if(pad.IsPadOnLayer(Layer.Bot))
 				{
 					if(noConnect)
 					{
 						var soldermaskShape = new Geom.Circle(pad.WorldLocation, pad.Drill / 2 + _smOversizeRad);
-						_layerData[(int)Layer.LayerSoldermaskBottom].Cutouts.Add(new Feature(pad, soldermaskShape,
+						_layerData[(int)Layer.SmBot].Cutouts.Add(new Feature(pad, soldermaskShape,
 							GetDCode(pad, soldermaskShape, true)));
 					}
 					else
 					{
 						Geom.Shape shape = pad.GetGeometry(_smOversizeRad);
-						_layerData[(int)Layer.LayerSoldermaskBottom].Image.Add(new Feature(pad, shape, GetDCode(pad, shape, true)));
+						_layerData[(int)Layer.SmBot].Image.Add(new Feature(pad, shape, GetDCode(pad, shape, true)));
 					}
 				}
 			}
@@ -257,13 +255,7 @@ namespace SLLocalSpooler {
 
 		void SpoolPoly(PcbPoly pcbPoly)
 		{
-			// STYLE polys produce no output.
-			if(pcbPoly.Type == PcbPolyType.STYLE)
-			{
-				return;
-			}
-
-			if(pcbPoly.Type == PcbPolyType.FILLED)
+			if(pcbPoly.Type == PcbPolyType.Filled)
 			{
 				if(pcbPoly.IsPour)
 				{
@@ -274,14 +266,14 @@ namespace SLLocalSpooler {
 						if(child is PcbPoly)
 						{
 							PcbPoly grandChild = (PcbPoly)child;
-							if(grandChild.Type == PcbPolyType.PLANE_FRAGMENT)
+							if(grandChild.Type == PcbPolyType.PourFill)
 							{
 								_layerData[(int)pcbPoly.Layer].Fills.Add(new Feature(grandChild,
 									new Geom.Poly(grandChild.Corners), 0));
 								// see if it has spokes in it.
 								foreach(PcbPoly greatGrandChild in grandChild.ChildList)
 								{
-									if(greatGrandChild.Type == PcbPolyType.SPOKE)
+									if(greatGrandChild.Type == PcbPolyType.PourSpoke)
 									{
 										// A spoke is drawn as the first segment of its corners,
 										// stroked at half its line width.
@@ -292,7 +284,7 @@ namespace SLLocalSpooler {
 									}
 								}
 							}
-							else if(grandChild.Type == PcbPolyType.CUTOUT)
+							else if(grandChild.Type == PcbPolyType.PourErase)
 							{
 								_layerData[(int)pcbPoly.Layer].Cutouts.Add(new Feature(grandChild,
 									new Geom.Poly(grandChild.Corners), 0));
@@ -309,14 +301,13 @@ namespace SLLocalSpooler {
 			}
 			else
 			{
-				// Open polys are stroked segment by segment. Each segment, unless DOTTED, also
+				// Open polys are stroked segment by segment. Each segment also
 				// adds a cutout 0.008 inch wider so it clears any fill beneath it.
 				Geom.Poly poly = pcbPoly.Corners.CreateFlattenedCopy();
 				for(int i = 0; i < poly.Count - 1; ++i)
 				{
 					Geom.ThickSeg t = new Geom.ThickSeg(poly[i].Pnt, poly[i + 1].Pnt, pcbPoly.LineWidth / 2);
 					_layerData[(int)pcbPoly.Layer].Image.Add(new Feature(pcbPoly, t, GetDCode(null, t)));
-					if(pcbPoly.Type != PcbPolyType.DOTTED)
 					{
 						t = new Geom.ThickSeg(poly[i].Pnt, poly[i + 1].Pnt,pcbPoly.LineWidth / 2 + _cutoutOversize);
 						_layerData[(int)pcbPoly.Layer].Cutouts.Add(new Feature(pcbPoly, t, GetDCode(null, t)));
@@ -328,9 +319,9 @@ namespace SLLocalSpooler {
 		void SpoolText(PcbText text)
 		{
 			// Ignore the hidden Product_Version symbol
-			if(text.String == "$" + SystemProps.Name(SysPropId.Product_Version))
+			if(text.String == "$" + SystemProps.Name(SysPropId.DesignProductVersion))
 			{
-				CadColor? c = text[SysPropId.Color];
+				CadColor? c = (CadColor?)text[SysPropId.Color];
 				if(c.HasValue)
 				{
 					if(c.Value.A == 0)
@@ -368,15 +359,15 @@ namespace SLLocalSpooler {
 				if(route.IsVia(rptId)) // via
 				{
 					Geom.Circle c = new Geom.Circle(route.GetCornerLoc(rptId),
-						(( int)_design.PcbBoard[SysPropId.DefaultViaDrill] + (int)_design.PcbBoard[SysPropId.DefaultViaAnnularRing]*2)/ 2);
+						(( int)_design.PcbBoard[SysPropId.PcbDefaultViaDrill] + (int)_design.PcbBoard[SysPropId.PcbDefaultViaAnnular]*2)/ 2);
 					// Vias go on every copper layer whatever their segment's layer, with power
 					// inner layers oversized like pads.
 					_layerData[(int)Layer.Top].Image.Add(new Feature(route, c, GetDCode(null, c, true)));
-					_layerData[(int)Layer.Bottom].Image.Add(new Feature(route, c, GetDCode(null, c, true)));
+					_layerData[(int)Layer.Bot].Image.Add(new Feature(route, c, GetDCode(null, c, true)));
 					for(int i = 0; i < _innerLayerCount; ++i)
 					{
 						int layerNum = i + 2;
-						if(_design.PcbBoard[SysPropId.Layer_IsPower, layerNum] ?? false)
+						if((bool)(_design.PcbBoard[SysPropId.PcbLayerIsPlane, layerNum] ?? false))
 						{
 							Geom.Circle cInner = new Geom.Circle(c);
 							cInner.Radius += _planeOversizeRad;
@@ -387,16 +378,16 @@ namespace SLLocalSpooler {
 							_layerData[layerNum].Image.Add(new Feature(route, c, GetDCode(null, c, true)));
 						}
 					}
-					if(_design.PcbBoard[SysPropId.SolderMaskEnable] ?? false)
+					if((bool)(_design.PcbBoard[SysPropId.PcbAddSoldermask] ?? false))
 					{
 						// Tented vias get no mask opening.
-						if(!(_design.PcbBoard[SysPropId.IsDefaultViaTented] ?? false))
+						if(!(bool)(_design.PcbBoard[SysPropId.PcbTentVias] ?? false))
 						{
 							Geom.Circle cSoldermask = new Geom.Circle(c);
 							cSoldermask.Radius += _smOversizeRad;
-							_layerData[(int)Layer.LayerSoldermaskTop].Image.Add(new Feature(route, cSoldermask,
+							_layerData[(int)Layer.SmTop].Image.Add(new Feature(route, cSoldermask,
 								GetDCode(null, cSoldermask, true)));
-							_layerData[(int)Layer.LayerSoldermaskBottom].Image.Add(new Feature(route, cSoldermask,
+							_layerData[(int)Layer.SmBot].Image.Add(new Feature(route, cSoldermask,
 								GetDCode(null, cSoldermask, true)));
 						}
 					}
@@ -408,7 +399,7 @@ namespace SLLocalSpooler {
 		{
 			switch(obj.ClassId)
 			{
-				case DbClassId.Pad:
+				case DbClassId.PcbPad:
 				{
 					SpoolPad(obj as Pad);
 				}
@@ -426,7 +417,7 @@ namespace SLLocalSpooler {
 				}
 				break;
 
-				case DbClassId.Route:
+				case DbClassId.PcbRoute:
 				{
 					SpoolRoute(obj as Route);
 				}
@@ -434,7 +425,7 @@ namespace SLLocalSpooler {
 
 				// Components and nets are containers; only their children are spooled,
 				// recursively. Any other class id is ignored.
-				case DbClassId.CompInst:
+				case DbClassId.PcbComp:
 				{
 					Comp ci = obj as Comp;
 					foreach(DbBase child in ci.ChildList)
@@ -488,175 +479,175 @@ namespace SLLocalSpooler {
 					return "l1m";
 				}
 
-				case Layer.Inner1:
+				case Layer.In1:
 				{
 					descriptiveName = "Inner layer 1";
 					return "l2m";
 				}
 
-				case Layer.Inner2:
+				case Layer.In2:
 				{
 					descriptiveName = "Inner layer 2";
 					return "l3m";
 				}
 
-				case Layer.Inner3:
+				case Layer.In3:
 				{
 					descriptiveName = "Inner layer 3";
 					return "l4m";
 				}
 
-				case Layer.Inner4:
+				case Layer.In4:
 				{
 					descriptiveName = "Inner layer 4";
 					return "l5m";
 				}
 
-				case Layer.Inner5:
+				case Layer.In5:
 				{
 					descriptiveName = "Inner layer 5";
 					return "l6m";
 				}
 
-				case Layer.Inner6:
+				case Layer.In6:
 				{
 					descriptiveName = "Inner layer 6";
 					return "l7m";
 				}
 
-				case Layer.Inner7:
+				case Layer.In7:
 				{
 					descriptiveName = "Inner layer 7";
 					return "l8m";
 				}
 
-				case Layer.Inner8:
+				case Layer.In8:
 				{
 					descriptiveName = "Inner layer 8";
 					return "l9m";
 				}
 
-				case Layer.Inner9:
+				case Layer.In9:
 				{
 					descriptiveName = "Inner layer 9";
 					return "l10m";
 				}
 
-				case Layer.Inner10:
+				case Layer.In10:
 				{
 					descriptiveName = "Inner layer 10";
 					return "l11m";
 				}
 
-				case Layer.Inner11:
+				case Layer.In11:
 				{
 					descriptiveName = "Inner layer 11";
 					return "l12m";
 				}
 
-				case Layer.Inner12:
+				case Layer.In12:
 				{
 					descriptiveName = "Inner layer 12";
 					return "l13m";
 				}
 
-				case Layer.Inner13:
+				case Layer.In13:
 				{
 					descriptiveName = "Inner layer 13";
 					return "l14m";
 				}
 
-				case Layer.Inner14:
+				case Layer.In14:
 				{
 					descriptiveName = "Inner layer 14";
 					return "l15m";
 				}
 
-				case Layer.Inner15:
+				case Layer.In15:
 				{
 					descriptiveName = "Inner layer 15";
 					return "l16m";
 				}
 
-				case Layer.Inner16:
+				case Layer.In16:
 				{
 					descriptiveName = "Inner layer 16";
 					return "l17m";
 				}
 
-				case Layer.Inner17:
+				case Layer.In17:
 				{
 					descriptiveName = "Inner layer 17";
 					return "l18m";
 				}
 
-				case Layer.Inner18:
+				case Layer.In18:
 				{
 					descriptiveName = "Inner layer 18";
 					return "l19m";
 				}
 
-				case Layer.Inner19:
+				case Layer.In19:
 				{
 					descriptiveName = "Inner layer 19";
 					return "l20m";
 				}
 
-				case Layer.Inner20:
+				case Layer.In20:
 				{
 					descriptiveName = "Inner layer 20";
 					return "l21m";
 				}
 
-				case Layer.Inner21:
+				case Layer.In21:
 				{
 					descriptiveName = "Inner layer 21";
 					return "l22m";
 				}
 
-				case Layer.Inner22:
+				case Layer.In22:
 				{
 					descriptiveName = "Inner layer 22";
 					return "l23m";
 				}
 
-				case Layer.Inner23:
+				case Layer.In23:
 				{
 					descriptiveName = "Inner layer 23";
 					return "l24m";
 				}
 
-				case Layer.Inner24:
+				case Layer.In24:
 				{
 					descriptiveName = "Inner layer 24";
 					return "l25m";
 				}
 
-				case Layer.Inner25:
+				case Layer.In25:
 				{
 					descriptiveName = "Inner layer 25";
 					return "l26m";
 				}
 
-				case Layer.Inner26:
+				case Layer.In26:
 				{
 					descriptiveName = "Inner layer 26";
 					return "l27m";
 				}
 
-				case Layer.Inner27:
+				case Layer.In27:
 				{
 					descriptiveName = "Inner layer 27";
 					return "l28m";
 				}
 
-				case Layer.Inner28:
+				case Layer.In28:
 				{
 					descriptiveName = "Inner layer 28";
 					return "l29m";
 				}
 
-				case Layer.Bottom:
+				case Layer.Bot:
 				{
 					descriptiveName = "Bottom layer";
 					// The bottom layers are numbered by the total copper count passed in as
@@ -664,43 +655,43 @@ namespace SLLocalSpooler {
 					return "l" + lastLayer.ToString(CultureInfo.InvariantCulture) + "m";
 				}
 
-				case Layer.LayerSilkscreenTop:
+				case Layer.SsTop:
 				{
 					descriptiveName = "Top silkscreen";
 					return "ss1";
 				}
 
-				case Layer.LayerSilkscreenBottom:
+				case Layer.SsBot:
 				{
 					descriptiveName = "Bottom silkscreen";
 					return "ss" + lastLayer.ToString(CultureInfo.InvariantCulture);
 				}
 
-				case Layer.LayerSoldermaskTop:
+				case Layer.SmTop:
 				{
 					descriptiveName = "Top soldermask";
 					return "sm1";
 				}
 
-				case Layer.LayerSoldermaskBottom:
+				case Layer.SmBot:
 				{
 					descriptiveName = "Bottom soldermask";
 					return "sm" + lastLayer.ToString(CultureInfo.InvariantCulture);
 				}
 
-				case Layer.LayerPastemaskTop:
+				case Layer.SpTop:
 				{
 					descriptiveName = "Top solderpaste";
 					return "sp1";
 				}
 
-				case Layer.LayerPastemaskBottom:
+				case Layer.SpBot:
 				{
 					descriptiveName = "Bottom solderpaste";
 					return "sp" + lastLayer.ToString(CultureInfo.InvariantCulture);
 				}
 
-				case Layer.LayerOutline:
+				case Layer.AllLayers:
 				{
 					descriptiveName = "Board outline";
 					return "outline";
@@ -716,15 +707,15 @@ namespace SLLocalSpooler {
 
 		public string CreatePDFDocumentation(DbDesign design)
 		{
-			string name = design[SysPropId.Name] as string;
+			string name = design[SysPropId.DesignName] as string;
 
 			string defaultFileName = Path.ChangeExtension(name, null) + ".pdf";
-			string saveFilename = design[SysPropId.DesignFileName] as string;
+			string saveFilename = design[SysPropId.DesignFilename] as string;
 			saveFilename = Path.ChangeExtension(saveFilename, null) + ".pdf";
 
             // An unsaved design has no file on disk, so the PDF goes to the user directory under
             // the design name instead.
-            if(!File.Exists(design[SysPropId.DesignFileName] as string))
+            if(!File.Exists(design[SysPropId.DesignFilename] as string))
             {
 				string dir = BrandUtils.GetUserDirectory();
 
@@ -806,7 +797,7 @@ namespace SLLocalSpooler {
 				{
 					BOMRow row = new BOMRow();
                     
-                    string val = (string)part[SysPropId.Manufacturer_PartNumber];
+                    string val = (string)part[SysPropId.SchPartNum];
                     
                     if (val == null)
                     {
@@ -826,7 +817,7 @@ namespace SLLocalSpooler {
                     }
                     else if (BrandUtils.usePartCatalog(PartCatalogs.GardaTra))
                     {
-                        val = (string)part[SysPropId.Manufacturer_PartNumber];
+                        val = (string)part[SysPropId.SchPartNum];
 
                         if (val == null)
                         {
@@ -840,7 +831,7 @@ namespace SLLocalSpooler {
 					row.ReferenceDesignator.Add(part.RefDes);
 
 					row.Quantity = 1;
-					string desc = (string)part[SysPropId.Description];
+					string desc = (string)part[SysPropId.SchPartDesc];
 
 					if (string.IsNullOrEmpty(desc))
 					{
@@ -948,7 +939,7 @@ namespace SLLocalSpooler {
 			if(CadFramework.CurrentController != pcbController)
 			{
 				SchToPcb syncItems = new SchToPcb();
-				syncItems.Sync(CadFramework.CurrentDesign.Design);
+				syncItems.Sync((DbDesign)CadFramework.CurrentDesign.Design);
 
 				oldController = CadFramework.CurrentController;
 
@@ -970,7 +961,7 @@ namespace SLLocalSpooler {
 
 			_design.PcbBoard.RefreshCopperPours();
 
-			_innerLayerCount = (_design.PcbBoard[SysPropId.LayerCount] ?? 0);
+			_innerLayerCount = (int)(_design.PcbBoard[SysPropId.PcbLayerCount] ?? 0);
 
 			// LayerCount counts Top and Bottom, so two are taken off to get the inner layers.
 			// Counts below 2 are left as they are and would be treated as inner layers.
@@ -1036,7 +1027,7 @@ namespace SLLocalSpooler {
 
 							svg.BeginDocument(img, filename, "Layer " + layerName, new Geom.Rct(_bounds), this);
 
-							svg.SetCurrentColor(_design.PcbBoard[SysPropId.LayerColor, i]);
+							svg.SetCurrentColor((CadColor?)_design.PcbBoard[SysPropId.PcbLayerColor, i]);
 
 							// The pass order matters: fills first, then cutouts clear them, then
 							// the image draws on top, and spokes last so they reconnect pads
@@ -1083,7 +1074,7 @@ namespace SLLocalSpooler {
 			if(CadFramework.CurrentController != pcbController)
 			{
 				SchToPcb syncItems = new SchToPcb();
-				syncItems.Sync(CadFramework.CurrentDesign.Design);
+				syncItems.Sync((DbDesign)CadFramework.CurrentDesign.Design);
 
 				oldController = CadFramework.CurrentController;
 
@@ -1105,7 +1096,7 @@ namespace SLLocalSpooler {
 
 			_design.PcbBoard.RefreshCopperPours();
 
-			_innerLayerCount = (_design.PcbBoard[SysPropId.LayerCount] ?? 0);
+			_innerLayerCount = (int)(_design.PcbBoard[SysPropId.PcbLayerCount] ?? 0);
 
 			if(_innerLayerCount >= 2)
 			{
@@ -1136,7 +1127,7 @@ namespace SLLocalSpooler {
 			drd2.Add(new XAttribute("filename", "drillnpt"));
 
 			ex.CreateDrillFile(drd1, "drill", _design.PcbBoard, false);
-			ex.CreateDrillFile(drd2, "drillnpt", _design.PcbBoard, true);
+			new Excellon().CreateDrillFile(drd2, "drillnpt", _design.PcbBoard, true);
 
 			root.Add(drd1);
 			root.Add(drd2);
@@ -1264,7 +1255,7 @@ namespace SLLocalSpooler {
 			if(CadFramework.CurrentController != pcbController)
 			{
 				SchToPcb syncItems = new SchToPcb();
-				syncItems.Sync(CadFramework.CurrentDesign.Design);
+				syncItems.Sync((DbDesign)CadFramework.CurrentDesign.Design);
 
 				oldController = CadFramework.CurrentController;
 
@@ -1286,7 +1277,7 @@ namespace SLLocalSpooler {
 
 			_design.PcbBoard.RefreshCopperPours();
 
-			_innerLayerCount = (_design.PcbBoard[SysPropId.LayerCount] ?? 0);
+			_innerLayerCount = (int)(_design.PcbBoard[SysPropId.PcbLayerCount] ?? 0);
 
 			if(_innerLayerCount >= 2)
 			{
@@ -1305,7 +1296,7 @@ namespace SLLocalSpooler {
 
 			CalcBounds();
 
-			string name = _design[SysPropId.Name] as string;
+			string name = _design[SysPropId.DesignName] as string;
 			name = Path.GetFileNameWithoutExtension(name);
 
 			if(string.IsNullOrEmpty(name))
@@ -1442,8 +1433,8 @@ namespace SLLocalSpooler {
 
 			// The design file on disk is bundled with the outputs; this throws if the design has
 			// no saved file name.
-			File.Copy(design[SysPropId.DesignFileName].ToString(),
-				Path.Combine(tmpDirPath, Path.GetFileName(design[SysPropId.DesignFileName].ToString())), true);
+			File.Copy(design[SysPropId.DesignFilename].ToString(),
+				Path.Combine(tmpDirPath, Path.GetFileName(design[SysPropId.DesignFilename].ToString())), true);
 
 			string outputFile = dirPath + "\\" + name + ".zip";
 
@@ -1459,7 +1450,7 @@ namespace SLLocalSpooler {
 			// Sets the library-wide default code page to UTF-8 so non-ASCII entry names are stored
 			// as UTF-8; this is a static setting, so it also affects any other zip written in the
 			// process.
-			ZipConstants.DefaultCodePage = CodePage;
+			ZipStrings.CodePage = CodePage;
 
 			// Skips the separator after the temp folder path so zip entry names are relative to
 			// it; e.g. a 20-character path without a trailing backslash gives an offset of 21.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 namespace SLLocalSpooler {
-    public enum ApertureShape { Round, Rect, Oblong };
 
     /// <summary>
     /// An aperture definition; Width and Height are in design units before rotation, and Rotation

@@ -41,15 +41,15 @@ namespace SVG
         public SVGShape(SchShape schShape)
             : this()
         {
-            CadColor? fillColor = (CadColor?)schShape[Sys.SHAPE_FILL_COLOR];
+            CadColor? fillColor = (CadColor?)schShape[SysPropId.SchFillColor];
             if (fillColor != null)
                 this.fillColor = string.Format("rgba({0},{1},{2},{3})", fillColor.Value.R, fillColor.Value.G, fillColor.Value.B, fillColor.Value.A);
 
-            CadColor? strokeColor = (CadColor?)schShape[Sys.LINE_COLOR];
+            CadColor? strokeColor = (CadColor?)schShape[SysPropId.SchLineColor];
             if (strokeColor != null)
                 this.strokeColor = string.Format("rgba({0},{1},{2},{3})", strokeColor.Value.R, strokeColor.Value.G, strokeColor.Value.B, strokeColor.Value.A);
 
-            int? strokeWidth = (int?)schShape[Sys.LINE_WIDTH];
+            int? strokeWidth = (int?)schShape[SysPropId.SchLineWidth];
             if (strokeWidth != null)
                 this.strokeWidth = ToMils(strokeWidth.Value);
         }

@@ -44,9 +44,9 @@ namespace MelriRex.Controllers
             CurrentView = view;
             RemapData();
 
-            var center = (Geom.Pnt)page[SysPropId.ViewCenter];
+            var center = (Geom.Pnt)page[SysPropId.SchPageViewCenter];
             // A page with no stored radius zooms with radius 0.
-            var radius = ((int?)page[SysPropId.ViewRadius]).GetValueOrDefault();
+            var radius = ((int?)page[SysPropId.SchPageViewRadius]).GetValueOrDefault();
             view.ZoomTo(center, radius);
         }
 
@@ -69,8 +69,8 @@ namespace MelriRex.Controllers
                 UnmapObject(Schematic.ActivePage);
                 MapObject(Schematic.ActivePage);
 
-                var center = (Geom.Pnt)Schematic.ActivePage[SysPropId.ViewCenter];
-                var radius = ((int?)Schematic.ActivePage[SysPropId.ViewRadius]).GetValueOrDefault();
+                var center = (Geom.Pnt)Schematic.ActivePage[SysPropId.SchPageViewCenter];
+                var radius = ((int?)Schematic.ActivePage[SysPropId.SchPageViewRadius]).GetValueOrDefault();
                 view.ZoomTo(center, radius);
             }
         }

@@ -500,7 +500,7 @@ namespace MelriRex.Controllers
         {
             // Changes to net lengths return at once: no base handling, no view remap and Changed
             // is not set.
-            if (propId == (int)SysPropId.LengthNet || propId == (int)SysPropId.LengthUnrouted)
+            if (propId == (int)SysPropId.PcbNetLength || propId == (int)SysPropId.PcbNetUnroutedLength)
                 return;
             base.PropChanged(obj, propId, oldVal);
             if (CurrentView != null)
@@ -536,7 +536,7 @@ namespace MelriRex.Controllers
                     var board = _pcbApp.AppPcbController.PcbBoard;
                     // Multiplication and division bind before the addition, so this is diameter
                     // plus expansion. For example, 600 + 50*2/2 = 650.
-                    int viaOuterDiameter = (int)board[SysPropId.ViaDiameter] + (int)board[SysPropId.ViaOuterLayerPadExpansion] * 2 / 2;
+                    int viaOuterDiameter = (int)board[SysPropId.PcbDefaultViaDrill] + (int)board[SysPropId.PcbDefaultViaAnnular] * 2 / 2;
                     bounds.Expand(viaOuterDiameter);
                 }
                  
@@ -555,7 +555,7 @@ namespace MelriRex.Controllers
                 {
                     // Extend the bounds to pick up vias
                     var board = _pcbApp.AppPcbController.PcbBoard;
-                    int viaOuterDiameter = (int)board[SysPropId.ViaDiameter] + (int)board[SysPropId.ViaOuterLayerPadExpansion] * 2 / 2;
+                    int viaOuterDiameter = (int)board[SysPropId.PcbDefaultViaDrill] + (int)board[SysPropId.PcbDefaultViaAnnular] * 2 / 2;
                     bounds.Expand(viaOuterDiameter);
                 }
 

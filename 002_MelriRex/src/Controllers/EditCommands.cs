@@ -258,7 +258,7 @@ namespace MelriRex.Controllers
 			newPad.Rotation = origPad.Rotation;
 			newPad.Name = origPad.Name;
 			if (newPad.Props != null)
-				newPad[SysPropId.ACTUAL_PAD_NAME] = origPad[SysPropId.ACTUAL_PAD_NAME];
+				newPad[SysPropId.PcbPadActualName] = origPad[SysPropId.PcbPadActualName];
 			newPad.Layer = origPad.Layer;
 
 			return newPad;
@@ -434,7 +434,7 @@ namespace MelriRex.Controllers
 			}
 
 			Framework.CadObject.Sch.SchSection newSec = (Framework.CadObject.Sch.SchSection)origSec.DeepCopy();
-			newSec[SysPropId.PART_NAME_ID] = newPart.Name;
+			newSec[SysPropId.SchPartNum] = newPart.Name;
 			newSec.Hidden = true;
 			_oldToNewObjMap[origSec] = newSec;
 			_copyList.Add(newSec);
@@ -469,17 +469,17 @@ namespace MelriRex.Controllers
 			{
 				switch (dbo.ClassId)
 				{
-					case DbClassId.Pcb_Tie:
+					case DbClassId.PcbTie:
 						CloneTie(dbo as Tie);
 						break;
-					case DbClassId.Pcb_Pad:
+					case DbClassId.PcbPad:
 						Pad pad = dbo as Pad;
 						if(pad.Parent == null || !(pad.Parent is Comp))
 						{
 							ClonePad(pad);
 						}
 						break;
-					case DbClassId.Pcb_Poly:
+					case DbClassId.PcbPoly:
 						PcbPoly poly = dbo as PcbPoly;
 						// Copper pours are never copied.
 						if (poly.Type == PcbPolyType.Pour)
@@ -489,49 +489,49 @@ namespace MelriRex.Controllers
 						if(poly.Parent == null || !(poly.Parent is Comp))
 							ClonePcbPoly(poly);
 						break;
-					case DbClassId.Pcb_Text:
+					case DbClassId.PcbText:
 						PcbText pct = dbo as PcbText;
 						if (pct.Parent == null || !(pct.Parent is Comp))
 							ClonePcbText(pct);
 						break;
 
-					case DbClassId.Sch_Port:
+					case DbClassId.SchPort:
 						CopyPortToList(dbo as Framework.CadObject.Sch.SchPort);
 						break;
-					case DbClassId.Sch_Section:
+					case DbClassId.SchSection:
 						CopySectionToList(dbo as Framework.CadObject.Sch.SchSection);
 						break;
-					case DbClassId.Sch_Tie:
+					case DbClassId.SchTie:
 						CopySchTieToList(dbo as Framework.CadObject.Sch.SchTie);
 						break;
-					case DbClassId.Sch_Pin:
+					case DbClassId.SchPin:
 						CopySchPinToList(dbo as Framework.CadObject.Sch.SchPin);
 						break;
-					case DbClassId.Sch_Wire:
+					case DbClassId.SchWire:
 						CopySchWireToList(dbo as Framework.CadObject.Sch.SchWire);
 						break;
-					case DbClassId.Sch_Rect:
+					case DbClassId.SchRect:
 						CopySchRectToList(dbo as Framework.CadObject.Sch.SchRect);
 						break;
-					case DbClassId.Sch_Arc:
+					case DbClassId.SchArc:
 						CopySchArcToList(dbo as Framework.CadObject.Sch.SchArc);
 						break;
-					case DbClassId.Sch_Circle:
+					case DbClassId.SchCircle:
 						CopySchCircleToList(dbo as Framework.CadObject.Sch.SchCircle);
 						break;
-					case DbClassId.Sch_Line:
+					case DbClassId.SchLine:
 						CopySchLineToList(dbo as Framework.CadObject.Sch.SchLine);
 						break;
-					case DbClassId.Sch_Poly:
+					case DbClassId.SchPoly:
 						CopySchPolyToList(dbo as Framework.CadObject.Sch.SchPoly);
 						break;
-					case DbClassId.Sch_Text:
+					case DbClassId.SchText:
 						CopySchTextToList(dbo as Framework.CadObject.Sch.SchText);
 						break;
 
 					// Tracks are not copied from the selection; they come only through the helpers
 					// above, and only when both ends are selected.
-					case DbClassId.Route:
+					case DbClassId.PcbRoute:
 						//Skip tracks until after all pads are copied.
 						break;
 				}
@@ -653,7 +653,7 @@ namespace MelriRex.Controllers
 			
 			newPad.Name = MakeUniquePadName(cbPad);
 			if (newPad.Props != null)
-				newPad[SysPropId.ACTUAL_PAD_NAME] = cbPad[SysPropId.ACTUAL_PAD_NAME];
+				newPad[SysPropId.PcbPadActualName] = cbPad[SysPropId.PcbPadActualName];
 			newPad.Layer = cbPad.Layer;
 			_copyList.Add(newPad);
 		}
@@ -713,59 +713,59 @@ namespace MelriRex.Controllers
 					switch (dbo.ClassId)
 					{
 						// Components are never pasted.
-						case DbClassId.Pcb_Comp:
+						case DbClassId.PcbComp:
 							break;
-						case DbClassId.Pcb_Net:
+						case DbClassId.PcbNet:
 							PasteNet(dbo as PcbNet);
 							break;
-						case DbClassId.Pcb_Tie:
+						case DbClassId.PcbTie:
 							PasteTie(dbo as Tie);
 							break;
-						case DbClassId.Pcb_Pad:
+						case DbClassId.PcbPad:
 							PastePad(dbo as Pad);
 							break;
-						case DbClassId.Pcb_Poly:
+						case DbClassId.PcbPoly:
 							PastePcbPoly(dbo as PcbPoly);
 							break;
-						case DbClassId.Pcb_Text:
+						case DbClassId.PcbText:
 							PastePcbText(dbo as PcbText);
 							break;
 
-						case DbClassId.Sch_Port:
+						case DbClassId.SchPort:
 							CopyPortToList(dbo as Framework.CadObject.Sch.SchPort);
 							break;
-						case DbClassId.Sch_Section:
+						case DbClassId.SchSection:
 							PasteSectionToList(dbo as Framework.CadObject.Sch.SchSection);
 							break;
-						case DbClassId.Sch_Tie:
+						case DbClassId.SchTie:
 							CopySchTieToList(dbo as Framework.CadObject.Sch.SchTie);
 							break;
-						case DbClassId.Sch_Pin:
+						case DbClassId.SchPin:
 							CopySchPinToList(dbo as Framework.CadObject.Sch.SchPin);
 							break;
-						case DbClassId.Sch_Wire:
+						case DbClassId.SchWire:
 							CopySchWireToList(dbo as Framework.CadObject.Sch.SchWire);
 							break;
-						case DbClassId.Sch_Rect:
+						case DbClassId.SchRect:
 							CopySchRectToList(dbo as Framework.CadObject.Sch.SchRect);
 							break;
-						case DbClassId.Sch_Arc:
+						case DbClassId.SchArc:
 							CopySchArcToList(dbo as Framework.CadObject.Sch.SchArc);
 							break;
-						case DbClassId.Sch_Circle:
+						case DbClassId.SchCircle:
 							CopySchCircleToList(dbo as Framework.CadObject.Sch.SchCircle);
 							break;
-						case DbClassId.Sch_Line:
+						case DbClassId.SchLine:
 							CopySchLineToList(dbo as Framework.CadObject.Sch.SchLine);
 							break;
-						case DbClassId.Sch_Poly:
+						case DbClassId.SchPoly:
 							CopySchPolyToList(dbo as Framework.CadObject.Sch.SchPoly);
 							break;
-						case DbClassId.Sch_Text:
+						case DbClassId.SchText:
 							CopySchTextToList(dbo as Framework.CadObject.Sch.SchText);
 							break;
 
-						case DbClassId.Route:
+						case DbClassId.PcbRoute:
 							//Skip tracks until after all pads are copied.
 							break;
 					}

@@ -42,7 +42,7 @@ namespace MelriRex.Controllers
 
         public override Geom.Units CurrentUnits
         {
-            get { return (Geom.Units)((DbBase)_pcbBoard)[SysPropId.Units];}
+            get { return (Geom.Units)((DbBase)_pcbBoard)[SysPropId.PcbCurrentUnits];}
         }
 
         // Constructor
@@ -102,11 +102,11 @@ namespace MelriRex.Controllers
 
                     CurrentView = currentView;
 
-                    currentView.GridSize = (Pnt) PcbBoard[SysPropId.GridSize];
-                    currentView.ZoomTo((Pnt) PcbBoard[SysPropId.Center], (int) PcbBoard[SysPropId.ZoomLevel]);
+                    currentView.GridSize = (Pnt) PcbBoard[SysPropId.PcbGridSize];
+                    currentView.ZoomTo((Pnt) PcbBoard[SysPropId.PcbViewCenter], (int) PcbBoard[SysPropId.PcbViewRadius]);
                     PcbBoard.ShowAll();
 
-                    PcbBoard[SysPropId.Layer] = Layer.TopLayer;
+                    PcbBoard[SysPropId.PcbCurrentLayer] = Layer.TopLayer;
 
                     currentView.SuspendGraphicsUpdates = false;
                     RemapData();
@@ -137,7 +137,7 @@ namespace MelriRex.Controllers
                         {
                             switch (dbBase.ClassId)
                             {
-                                case DbClassId.Pad:
+                                case DbClassId.PcbPad:
                                     Pad pad = (dbBase as Pad);
                                     if (pad.Parent == null || !(pad.Parent is Comp))
                                     {
@@ -220,11 +220,11 @@ namespace MelriRex.Controllers
                     currentView = CurrentView as PcbDesignView;
                     // The contrast flag follows the message name: "HighContrastOn" sets it and
                     // "HighContrastOff" clears it.
-                    PcbBoard[SysPropId.HighContrast] = (msg.Message == "HighContrastOn");
+                    PcbBoard[SysPropId.PcbHiContrast] = (msg.Message == "HighContrastOn");
                     RemapData();
                     // The layer is written back with its own value, so anything that reacts to a
                     // layer change runs again with the new contrast.
-                    PcbBoard[SysPropId.Layer] = PcbBoard[SysPropId.Layer];
+                    PcbBoard[SysPropId.PcbCurrentLayer] = PcbBoard[SysPropId.PcbCurrentLayer];
 
                     return true;
 

@@ -99,9 +99,9 @@ namespace MelriRex.Controllers
 
                 CurrentView = schView;
 
-                Pnt zoomCenter = (Pnt)page[SysPropId.SchPageZoomCenter];
+                Pnt zoomCenter = (Pnt)page[SysPropId.SchPageViewCenter];
                 // A page with no stored zoom amount uses 0.
-                int zoomAmount = page[SysPropId.SchPageZoomAmount] ?? 0;
+                int zoomAmount = page[SysPropId.SchPageViewRadius] ?? 0;
 
                 schView.ZoomTo(zoomCenter, zoomAmount);
 
@@ -143,8 +143,8 @@ namespace MelriRex.Controllers
 
                 }
 
-                Pnt zoomCenter = (Pnt)Schematic.ActivePage[SysPropId.SchPageZoomCenter];
-                int zoomAmount = Schematic.ActivePage[SysPropId.SchPageZoomAmount] ?? 0;
+                Pnt zoomCenter = (Pnt)Schematic.ActivePage[SysPropId.SchPageViewCenter];
+                int zoomAmount = Schematic.ActivePage[SysPropId.SchPageViewRadius] ?? 0;
 
                 schView.SuspendGraphicsUpdates = false;
 
@@ -389,7 +389,7 @@ namespace MelriRex.Controllers
             foreach (DbBase child in page.ChildList)
             {
                 // Skips locked children; a missing Locked value counts as unlocked.
-                if (child[SysPropId.Locked] != true)
+                if (child[SysPropId.CompLocked] != true)
                     selectObjs.Add(child);
             }
 

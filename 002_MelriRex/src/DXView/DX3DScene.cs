@@ -328,7 +328,7 @@ namespace MelriRex.DXView
             List<Shape> result = null;
             switch (obj.ClassId)
             {
-                case DbClassId.Pad:
+                case DbClassId.PcbPad:
                    
                     // Only children on a visible layer whose geometry lies inside the outline get
                     // drills. Components and footprints are not tested themselves, only their
@@ -340,7 +340,7 @@ namespace MelriRex.DXView
                     if (isRenderable(obj, board))
                         result = AddPolyDrillToScene(obj as PcbPoly, delta);
                     break;
-                case DbClassId.Route:
+                case DbClassId.PcbRoute:
                     if (isRenderable(obj, board))
                         result = AddTrackDrillToScene(obj as Route, delta);
                     break;
@@ -348,7 +348,7 @@ namespace MelriRex.DXView
                     if (isRenderable(obj, board))
                         result = AddTextDrillToScene(obj as PcbText, delta);
                     break;
-                case DbClassId.Comp:
+                case DbClassId.PcbComp:
                 case DbClassId.PcbFootprint:
                     result = new List<Shape>();
 
@@ -384,11 +384,11 @@ namespace MelriRex.DXView
             // viaRad and drillRad are fields set here and read later by AddTrackToScene, so the
             // drill pass in Create3DBoard must run before the object pass. For example, drill 10
             // and pad 20 give (10 + 40) / 2 = 25.
-            viaRad = ((int)pcbController.PcbBoard[SysPropId.viaDrillHoleDiameter]
-                                         + (int)pcbController.PcbBoard[SysPropId.viaPadDiameter] * 2) / 2;
+            viaRad = ((int)pcbController.PcbBoard[SysPropId.PcbDefaultViaDrill]
+                                         + (int)pcbController.PcbBoard[SysPropId.PcbDefaultViaAnnular] * 2) / 2;
 
 
-            drillRad = (int)pcbController.PcbBoard[SysPropId.viaDrillHoleDiameter] / 2;
+            drillRad = (int)pcbController.PcbBoard[SysPropId.PcbDefaultViaDrill] / 2;
 
             List<Shape> drills = new List<Shape>();
             
@@ -445,7 +445,7 @@ namespace MelriRex.DXView
             {
                 switch (obj.ClassId)
                 {
-                    case DbClassId.Pad:
+                    case DbClassId.PcbPad:
                         if (isRenderable(obj, board))
                             result = AddPadToScene(obj as Pad, delta, drills);
                         break;
@@ -453,7 +453,7 @@ namespace MelriRex.DXView
                         if (isRenderable(obj, board))
                             result = AddPolyToScene(obj as PcbPoly, delta, drills);
                         break;
-                    case DbClassId.Route:
+                    case DbClassId.PcbRoute:
                         if (isRenderable(obj, board))
                             result = AddTrackToScene(obj as Route, delta, drills);
                         break;
@@ -461,7 +461,7 @@ namespace MelriRex.DXView
                         if (isRenderable(obj, board))
                             result = AddTextToScene(obj as PcbText, delta, drills);
                         break;
-                    case DbClassId.Comp:
+                    case DbClassId.PcbComp:
                     case DbClassId.PcbFootprint:
                         result = new List<DXObject>();
 
@@ -519,7 +519,7 @@ namespace MelriRex.DXView
                 return null;
 
             Layer boardAssembly;
-            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.boardAssemblySide];
+            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
             Poly poly = pcbPoly.Corners.CreateFlattenedCopy();
 
@@ -688,7 +688,7 @@ namespace MelriRex.DXView
 
 
             Layer boardAssembly;
-            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.boardAssemblySide];
+            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
 
             pad.GetFinalLayer(boardAssembly);
@@ -735,7 +735,7 @@ namespace MelriRex.DXView
             int maxSegments = Math.Max(numberOfSegments, route.Count);
 
             Layer boardAssembly;
-            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.boardAssemblySide];
+            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
             // Each via is drawn twice, with ids 2*i and 2*i+1, at the Z of the corners on each
             // side of the layer change.
@@ -921,9 +921,9 @@ namespace MelriRex.DXView
 
             switch (obj.ClassId)
             {
-                case DbClassId.Pad:
-                case DbClassId.Route:
-                case DbClassId.Shape:
+                case DbClassId.PcbPad:
+                case DbClassId.PcbRoute:
+                case DbClassId.SchShape:
                 case DbClassId.PcbText:
                 case DbClassId.PcbPoly:
                     return sign * (obj.ZIndex * 10 + zShift);

@@ -34,7 +34,7 @@ namespace MelriRex.Forms
             }
 
             foreach (SysProp sysProp in SystemProps.GetSysProps()) {
-                if (sysProp.Id == SysProp.ID_IS_RAT)
+                if (sysProp.Id == SysPropId.PcbRouteIsRat)
                     continue;
                 if ((sysProp.BindTo & dbBits) == 0)
                     continue;

@@ -19,14 +19,14 @@ namespace MelriRex.Forms
             InitializeComponent();
 
             // Add system properties into combo box
-            AddOneSysPropItem(SysPropId.Designator);
-            AddOneSysPropItem(SysPropId.PackageType);
-            AddOneSysPropItem(SysPropId.PartNumber);
-            AddOneSysPropItem(SysPropId.Value);
-            AddOneSysPropItem(SysPropId.Description);
-            AddOneSysPropItem(SysPropId.PlaceSide);
-            AddOneSysPropItem(SysPropId.Angle);
-            AddOneSysPropItem(SysPropId.ContourArea);
+            AddOneSysPropItem(SysPropId.CompRefDes);
+            AddOneSysPropItem(SysPropId.CompFootprint);
+            AddOneSysPropItem(SysPropId.CompPartNum);
+            AddOneSysPropItem(SysPropId.SchPartValue);
+            AddOneSysPropItem(SysPropId.SchPartDesc);
+            AddOneSysPropItem(SysPropId.CompFlipped);
+            AddOneSysPropItem(SysPropId.CompRotation);
+            AddOneSysPropItem(SysPropId.PolyContourArea);
 
             // Selection changed event
             SysPropCombo.SelectionChanged += SysPropCombo_SelectionChanged;

@@ -94,22 +94,22 @@ namespace MelriRex.Forms
                 var design = CadFramework.CurrentDesign.Design as DbDesign;
                 int units;
 
-                units = int.Parse(design.PcbBoard[SysPropId.MinTraceWidth].ToString());
+                units = int.Parse(design.PcbBoard[SysPropId.PcbRulesMinTrace].ToString());
                 MinTrackWidthTextBox.Text = UnitFuncs.ToString(units, currentController.CurrentUnits);
                 
-                units = int.Parse(design.PcbBoard[SysPropId.MinClearance].ToString());
+                units = int.Parse(design.PcbBoard[SysPropId.PcbRulesMinSpace].ToString());
                 MinClearanceTextBox.Text = UnitFuncs.ToString(units, currentController.CurrentUnits);
 
-                units = int.Parse(design.PcbBoard[SysPropId.MinDrillDiam].ToString());
+                units = int.Parse(design.PcbBoard[SysPropId.PcbRulesMinDrillDiam].ToString());
                 MinDrillDiamTextBox.Text = UnitFuncs.ToString(units, currentController.CurrentUnits);
 
-                units = int.Parse(design.PcbBoard[SysPropId.MaxDrillDiam].ToString());
+                units = int.Parse(design.PcbBoard[SysPropId.PcbRulesMaxDrillDiam].ToString());
                 MaxDrillDiamTextBox.Text = UnitFuncs.ToString(units, currentController.CurrentUnits);
 
-                units = int.Parse(design.PcbBoard[SysPropId.MinAnnularWidth].ToString());
+                units = int.Parse(design.PcbBoard[SysPropId.PcbRulesMinAnnular].ToString());
                 MinAnnularTextBox.Text = UnitFuncs.ToString(units, currentController.CurrentUnits);
 
-                units = int.Parse(design.PcbBoard[SysPropId.MinDistToEdge].ToString());
+                units = int.Parse(design.PcbBoard[SysPropId.PcbRulesMinDistToEdge].ToString());
                 MinDistToEdgeTextBox.Text = UnitFuncs.ToString(units, currentController.CurrentUnits);
             }
             else

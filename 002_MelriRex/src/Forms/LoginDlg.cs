@@ -168,7 +168,7 @@ namespace MelriRex.Forms
                                     var schController = CadFramework.CurrentController as SchController;
                                     if (schController != null)
                                     {
-                                        schController.Schematic[SysPropId.Manufacturer] = company.Value;
+                                        schController.Schematic[SysPropId.DesignCompany] = company.Value;
                                         schController.Schematic.ActivePage.RefreshTitleBlock();
                                     }
                                     CadFramework.CompanyName = company.Value;

@@ -62,12 +62,12 @@ namespace MelriRex.Forms
 
                 // A new design gets the current project id so it belongs to the open project.
                 design = new DbDesign(result);
-                design[SysPropId.ProjID] = CadFramework.ProjectId.ToString();
+                design[SysPropId.DesignProjectId] = CadFramework.ProjectId.ToString();
             }
             else
             {
                 design = (DbDesign) CadFramework.CurrentDesign.Design;
-                design[SysPropId.Name] = result;
+                design[SysPropId.DesignName] = result;
             }
 
             // Setting DialogResult closes the window; a duplicate name returns before this and

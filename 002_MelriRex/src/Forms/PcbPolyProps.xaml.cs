@@ -22,28 +22,28 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
     _polyList.AddRange(polyList);
     var controller = CadFramework.CurrentController as Controllers.PcbController;
     // Build the list of layers.
-    int routingCount = (int)controller.PcbBoard[SysPropId.ComponentLayer];
+    int routingCount = (int)controller.PcbBoard[SysPropId.PcbLayerCount];
     // Layers 1 up to routingCount - 1 are listed, where the board's ComponentLayer property gives
     // routingCount; the solder layer is then added after them.
     for (int i = 1; i < routingCount; i++)
         _layerList.Add((Layer)(int)(byte)i);
     _layerList.Add(Layer.SolderLayer);
-    if (((bool?)controller.PcbBoard[SysPropId.UsePads]) == true)
+    if (((bool?)controller.PcbBoard[SysPropId.PcbUsePads]) == true)
     {
         _layerList.Add(Layer.TopSignal);
         _layerList.Add(Layer.BottomSignal);
         _layerList.Add(Layer.TopPads);
         _layerList.Add(Layer.BottomPads);
     }
-    if (((bool?)controller.PcbBoard[SysPropId.UseVias]) == true)
+    if (((bool?)controller.PcbBoard[SysPropId.PcbUseVias]) == true)
         _layerList.Add(Layer.Vias);
-    if (((bool?)controller.PcbBoard[SysPropId.UseUnroutedVias]) == true)
+    if (((bool?)controller.PcbBoard[SysPropId.PcbUseUnroutedVias]) == true)
         _layerList.Add(Layer.UnroutedVias);
     // Set up the layer combo box.
     foreach (Layer layer in _layerList)
     {
         string layerString = layer.ToString();
-        if (((bool?)_board[SysPropId.IsPlaneLayer, (int)layer]) == true)
+        if (((bool?)_board[SysPropId.PcbLayerIsPlane, (int)layer]) == true)
             layerString += " (plane layer)";
         ComboBoxItem item = new ComboBoxItem();
         item.Content = layerString;

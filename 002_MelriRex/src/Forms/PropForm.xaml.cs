@@ -81,7 +81,7 @@ namespace MelriRex.Forms
         {
             switch (obj.ClassId)
             {
-                case DbClassId.SchSchematic:
+                case DbClassId.Schematic:
                     if (_schSchematicPage == null)
                         _schSchematicPage = new SchSchematicPage(this);
                     // Only one schematic is kept. A later schematic object replaces an earlier one
@@ -131,7 +131,7 @@ namespace MelriRex.Forms
                         _schSectionPage = new SchSectionPage(this);
                     _schSectionPage.SectionList.Add((SchSection)obj);
                     break;
-                case DbClassId.Comp:
+                case DbClassId.PcbComp:
                     if (_pcbCompPage == null)
                         _pcbCompPage = new PcbCompPage(this);
                     _pcbCompPage.CompList.Add((Comp)obj);
@@ -141,7 +141,7 @@ namespace MelriRex.Forms
                         _pcbNetPage = new PcbNetPage(this);
                     _pcbNetPage.NetList.Add((PcbNet)obj);
                     break;
-                case DbClassId.Pad:
+                case DbClassId.PcbPad:
                     // In the board editor a pad that belongs to a component opens the component
                     // instead. The pad is then not added to the pads page. Outside the board
                     // editor such a pad is edited directly.

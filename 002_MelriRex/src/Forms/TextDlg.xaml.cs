@@ -43,13 +43,13 @@ namespace MelriRex.Forms
             {                
                 PcbController docCtrl = _doc as PcbController;
                 // The selection starts from the current layer of the board, not from _text.Layer.
-                currLayer = (int)(Layer)docCtrl.PcbBoard[SysPropId.CurrentLayer];
+                currLayer = (int)(Layer)docCtrl.PcbBoard[SysPropId.PcbCurrentLayer];
                 // A missing count gives 0, which adds no numbered layers.
-                int layerCount = (int?)docCtrl.PcbBoard[SysPropId.LayerCount] ?? 0;
+                int layerCount = (int?)docCtrl.PcbBoard[SysPropId.PcbLayerCount] ?? 0;
                 // Tags run from 1 to layerCount - 1. For example, a count of 4 gives 1, 2 and 3.
                 for (int i = 1; i < layerCount; ++i)
                 {
-                    string layerName = docCtrl.PcbBoard[SysPropId.LayerName, i] as string;
+                    string layerName = docCtrl.PcbBoard[SysPropId.PcbLayerName, i] as string;
                     if (layerName == null)
                     {
                         layerName = ((Layer)((byte)i)).ToString();
@@ -63,7 +63,7 @@ namespace MelriRex.Forms
                 // Tags 30 to 40 are always added, whatever the layer count.
                 for (int i = 30; i < 41; ++i)
                 {
-                    string layerName = docCtrl.PcbBoard[SysPropId.LayerName, i] as string ?? ((Layer)((byte)i)).ToString();
+                    string layerName = docCtrl.PcbBoard[SysPropId.PcbLayerName, i] as string ?? ((Layer)((byte)i)).ToString();
                     ComboBoxItem item = new ComboBoxItem();
                     item.Content = layerName;
                     item.Tag = i;

@@ -97,7 +97,7 @@ namespace MelriRex.Forms
             switch (UnitsCombo.SelectedIndex)
             {
                 case 0:
-                    _unitsAndGridsPresetsModel.AddPreset(_unitsAndGridsPresetsModel.InGrids, Geom.Units.Inch, _GridEdit.Text);
+                    _unitsAndGridsPresetsModel.AddPreset(_unitsAndGridsPresetsModel.InGrids, Geom.Units.In, _GridEdit.Text);
                     break;
                 case 1:
                     _unitsAndGridsPresetsModel.AddPreset(_unitsAndGridsPresetsModel.CmGrids, Geom.Units.Cm, _GridEdit.Text);
@@ -148,10 +148,10 @@ namespace MelriRex.Forms
         private void OKButton_OnClick(object sender, RoutedEventArgs e)
         {
             var pcbController = CadFramework.CurrentController as PcbController;
-            pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_INCH] = string.Join(",", _unitsAndGridsPresetsModel.InGrids);
-            pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_CM] = string.Join(",", _unitsAndGridsPresetsModel.CmGrids);
-            pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_MIL] = string.Join(",", _unitsAndGridsPresetsModel.MilGrids);
-            pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_MM] = string.Join(",", _unitsAndGridsPresetsModel.MmGrids);
+            pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbInPresets] = string.Join(",", _unitsAndGridsPresetsModel.InGrids);
+            pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbCmPresets] = string.Join(",", _unitsAndGridsPresetsModel.CmGrids);
+            pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbMilPresets] = string.Join(",", _unitsAndGridsPresetsModel.MilGrids);
+            pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbMmPresets] = string.Join(",", _unitsAndGridsPresetsModel.MmGrids);
 
             DialogResult = true;
         }
@@ -163,16 +163,16 @@ namespace MelriRex.Forms
 
             // An empty or missing board value passes null to RevertPresets. Otherwise the stored
             // string is split back on commas.
-            boardPresets = !string.IsNullOrEmpty(pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_INCH] as string) ? (pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_INCH] as string).Split(',').ToList() : null;
+            boardPresets = !string.IsNullOrEmpty(pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbInPresets] as string) ? (pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbInPresets] as string).Split(',').ToList() : null;
             _unitsAndGridsPresetsModel.RevertPresets(_unitsAndGridsPresetsModel.InGrids, boardPresets);
 
-            boardPresets = !string.IsNullOrEmpty(pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_CM] as string) ? (pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_CM] as string).Split(',').ToList() : null;
+            boardPresets = !string.IsNullOrEmpty(pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbCmPresets] as string) ? (pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbCmPresets] as string).Split(',').ToList() : null;
             _unitsAndGridsPresetsModel.RevertPresets(_unitsAndGridsPresetsModel.CmGrids, boardPresets);
 
-            boardPresets = !string.IsNullOrEmpty(pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_MIL] as string) ? (pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_MIL] as string).Split(',').ToList() : null;
+            boardPresets = !string.IsNullOrEmpty(pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbMilPresets] as string) ? (pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbMilPresets] as string).Split(',').ToList() : null;
             _unitsAndGridsPresetsModel.RevertPresets(_unitsAndGridsPresetsModel.MilGrids, boardPresets);
 
-            boardPresets = !string.IsNullOrEmpty(pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_MM] as string) ? (pcbController.PcbBoard[Framework.CadObject.SysPropId.UNITS_GRID_PRESETS_MM] as string).Split(',').ToList() : null;
+            boardPresets = !string.IsNullOrEmpty(pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbMmPresets] as string) ? (pcbController.PcbBoard[Framework.CadObject.SysPropId.PcbMmPresets] as string).Split(',').ToList() : null;
             _unitsAndGridsPresetsModel.RevertPresets(_unitsAndGridsPresetsModel.MmGrids, boardPresets);
         }
     }

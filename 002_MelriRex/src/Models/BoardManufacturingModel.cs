@@ -86,20 +86,20 @@ namespace MelriRex.Models
                 switch (model.CurrentValue)
                 {
                     case "None":
-                        _board[SysPropId.LayerSilkScreenTop] = false;
-                        _board[SysPropId.LayerSilkScreenBottom] = false;
+                        _board[SysPropId.PcbTopSilk] = false;
+                        _board[SysPropId.PcbBotSilk] = false;
                         break;
                     case "Top only":
-                        _board[SysPropId.LayerSilkScreenTop] = true;
-                        _board[SysPropId.LayerSilkScreenBottom] = false;
+                        _board[SysPropId.PcbTopSilk] = true;
+                        _board[SysPropId.PcbBotSilk] = false;
                         break;
                     case "Bottom only":
-                        _board[SysPropId.LayerSilkScreenTop] = false;
-                        _board[SysPropId.LayerSilkScreenBottom] = true;
+                        _board[SysPropId.PcbTopSilk] = false;
+                        _board[SysPropId.PcbBotSilk] = true;
                         break;
                     default:
-                        _board[SysPropId.LayerSilkScreenTop] = true;
-                        _board[SysPropId.LayerSilkScreenBottom] = true;
+                        _board[SysPropId.PcbTopSilk] = true;
+                        _board[SysPropId.PcbBotSilk] = true;
                         break;
                 }
 
@@ -119,9 +119,9 @@ namespace MelriRex.Models
             {
                 // A single solder-mask flag covers both sides, so only "None" turns it off.
                 if (model.CurrentValue == "None")
-                    _board[SysPropId.LayerSolderMask] = false;
+                    _board[SysPropId.PcbAddSoldermask] = false;
                 else
-                    _board[SysPropId.LayerSolderMask] = true;
+                    _board[SysPropId.PcbAddSoldermask] = true;
 
                 foreach (ManufacturerModel manuModel in _manufacturerModels)
                     manuModel.SoldermaskSidesModel.CurrentValue = model.CurrentValue;
@@ -137,7 +137,7 @@ namespace MelriRex.Models
             {
                 // The colour goes to the same layer index ManageLayers treats as the solder-mask
                 // top layer.
-                _board[SysPropId.LayerColor, 35] = Color(model.CurrentValue);
+                _board[SysPropId.PcbLayerColor, 35] = Color(model.CurrentValue);
                 foreach (ManufacturerModel manuModel in _manufacturerModels)
                     manuModel.SoldermaskColorModel.CurrentValue = model.CurrentValue;
             }
@@ -150,7 +150,7 @@ namespace MelriRex.Models
             {
                 // The colour goes to the same layer index ManageLayers treats as the silkscreen
                 // top layer.
-                _board[SysPropId.LayerColor, 31] = Color(model.CurrentValue);
+                _board[SysPropId.PcbLayerColor, 31] = Color(model.CurrentValue);
                 foreach (ManufacturerModel manuModel in _manufacturerModels)
                     manuModel.SilkscreenColorModel.CurrentValue = model.CurrentValue;
             }
@@ -191,8 +191,8 @@ namespace MelriRex.Models
         /// </summary>
         void ManageLayers(string label, int topLayer, int botLayer)
         {
-            var topColor = (CadCore.CadColor)_board[SysPropId.LayerColor, topLayer];
-            var botColor = (CadCore.CadColor)_board[SysPropId.LayerColor, botLayer];
+            var topColor = (CadCore.CadColor)_board[SysPropId.PcbLayerColor, topLayer];
+            var botColor = (CadCore.CadColor)_board[SysPropId.PcbLayerColor, botLayer];
 
             CadCore.CadColor newTopColor, newBotColor;
             switch (label)
@@ -215,8 +215,8 @@ namespace MelriRex.Models
                     break;
             }
 
-            _board[SysPropId.LayerColor, topLayer] = newTopColor;
-            _board[SysPropId.LayerColor, botLayer] = newBotColor;
+            _board[SysPropId.PcbLayerColor, topLayer] = newTopColor;
+            _board[SysPropId.PcbLayerColor, botLayer] = newBotColor;
         }
 
         void BoardQuantity_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -137,20 +137,20 @@ namespace MelriRex.Models
                     double height;
                     switch(CadFramework.CurrentController.CurrentUnits)
                     {
-                        case Geom.Units.EN:
-                        case Geom.Units.TH:
+                        case Geom.Units.In:
+                        case Geom.Units.InchFrac:
                             width = Geom.Geom.UnitToInch(_board.Width);
                             height = Geom.Geom.UnitToInch(_board.Height);
                             return (width * height).ToString() + " Sq. In.";
-                        case Geom.Units.CM:
+                        case Geom.Units.Cm:
                             width = Geom.Geom.UnitToCm(_board.Width);
                             height = Geom.Geom.UnitToCm(_board.Height);
                             return (width * height).ToString() + " Sq. Cm.";
-                        case Geom.Units.MILS:
+                        case Geom.Units.Mil:
                             width = Geom.Geom.UnitToMil(_board.Width);
                             height = Geom.Geom.UnitToMil(_board.Height);
                             return (width * height).ToString() + " Sq. Mil.";
-                        case Geom.Units.MM:
+                        case Geom.Units.Mm:
                             width = Geom.Geom.UnitToMm(_board.Width);
                             height = Geom.Geom.UnitToMm(_board.Height);
                             return (width * height).ToString() + " Sq. Mm.";
@@ -195,7 +195,7 @@ namespace MelriRex.Models
                 // gives 0.
                 if (_board != null)
                 {
-                    return ((int?)_board[SysPropId.PCB_LAYERS]).GetValueOrDefault();
+                    return ((int?)_board[SysPropId.PcbLayerCount]).GetValueOrDefault();
                 }
                 else
                 {
@@ -255,7 +255,7 @@ namespace MelriRex.Models
                 if (_board != null)
                 {
                     // A missing layer property reads as 0 and never exceeds the deck maximum.
-                    int layercount = ((int?)_board[SysPropId.PCB_LAYERS]).GetValueOrDefault();
+                    int layercount = ((int?)_board[SysPropId.PcbLayerCount]).GetValueOrDefault();
                     if (layercount > _rulesdeck.MaxLayers)
                     {
                         error = String.Format(CadFramework.Rm.GetString("MfgServiceListItem_LayerCountInfo"), _rulesdeck.MaxLayers);
@@ -713,9 +713,9 @@ namespace MelriRex.Models
                         manufacturer.Add(new XElement(option.OptionTag, option.CurrentValue));
                     }
                 }
-                manufacturer.Add(new XElement("LayerCount", ((int?)_board[SysPropId.PCB_LAYERS]).GetValueOrDefault()));
-                manufacturer.Add(new XElement("PartNumber", (string)design.Schematic[SysPropId.PRODUCT_PART_NUMBER]));
-                manufacturer.Add(new XElement("Revision", (string)design.Schematic[SysPropId.PRODUCT_REVISION]));
+                manufacturer.Add(new XElement("LayerCount", ((int?)_board[SysPropId.PcbLayerCount]).GetValueOrDefault()));
+                manufacturer.Add(new XElement("PartNumber", (string)design.Schematic[SysPropId.DesignPartNumber]));
+                manufacturer.Add(new XElement("Revision", (string)design.Schematic[SysPropId.DesignRevision]));
                 // Sizes are always sent in inches, whatever the display units are.
                 manufacturer.Add(new XElement("BoardWidth", Geom.Geom.UnitToInch(design.PcbBoard.Width)));
                 manufacturer.Add(new XElement("BoardHeight", Geom.Geom.UnitToInch(design.PcbBoard.Height)));
@@ -862,9 +862,9 @@ namespace MelriRex.Models
                 detailedParameters.Add(new XElement(option.OptionTag, option.CurrentValue));
             }
             DbDesign design = CadFramework.CurrentDesign.Design as DbDesign;
-            detailedParameters.Add(new XElement("LayerCount", ((int?)_board[SysPropId.PCB_LAYERS]).GetValueOrDefault()));
-            detailedParameters.Add(new XElement("PartNumber", (string)design.Schematic[SysPropId.PRODUCT_PART_NUMBER]));
-            detailedParameters.Add(new XElement("Revision", (string)design.Schematic[SysPropId.PRODUCT_REVISION]));
+            detailedParameters.Add(new XElement("LayerCount", ((int?)_board[SysPropId.PcbLayerCount]).GetValueOrDefault()));
+            detailedParameters.Add(new XElement("PartNumber", (string)design.Schematic[SysPropId.DesignPartNumber]));
+            detailedParameters.Add(new XElement("Revision", (string)design.Schematic[SysPropId.DesignRevision]));
             detailedParameters.Add(new XElement("BoardWidth", Geom.Geom.UnitToInch(design.PcbBoard.Width)));
             detailedParameters.Add(new XElement("BoardHeight", Geom.Geom.UnitToInch(design.PcbBoard.Height)));
             detailedParameters.Add(new XElement("BoardHoles", design.PcbBoard.BoardHoles));

@@ -61,7 +61,7 @@ namespace MelriRex.Panes
                 // The stored color keeps its own alpha, and alpha 0 marks the layer as hidden.
                 // Only the copy shown in the swatch is made opaque, so a hidden layer still shows
                 // its hue. The visible box below reads the stored alpha, not the swatch.
-                swatch.Color = (CadColor?)pcbCont.PcbBoard[SysPropId.LayerColors, (int)layer] ?? default(CadColor);
+                swatch.Color = (CadColor?)pcbCont.PcbBoard[SysPropId.PcbLayerColor, (int)layer] ?? default(CadColor);
                 
                 // leave the alpha (color visibility) of all 1s and 0s alone, and 
                 // bump all 0s up to 1s or the box won't create the correct color
@@ -77,7 +77,7 @@ namespace MelriRex.Panes
             // check the box, hide the color of the object by leaving the 
             // alpha alone that part of the board when drawing
             swatch.VisibleCheckBox.IsChecked = 
-                (((CadColor?)pcbCont.PcbBoard[SysPropId.LayerColors, (int)layer] ?? 
+                (((CadColor?)pcbCont.PcbBoard[SysPropId.PcbLayerColor, (int)layer] ?? 
                                                default(CadColor)).A != 0);
 
             // hook up the listener for later
@@ -135,7 +135,7 @@ namespace MelriRex.Panes
                     // item will not be drawn on the screen. It will still be 
                     // saved in the file. Saving it lets user turn it back 'on' 
                     // in the future, and keeps track of the color change
-                    doc.PcbBoard[SysPropId.LayerColors, (int)layer] = color;
+                    doc.PcbBoard[SysPropId.PcbLayerColor, (int)layer] = color;
                 }
                 else // if the alpha was replaced back
                 {
@@ -153,7 +153,7 @@ namespace MelriRex.Panes
 
                     // set the user variable with the new color which will 
                     // cause a propchanged to refresh the screen
-                    doc.PcbBoard[SysPropId.LayerColors, (int)layer] = color;
+                    doc.PcbBoard[SysPropId.PcbLayerColor, (int)layer] = color;
                 }
             }
             doc.CloseUndoFrame(true);
@@ -173,7 +173,7 @@ namespace MelriRex.Panes
             LayerListBox.Children.Clear();
 
             // add the board layers (count is 1 too large)
-            int layerCount = (int)pcbCont.PcbBoard[SysPropId.BoardLayerCount];
+            int layerCount = (int)pcbCont.PcbBoard[SysPropId.PcbLayerCount];
 
             // don't add PCBSize layer here
             for (int j = 1; j < layerCount; ++j)
@@ -185,7 +185,7 @@ namespace MelriRex.Panes
             AddLayerSwatch(Layer.SolderMask);
 
             // A missing flag is treated as false, and that set of layers is left out.
-            if ((bool?)pcbCont.PcbBoard[SysPropId.HasPaste] ?? false)
+            if ((bool?)pcbCont.PcbBoard[SysPropId.PcbHasPaste] ?? false)
             {                
                 AddLayerSwatch(Layer.TopPaste);
                 AddLayerSwatch(Layer.BottomPaste);
@@ -194,12 +194,12 @@ namespace MelriRex.Panes
             }
 
             // add the rest, only when the board has copper
-            if ((bool?)pcbCont.PcbBoard[SysPropId.HasCopper] ?? false)
+            if ((bool?)pcbCont.PcbBoard[SysPropId.PcbHasCopper] ?? false)
             {
                 AddLayerSwatch(Layer.CopperFills);
             }
 
-            if ((bool?)pcbCont.PcbBoard[SysPropId.HasHoles] ?? false)
+            if ((bool?)pcbCont.PcbBoard[SysPropId.PcbHasHoles] ?? false)
             {
                 AddLayerSwatch(Layer.Holes);
             }
@@ -211,17 +211,17 @@ namespace MelriRex.Panes
 
             // add the other swatches
             ModifySwatch(pcbCont, _hiContrastColor, HiContrastSwatch, 
-                         SysPropId.HighContrastColor);
+                         SysPropId.PcbHiContrastColor);
             ModifySwatch(pcbCont, _dimColor, DimSwatch, 
-                         SysPropId.DimmedObjectsColor);
+                         SysPropId.PcbDimColor);
             ModifySwatch(pcbCont, _ratsColor, RatsSwatch, 
-                         SysPropId.RatsColor);
+                         SysPropId.PcbRatColor);
             ModifySwatch(pcbCont, _netNamesColor, NetNamesSwatch, 
-                         SysPropId.NetNamesColor);
+                         SysPropId.PcbNetNameColor);
             ModifySwatch(pcbCont, _pinNamesColor, PinNumsSwatch, 
-                         SysPropId.PinNumbersColor);
+                         SysPropId.PcbPinNameColor);
             ModifySwatch(pcbCont, _gridColor, GridSwatch, 
-                         SysPropId.GridColor);
+                         SysPropId.PcbGridColor);
         }
 
         /// <summary>
@@ -323,40 +323,40 @@ namespace MelriRex.Panes
             switch ((SysPropId)propId)
             {
 
-            case SysPropId.HasCopper:
-            case SysPropId.HasHoles:
-            case SysPropId.HasPaste:
+            case SysPropId.PcbHasCopper:
+            case SysPropId.PcbHasHoles:
+            case SysPropId.PcbHasPaste:
             // These change which layers exist, so the list is rebuilt. No remap is done for them.
-            case SysPropId.BoardLayerCount:
+            case SysPropId.PcbLayerCount:
                 DisplayValues();
                 break;
 
             // these just have to re-draw the canvas
-            case SysPropId.HighContrastColor:
-            case SysPropId.DimmedObjectsColor:
+            case SysPropId.PcbHiContrastColor:
+            case SysPropId.PcbDimColor:
             // Color changes rebuild the swatches and also remap the board data so the view picks
             // up the new colors.
-            case SysPropId.LayerColors:
-            case SysPropId.GridColor:
-            case SysPropId.PinNumbersColor:
-            case SysPropId.NetNamesColor:
-            case SysPropId.RatsColor:
+            case SysPropId.PcbLayerColor:
+            case SysPropId.PcbGridColor:
+            case SysPropId.PcbPinNameColor:
+            case SysPropId.PcbNetNameColor:
+            case SysPropId.PcbRatColor:
                 DisplayValues();
                 PcbController doc = CadFramework.CurrentController as PcbController;
                 doc.RemapData();
                 break;
 
             // ignore notifications we no longer care about
-            case (SysPropId.BoardUnit):
-            case (SysPropId.OriginOffset):
-            case SysPropId.LayerName:
-            case SysPropId.RatsEnabled:
-            case SysPropId.RatsBestType:
-            case SysPropId.CircleTolerance:
-            case SysPropId.ExposeMask:
-            case SysPropId.HasViolations:
-            case SysPropId.ViolationsRunWhenLoaded:
-            case SysPropId.HasFootprintRefs:
+            case (SysPropId.PcbCurrentUnits):
+            case (SysPropId.PcbOriginOffset):
+            case SysPropId.PcbLayerName:
+            case SysPropId.PcbRatsEnabled:
+            case SysPropId.PcbRatsBestType:
+            case SysPropId.PcbCircleTolerance:
+            case SysPropId.PcbExposeMask:
+            case SysPropId.PcbHasViolations:
+            case SysPropId.PcbViolationsRunWhenLoaded:
+            case SysPropId.PcbHasFootprintRefs:
                 break;
 
             default:
@@ -389,7 +389,7 @@ namespace MelriRex.Panes
 
             doc.OpenUndoFrame("Change high-contrast color");
             {
-                doc.PcbBoard[SysPropId.HighContrastColor] = 
+                doc.PcbBoard[SysPropId.PcbHiContrastColor] = 
                     ChangeColor(_hiContrastColor, senderRect);
 
             }
@@ -413,7 +413,7 @@ namespace MelriRex.Panes
 
             doc.OpenUndoFrame("Change dim color");
             {
-                doc.PcbBoard[SysPropId.DimmedObjectsColor] = 
+                doc.PcbBoard[SysPropId.PcbDimColor] = 
                     ChangeColor(_dimColor, senderRect);
 
             }
@@ -434,7 +434,7 @@ namespace MelriRex.Panes
 
             doc.OpenUndoFrame("Change rats color");
             {
-                doc.PcbBoard[SysPropId.RatsColor] = 
+                doc.PcbBoard[SysPropId.PcbRatColor] = 
                     ChangeColor(_ratsColor, senderRect);
 
             }
@@ -455,7 +455,7 @@ namespace MelriRex.Panes
 
             doc.OpenUndoFrame("Change net names color");
             {
-                doc.PcbBoard[SysPropId.NetNamesColor] = 
+                doc.PcbBoard[SysPropId.PcbNetNameColor] = 
                     ChangeColor(_netNamesColor, senderRect);
 
             }
@@ -476,7 +476,7 @@ namespace MelriRex.Panes
 
             doc.OpenUndoFrame("Change pin numbers color");
             {
-                doc.PcbBoard[SysPropId.PinNumbersColor] = 
+                doc.PcbBoard[SysPropId.PcbPinNameColor] = 
                     ChangeColor(_pinNamesColor, senderRect);
 
             }
@@ -497,7 +497,7 @@ namespace MelriRex.Panes
 
             doc.OpenUndoFrame("Change grid color");
             {
-                doc.PcbBoard[SysPropId.GridColor] = 
+                doc.PcbBoard[SysPropId.PcbGridColor] = 
                     ChangeColor(_gridColor, senderRect);
 
             }
@@ -509,19 +509,19 @@ namespace MelriRex.Panes
         {
             // A missing value is taken as default(CadColor), and it is handled here like an alpha
             // of 0, which turns high contrast off.
-            CadColor tempColor = (CadColor?)doc.PcbBoard[SysPropId.HighContrastColor] ?? 
+            CadColor tempColor = (CadColor?)doc.PcbBoard[SysPropId.PcbHiContrastColor] ?? 
                                                           default(CadColor);
             
             if (tempColor.A != 0)
             {
-                doc.PcbBoard[SysPropId.EnableHighContrast] = true;
+                doc.PcbBoard[SysPropId.PcbHiContrast] = true;
                 // The board flag and the message are always set together, so the two never
                 // disagree.
                 CadFramework.Mapper.SendMessage("HighContrastOn", null);
             }
             else
             {
-                doc.PcbBoard[SysPropId.EnableHighContrast] = false;
+                doc.PcbBoard[SysPropId.PcbHiContrast] = false;
                 CadFramework.Mapper.SendMessage("HighContrastOff", null);
             }
         }

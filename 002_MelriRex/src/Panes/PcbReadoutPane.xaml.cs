@@ -79,11 +79,11 @@ namespace MelriRex.Panes
             List<string> presets = new List<string>();
             _unitsAndGridsPresetsModel.ClearPresets();
 
-            if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.InGrid] as string))
+            if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.PcbInPresets] as string))
             {
                 // Entries are split on commas only, so spaces stay in the text. Duplicate entries
                 // are kept.
-                presets = (controller.PcbBoard[SysPropId.InGrid] as string).Split(',').ToList<string>();
+                presets = (controller.PcbBoard[SysPropId.PcbInPresets] as string).Split(',').ToList<string>();
 
             }
             // Only InGrids is cleared here by name. The other three lists depend on ClearPresets
@@ -95,9 +95,9 @@ namespace MelriRex.Panes
             }
 
 
-            if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.CMGrid] as string))
+            if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.PcbCmPresets] as string))
             {
-                presets = (controller.PcbBoard[SysPropId.CMGrid] as string).Split(',').ToList<string>();
+                presets = (controller.PcbBoard[SysPropId.PcbCmPresets] as string).Split(',').ToList<string>();
 
             }
             foreach (string preset in presets)
@@ -106,9 +106,9 @@ namespace MelriRex.Panes
             }
 
 
-            if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.MilGrid] as string))
+            if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.PcbMilPresets] as string))
             {
-                presets = (controller.PcbBoard[SysPropId.MilGrid] as string).Split(',').ToList<string>();
+                presets = (controller.PcbBoard[SysPropId.PcbMilPresets] as string).Split(',').ToList<string>();
 
             }
             foreach (string preset in presets)
@@ -116,9 +116,9 @@ namespace MelriRex.Panes
                 _unitsAndGridsPresetsModel.MilGrids.Add(preset);
             }
 
-            if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.MMGrid] as string))
+            if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.PcbMmPresets] as string))
             {
-                presets = (controller.PcbBoard[SysPropId.MMGrid] as string).Split(',').ToList<string>();
+                presets = (controller.PcbBoard[SysPropId.PcbMmPresets] as string).Split(',').ToList<string>();
 
             }
             foreach (string preset in presets)
@@ -176,17 +176,17 @@ namespace MelriRex.Panes
 
             switch (units)
             {
-                case Geom.Units.Inches:
+                case Geom.Units.In:
                     SetCurrentPresets(_unitsAndGridsPresetsModel.InGrids);
                     break;
-                case Geom.Units.Centimeters:
+                case Geom.Units.Cm:
                     SetCurrentPresets(_unitsAndGridsPresetsModel.CmGrids);
                     break;
-                case Geom.Units.Mils:
+                case Geom.Units.Mil:
                     SetCurrentPresets(_unitsAndGridsPresetsModel.MilGrids);
                     break;
 
-                case Geom.Units.Millimeters:
+                case Geom.Units.Mm:
                     SetCurrentPresets(_unitsAndGridsPresetsModel.MmGrids);
                     break;
             }
@@ -253,11 +253,11 @@ namespace MelriRex.Panes
             if (CadFramework.CurrentController is PcbController)
             {
                 var pcbDoc = controller as PcbController;
-                grid = pcbDoc.PcbBoard[SysPropId.Grid] as Pnt;
+                grid = pcbDoc.PcbBoard[SysPropId.PcbGridSize] as Pnt;
                 // Runs the write through PausedOperation, as NewGrid does for the grid.
                 CadFramework.CurrentController.PausedOperation(() =>
                 {
-                    pcbDoc.PcbBoard[SysPropId.Units] = units;
+                    pcbDoc.PcbBoard[SysPropId.PcbCurrentUnits] = units;
                 });
             }
 
@@ -296,7 +296,7 @@ namespace MelriRex.Panes
                             if (CadFramework.CurrentController is PcbController)
                             {
                                 var pcbDoc = controller as PcbController;
-                                grid = pcbDoc.PcbBoard[SysPropId.Grid] as Pnt;
+                                grid = pcbDoc.PcbBoard[SysPropId.PcbGridSize] as Pnt;
                             }
 
                             if (!ReferenceEquals(grid, null)
@@ -373,7 +373,7 @@ namespace MelriRex.Panes
                 if (CadFramework.Mapper != null)
                 {
                     CadFramework.Mapper.SendMessage("UnitsCombo",
-                        MsgFlags.TrackUI, combo, "", null);
+                        MsgFlags.ComboChanged, combo, "", null);
                 }
             }
 
@@ -423,7 +423,7 @@ namespace MelriRex.Panes
                     (
                         () =>
                         {
-                            pcbDoc.PcbBoard[SysPropId.Grid] = new Pnt(grid, grid);
+                            pcbDoc.PcbBoard[SysPropId.PcbGridSize] = new Pnt(grid, grid);
                         }
                     );
             }

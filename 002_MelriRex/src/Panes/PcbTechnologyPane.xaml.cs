@@ -57,20 +57,20 @@ namespace MelriRex.Panes
         {
             switch ((SysPropId)propId)
             {
-                case SysPropId.Units:
-                case SysPropId.TrackWidth:
-                case SysPropId.TrackClear:
-                case SysPropId.ViaDrill:
-                case SysPropId.PTHAnnulus:
-                case SysPropId.PourMinSize:
+                case SysPropId.PcbCurrentUnits:
+                case SysPropId.PcbDefaultTraceWidth:
+                case SysPropId.PcbDefaultSpacing:
+                case SysPropId.PcbDefaultViaDrill:
+                case SysPropId.PcbDefaultViaAnnular:
+                case SysPropId.PcbDefaultPourMinSize:
                     DisplayValues();
                     break;
-                case SysPropId.MinPad:
-                case SysPropId.MinPth:
-                case SysPropId.MinVia:
-                case SysPropId.MinTrack:
-                case SysPropId.MinClear:
-                case SysPropId.MinSilk:
+                case SysPropId.PcbRulesMinAnnular:
+                case SysPropId.PcbRulesMinDrillDiam:
+                case SysPropId.PcbRulesMinVia:
+                case SysPropId.PcbRulesMinTrace:
+                case SysPropId.PcbRulesMinSpace:
+                case SysPropId.PcbRulesMinSilk:
                     break;
                 case (SysPropId)52:
                 case (SysPropId)53:
@@ -103,25 +103,25 @@ namespace MelriRex.Panes
 
             
             
-            layers = (int)(controller.PcbBoard[SysPropId.BoardLayerCount] ?? 0);
+            layers = (int)(controller.PcbBoard[SysPropId.PcbLayerCount] ?? 0);
             // Written as "N layers" so LayerCountEdit_LostFocus can read the number before the
             // first space.
             _LayerCountEdit.Text = string.Format("{0} layers", layers);
             
             
-            defaultTrackWidth = (int)(controller.PcbBoard[SysPropId.TrackWidth] ?? 0);
+            defaultTrackWidth = (int)(controller.PcbBoard[SysPropId.PcbDefaultTraceWidth] ?? 0);
             _TrackWidthEdit.Text = UnitFuncs.ToString(defaultTrackWidth, controller.CurrentUnits);
 
-            defaultClearence = (int)(controller.PcbBoard[SysPropId.TrackClear] ?? 0);
+            defaultClearence = (int)(controller.PcbBoard[SysPropId.PcbDefaultSpacing] ?? 0);
             _ClearenceEdit.Text = UnitFuncs.ToString(defaultClearence, controller.CurrentUnits);
 
-            defaultPTHDrill = (int)(controller.PcbBoard[SysPropId.ViaDrill] ?? 0);
+            defaultPTHDrill = (int)(controller.PcbBoard[SysPropId.PcbDefaultViaDrill] ?? 0);
             _ViaDrillEdit.Text = UnitFuncs.ToString(defaultPTHDrill, controller.CurrentUnits);
 
-            defaultPadAnnular = (int)(controller.PcbBoard[SysPropId.PTHAnnulus] ?? 0);
+            defaultPadAnnular = (int)(controller.PcbBoard[SysPropId.PcbDefaultViaAnnular] ?? 0);
             _PTHAnnularEdit.Text = UnitFuncs.ToString(defaultPadAnnular, controller.CurrentUnits);
 
-            defaultPourMinSize = (double) (controller.PcbBoard[SysPropId.PourMinSize] ?? 0.0);
+            defaultPourMinSize = (double) (controller.PcbBoard[SysPropId.PcbDefaultPourMinSize] ?? 0.0);
             _PourMinSizeEdit.Text = UnitFuncs.ToAreaString(defaultPourMinSize, controller.CurrentUnits);
         }
 
@@ -148,7 +148,7 @@ namespace MelriRex.Panes
             }
 
             // Fetch old value
-            var oldValue = (int)(controller.PcbBoard[SysPropId.TrackWidth] ?? 0);
+            var oldValue = (int)(controller.PcbBoard[SysPropId.PcbDefaultTraceWidth] ?? 0);
 
             // Change if new value found
             int newValue = UnitFuncs.Parse((_TrackWidthEdit.Text), controller.CurrentUnits);
@@ -163,7 +163,7 @@ namespace MelriRex.Panes
             if (newValue != oldValue)
             {
                 controller.OpenUndoFrame("Change default track width");
-                controller.PcbBoard[SysPropId.TrackWidth] = newValue;
+                controller.PcbBoard[SysPropId.PcbDefaultTraceWidth] = newValue;
                 controller.CloseUndoFrame(true);
             }
         }
@@ -179,7 +179,7 @@ namespace MelriRex.Panes
             }
 
             // Fetch old value
-            var oldValue = (int)(controller.PcbBoard[SysPropId.BoardLayerCount] ?? 0);
+            var oldValue = (int)(controller.PcbBoard[SysPropId.PcbLayerCount] ?? 0);
 
             // Change if new value found
             var newValue = 0;
@@ -199,7 +199,7 @@ namespace MelriRex.Panes
                 if (newValue != oldValue)
                 {
                     controller.OpenUndoFrame("Change layer count");
-                    controller.PcbBoard[SysPropId.BoardLayerCount] = newValue;
+                    controller.PcbBoard[SysPropId.PcbLayerCount] = newValue;
                     controller.CloseUndoFrame(true);
                     // Sent after the undo frame closes so listeners see the committed count.
                     CadFramework.Mapper.SendMessage("LayerCountChanged", newValue);
@@ -227,7 +227,7 @@ namespace MelriRex.Panes
             }
 
             // Fetch old value
-            var oldValue = (int) (controller.PcbBoard[SysPropId.TrackClear] ?? 0);
+            var oldValue = (int) (controller.PcbBoard[SysPropId.PcbDefaultSpacing] ?? 0);
 
             // Change if new value found
             int newValue = UnitFuncs.Parse((_ClearenceEdit.Text), controller.CurrentUnits);
@@ -241,7 +241,7 @@ namespace MelriRex.Panes
             if (newValue != oldValue)
             {
                 controller.OpenUndoFrame("Change default clearence");
-                controller.PcbBoard[SysPropId.TrackClear] = newValue;
+                controller.PcbBoard[SysPropId.PcbDefaultSpacing] = newValue;
                 controller.CloseUndoFrame(true);
             }
         }
@@ -257,7 +257,7 @@ namespace MelriRex.Panes
             }
 
             // Fetch old value
-            var oldValue = (int)(controller.PcbBoard[SysPropId.PTHAnnulus] ?? 0);
+            var oldValue = (int)(controller.PcbBoard[SysPropId.PcbDefaultViaAnnular] ?? 0);
 
             // Change if new value found
             int newValue = UnitFuncs.Parse((_PTHAnnularEdit.Text), controller.CurrentUnits);
@@ -271,7 +271,7 @@ namespace MelriRex.Panes
             if (newValue != oldValue)
             {
                 controller.OpenUndoFrame("Change default pad annulus");
-                controller.PcbBoard[SysPropId.PTHAnnulus] = newValue;
+                controller.PcbBoard[SysPropId.PcbDefaultViaAnnular] = newValue;
                 controller.CloseUndoFrame(true);
             }
         }
@@ -287,7 +287,7 @@ namespace MelriRex.Panes
             }
 
             // Fetch old value
-            var oldValue = (int)(controller.PcbBoard[SysPropId.ViaDrill] ?? 0);
+            var oldValue = (int)(controller.PcbBoard[SysPropId.PcbDefaultViaDrill] ?? 0);
 
             // Change if new value found
             int newValue = UnitFuncs.Parse((_ViaDrillEdit.Text), controller.CurrentUnits);
@@ -301,7 +301,7 @@ namespace MelriRex.Panes
             if (newValue != oldValue)
             {
                 controller.OpenUndoFrame("Change default via drill");
-                controller.PcbBoard[SysPropId.ViaDrill] = newValue;
+                controller.PcbBoard[SysPropId.PcbDefaultViaDrill] = newValue;
                 
                 controller.CloseUndoFrame(true);
             }
@@ -319,7 +319,7 @@ namespace MelriRex.Panes
             }
 
             // Fetch old value
-            var oldValue = (double)(controller.PcbBoard[SysPropId.PourMinSize] ?? 0.0);
+            var oldValue = (double)(controller.PcbBoard[SysPropId.PcbDefaultPourMinSize] ?? 0.0);
 
             // Change if new value found
             var newValue = UnitFuncs.ParseArea((_PourMinSizeEdit.Text), controller.CurrentUnits);
@@ -333,7 +333,7 @@ namespace MelriRex.Panes
             if (newValue != oldValue)
             {
                 controller.OpenUndoFrame("Change minimum pour size");
-                controller.PcbBoard[SysPropId.PourMinSize] = newValue;
+                controller.PcbBoard[SysPropId.PcbDefaultPourMinSize] = newValue;
                 
                 controller.CloseUndoFrame(true);
                 // Pours are sized against this area, so the data is remapped straight away.

@@ -79,7 +79,7 @@ namespace MelriRex.PartEditor
             RefDesEdit_LostFocus(RefDesEdit, e);
 
             // Update title block texts
-            UpdateTexts(new List<SysPropId>{SysPropId.REF_DES});           
+            UpdateTexts(new List<SysPropId>{SysPropId.SchRefDesPrefix});           
         } 
 
         public bool LoadPart(SchPart part, SchSymbolSet symbol, Footprint fp, bool isCatalogPart)
@@ -98,7 +98,7 @@ namespace MelriRex.PartEditor
                 if (prop != null)
                 {
                     // A plain property named TOLERANCE is copied into the system TOLERANCE slot.
-                    WizRoot.Part[SysPropId.TOLERANCE] = prop.Value;
+                    WizRoot.Part[SysPropId.SchPartTol] = prop.Value;
                 }
             }
 
@@ -117,13 +117,13 @@ namespace MelriRex.PartEditor
                 if (WizRoot.Part != null)
                 {
                     MfgPartNumEdit.Text = WizRoot.Part.Name;
-                    if (WizRoot.Part[SysPropId.REF_DES] != null)
+                    if (WizRoot.Part[SysPropId.SchRefDesPrefix] != null)
                     {
-                        RefDesEdit.Text = WizRoot.Part[SysPropId.REF_DES] as string;
+                        RefDesEdit.Text = WizRoot.Part[SysPropId.SchRefDesPrefix] as string;
                     }
-                    WizRoot.Part[SysPropId.LABEL_NAMES] = null;
+                    WizRoot.Part[SysPropId.PartLabels] = null;
 
-                    var labelsstring = WizRoot.Part[SysPropId.LABEL_NAMES] as string;
+                    var labelsstring = WizRoot.Part[SysPropId.PartLabels] as string;
                     List<string> labelslist;
                     if (labelsstring != null)
                     {
@@ -132,7 +132,7 @@ namespace MelriRex.PartEditor
                         {
                             _LabelsPanel.CheckedLabels = labelslist;
                         }
-                        WizRoot.Part[SysPropId.LABEL_NAMES] = null;
+                        WizRoot.Part[SysPropId.PartLabels] = null;
                     }
                     var list = new List<DbBase> { WizRoot.Part };
                     _PropDataGrid.ShowProps(list);
@@ -181,12 +181,12 @@ namespace MelriRex.PartEditor
 
             var mfgpn = MfgPartNumEdit.Text.Trim().ToUpperInvariant();
 
-            WizRoot.Part[SysPropId.MANUFACTURER_PART_NUM] = mfgpn;
+            WizRoot.Part[SysPropId.SchPartNum] = mfgpn;
 
             if(WizRoot.Part != null)
             {
                 WizRoot.Part.Name = mfgpn;
-                WizRoot.Part[SysPropId.MANUFACTURER_PART_NUM] = mfgpn;
+                WizRoot.Part[SysPropId.SchPartNum] = mfgpn;
             }
 
             var list = new List<DbBase> { WizRoot.Part };
@@ -203,9 +203,9 @@ namespace MelriRex.PartEditor
             if(!SetRefDesPrefix(textValue))
             {
                 // A rejected prefix puts the textbox back to the part's stored value.
-                if (WizRoot.Part[SysPropId.REF_DES] != null)
+                if (WizRoot.Part[SysPropId.SchRefDesPrefix] != null)
                 {
-                    RefDesEdit.Text = WizRoot.Part[SysPropId.REF_DES] as string;
+                    RefDesEdit.Text = WizRoot.Part[SysPropId.SchRefDesPrefix] as string;
                 }
             }
 
@@ -225,8 +225,8 @@ namespace MelriRex.PartEditor
             // With no part loaded the prefix is accepted but stored nowhere.
             if(WizRoot.Part != null)
             {
-               WizRoot.Part[SysPropId.REF_DES] = prefix;
-                WizRoot.Part.Sections.CurrentSection[SysPropId.REF_DES] = prefix;
+               WizRoot.Part[SysPropId.SchRefDesPrefix] = prefix;
+                WizRoot.Part.Sections.CurrentSection[SysPropId.SchRefDesPrefix] = prefix;
             }
             return true;
         }
@@ -272,9 +272,9 @@ namespace MelriRex.PartEditor
                 FpEditor.viewport.ViewZoomAll.Visibility = Visibility.Collapsed;
                 FpEditor.SurfaceTab.IsChecked = true;
 
-                if (WizRoot.Part[SysPropId.REF_DES] != null)
+                if (WizRoot.Part[SysPropId.SchRefDesPrefix] != null)
                 {
-                    RefDesEdit.Text = WizRoot.Part[SysPropId.REF_DES] as string;
+                    RefDesEdit.Text = WizRoot.Part[SysPropId.SchRefDesPrefix] as string;
                 }
 
                 var list = new List<DbBase>{WizRoot.Part};
@@ -316,7 +316,7 @@ namespace MelriRex.PartEditor
             {
                 if (prop.Name == "DK_PART_NUMBER")
                 {
-                    WizRoot.Part[SysPropId.CATALOG_PART_NUM] = prop.Value;
+                    WizRoot.Part[SysPropId.SchDigikeyNum] = prop.Value;
                 }
                 else
                 {
@@ -327,17 +327,17 @@ namespace MelriRex.PartEditor
                 {
                     if (prop.Name == valPropName)
                     {
-                        WizRoot.Part[SysPropId.DISPLAY_VALUE] = prop.Value;
+                        WizRoot.Part[SysPropId.SchPartValue] = prop.Value;
 
                         if (fam != null && fam.Cat.CatName == "Resistors")
                         {
                             // Resistor values get the ohm sign appended, so "10k" is shown as
                             // "10kΩ".
-                            WizRoot.Part[SysPropId.DISPLAY_VALUE] = prop.Value + @"Ω";
+                            WizRoot.Part[SysPropId.SchPartValue] = prop.Value + @"Ω";
                         }
                         else
                         {
-                            WizRoot.Part[SysPropId.DISPLAY_VALUE] = prop.Value;
+                            WizRoot.Part[SysPropId.SchPartValue] = prop.Value;
                         }
 
    
@@ -347,11 +347,11 @@ namespace MelriRex.PartEditor
                         var mpn = prop.Value.ToString();
                         MfgPartNumEdit.Text = mpn.ToUpper();
                         WizRoot.Part.Name = MfgPartNumEdit.Text;
-                        WizRoot.Part[SysPropId.MANUFACTURER_PART_NUM] = MfgPartNumEdit.Text;
+                        WizRoot.Part[SysPropId.SchPartNum] = MfgPartNumEdit.Text;
                     }
                     else if (prop.Name == "TOLERANCE")
                     {
-                        WizRoot.Part[SysPropId.TOLERANCE] = prop.Value.ToString();
+                        WizRoot.Part[SysPropId.SchPartTol] = prop.Value.ToString();
                     }
                 }        
 
@@ -359,7 +359,7 @@ namespace MelriRex.PartEditor
 
             if (BrandUtils.usePartCatalog(PartCatalogs.Pribeno))
             {
-                WizRoot.Part[SysPropId.CATALOG_PART_NUM] = pn.CatalogPartNumber;
+                WizRoot.Part[SysPropId.SchDigikeyNum] = pn.CatalogPartNumber;
             }
             else if (BrandUtils.usePartCatalog(PartCatalogs.Evvero))
             {
@@ -368,13 +368,13 @@ namespace MelriRex.PartEditor
 
             // A REF_DES already on the part wins over the textbox. Otherwise the textbox prefix is
             // stored on the part.
-            if (WizRoot.Part[SysPropId.REF_DES] != null)
+            if (WizRoot.Part[SysPropId.SchRefDesPrefix] != null)
             {
-                RefDesEdit.Text = WizRoot.Part[SysPropId.REF_DES] as string;
+                RefDesEdit.Text = WizRoot.Part[SysPropId.SchRefDesPrefix] as string;
             }
             else
             {
-                WizRoot.Part[SysPropId.REF_DES] = RefDesEdit.Text; 
+                WizRoot.Part[SysPropId.SchRefDesPrefix] = RefDesEdit.Text; 
             }
 
             var list = new List<DbBase> { WizRoot.Part };
@@ -382,7 +382,7 @@ namespace MelriRex.PartEditor
 
             // Update title block texts
             // Pass all of the texts because we don't have a way to tell which property we just changed in a general way
-            UpdateTexts(new List<SysPropId>{ SysPropId.MANUFACTURER_PART_NUM, SysPropId.REF_DES, SysPropId.DISPLAY_VALUE, SysPropId.TOLERANCE} );   
+            UpdateTexts(new List<SysPropId>{ SysPropId.SchPartNum, SysPropId.SchRefDesPrefix, SysPropId.SchPartValue, SysPropId.SchPartTol} );   
         }
 
         void UpdateTexts(List<SysPropId> sysProps)
@@ -645,7 +645,7 @@ namespace MelriRex.PartEditor
            // RefDes edits made in the property grid follow the same rules as the textbox. They are
            // uppercased, so "r" becomes "R", and a rejected value cancels the grid change.
            SysProp sysProp = SystemProps.GetSysProp(e.PropName);
-            if (sysProp != null && sysProp.Id == SysPropId.REF_DES)
+            if (sysProp != null && sysProp.Id == SysPropId.SchRefDesPrefix)
             {
                 var val = e.NewValue as string;
                 if (val != null)
@@ -786,7 +786,7 @@ namespace MelriRex.PartEditor
             ((DbBase)WizRoot.Fp).Serialize(fpelem);
 
             // Stores the value into the 'MANUFACTURER_PART_NUM' variable, and converts it to uppercase
-             WizRoot.Part[SysPropId.MANUFACTURER_PART_NUM] = MfgPartNumEdit.Text.ToUpperInvariant();
+             WizRoot.Part[SysPropId.SchPartNum] = MfgPartNumEdit.Text.ToUpperInvariant();
             
             // If the schematic or current page has more than one section  -
             if (WizRoot.Part.Sections.SectionCount > 1)
@@ -825,7 +825,7 @@ namespace MelriRex.PartEditor
                 WizRoot.Part.Props.Serialize(parttypeelem);
             }
 
-            WizRoot.Part[SysPropId.REF_DES] = RefDesEdit.Text;
+            WizRoot.Part[SysPropId.SchRefDesPrefix] = RefDesEdit.Text;
 
             // Adds the default footprint and symbol references to the parttype
             var fprefelem = new XElement("DefaultFootprint");
@@ -1076,10 +1076,10 @@ namespace MelriRex.PartEditor
         {
             // The part number property follows each keystroke in uppercase. Part.Name is updated
             // only when the box loses focus.
-            WizRoot.Part[SysPropId.MANUFACTURER_PART_NUM] = MfgPartNumEdit.Text.ToUpper();
+            WizRoot.Part[SysPropId.SchPartNum] = MfgPartNumEdit.Text.ToUpper();
 
             // Update title block texts
-            UpdateTexts(new List<SysPropId>{SysPropId.MANUFACTURER_PART_NUM});
+            UpdateTexts(new List<SysPropId>{SysPropId.SchPartNum});
         }
         #endregion
 

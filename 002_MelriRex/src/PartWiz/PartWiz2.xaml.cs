@@ -220,8 +220,8 @@ namespace MelriRex.PartWiz
             Part = new SchPart();
             Part.Name = "NewPart";
             // Set refdes prefix
-            Part[SysPropId.PR_REFERENCE] = "U";
-            Part[SysPropId.PR_PARTID] = "PN???";
+            Part[SysPropId.SchRefDesPrefix] = "U";
+            Part[SysPropId.SchPartNum] = "PN???";
 
             // CurrentSection takes the first entry, so DefaultNewSection must leave at least one
             // section in the list.

@@ -334,7 +334,7 @@ namespace MelriRex.PartWiz
 
                             switch (obj.ClassId)
                             {
-                                case DbClassId.Pad:
+                                case DbClassId.PcbPad:
                                     Pad pad = obj as Pad;
 
                                     if (pad != null)
@@ -590,19 +590,19 @@ namespace MelriRex.PartWiz
                         switch (UnitsCombo.SelectedIndex)
                         {
                             case 0:
-                                _view.PartWizView.CurrentUnits = Units.InchUnits;
+                                _view.PartWizView.CurrentUnits = Units.In;
                                 break;
 
                             case 1:
-                                _view.PartWizView.CurrentUnits = Units.MilMetUnits;
+                                _view.PartWizView.CurrentUnits = Units.Micron;
                                 break;
 
                             case 2:
-                                _view.PartWizView.CurrentUnits = Units.MilInchUnits;
+                                _view.PartWizView.CurrentUnits = Units.Mil;
                                 break;
 
                             case 3:
-                                _view.PartWizView.CurrentUnits = Units.MetricUnits;
+                                _view.PartWizView.CurrentUnits = Units.Mm;
                                 break;
 
                             default:
@@ -1033,7 +1033,7 @@ namespace MelriRex.PartWiz
             // The reset gives a 0.1 inch grid in inch units. Combo index 0 matches Inch, so the
             // box and the view agree.
             FpEditor.viewport.PartWizView.WorkingGrid = Geom.Geom.InchToUnit(0.1);
-            FpEditor.viewport.PartWizView.CurrentUnits = Units.InchUnits;
+            FpEditor.viewport.PartWizView.CurrentUnits = Units.In;
             this.UnitsCombo.SelectedIndex = 0;
 
             this.GridEdit.Text = Geom.UnitFuncs.ToString(FpEditor.viewport.PartWizView.WorkingGrid, FpEditor.viewport.PartWizView.CurrentUnits);

@@ -153,8 +153,8 @@ namespace MelriRex.PartWiz
 
         private void UpdateTextPositions()
         {
-            SchText tolerance = FindTextField(SystemProps.Name(SysPropId.SchTol));
-            SchText value = FindTextField(SystemProps.Name(SysPropId.SchVal));
+            SchText tolerance = FindTextField(SystemProps.Name(SysPropId.SchPartTol));
+            SchText value = FindTextField(SystemProps.Name(SysPropId.SchPartValue));
             SchText partNum = FindTextField(SystemProps.Name(SysPropId.SchPartNum));
             SchText refDes = FindTextField(SystemProps.Name(SysPropId.SchRefDes));
 
@@ -212,7 +212,7 @@ namespace MelriRex.PartWiz
         {
             if (_ignoreChecked == false)
             {
-                SchText text = FindTextField(SystemProps.Name(SysPropId.SchTol));
+                SchText text = FindTextField(SystemProps.Name(SysPropId.SchPartTol));
 
                 if (!ReferenceEquals(text, null))
                 {
@@ -242,7 +242,7 @@ namespace MelriRex.PartWiz
                 }
 
                 SchText text;
-                text = FindTextField(SystemProps.Name(SysPropId.SchTol));
+                text = FindTextField(SystemProps.Name(SysPropId.SchPartTol));
 
                 // An existing field text is reused and re-shown. Unchecking never removes it, so
                 // this keeps one text per field instead of adding duplicates.
@@ -257,8 +257,8 @@ namespace MelriRex.PartWiz
                     text = new SchText();
                     text.Invisible = false;
                     text.Hidden = false;
-                    text.String = "$" + SystemProps.Name(SysPropId.SchTol);
-                    text[SysPropId.SchTol] = WizRoot.Part[SysPropId.SchTol] as string;
+                    text.String = "$" + SystemProps.Name(SysPropId.SchPartTol);
+                    text[SysPropId.SchPartTol] = WizRoot.Part[SysPropId.SchPartTol] as string;
 
                     text.PointHeight = 12;
                     // CanDelete = false makes EditDelete filter this field text out of the delete
@@ -276,7 +276,7 @@ namespace MelriRex.PartWiz
         {
             if (_ignoreChecked == false)
             {
-                SchText text = FindTextField(SystemProps.Name(SysPropId.SchVal));
+                SchText text = FindTextField(SystemProps.Name(SysPropId.SchPartValue));
 
                 if (!ReferenceEquals(text, null))
                 {
@@ -304,7 +304,7 @@ namespace MelriRex.PartWiz
                 }
 
                 SchText text;
-                text = FindTextField(SystemProps.Name(SysPropId.SchVal));
+                text = FindTextField(SystemProps.Name(SysPropId.SchPartValue));
 
                 if (!ReferenceEquals(text, null))
                 {
@@ -317,8 +317,8 @@ namespace MelriRex.PartWiz
                     text = new SchText();
                     text.Invisible = false;
                     text.Hidden = false;
-                    text.String = "$" + SystemProps.Name(SysPropId.SchVal);
-                    text[SysPropId.SchVal] = WizRoot.Part[SysPropId.SchVal] as string;
+                    text.String = "$" + SystemProps.Name(SysPropId.SchPartValue);
+                    text[SysPropId.SchPartValue] = WizRoot.Part[SysPropId.SchPartValue] as string;
 
                     text.PointHeight = 12;
                     text.CanDelete = false;
@@ -509,10 +509,10 @@ namespace MelriRex.PartWiz
                 // only the cursor and hint differ.
                 switch (ticket.OutCode)
                 {
-                    case OutCode.L:
-                    case OutCode.R:
-                    case OutCode.B:
-                    case OutCode.T:
+                    case OutCode.Left:
+                    case OutCode.Right:
+                    case OutCode.Bottom:
+                    case OutCode.Top:
                         _view.PartWizView.SetToolCursor("RectEdgeCursor",
                             CadFramework.Rm.GetString("PartWiz2SymPage_AdjustRectangleSide"));
                         if (!onlyShowCursor)
@@ -523,10 +523,10 @@ namespace MelriRex.PartWiz
                         }
                         break;
 
-                    case OutCode.LB:
-                    case OutCode.LT:
-                    case OutCode.RT:
-                    case OutCode.RB:
+                    case OutCode.LeftBottom:
+                    case OutCode.LeftTop:
+                    case OutCode.RightTop:
+                    case OutCode.RightBottom:
                         _view.PartWizView.SetToolCursor("RectCrnCursor",
                             CadFramework.Rm.GetString("PartWiz2SymPage_AdjustRectangleCorner"));
                         if (!onlyShowCursor)
@@ -537,7 +537,7 @@ namespace MelriRex.PartWiz
                         }
                         break;
 
-                    case OutCode.IN:
+                    case OutCode.DirNone:
                         _view.PartWizView.SetToolCursor("MoveCursor",
                             CadFramework.Rm.GetString("PartWiz2SymPage_MoveRectangle"));
                         if (!onlyShowCursor)
@@ -692,14 +692,14 @@ namespace MelriRex.PartWiz
                 section[SysPropId.SchPartNum] = "PN???";
             }
 
-            if (section[SysPropId.SchVal] == null)
+            if (section[SysPropId.SchPartValue] == null)
             {
-                section[SysPropId.SchVal] = "Val???";
+                section[SysPropId.SchPartValue] = "Val???";
             }
 
-            if (section[SysPropId.SchTol] == null)
+            if (section[SysPropId.SchPartTol] == null)
             {
-                section[SysPropId.SchTol] = "Tol???";
+                section[SysPropId.SchPartTol] = "Tol???";
             }
 
 
@@ -731,11 +731,11 @@ namespace MelriRex.PartWiz
                     {
                         _PartNumCheck.IsChecked = true;
                     }
-                    else if (txtStr == SystemProps.Name(SysPropId.SchVal))
+                    else if (txtStr == SystemProps.Name(SysPropId.SchPartValue))
                     {
                         _ValueCheck.IsChecked = true;
                     }
-                    else if (txtStr == SystemProps.Name(SysPropId.SchTol))
+                    else if (txtStr == SystemProps.Name(SysPropId.SchPartTol))
                     {
                         _ToleranceCheck.IsChecked = true;
                     }

@@ -53,7 +53,7 @@ namespace MelriRex.REST
             if (_design != null)
             {
                 // If the Name property is not a string, name is null and the field is sent empty.
-                name = _design[SysPropId.Name] as string;
+                name = _design[SysPropId.DesignName] as string;
             }
 
             StringBuilder sb = new StringBuilder();

@@ -120,7 +120,7 @@ namespace MelriRex.Widgets
 				// Zooms to a window of 0.2 inch around the marker's location.
 				view.ZoomTo( selectedVio.Marker.Location, Geom.Geom.InchToUnit( 0.2 ) );
 
-				pcbController.PcbBoard[SysPropId.CURRENT_LAYER] = selectedVio.Marker.Layer;
+				pcbController.PcbBoard[SysPropId.PcbCurrentLayer] = selectedVio.Marker.Layer;
 			}
 		}
 

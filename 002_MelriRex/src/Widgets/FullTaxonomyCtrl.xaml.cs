@@ -1080,7 +1080,7 @@ namespace MelriRex.Widgets
                     string labels = libObj.GetCsvLabels();
                     if (labels.Length > 0)
                     {
-                        CustomPart[SysPropId.Labels] = labels;
+                        CustomPart[SysPropId.PartLabels] = labels;
                     }
                     IEnumerable<XElement> props = part.Elements("Prop");
                     foreach (var xprop in props)

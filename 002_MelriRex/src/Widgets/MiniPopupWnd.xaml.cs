@@ -145,7 +145,7 @@ namespace MelriRex.Widgets
     private void LayoutRoot_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
       // Sizing starts only on a border zone found by LayoutRoot_MouseMove.
-      if (this._lastOutCode == OutCode.None)
+      if (this._lastOutCode == OutCode.DirNone)
         return;
       this.LayoutRoot.CaptureMouse();
       this._sizingWnd = true;
@@ -283,7 +283,7 @@ namespace MelriRex.Widgets
       else
       {
         Point position = e.GetPosition((IInputElement) this);
-        OutCode outCode = OutCode.None;
+        OutCode outCode = OutCode.DirNone;
         // Edges are 4 units wide. Left is checked before right, and top before bottom, so the left
         // and top edges win on a very small window.
         if (position.X >= 0.0 && position.X < 4.0)

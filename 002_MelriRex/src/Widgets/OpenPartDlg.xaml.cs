@@ -183,7 +183,7 @@ namespace MelriRex.Widgets
             PropRow L_DataSheet = null;
             PropRow L_ProductPhotos = null;
             var setProps = pt.Props.List.Select(prop => new PropRow { Name = prop.Name, Value = prop.Value != null ? prop.Value.ToString() : null }).ToList();
-            var descPropIdx = setProps.IndexOf(setProps.FirstOrDefault(x => x.Name == Description || x.Name == SystemProps.Name(SysPropId.Description)));
+            var descPropIdx = setProps.IndexOf(setProps.FirstOrDefault(x => x.Name == Description || x.Name == SystemProps.Name(SysPropId.SchPartDesc)));
             var removeProps = pt.Props.List.Where(prop => prop.Name == Datasheets || prop.Name == ProductPhotos).ToList();
 
             foreach (var pp in removeProps)
@@ -280,7 +280,7 @@ namespace MelriRex.Widgets
                     Symbol = sender.CustomSymbolSet;
                     Fp = sender.CustomFp;
 
-                    if (Part != null && Symbol != null) Symbol[SysPropId.NickName] = Part[SysPropId.NickName];
+                    if (Part != null && Symbol != null) Symbol[SysPropId.SchPartNickName] = Part[SysPropId.SchPartNickName];
 
                     SelectedName = sender.SelectedName;
 

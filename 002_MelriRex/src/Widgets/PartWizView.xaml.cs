@@ -166,7 +166,7 @@ namespace MelriRex.Widgets
             _flipYTransform.ScaleY = 1;
             _rotTransform.Angle = -90;
 
-            CurrentUnits = Units.Inches;
+            CurrentUnits = Units.In;
 
             ZoomCenter = new Pnt(0, 0);
             ZoomRadius = Geom.Geom.InchToUnit(2);
@@ -1200,7 +1200,7 @@ namespace MelriRex.Widgets
             }
             else
             {
-                CadColor? color = obj[SysPropId.LineColor] as CadColor?;
+                CadColor? color = obj[SysPropId.SchLineColor] as CadColor?;
                 if (color.HasValue)
                 {
                     CadColor CColor = (CadColor)color;
@@ -1217,7 +1217,7 @@ namespace MelriRex.Widgets
                 }
                 else
                 {
-                    CadColor? color = (CadColor?)obj[SysPropId.FillColor];
+                    CadColor? color = (CadColor?)obj[SysPropId.SchFillColor];
                     if (color.HasValue)
                     {
                         brush = color.Value.ToSolidBrush();
@@ -1228,12 +1228,12 @@ namespace MelriRex.Widgets
 
             // With no LineWidth property, the stroke is 0.01 inch. It is converted to pixels at
             // the current zoom, so it scales with the view.
-            int? w = (int?)obj[SysPropId.LineWidth];
+            int? w = (int?)obj[SysPropId.SchLineWidth];
             if (w == null)
                 w = Geom.Geom.InchToUnit(0.01);
             shape.StrokeThickness = UnitsToScreen((int)w);
 
-            SchLineStyle? lineStyle = (SchLineStyle?)obj[SysPropId.LineStyle];
+            SchLineStyle? lineStyle = (SchLineStyle?)obj[SysPropId.SchLineStyle];
             if (lineStyle == null)
                 lineStyle = SchLineStyle.Solid;
 
@@ -1462,13 +1462,13 @@ namespace MelriRex.Widgets
 
             Panel.SetZIndex(screenLine, 20);
 
-            CadColor? backgroundColor = pin[SysPropId.PinNameColor] as CadColor?;
+            CadColor? backgroundColor = pin[SysPropId.SchPinNameColor] as CadColor?;
             if (!backgroundColor.HasValue)
             {
                 backgroundColor = new CadColor(255, 32, 32, 32);// default to black
             }
 
-            CadColor? foregroundColor = pin[SysPropId.PinNumColor] as CadColor?;
+            CadColor? foregroundColor = pin[SysPropId.SchPinNumColor] as CadColor?;
             if (!foregroundColor.HasValue)
             {
                 foregroundColor = new CadColor(255, 32, 32, 32);// default to black
@@ -1503,10 +1503,10 @@ namespace MelriRex.Widgets
                     }
 
                     nameTextCanvas = CreateSchTextDisplay(pinName, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X - DbBase.SchToUnit(0.1) + pin.NameOffset.X, pinSeg.P2.Y - DbBase.SchToUnit(0.5) + pin.NameOffset.Y),
-90, Framework.CadObject.Sch.TextJust.RightMiddle, backgroundBrush);
+90, Framework.CadObject.Sch.TextJust.CenterRight, backgroundBrush);
 
                     numTextCanvas = CreateSchTextDisplay(pin.PinNum, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X - DbBase.SchToUnit(0.1) + pin.NumOffset.X, pinSeg.P2.Y + DbBase.SchToUnit(0.3) + pin.NumOffset.Y),
-90, Framework.CadObject.Sch.TextJust.LeftTop, foregroundBrush);
+90, Framework.CadObject.Sch.TextJust.UpperLeft, foregroundBrush);
 
                 }
                 else
@@ -1519,9 +1519,9 @@ namespace MelriRex.Widgets
                     }
 
                     nameTextCanvas = CreateSchTextDisplay(pinName, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X - DbBase.SchToUnit(0.1) + pin.NameOffset.X, pinSeg.P2.Y + DbBase.SchToUnit(0.5) + pin.NameOffset.Y),
-90, Framework.CadObject.Sch.TextJust.LeftMiddle, backgroundBrush);
+90, Framework.CadObject.Sch.TextJust.CenterLeft, backgroundBrush);
 
-                    numTextCanvas = CreateSchTextDisplay(pin.PinNum, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X - DbBase.SchToUnit(0.1) + pin.NumOffset.X, pinSeg.P2.Y - DbBase.SchToUnit(0.3) + pin.NumOffset.Y), 90, Framework.CadObject.Sch.TextJust.RightTop, foregroundBrush);
+                    numTextCanvas = CreateSchTextDisplay(pin.PinNum, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X - DbBase.SchToUnit(0.1) + pin.NumOffset.X, pinSeg.P2.Y - DbBase.SchToUnit(0.3) + pin.NumOffset.Y), 90, Framework.CadObject.Sch.TextJust.UpperRight, foregroundBrush);
                 }
             }
             else if (screenP1.X > screenP0.X)
@@ -1534,10 +1534,10 @@ namespace MelriRex.Widgets
                 }
 
                 nameTextCanvas = CreateSchTextDisplay(pinName, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X + DbBase.SchToUnit(0.5) + pin.NameOffset.X, pinSeg.P2.Y + DbBase.SchToUnit(0.1) + pin.NameOffset.Y),
-0, Framework.CadObject.Sch.TextJust.LeftMiddle, backgroundBrush);
+0, Framework.CadObject.Sch.TextJust.CenterLeft, backgroundBrush);
 
                 numTextCanvas = CreateSchTextDisplay(pin.PinNum, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X - DbBase.SchToUnit(0.3) + pin.NumOffset.X, pinSeg.P2.Y + DbBase.SchToUnit(0.1) + pin.NumOffset.Y),
-0, Framework.CadObject.Sch.TextJust.RightTop, foregroundBrush);
+0, Framework.CadObject.Sch.TextJust.UpperRight, foregroundBrush);
 
             }
             else
@@ -1550,10 +1550,10 @@ namespace MelriRex.Widgets
                 }
 
                 nameTextCanvas = CreateSchTextDisplay(pinName, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X - DbBase.SchToUnit(0.5) + pin.NameOffset.X, pinSeg.P2.Y + DbBase.SchToUnit(0.1) + pin.NameOffset.Y),
-0, Framework.CadObject.Sch.TextJust.RightMiddle, backgroundBrush);
+0, Framework.CadObject.Sch.TextJust.CenterRight, backgroundBrush);
 
                 numTextCanvas = CreateSchTextDisplay(pin.PinNum, Geom.Geom.InchToUnit(PtsToInches(5)), new Pnt(pinSeg.P2.X + DbBase.SchToUnit(0.3) + pin.NumOffset.X, pinSeg.P1.Y + DbBase.SchToUnit(0.1) + pin.NumOffset.Y),
-0, Framework.CadObject.Sch.TextJust.LeftTop, foregroundBrush);
+0, Framework.CadObject.Sch.TextJust.UpperLeft, foregroundBrush);
             }
 
             pinCanvas.Children.Add(nameTextCanvas);
@@ -1640,7 +1640,7 @@ namespace MelriRex.Widgets
                     xp = 0;
                     yp = 0;
                     break;
-                case Geom.OutCode.LeftMiddle:
+                case Geom.OutCode.Left:
                     align = TextAlignment.Left;
                     xp = 0;
                     yp = -(textBox.FontSize / 2);
@@ -1650,17 +1650,17 @@ namespace MelriRex.Widgets
                     xp = 0;
                     yp = -(textBox.FontSize);
                     break;
-                case Geom.OutCode.CenterBottom:
+                case Geom.OutCode.Bottom:
                     align = TextAlignment.Center;
                     xp = -(textBlockWidth / 2);
                     yp = 0;
                     break;
-                case Geom.OutCode.Middle:
+                case Geom.OutCode.DirNone:
                     align = TextAlignment.Center;
                     xp = -(textBlockWidth / 2);
                     yp = -(textBox.FontSize / 2);
                     break;
-                case Geom.OutCode.CenterTop:
+                case Geom.OutCode.Top:
                     align = TextAlignment.Center;
                     xp = -(textBlockWidth / 2);
                     yp = -(textBox.FontSize);
@@ -1670,7 +1670,7 @@ namespace MelriRex.Widgets
                     xp = -(textBlockWidth);
                     yp = 0;
                     break;
-                case Geom.OutCode.RightMiddle:
+                case Geom.OutCode.Right:
                     align = TextAlignment.Right;
                     xp = -(textBlockWidth);
                     yp = -(textBox.FontSize / 2);
@@ -1777,47 +1777,47 @@ namespace MelriRex.Widgets
             // Display the text in the textblock at the calculated location, transformed for rotation and y inversion
             switch (just)
             {
-                case TextJust.LeftBottom:
+                case TextJust.LowerLeft:
                     {
                         transTransform = new TranslateTransform(0, 0);
                         break;
                     }
-                case TextJust.LeftMiddle:
+                case TextJust.CenterLeft:
                     {
                         transTransform = new TranslateTransform(0, -tmpTextBlock.FontSize / 2);
                         break;
                     }
-                case TextJust.LeftTop:
+                case TextJust.UpperLeft:
                     {
                         transTransform = new TranslateTransform(0, -tmpTextBlock.FontSize);
                         break;
                     }
-                case TextJust.CenterBottom:
+                case TextJust.LowerCenter:
                     {
                         transTransform = new TranslateTransform(-tmpTextBlock.ActualWidth / 2, 0);
                         break;
                     }
-                case TextJust.Center:
+                case TextJust.CenterCenter:
                     {
                         transTransform = new TranslateTransform(-tmpTextBlock.ActualWidth / 2, -tmpTextBlock.FontSize / 2);
                         break;
                     }
-                case TextJust.CenterTop:
+                case TextJust.UpperCenter:
                     {
                         transTransform = new TranslateTransform(-tmpTextBlock.ActualWidth / 2, -tmpTextBlock.FontSize);
                         break;
                     }
-                case TextJust.RightBottom:
+                case TextJust.LowerRight:
                     {
                         transTransform = new TranslateTransform(-tmpTextBlock.ActualWidth, 0);
                         break;
                     }
-                case TextJust.RightMiddle:
+                case TextJust.CenterRight:
                     {
                         transTransform = new TranslateTransform(-(tmpTextBlock.ActualWidth), -tmpTextBlock.FontSize / 2);
                         break;
                     }
-                case TextJust.RightTop:
+                case TextJust.UpperRight:
                     {
                         transTransform = new TranslateTransform(-tmpTextBlock.ActualWidth, -tmpTextBlock.FontSize);
                         break;
@@ -1862,7 +1862,7 @@ namespace MelriRex.Widgets
             string outString = schText.CookedString;
 
             SolidColorBrush brush = _blueBrush;
-            CadColor? frameColor = schText[SysPropId.TextColor] as CadColor?;
+            CadColor? frameColor = schText[SysPropId.SchTextColor] as CadColor?;
             if (frameColor.HasValue)
             {
                 brush = new SolidColorBrush(frameColor.Value.ToSilverlightColor());
@@ -2095,7 +2095,7 @@ namespace MelriRex.Widgets
             if (pad.Drill > 0)
             {
                 // test if drill is hollow
-                bool hollow = ((bool?)pad[SysPropId.HollowDrill]).GetValueOrDefault();
+                bool hollow = ((bool?)pad[SysPropId.PcbPadNonPlated]).GetValueOrDefault();
                 // A hollow drill is drawn as a black disc with a yellow ring and cross, centred
                 // through its own canvas on the pad location.
                 if (hollow)
@@ -2494,7 +2494,7 @@ namespace MelriRex.Widgets
 
             switch (obj.ClassId)
             {
-                case DbClassId.Pad:
+                case DbClassId.PcbPad:
                 {
                     AddPcbPadToScene(obj as Pad);
                     break;
@@ -2556,7 +2556,7 @@ namespace MelriRex.Widgets
                 }
                 case DbClassId.SchSection:
                 case DbClassId.PowerSchSection:
-                case DbClassId.Pcb:
+                case DbClassId.PcbBoard:
                     {
                         foreach (DbBase child in obj.ChildList)
                         {
@@ -2584,7 +2584,7 @@ namespace MelriRex.Widgets
 
                     break;
                 }
-                case DbClassId.Document:
+                case DbClassId.DbDesign:
                 case DbClassId.SchPage:
                 case DbClassId.LayerProperties:
                 case DbClassId.Colorset:

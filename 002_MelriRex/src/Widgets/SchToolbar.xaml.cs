@@ -231,11 +231,11 @@ namespace MelriRex.Widgets
 				_contextMenu.Items.Add(mi);
 
 				// A missing voltage count reads as zero, which leaves only the "V??" entry.
-				int numVoltages = ((int?)sc.Schematic[SysPropId.NumberofVCCs]).GetValueOrDefault();
+				int numVoltages = ((int?)sc.Schematic[SysPropId.SchVoltageCount]).GetValueOrDefault();
 				// ReSharper disable once ForCanBeConvertedToForeach
 				for (int i = 0; i < numVoltages; i++)
 				{
-					string type = (string)sc.Schematic[SysPropId.VCCName, i];
+					string type = (string)sc.Schematic[SysPropId.SchVoltage, i];
 
 					mi = new MenuItem
 					{

@@ -85,15 +85,15 @@ namespace MelriRex.Widgets
                }
                break;
 
-            case DbClassId.PcbPin:
+            case DbClassId.PcbPad:
                _totalPins++;
                break;
 
-            case DbClassId.Component:
+            case DbClassId.PcbComp:
                _totalComps++;
                break;
 
-            case DbClassId.DrcMarker:
+            case DbClassId.PcbViolation:
                _totalDrc++;
                break;
 
@@ -102,7 +102,7 @@ namespace MelriRex.Widgets
                CountVias(obj as PcbNet);
                break;
 
-            case DbClassId.Route:
+            case DbClassId.PcbRoute:
                var route = obj as Route;
                if (route != null)
                {
@@ -146,21 +146,21 @@ namespace MelriRex.Widgets
          // Show the values in the current units
          switch (con.CurrentUnits)
          {
-            case Units.Imperial:
+            case Units.In:
                BoardAreaValue.Text = _boardArea.ToString("###0.##") + " Sq. In.";
                // Lengths are in internal units; dividing by ten million gives inches, so
                // 25,000,000 units shows as 2.5In.
                RoutedLengthValue.Text = (_routedLen / 10000000.0).ToString("###0.###") + "In.";
                UnroutedLengthValue.Text = (_unrouteLen / 10000000.0).ToString("###0.###") + "In.";
                break;
-            case Units.Metric:
+            case Units.Mm:
                // Dividing by 10 twice turns the area value into square centimetres.
                BoardAreaValue.Text = (_boardArea / 10 / 10).ToString("###0.##") + " Sq. Cm.";
                // 393700.787... units per millimetre is ten million divided by 25.4.
                RoutedLengthValue.Text = (_routedLen / 393700.7874015748).ToString("###0.##") + "Mm.";
                UnroutedLengthValue.Text = (_unrouteLen / 393700.7874015748).ToString("###0.##") + "Mm.";
                break;
-            case Units.Thou:
+            case Units.Mil:
                BoardAreaValue.Text = (_boardArea / 1000.0 / 1000.0).ToString("###0.##") + " Sq. In.";
                RoutedLengthValue.Text = (_routedLen / 10000.0).ToString("###0.##") + "Mil.";
                UnroutedLengthValue.Text = (_unrouteLen / 10000.0).ToString("###0.##") + "Mil.";

@@ -109,7 +109,7 @@ namespace MelriRex.Widgets {
             DrawTab(rb);
 
             if(this.FullTaxonomyCtrl != null) {
-                this.FullTaxonomyCtrl.HandleMessage(new CadMsg(rb.Name, MsgFlags.RadioButtonClick, rb, "", null));
+                this.FullTaxonomyCtrl.HandleMessage(new CadMsg(rb.Name, MsgFlags.Checked, rb, "", null));
             }
         }
 

@@ -64,7 +64,7 @@ namespace MelriRex.Widgets
             // Items with an empty name send nothing.
             if (!String.IsNullOrEmpty(name))
             {
-                CadFramework.Mapper.SendMessage(name, (object)(MsgFlags.Click | MsgFlags.Menu));
+                CadFramework.Mapper.SendMessage(name, (object)(MsgFlags.BtnClick | MsgFlags.FromMenu));
             }
         }
         /// <summary>
@@ -110,7 +110,7 @@ namespace MelriRex.Widgets
             CheckBox cb = sender as CheckBox;
             if (cb != null)
             {
-                CadFramework.Mapper.SendMessage(cb.Name, MsgFlags.Check | MsgFlags.Menu, cb);
+                CadFramework.Mapper.SendMessage(cb.Name, MsgFlags.Checked | MsgFlags.FromMenu, cb);
             }
         }
 
@@ -124,7 +124,7 @@ namespace MelriRex.Widgets
             CheckBox cb = sender as CheckBox;
             if (cb != null)
             {
-                CadFramework.Mapper.SendMessage(cb.Name, MsgFlags.UnCheck | MsgFlags.Menu, cb);
+                CadFramework.Mapper.SendMessage(cb.Name, MsgFlags.Unchecked | MsgFlags.FromMenu, cb);
             }
         }
 
@@ -190,7 +190,7 @@ namespace MelriRex.Widgets
             if (ed != null)
             {
                 // The value is sent only when focus leaves, not on each keystroke.
-                CadFramework.Mapper.SendMessage(ed.Name, MsgFlags.Edit | MsgFlags.Menu, ed, ed.Text);
+                CadFramework.Mapper.SendMessage(ed.Name, MsgFlags.EditLostFocus | MsgFlags.FromMenu, ed, ed.Text);
             }
         }
 
@@ -244,7 +244,7 @@ namespace MelriRex.Widgets
             {
                 // Fires for every change, including programmatic ones made after the item is
                 // added.
-                CadFramework.Mapper.SendMessage(cb.Name, MsgFlags.SelChange | MsgFlags.Menu, cb);
+                CadFramework.Mapper.SendMessage(cb.Name, MsgFlags.ComboChanged | MsgFlags.FromMenu, cb);
             }
         }
 

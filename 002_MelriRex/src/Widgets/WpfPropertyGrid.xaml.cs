@@ -359,7 +359,7 @@ namespace MelriRex.Widgets
 			foreach (Prop objProp in obj.Props.List) {
 				// The owner link, indexed props, null values and the custom id are never shown or
 				// edited here.
-				if (objProp.Name == SystemProps.Name(SysPropId.Owner))
+				if (objProp.Name == SystemProps.Name(SysPropId.DesignOwner))
 					continue;
 
                 if (objProp is IndexedProp)

@@ -117,7 +117,7 @@ namespace MelriRex.Widgets
 			// Rebuilt with the part type's Name system property first, then the merged list in
 			// grid order.
 			_pn.Props.Clear();
-			_pn.Props.Add(new Framework.CadObject.Prop(Framework.CadObject.SystemProps.Name(Framework.CadObject.SysPropId.Name), pt[Framework.CadObject.SysPropId.Name]));
+			_pn.Props.Add(new Framework.CadObject.Prop(Framework.CadObject.SystemProps.Name(Framework.CadObject.SysPropId.SchPartNum), pt[Framework.CadObject.SysPropId.SchPartNum]));
 			foreach (Framework.CadObject.Prop item in tempList) {
 				_pn.Props.Add(new Framework.CadObject.Prop(item.Name, item.Value));
 			}

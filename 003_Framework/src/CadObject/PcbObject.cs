@@ -16,7 +16,12 @@ namespace Framework.CadObject
                 /// <summary>
                 /// Library ids sit 10000 above the design, at 20000.
                 /// </summary>
-                DbLibrary = DbClassId.DbDesign + 10000
+                DbLibrary = DbClassId.DbDesign + 10000,
+                /// <summary>
+                /// Kinds the app names that no library class reports; they continue the steps of 100 after PartType.
+                /// </summary>
+                ScPath = 13300, ScPoly = 13400, ScToken = 13500, OpDraw = 13600, OpWinDim = 13700, PartLibraryEntry = 13800, PartPin = 13900,
+                SchBezier = 14000, SchEllipse = 14100, PowerSchSection = 14200, LayerProperties = 14300, Colorset = 14400
     }
         [Flags]
         public enum DbClassBits : ulong // this must correspond to the DbClassIds above

@@ -1844,6 +1844,285 @@ namespace Framework.CadObject {
                    Indexed = false,
                    BindTo = DbClassBits.SchWireBit | DbClassBits.SchPageBit | DbClassBits.SchematicBit
                 },
+                new SysProp() {                                 //203 PcbRouteIsRat
+                   Id = SysPropId.PcbRouteIsRat,
+                   PropString = "%%PCBROUTEISRAT",
+                   Description = "Rats nest route" ,
+                   PropType = typeof(bool),
+                   ReadOnly = true,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbRouteBit
+                },
+                new SysProp() {                                 //204 PcbHasPaste
+                   Id = SysPropId.PcbHasPaste,
+                   PropString = "%%PCBHASPASTE",
+                   Description = "Has paste layers" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //205 PcbHasCopper
+                   Id = SysPropId.PcbHasCopper,
+                   PropString = "%%PCBHASCOPPER",
+                   Description = "Has copper fills" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //206 PcbHasHoles
+                   Id = SysPropId.PcbHasHoles,
+                   PropString = "%%PCBHASHOLES",
+                   Description = "Has drill holes" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //207 PcbHasTopAssembly
+                   Id = SysPropId.PcbHasTopAssembly,
+                   PropString = "%%PCBHASTOPASSEMBLY",
+                   Description = "Has top assembly layer" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //208 PcbHasBotAssembly
+                   Id = SysPropId.PcbHasBotAssembly,
+                   PropString = "%%PCBHASBOTASSEMBLY",
+                   Description = "Has bottom assembly layer" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //209 PcbSelectionColor
+                   Id = SysPropId.PcbSelectionColor,
+                   PropString = "%%PCBSELECTIONCOLOR",
+                   Description = "Selection color" ,
+                   PropType = typeof(CadColor),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //210 PcbOriginOffset
+                   Id = SysPropId.PcbOriginOffset,
+                   PropString = "%%PCBORIGINOFFSET",
+                   Description = "Origin offset" ,
+                   PropType = typeof(Geom.Pnt),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //211 PcbRatsEnabled
+                   Id = SysPropId.PcbRatsEnabled,
+                   PropString = "%%PCBRATSENABLED",
+                   Description = "Show rats" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //212 PcbRatsBestType
+                   Id = SysPropId.PcbRatsBestType,
+                   PropString = "%%PCBRATSBESTTYPE",
+                   Description = "Rats best type" ,
+                   PropType = typeof(int),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //213 PcbCircleTolerance
+                   Id = SysPropId.PcbCircleTolerance,
+                   PropString = "%%PCBCIRCLETOLERANCE",
+                   Description = "Circle tolerance" ,
+                   PropType = typeof(PhysUnit),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //214 PcbExposeMask
+                   Id = SysPropId.PcbExposeMask,
+                   PropString = "%%PCBEXPOSEMASK",
+                   Description = "Expose mask" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //215 PcbHasViolations
+                   Id = SysPropId.PcbHasViolations,
+                   PropString = "%%PCBHASVIOLATIONS",
+                   Description = "Has violations" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //216 PcbViolationsRunWhenLoaded
+                   Id = SysPropId.PcbViolationsRunWhenLoaded,
+                   PropString = "%%PCBVIOLATIONSRUNWHENLOADED",
+                   Description = "Check violations on load" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //217 PcbHasFootprintRefs
+                   Id = SysPropId.PcbHasFootprintRefs,
+                   PropString = "%%PCBHASFOOTPRINTREFS",
+                   Description = "Has footprint references" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //218 PcbRulesMinVia
+                   Id = SysPropId.PcbRulesMinVia,
+                   PropString = "%%PCBRULESMINVIA",
+                   Description = "The minimum via rule" ,
+                   PropType = typeof(PhysUnit),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //219 PcbRulesMinSilk
+                   Id = SysPropId.PcbRulesMinSilk,
+                   PropString = "%%PCBRULESMINSILK",
+                   Description = "The minimum silkscreen rule" ,
+                   PropType = typeof(PhysUnit),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //220 PcbUsePads
+                   Id = SysPropId.PcbUsePads,
+                   PropString = "%%PCBUSEPADS",
+                   Description = "Use pad layers" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //221 PcbUseVias
+                   Id = SysPropId.PcbUseVias,
+                   PropString = "%%PCBUSEVIAS",
+                   Description = "Use via layer" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //222 PcbUseUnroutedVias
+                   Id = SysPropId.PcbUseUnroutedVias,
+                   PropString = "%%PCBUSEUNROUTEDVIAS",
+                   Description = "Use unrouted via layer" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbBoardBit
+                },
+                new SysProp() {                                 //223 PcbNetUnroutedLength
+                   Id = SysPropId.PcbNetUnroutedLength,
+                   PropString = "%%PCBNETUNROUTEDLENGTH",
+                   Description = "Unrouted net length" ,
+                   PropType = typeof(PhysUnit),
+                   ReadOnly = true,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbNetBit
+                },
+                new SysProp() {                                 //224 PcbPadActualName
+                   Id = SysPropId.PcbPadActualName,
+                   PropString = "%%PCBPADACTUALNAME",
+                   Description = "Actual pad name" ,
+                   PropType = typeof(UpperString),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbPadBit
+                },
+                new SysProp() {                                 //225 SchPageGridSize
+                   Id = SysPropId.SchPageGridSize,
+                   PropString = "%%SCHPAGEGRIDSIZE",
+                   Description = "Sheet grid size" ,
+                   PropType = typeof(Geom.Pnt),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.SchPageBit
+                },
+                new SysProp() {                                 //226 SchPartNickName
+                   Id = SysPropId.SchPartNickName,
+                   PropString = "%%SCHPARTNICKNAME",
+                   Description = "Part nickname" ,
+                   PropType = typeof(string),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.SchSymbolSetBit | DbClassBits.SchPartBit
+                },
+                new SysProp() {                                 //227 Editable
+                   Id = SysPropId.Editable,
+                   PropString = "%%EDITABLE",
+                   Description = "Editable" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.DbBaseBit
+                },
+                new SysProp() {                                 //228 CompRotationLocked
+                   Id = SysPropId.CompRotationLocked,
+                   PropString = "%%COMPROTATIONLOCKED",
+                   Description = "Component rotation locked" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbCompBit
+                },
+                new SysProp() {                                 //229 CompUnconnected
+                   Id = SysPropId.CompUnconnected,
+                   PropString = "%%COMPUNCONNECTED",
+                   Description = "Component unconnected" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbCompBit
+                },
+                new SysProp() {                                 //230 PolyContourArea
+                   Id = SysPropId.PolyContourArea,
+                   PropString = "%%POLYCONTOURAREA",
+                   Description = "Contour area" ,
+                   PropType = typeof(PhysAreaUnit),
+                   ReadOnly = true,
+                   Indexed = false,
+                   BindTo = DbClassBits.PcbPolyBit
+                },
+                new SysProp() {                                 //231 SchOutputCount
+                   Id = SysPropId.SchOutputCount,
+                   PropString = "%%SCHOUTPUTCOUNT",
+                   Description = "Output port count" ,
+                   PropType = typeof(int),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.DbDesignBit | DbClassBits.SchematicBit
+                },
+                new SysProp() {                                 //232 SchOutputPort
+                   Id = SysPropId.SchOutputPort,
+                   PropString = "%%SCHOUTPUTPORT",
+                   Description = "Output port net name" ,
+                   PropType = typeof(string),
+                   ReadOnly = false,
+                   Indexed = true,
+                   BindTo = DbClassBits.DbDesignBit | DbClassBits.SchematicBit
+                },
+                new SysProp() {                                 //233 SchNoSelect
+                   Id = SysPropId.SchNoSelect,
+                   PropString = "%%SCHNOSELECT",
+                   Description = "Not selectable" ,
+                   PropType = typeof(bool),
+                   ReadOnly = false,
+                   Indexed = false,
+                   BindTo = DbClassBits.DbBaseBit
+                },
             };
 
 

@@ -5,7 +5,6 @@ using CadCore;
 using Framework;
 using Framework.CadObject;
 using Framework.CadObject.Sch;
-using Framework.Util;
 using Geom;
 
 namespace SVG.Text
@@ -37,39 +36,39 @@ namespace SVG.Text
         {
             switch (Justify)
             {
-                case TextJust.Center:
+                case TextJust.CenterCenter:
                     horizontalAlign = "middle";
                     verticalAlign = "central";
                     break;
-                case TextJust.Left:
+                case TextJust.CenterLeft:
                     horizontalAlign = "start";
                     verticalAlign = "central";
                     break;
-                case TextJust.Right:
+                case TextJust.CenterRight:
                     horizontalAlign = "end";
                     verticalAlign = "central";
                     break;
-                case TextJust.Top:
+                case TextJust.UpperCenter:
                     horizontalAlign = "middle";
                     verticalAlign = "text-after-edge";
                     break;
-                case TextJust.TopLeft:
+                case TextJust.UpperLeft:
                     horizontalAlign = "start";
                     verticalAlign = "text-after-edge";
                     break;
-                case TextJust.TopRight:
+                case TextJust.UpperRight:
                     horizontalAlign = "end";
                     verticalAlign = "text-after-edge";
                     break;
-                case TextJust.Bottom:
+                case TextJust.LowerCenter:
                     horizontalAlign = "middle";
                     verticalAlign = "text-before-edge";
                     break;
-                case TextJust.BottomLeft:
+                case TextJust.LowerLeft:
                     horizontalAlign = "start";
                     verticalAlign = "text-before-edge";
                     break;
-                case TextJust.BottomRight:
+                case TextJust.LowerRight:
                     horizontalAlign = "end";
                     verticalAlign = "text-before-edge";
                     break;
@@ -202,7 +201,7 @@ namespace SVG.Text
             // 10 gives 136.
             fontSize = (int)(schText.PointHeight * 13.6);
 
-            CadColor? color = (CadColor?)schText.Props.GetProp(Sys.TEXT_COLOR);
+            CadColor? color = (CadColor?)schText.Props.GetProp(SysPropId.SchTextColor);
 
             if (color != null)
                 fontColor = string.Format("rgba({0},{1},{2},{3})", color.Value.R, color.Value.G, color.Value.B, color.Value.A);

@@ -188,7 +188,7 @@ namespace MelriRex.Forms.PropPages
           firstBackSide=true;
         }
         // A missing LockPos property counts as unlocked.
-        bool? locked=(bool?)comp[SysPropId.LockPos];
+        bool? locked=(bool?)comp[SysPropId.CompLocked];
         bool lockedVal=locked??false;
         if(CompLockedCheckBox.IsChecked!=null)
         {
@@ -328,14 +328,14 @@ namespace MelriRex.Forms.PropPages
             if(textObject==null)
             {
               textObject=new PcbText();
-              textObject.String="$"+SystemProps.Name(SysPropId.Name);
+              textObject.String="$"+SystemProps.Name(SysPropId.CompRefDes);
               Pnt pnt=comp.LocalBounds.Center;
               textObject.Location=pnt;
               comp.AddChild(textObject);
             }
             MelriRex.Controllers.PcbController pcbController
               =CadFramework.CurrentController as MelriRex.Controllers.PcbController;
-            object color=pcbController.PcbBoard[SysPropId.LayerColor,31];
+            object color=pcbController.PcbBoard[SysPropId.PcbLayerColor,31];
             textObject[SysPropId.Color]=color;
           }
           else
@@ -363,14 +363,14 @@ namespace MelriRex.Forms.PropPages
         if(diff!=comp.Location)
         {
           comp.Location=diff;
-          comp[SysPropId.WasMoved]=true;
+          comp[SysPropId.CompPlacedByUser]=true;
           didSomething=true;
         }
         if(roString.Length>0)
         {
           if(comp.Rotation!=newRot)
           {
-            comp[SysPropId.WasMoved]=true;
+            comp[SysPropId.CompPlacedByUser]=true;
             comp.Rotation=newRot;
             didSomething=true;
           }
@@ -380,7 +380,7 @@ namespace MelriRex.Forms.PropPages
           if(comp.BackSide)
           {
             comp.FlipSide();
-            comp[SysPropId.WasMoved]=true;
+            comp[SysPropId.CompPlacedByUser]=true;
             didSomething=true;
           }
         }
@@ -389,7 +389,7 @@ namespace MelriRex.Forms.PropPages
           if(!comp.BackSide)
           {
             comp.FlipSide();
-            comp[SysPropId.WasMoved]=true;
+            comp[SysPropId.CompPlacedByUser]=true;
             didSomething=true;
           }
         }
@@ -398,11 +398,11 @@ namespace MelriRex.Forms.PropPages
         {
           if(newLocked??false)
           {
-            comp[SysPropId.LockPos]=true;
+            comp[SysPropId.CompLocked]=true;
           }
           else
           {
-            comp[SysPropId.LockPos]=null; //don't need the property if it's not set
+            comp[SysPropId.CompLocked]=null; //don't need the property if it's not set
           }
         }
         // MoveTo runs once per component, after location, rotation and side changes are all

@@ -44,11 +44,11 @@ namespace MelriRex.Forms.PropPages
         // applying that text unchanged stores the default value on the net.
         if(dw==0)
         {
-          dw=(int?)des.PcbBoard[SysPropId.DefaultNetWidth]??0;
+          dw=(int?)des.PcbBoard[SysPropId.PcbDefaultTraceWidth]??0;
         }
         if(sp==0)
         {
-          sp=(int?)des.PcbBoard[SysPropId.DefaultNetSpacing]??0;
+          sp=(int?)des.PcbBoard[SysPropId.PcbDefaultSpacing]??0;
         }
         string wd=UnitFuncs.ToString(dw,CadFramework.CurrentController.CurrentUnits);
         string sps=UnitFuncs.ToString(sp,CadFramework.CurrentController.CurrentUnits);

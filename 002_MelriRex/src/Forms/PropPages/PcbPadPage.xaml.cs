@@ -193,7 +193,7 @@ namespace MelriRex.Forms.PropPages
                 }
 
                 // A pad without the NPTH property counts as plated.
-                bool nPlated = (bool?)pad[SysPropId.NPTH] ?? false;
+                bool nPlated = (bool?)pad[SysPropId.PcbPadNonPlated] ?? false;
                 
                 if (firstNPlated)
                 {
@@ -453,14 +453,14 @@ namespace MelriRex.Forms.PropPages
 
                 if (NonPlatedCheck.IsChecked == true)
                 {
-                    spad[SysPropId.NPTH] = true; 
+                    spad[SysPropId.PcbPadNonPlated] = true; 
                 }
 
                 else if (NonPlatedCheck.IsChecked == false)
                 {
                     // Plated is written as null rather than false, which InitPage reads back as
                     // plated.
-                    spad[SysPropId.NPTH] = null; 
+                    spad[SysPropId.PcbPadNonPlated] = null; 
                 }
 
             }

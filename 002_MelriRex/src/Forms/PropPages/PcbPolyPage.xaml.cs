@@ -57,7 +57,7 @@ namespace MelriRex.Forms.PropPages
                 PcbController pcbController = CadFramework.CurrentController as PcbController;
                 // Inner copper layers are numbered 1 to LayerCount-1, and Layer.Copper is added
                 // after them. For example, LayerCount 4 gives layers 1, 2, 3, then Copper.
-                int copperLayerCount = (int)pcbController.PcbBoard[SysPropId.LayerCount];
+                int copperLayerCount = (int)pcbController.PcbBoard[SysPropId.PcbLayerCount];
                 for(int layerNum = 1; layerNum < copperLayerCount; layerNum++)
                 {
                     layerList.Add((Layer)(byte)layerNum);
@@ -65,7 +65,7 @@ namespace MelriRex.Forms.PropPages
                 layerList.Add(Layer.Copper);
 
                 // A null board property counts as off, the same as false.
-                if ((bool?)pcbController.PcbBoard[SysPropId.Paste] == true)
+                if ((bool?)pcbController.PcbBoard[SysPropId.PcbHasPaste] == true)
                 {
                     layerList.Add(Layer.PasteTop);
                     layerList.Add(Layer.PasteBottom);
@@ -73,22 +73,22 @@ namespace MelriRex.Forms.PropPages
                     layerList.Add(Layer.GlueBottom);
                 }
 
-                if ((bool?)pcbController.PcbBoard[SysPropId.Silk] == true)
+                if ((bool?)pcbController.PcbBoard[SysPropId.PcbTopSilk] == true)
                 {
                     layerList.Add(Layer.SilkTop);
                 }
 
-                if ((bool?)pcbController.PcbBoard[SysPropId.Mask] == true)
+                if ((bool?)pcbController.PcbBoard[SysPropId.PcbAddSoldermask] == true)
                 {
                     layerList.Add(Layer.MaskTop);
                 }
 
-                if ((bool?)pcbController.PcbBoard[SysPropId.Silk] == true)
+                if ((bool?)pcbController.PcbBoard[SysPropId.PcbTopSilk] == true)
                 {
                     layerList.Add(Layer.SilkBottom);
                 }
 
-                if ((bool?)pcbController.PcbBoard[SysPropId.Mask] == true)
+                if ((bool?)pcbController.PcbBoard[SysPropId.PcbAddSoldermask] == true)
                 {
                     layerList.Add(Layer.MaskBottom);
                 }

@@ -46,7 +46,7 @@ namespace MelriRex.Forms.PropPages
             if (CadFramework.CurrentController is Controllers.PcbController)
             {
                 var controller = CadFramework.CurrentController as Controllers.PcbController;
-                int copperCnt = (int)controller.PcbBoard[SysPropId.CopperLayers];
+                int copperCnt = (int)controller.PcbBoard[SysPropId.PcbLayerCount];
 
                 // Copper layers are the byte values from 1 to copperCnt - 1; for example, a count
                 // of 4 adds layers 1, 2 and 3.
@@ -58,7 +58,7 @@ namespace MelriRex.Forms.PropPages
                 // layers.
                 if (
                     (bool?)controller.PcbBoard[
-                        SysPropId.HasSilk] == true)
+                        SysPropId.PcbTopSilk] == true)
                 {
                     layerList.Add(Layer.TopSilk);
                     layerList.Add(Layer.BottomSilk);
@@ -68,26 +68,26 @@ namespace MelriRex.Forms.PropPages
 
                 if (
                     (bool?)controller.PcbBoard[
-                        SysPropId.HasMask] == true)
+                        SysPropId.PcbAddSoldermask] == true)
                 {
                     layerList.Add(Layer.TopMask);
                 }
 
                 if (
                     (bool?)controller.PcbBoard[
-                        SysPropId.HasSolderPaste] == true)
+                        SysPropId.PcbHasPaste] == true)
                 {
                     layerList.Add(Layer.BottomMask);
                 }
 
                 if (
                     (bool?)controller.PcbBoard[
-                        SysPropId.HasMask] == true)
+                        SysPropId.PcbAddSoldermask] == true)
                     layerList.Add(Layer.TopPaste);
 
                 if (
                     (bool?)controller.PcbBoard[
-                        SysPropId.HasSolderPaste] == true)
+                        SysPropId.PcbHasPaste] == true)
                     layerList.Add(Layer.BottomPaste);
             }
             else

@@ -63,7 +63,7 @@ namespace MelriRex.Forms.PropPages
             }
 
             // Initialize document format combo box selection from existing doc format name
-            string formatName = (string)page[SysPropId.SchPageFormatName];
+            string formatName = (string)page[SysPropId.SchPageFormat];
             // If the stored name is null or matches no format, nothing is selected and the width
             // and height boxes stay empty.
             if (formatName != null)
@@ -78,9 +78,9 @@ namespace MelriRex.Forms.PropPages
                     if (hdrFormat.FormatCode != DocFormatCode.Custom)
                     {
                         PageWidthEdit.Text =
-                            UnitFuncs.ToString(Geom.Geom.InchToUnit(hdrFormat.WidthInches), Units.Thousandths);
+                            UnitFuncs.ToString(Geom.Geom.InchToUnit(hdrFormat.WidthInches), Units.Mil);
                         PageHeightEdit.Text =
-                            UnitFuncs.ToString(Geom.Geom.InchToUnit(hdrFormat.HeightInches), Units.Thousandths);
+                            UnitFuncs.ToString(Geom.Geom.InchToUnit(hdrFormat.HeightInches), Units.Mil);
                         PageWidthEdit.IsReadOnly = true;
                         PageHeightEdit.IsReadOnly = true;
                     }
@@ -89,8 +89,8 @@ namespace MelriRex.Forms.PropPages
                         // A custom page with no stored size shows 0 for that dimension.
                         int width = ((int?)page[SysPropId.SchPageWidth]).GetValueOrDefault();
                         int height = ((int?)page[SysPropId.SchPageHeight]).GetValueOrDefault();
-                        PageWidthEdit.Text = UnitFuncs.ToString(width, Units.Thousandths);
-                        PageHeightEdit.Text = UnitFuncs.ToString(height, Units.Thousandths);
+                        PageWidthEdit.Text = UnitFuncs.ToString(width, Units.Mil);
+                        PageHeightEdit.Text = UnitFuncs.ToString(height, Units.Mil);
                         PageWidthEdit.IsReadOnly = false;
                         PageHeightEdit.IsReadOnly = false;
                     }
@@ -103,16 +103,16 @@ namespace MelriRex.Forms.PropPages
 
 
             // Check colors
-            CadColor color = (CadColor?)page[SysPropId.LineColor] ?? _propForm.DefaultLineColor;
+            CadColor color = (CadColor?)page[SysPropId.SchLineColor] ?? _propForm.DefaultLineColor;
             LineColorRect.Color = color;
 
-            color = (CadColor?)page[SysPropId.FillColor] ?? _propForm.DefaultFillColor;
+            color = (CadColor?)page[SysPropId.SchFillColor] ?? _propForm.DefaultFillColor;
             FillColorRect.Color = color;
 
-            color = (CadColor?)page[SysPropId.PinNameColor] ?? _propForm.DefaultPinNameColor;
+            color = (CadColor?)page[SysPropId.SchPinNameColor] ?? _propForm.DefaultPinNameColor;
             PinNameColorRect.Color = color;
 
-            color = (CadColor?)page[SysPropId.PadNameColor] ?? _propForm.DefaultPadNameColor;
+            color = (CadColor?)page[SysPropId.SchPinNumColor] ?? _propForm.DefaultPadNameColor;
             PadNameColorRect.Color = color;
         }
 
@@ -185,7 +185,7 @@ namespace MelriRex.Forms.PropPages
                 // An empty box and an unreadable value get separate messages.
                 if (width.Length > 0)
                 {
-                    int cx = UnitFuncs.Parse(width, Units.Thousandths);
+                    int cx = UnitFuncs.Parse(width, Units.Mil);
                     // Parse reports unreadable text as BadValue. Any size below 2 is rejected as
                     // well.
                     if (cx == UnitFuncs.BadValue || cx < 2)
@@ -206,7 +206,7 @@ namespace MelriRex.Forms.PropPages
 
                 if (height.Length > 0)
                 {
-                    int cy = UnitFuncs.Parse(height, Units.Thousandths);
+                    int cy = UnitFuncs.Parse(height, Units.Mil);
                     if (cy == UnitFuncs.BadValue || cy < 2)
                     {
                         MessageBox.Show(CadFramework.Rm.GetString("SchPagePage_BadPageHeight"));
@@ -248,8 +248,8 @@ namespace MelriRex.Forms.PropPages
 
                 // This does not re-check the parsed values, so it relies on CheckValues having
                 // returned true first.
-                int cx = UnitFuncs.Parse(width, Units.Thousandths);
-                int cy = UnitFuncs.Parse(height, Units.Thousandths);
+                int cx = UnitFuncs.Parse(width, Units.Mil);
+                int cy = UnitFuncs.Parse(height, Units.Mil);
                 page[SysPropId.SchPageWidth] = cx;
                 page[SysPropId.SchPageHeight] = cy;
 
@@ -258,24 +258,24 @@ namespace MelriRex.Forms.PropPages
                 DocFormat format = DocFormat.GetDocFormat(code);
                 format.WidthInches = Geom.Geom.UnitToInch(cx);
                 format.HeightInches = Geom.Geom.UnitToInch(cy);
-                page[SysPropId.SchPageFormatName] = format.FormatName;
+                page[SysPropId.SchPageFormat] = format.FormatName;
             }
             else
             {
                 // For a standard format only the name is stored; the page's width and height
                 // properties keep their earlier values.
                 DocFormat format = DocFormat.GetDocFormat(code);
-                page[SysPropId.SchPageFormatName] = format.FormatName;
+                page[SysPropId.SchPageFormat] = format.FormatName;
             }
 
             CadColor lineColor = LineColorRect.Color;
             CadColor fillColor = FillColorRect.Color;
             CadColor pinNameColor = PinNameColorRect.Color;
             CadColor padNameColor = PadNameColorRect.Color;
-            page[SysPropId.LineColor] = lineColor;
-            page[SysPropId.FillColor] = fillColor;
-            page[SysPropId.PinNameColor] = pinNameColor;
-            page[SysPropId.PadNameColor] = padNameColor;
+            page[SysPropId.SchLineColor] = lineColor;
+            page[SysPropId.SchFillColor] = fillColor;
+            page[SysPropId.SchPinNameColor] = pinNameColor;
+            page[SysPropId.SchPinNumColor] = padNameColor;
 
             // The views are refreshed only after every property has been written, so they pick up
             // the new values.

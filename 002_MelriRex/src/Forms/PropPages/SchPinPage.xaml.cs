@@ -223,24 +223,24 @@ namespace MelriRex.Forms.PropPages
           {
           // Only pins with a parent reach this block. Pins without one leave the colour boxes
           // untouched.
-          CadColor pinNameColor = ((CadColor?)pin[SysPropId.Pin_Name_Color]).GetValueOrDefault();
+          CadColor pinNameColor = ((CadColor?)pin[SysPropId.SchPinNameColor]).GetValueOrDefault();
           // Side effect: when the pin's colour reads as default(CadColor), opening the page stores
           // CadColor(255, 0, 0, 0) on the parent, not on the pin.
           if (pinNameColor.Equals(default(CadColor)))
             {
-            pin.Parent[SysPropId.Pin_Name_Color] = new CadColor(255, 0, 0, 0);
+            pin.Parent[SysPropId.SchPinNameColor] = new CadColor(255, 0, 0, 0);
             }
 
-          CadColor pinNumColor = ((CadColor?)pin[SysPropId.Pin_Num_Color]).GetValueOrDefault();
+          CadColor pinNumColor = ((CadColor?)pin[SysPropId.SchPinNumColor]).GetValueOrDefault();
           if (pinNumColor.Equals(default(CadColor)))
             {
-            pin.Parent[SysPropId.Pin_Num_Color] = new CadColor(255, 0, 0, 0);
+            pin.Parent[SysPropId.SchPinNumColor] = new CadColor(255, 0, 0, 0);
             }
 
           // The colour is read again after the writes above, so the boxes show what the pin now
           // returns.
-          CadColor nameColor = ((CadColor?)pin[SysPropId.Pin_Name_Color]).GetValueOrDefault();
-          CadColor numColor = ((CadColor?)pin[SysPropId.Pin_Num_Color]).GetValueOrDefault();
+          CadColor nameColor = ((CadColor?)pin[SysPropId.SchPinNameColor]).GetValueOrDefault();
+          CadColor numColor = ((CadColor?)pin[SysPropId.SchPinNumColor]).GetValueOrDefault();
 
           // Differing colours show SpecialColor, which ApplyValues reads as leave unchanged.
           if (nameColorFlag)
@@ -483,19 +483,19 @@ namespace MelriRex.Forms.PropPages
           {
           if (nameColor.Equals(_propForm.DefaultPinNameColor))
             {
-            pin[SysPropId.Pin_Name_Color] = null;
+            pin[SysPropId.SchPinNameColor] = null;
             }
           else if (nameColor.RGBEquals(_propForm.SpecialColor))
             {
             // An unset property yields default(CadColor) here, which is then stored with alpha
             // 255.
-            CadColor color = ((CadColor?)pin[SysPropId.Pin_Name_Color]).GetValueOrDefault();
+            CadColor color = ((CadColor?)pin[SysPropId.SchPinNameColor]).GetValueOrDefault();
             color.A = 255;
-            pin[SysPropId.Pin_Name_Color] = color;
+            pin[SysPropId.SchPinNameColor] = color;
             }
           else
             {
-            pin[SysPropId.Pin_Name_Color] = nameColor;
+            pin[SysPropId.SchPinNameColor] = nameColor;
             }
           }
 
@@ -504,17 +504,17 @@ namespace MelriRex.Forms.PropPages
           {
           if (numColor.Equals(_propForm.DefaultPadNameColor))
             {
-            pin[SysPropId.Pin_Num_Color] = null;
+            pin[SysPropId.SchPinNumColor] = null;
             }
           else if (numColor.RGBEquals(_propForm.SpecialColor))
             {
-            CadColor color = ((CadColor?)pin[SysPropId.Pin_Num_Color]).GetValueOrDefault();
+            CadColor color = ((CadColor?)pin[SysPropId.SchPinNumColor]).GetValueOrDefault();
             color.A = 255;
-            pin[SysPropId.Pin_Num_Color] = color;
+            pin[SysPropId.SchPinNumColor] = color;
             }
           else
             {
-            pin[SysPropId.Pin_Num_Color] = numColor;
+            pin[SysPropId.SchPinNumColor] = numColor;
             }
           }
         }

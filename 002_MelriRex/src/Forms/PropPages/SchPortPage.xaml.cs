@@ -44,10 +44,10 @@ namespace MelriRex.Forms.PropPages
                 else if (PortNameEdit.Text != port.NetName)
                     PortNameEdit.Text = ""; //その他
 
-                if (port.PortType != PortType.In && port.PortType != PortType.InOut && port.PortType != PortType.Out)
+                if (port.PortType != PortType.OffPageIn && port.PortType != PortType.OffPageBiDi && port.PortType != PortType.OffPageOut)
                     PortNameEdit.IsEnabled = false;
                 
-                var color = (CadColor?)port[SysPropId.LineColor] ?? new CadColor();
+                var color = (CadColor?)port[SysPropId.SchLineColor] ?? new CadColor();
                 if(init10)
                 {
                     if (!color.Equals(PortColorRect.Color))
@@ -145,17 +145,17 @@ namespace MelriRex.Forms.PropPages
                 if (color.Equals(_propForm.SpecialColor)) continue;
                 // Choosing the default colour removes the port's own colour property.
                 if (color.Equals(_propForm.DefaultLineColor))
-                    port[SysPropId.LineColor] = null;
+                    port[SysPropId.SchLineColor] = null;
                 else if (color.RGBEquals(_propForm.SpecialColor))
                 {
                     // Same RGB as SpecialColor but a different alpha keeps the port's own colour
                     // and only forces it opaque.
-                    var c = (CadColor?)port[SysPropId.LineColor] ?? new CadColor();
+                    var c = (CadColor?)port[SysPropId.SchLineColor] ?? new CadColor();
                     c.A = 255;
-                    port[SysPropId.LineColor] = c;
+                    port[SysPropId.SchLineColor] = c;
                 }
                 else
-                    port[SysPropId.LineColor] = color;
+                    port[SysPropId.SchLineColor] = color;
             }
         }
 

@@ -37,27 +37,27 @@ namespace MelriRex.Forms.PropPages
         /// </summary>
         public void InitPage ( )
             {
-            string buf = (string) Schematic [ SysPropId.Name];
+            string buf = (string) Schematic [ SysPropId.DesignName];
 
             if ( buf != null )
                 ProjectNameEdit.Text = buf;
 
-            buf = (string) Schematic [ SysPropId.Rev ];
+            buf = (string) Schematic [ SysPropId.DesignRevision ];
 
             if ( buf != null )
                 ProjectRevEdit.Text = buf;
 
-            buf = (string) Schematic [ SysPropId.Owner ];
+            buf = (string) Schematic [ SysPropId.DesignOwner ];
 
             if ( buf != null )
                 OwnerNameEdit.Text = buf;
 
-            buf = (string) Schematic [ SysPropId.CompanyName ];
+            buf = (string) Schematic [ SysPropId.DesignCompany ];
 
             if ( buf != null )
                 CompanyNameEdit.Text = buf;
 
-            buf = (string) Schematic [ SysPropId.Address ];
+            buf = (string) Schematic [ SysPropId.DesignAddress ];
 
             if ( buf != null )
                 CompanyAddressEdit.Text = buf;
@@ -74,7 +74,7 @@ namespace MelriRex.Forms.PropPages
                 }
 
             // Now fill page size
-            Pnt pageSize = (Pnt) Schematic [ SysPropId.PageSize ];
+            Pnt pageSize = (Pnt) Schematic [ SysPropId.DesignDefaultPageSize ];
 
             DocFormatCode code;
 
@@ -85,8 +85,8 @@ namespace MelriRex.Forms.PropPages
                 // Combo items were added for codes 1 to 40 in order, so a code sits at index code
                 // - 1, e.g. code 1 at index 0.
                 PageSizeCombo.SelectedIndex = (int) code - 1;
-                PageWidthEdit.Text = UnitFuncs.ToString ( pageSize.X, Units.Inches );
-                PageHeightEdit.Text = UnitFuncs.ToString ( pageSize.Y, Units.Inches );
+                PageWidthEdit.Text = UnitFuncs.ToString ( pageSize.X, Units.In );
+                PageHeightEdit.Text = UnitFuncs.ToString ( pageSize.Y, Units.In );
 
                 // Only the custom format leaves width and height editable. Standard formats show
                 // their size but do not allow edits.
@@ -101,8 +101,8 @@ namespace MelriRex.Forms.PropPages
                 {
                 PageSizeCombo.SelectedIndex = 3;
                 Pnt p = DocFormat.GetDocFormat ( (DocFormatCode) PageSizeCombo.SelectedIndex ).GetPageSize ( );
-                PageWidthEdit.Text = UnitFuncs.ToString ( p.X, Units.Inches );
-                PageHeightEdit.Text = UnitFuncs.ToString ( p.Y, Units.Inches );
+                PageWidthEdit.Text = UnitFuncs.ToString ( p.X, Units.In );
+                PageHeightEdit.Text = UnitFuncs.ToString ( p.Y, Units.In );
 
                 PageWidthEdit.IsReadOnly = true;
                 PageHeightEdit.IsReadOnly = true;
@@ -115,7 +115,7 @@ namespace MelriRex.Forms.PropPages
             CadColor? color;
 
             // Colors
-            color = (CadColor?) Schematic [ SysPropId.DefaultLineColor ];
+            color = (CadColor?) Schematic [ SysPropId.SchLineColor ];
 
             // A color that is not set on the schematic falls back to the form's default, so the
             // swatch always shows a value.
@@ -125,7 +125,7 @@ namespace MelriRex.Forms.PropPages
             else
                 LineColorRect.Color = color.Value;
 
-            color = (CadColor?) Schematic [ SysPropId.DefaultFillColor ];
+            color = (CadColor?) Schematic [ SysPropId.SchFillColor ];
 
             if ( color == null )
                 FillColorRect.Color = _propForm.DefaultFillColor;
@@ -133,7 +133,7 @@ namespace MelriRex.Forms.PropPages
             else
                 FillColorRect.Color = color.Value;
 
-            color = (CadColor?) Schematic [ SysPropId.PrintedPinNameColor ];
+            color = (CadColor?) Schematic [ SysPropId.SchPinNameColor ];
 
             if ( color == null )
                 PinNameColorRect.Color = _propForm.DefaultPinNameColor;
@@ -141,7 +141,7 @@ namespace MelriRex.Forms.PropPages
             else
                 PinNameColorRect.Color = color.Value;
 
-            color = (CadColor?) Schematic [ SysPropId.PrintedPadNameColor ];
+            color = (CadColor?) Schematic [ SysPropId.SchPinNumColor ];
 
             if ( color == null )
                 PadNameColorRect.Color = _propForm.DefaultPadNameColor;
@@ -193,7 +193,7 @@ namespace MelriRex.Forms.PropPages
                 // Check validity of width
                 if ( wbuf.Length > 0 )
                     {
-                    int wval = UnitFuncs.Parse ( wbuf, Units.Inches );
+                    int wval = UnitFuncs.Parse ( wbuf, Units.In );
 
                     if ( wval == UnitFuncs.BadValue )
                         {
@@ -215,7 +215,7 @@ namespace MelriRex.Forms.PropPages
                 // Check validity of height
                 if ( hbuf.Length > 0 )
                     {
-                    int hval = UnitFuncs.Parse ( hbuf, Units.Inches );
+                    int hval = UnitFuncs.Parse ( hbuf, Units.In );
 
                     if ( hval == UnitFuncs.BadValue )
                         {
@@ -245,11 +245,11 @@ namespace MelriRex.Forms.PropPages
         public void ApplyValues ( )
             {
             // Text is trimmed, so a blank field is saved as an empty string, not null.
-            Schematic [ SysPropId.Name ] = ProjectNameEdit.Text.Trim ( );
-            Schematic [ SysPropId.Rev ] = ProjectRevEdit.Text.Trim ( );
-            Schematic [ SysPropId.Owner ] = OwnerNameEdit.Text.Trim ( );
-            Schematic [ SysPropId.CompanyName ] = CompanyNameEdit.Text.Trim ( );
-            Schematic [ SysPropId.Address ] = CompanyAddressEdit.Text.Trim ( );
+            Schematic [ SysPropId.DesignName ] = ProjectNameEdit.Text.Trim ( );
+            Schematic [ SysPropId.DesignRevision ] = ProjectRevEdit.Text.Trim ( );
+            Schematic [ SysPropId.DesignOwner ] = OwnerNameEdit.Text.Trim ( );
+            Schematic [ SysPropId.DesignCompany ] = CompanyNameEdit.Text.Trim ( );
+            Schematic [ SysPropId.DesignAddress ] = CompanyAddressEdit.Text.Trim ( );
 
             ComboBoxItem it = PageSizeCombo.SelectedItem as ComboBoxItem;
 
@@ -262,19 +262,19 @@ namespace MelriRex.Forms.PropPages
                 string hbuf = PageHeightEdit.Text.Trim ( );
 
                 // parse width
-                int wval = UnitFuncs.Parse ( wbuf, Units.Inches );
+                int wval = UnitFuncs.Parse ( wbuf, Units.In );
 
                 // Parse height
-                int hval = UnitFuncs.Parse ( hbuf, Units.Inches );
+                int hval = UnitFuncs.Parse ( hbuf, Units.In );
 
                 // Stores the values UnitFuncs.Parse returned from text read as inches.
-                Schematic [ SysPropId.PageSize ] = new Pnt ( wval, hval );
+                Schematic [ SysPropId.DesignDefaultPageSize ] = new Pnt ( wval, hval );
                 }
 
             else
                 {
                 // assign size from code
-                Schematic [ SysPropId.PageSize ] = DocFormat.GetDocFormat ( code ).GetPageSize ( );
+                Schematic [ SysPropId.DesignDefaultPageSize ] = DocFormat.GetDocFormat ( code ).GetPageSize ( );
                 }
 
             // Colors
@@ -283,10 +283,10 @@ namespace MelriRex.Forms.PropPages
             CadColor pinColor = PinNameColorRect.Color;
             CadColor padColor = PadNameColorRect.Color;
 
-            Schematic [ SysPropId.DefaultLineColor ] = lineColor;
-            Schematic [ SysPropId.DefaultFillColor ] = fillColor;
-            Schematic [ SysPropId.PrintedPinNameColor ] = pinColor;
-            Schematic [ SysPropId.PrintedPadNameColor ] = padColor;
+            Schematic [ SysPropId.SchLineColor ] = lineColor;
+            Schematic [ SysPropId.SchFillColor ] = fillColor;
+            Schematic [ SysPropId.SchPinNameColor ] = pinColor;
+            Schematic [ SysPropId.SchPinNumColor ] = padColor;
 
             // Redraws the title block so the new name, revision, owner and company details appear.
             Schematic.ActivePage.RefreshTitleBlock ( );

@@ -51,7 +51,7 @@ namespace MelriRex.Forms.PropPages
                     if (refDes != RefDesEdit.Text)
                         RefDesEdit.IsEnabled = false;
                 var refShow = false;
-                var refText = section.FindMacroText(SystemProps.Name(SysPropId.SecRefDes));
+                var refText = section.FindMacroText(SystemProps.Name(SysPropId.SchRefDes));
                 if (refText != null)
                 {
                     // A label counts as shown only if its macro text exists and its colour has
@@ -86,7 +86,7 @@ namespace MelriRex.Forms.PropPages
                 }
                 // A missing part number reads as empty. Differing ones blank the field, which
                 // ApplyValues treats as keeping each section's own.
-                var partNum = (string)section[SysPropId.PartNum] ?? "";
+                var partNum = (string)section[SysPropId.SchPartNum] ?? "";
                 if (!initPartNum)
                 {
                     PartNumEdit.Text = partNum;
@@ -95,7 +95,7 @@ namespace MelriRex.Forms.PropPages
                 else if (partNum != PartNumEdit.Text)
                     PartNumEdit.Text = "";
                 var partNumShow = false;
-                var partText = section.FindMacroText(SystemProps.Name(SysPropId.PartNum));
+                var partText = section.FindMacroText(SystemProps.Name(SysPropId.SchPartNum));
                 if (partText != null)
                 {
                     var color = (CadColor?)partText[SysPropId.Color] ?? _propForm.DefaultSecTextColor;
@@ -123,7 +123,7 @@ namespace MelriRex.Forms.PropPages
                     else if (showPartNumcheck != false)
                         ShowPartNumCheck.IsChecked = null;
                 }
-                var value = (string)section[SysPropId.Value] ?? "";
+                var value = (string)section[SysPropId.SchPartValue] ?? "";
                 if (!initValue)
                 {
                     ValueEdit.Text = value;
@@ -132,7 +132,7 @@ namespace MelriRex.Forms.PropPages
                 else if (value != ValueEdit.Text)
                     ValueEdit.Text = "";
                 var valueShow = false;
-                var valText = section.FindMacroText(SystemProps.Name(SysPropId.Value));
+                var valText = section.FindMacroText(SystemProps.Name(SysPropId.SchPartValue));
                 if (valText != null)
                 {
                     var color = (CadColor?)valText[SysPropId.Color] ?? _propForm.DefaultSecTextColor;
@@ -223,13 +223,13 @@ namespace MelriRex.Forms.PropPages
                 if(ShowRefDesCheck.IsChecked != null)
                 {
                     var showRefDes = ShowRefDesCheck.IsChecked ?? false;
-                    var refText = section.FindMacroText(SystemProps.Name(SysPropId.SecRefDes));
+                    var refText = section.FindMacroText(SystemProps.Name(SysPropId.SchRefDes));
                     if (showRefDes)
                     {
                         if (refText == null)
                         {
                             refText = new SchText();
-                            refText.String = "$" + SystemProps.Name(SysPropId.SecRefDes);
+                            refText.String = "$" + SystemProps.Name(SysPropId.SchRefDes);
                             refText.Location = section.LocalBounds.Center;
                             section.AddChild(refText);
                         }
@@ -254,17 +254,17 @@ namespace MelriRex.Forms.PropPages
 
                 //部品番号
                 if(partNum.Length > 0)
-                    section[SysPropId.PartNum] = partNum;
+                    section[SysPropId.SchPartNum] = partNum;
                 if (ShowPartNumCheck.IsChecked != null)
                 {
                     var showPartNum = ShowPartNumCheck.IsChecked ?? false;
-                    var partNumText = section.FindMacroText(SystemProps.Name(SysPropId.PartNum));
+                    var partNumText = section.FindMacroText(SystemProps.Name(SysPropId.SchPartNum));
                     if (showPartNum)
                     {
                         if (partNumText == null)
                         {
                             partNumText = new SchText();
-                            partNumText.String = "$" + SystemProps.Name(SysPropId.PartNum);
+                            partNumText.String = "$" + SystemProps.Name(SysPropId.SchPartNum);
                             partNumText.Location = section.LocalBounds.Center;
                             section.AddChild(partNumText);
                         }
@@ -284,17 +284,17 @@ namespace MelriRex.Forms.PropPages
 
                 //値
                 if (value.Length > 0)
-                    section[SysPropId.Value] = value;
+                    section[SysPropId.SchPartValue] = value;
                 if (ShowValueCheck.IsChecked != null)
                 {
                     var showVal = ShowValueCheck.IsChecked ?? false;
-                    var valText = section.FindMacroText(SystemProps.Name(SysPropId.Value));
+                    var valText = section.FindMacroText(SystemProps.Name(SysPropId.SchPartValue));
                     if (showVal)
                     {
                         if (valText == null)
                         {
                             valText = new SchText();
-                            valText.String = "$" + SystemProps.Name(SysPropId.Value);
+                            valText.String = "$" + SystemProps.Name(SysPropId.SchPartValue);
                             valText.Location = section.LocalBounds.Center;
                             section.AddChild(valText);
                         }

@@ -43,7 +43,7 @@ namespace MelriRex.Forms.PropPages
         {
         // An unset thickness reads as 0. Any value not listed below shows as index 0 (10 mil).
         // These indices must match the combo item order and the switch in ApplyValues.
-        int thick = ((int?)shape[SysPropId.Element_Thick]).GetValueOrDefault();
+        int thick = ((int?)shape[SysPropId.SchLineWidth]).GetValueOrDefault();
         int thickIndex = 0;
         if (thick == Geom.Geom.MilToUnit(10))
           {
@@ -83,8 +83,8 @@ namespace MelriRex.Forms.PropPages
 
         // Unset colours show as the form defaults, so an unset colour and an explicit default
         // compare equal.
-        CadColor lineColor = ((CadColor?)shape[SysPropId.Line_Color]).GetValueOrDefault(_propForm.DefaultLineColor);
-        CadColor fillColor = ((CadColor?)shape[SysPropId.Fill_Color]).GetValueOrDefault(_propForm.DefaultFillColor);
+        CadColor lineColor = ((CadColor?)shape[SysPropId.SchLineColor]).GetValueOrDefault(_propForm.DefaultLineColor);
+        CadColor fillColor = ((CadColor?)shape[SysPropId.SchFillColor]).GetValueOrDefault(_propForm.DefaultFillColor);
 
         if (lineColorFlag)
           {
@@ -146,19 +146,19 @@ namespace MelriRex.Forms.PropPages
             // Index 0 clears the property instead of storing a width, so these shapes show as
             // index 0 again through the unset path in InitPage.
             case 0:
-              shape[SysPropId.Element_Thick] = null;
+              shape[SysPropId.SchLineWidth] = null;
               break;
             case 1:
-              shape[SysPropId.Element_Thick] = DbBase.SchToUnit(0.2);
+              shape[SysPropId.SchLineWidth] = DbBase.SchToUnit(0.2);
               break;
             case 2:
-              shape[SysPropId.Element_Thick] = DbBase.SchToUnit(0.3);
+              shape[SysPropId.SchLineWidth] = DbBase.SchToUnit(0.3);
               break;
             case 3:
-              shape[SysPropId.Element_Thick] = DbBase.SchToUnit(0.5);
+              shape[SysPropId.SchLineWidth] = DbBase.SchToUnit(0.5);
               break;
             case 4:
-              shape[SysPropId.Element_Thick] = DbBase.SchToUnit(0.7);
+              shape[SysPropId.SchLineWidth] = DbBase.SchToUnit(0.7);
               break;
             }
           }
@@ -170,17 +170,17 @@ namespace MelriRex.Forms.PropPages
           {
           if (lineColor.Equals(_propForm.DefaultLineColor))
             {
-            shape[SysPropId.Line_Color] = null;
+            shape[SysPropId.SchLineColor] = null;
             }
           else if (lineColor.RGBEquals(_propForm.SpecialColor))
             {
-            CadColor color = ((CadColor?)shape[SysPropId.Line_Color]).GetValueOrDefault();
+            CadColor color = ((CadColor?)shape[SysPropId.SchLineColor]).GetValueOrDefault();
             color.A = 255;
-            shape[SysPropId.Line_Color] = color;
+            shape[SysPropId.SchLineColor] = color;
             }
           else
             {
-            shape[SysPropId.Line_Color] = lineColor;
+            shape[SysPropId.SchLineColor] = lineColor;
             }
           }
 
@@ -188,17 +188,17 @@ namespace MelriRex.Forms.PropPages
           {
           if (fillColor.Equals(_propForm.DefaultFillColor))
             {
-            shape[SysPropId.Fill_Color] = null;
+            shape[SysPropId.SchFillColor] = null;
             }
           else if (fillColor.RGBEquals(_propForm.SpecialColor))
             {
-            CadColor color = ((CadColor?)shape[SysPropId.Fill_Color]).GetValueOrDefault();
+            CadColor color = ((CadColor?)shape[SysPropId.SchFillColor]).GetValueOrDefault();
             color.A = 255;
-            shape[SysPropId.Fill_Color] = color;
+            shape[SysPropId.SchFillColor] = color;
             }
           else
             {
-            shape[SysPropId.Fill_Color] = fillColor;
+            shape[SysPropId.SchFillColor] = fillColor;
             }
           }
         }

@@ -65,7 +65,7 @@ namespace MelriRex.Forms.PropPages
 				// A single text that carries a net name is locked against text edits.
 				if (num_texts == 1)
 				{
-					string name = (string) text[SysPropId.NetName];
+					string name = (string) text[SysPropId.SchTextSubNet];
 					if (name != null) this.TextEdit.IsEnabled = false;
 				}
 
@@ -88,15 +88,15 @@ namespace MelriRex.Forms.PropPages
 				{
 					switch (text.Justify)
 					{
-					case TextJust.CC: this.CCRadio.IsChecked = true; break;
-					case TextJust.LC: this.LCRadio.IsChecked = true; break;
-					case TextJust.RC: this.RCRadio.IsChecked = true; break;
-					case TextJust.CB: this.CBRadio.IsChecked = true; break;
-					case TextJust.LB: this.LBRadio.IsChecked = true; break;
-					case TextJust.RB: this.RBRadio.IsChecked = true; break;
-					case TextJust.CT: this.CTRadio.IsChecked = true; break;
-					case TextJust.LT: this.LTRadio.IsChecked = true; break;
-					case TextJust.RT: this.RTRadio.IsChecked = true; break;
+					case TextJust.CenterCenter: this.CCRadio.IsChecked = true; break;
+					case TextJust.CenterLeft: this.LCRadio.IsChecked = true; break;
+					case TextJust.CenterRight: this.RCRadio.IsChecked = true; break;
+					case TextJust.LowerCenter: this.CBRadio.IsChecked = true; break;
+					case TextJust.LowerLeft: this.LBRadio.IsChecked = true; break;
+					case TextJust.LowerRight: this.RBRadio.IsChecked = true; break;
+					case TextJust.UpperCenter: this.CTRadio.IsChecked = true; break;
+					case TextJust.UpperLeft: this.LTRadio.IsChecked = true; break;
+					case TextJust.UpperRight: this.RTRadio.IsChecked = true; break;
 					}
 					first_just = text.Justify;
 					first_justify = true;
@@ -246,15 +246,15 @@ namespace MelriRex.Forms.PropPages
 			string text_str = this.TextEdit.Text.Trim();
 
 			TextJust just = TextJust.Undef;
-			if (this.LTRadio.IsChecked == true) just = TextJust.LT;
-			else if (this.CTRadio.IsChecked == true) just = TextJust.CT;
-			else if (this.RTRadio.IsChecked == true) just = TextJust.RT;
-			else if (this.LCRadio.IsChecked == true) just = TextJust.LC;
-			else if (this.CCRadio.IsChecked == true) just = TextJust.CC;
-			else if (this.RCRadio.IsChecked == true) just = TextJust.RC;
-			else if (this.LBRadio.IsChecked == true) just = TextJust.LB;
-			else if (this.CBRadio.IsChecked == true) just = TextJust.CB;
-			else if (this.RBRadio.IsChecked == true) just = TextJust.RB;
+			if (this.LTRadio.IsChecked == true) just = TextJust.UpperLeft;
+			else if (this.CTRadio.IsChecked == true) just = TextJust.UpperCenter;
+			else if (this.RTRadio.IsChecked == true) just = TextJust.UpperRight;
+			else if (this.LCRadio.IsChecked == true) just = TextJust.CenterLeft;
+			else if (this.CCRadio.IsChecked == true) just = TextJust.CenterCenter;
+			else if (this.RCRadio.IsChecked == true) just = TextJust.CenterRight;
+			else if (this.LBRadio.IsChecked == true) just = TextJust.LowerLeft;
+			else if (this.CBRadio.IsChecked == true) just = TextJust.LowerCenter;
+			else if (this.RBRadio.IsChecked == true) just = TextJust.LowerRight;
 
 	        // Double.MinValue marks "no orientation chosen", so rotation is left alone when
 	        // neither radio is checked.

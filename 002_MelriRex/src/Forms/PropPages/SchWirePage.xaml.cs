@@ -69,7 +69,7 @@ namespace MelriRex.Forms.PropPages
 
 			foreach (SchWire wire in this.WireList)
 			{
-				CadColor? pcolor = (CadColor?) wire[SysPropId.WireColor];
+				CadColor? pcolor = (CadColor?) wire[SysPropId.SchWireColor];
 
 				// A wire without its own colour is compared as a default CadColor.
 				CadColor color = pcolor ?? new CadColor();
@@ -163,7 +163,7 @@ namespace MelriRex.Forms.PropPages
 								if (child is SchText)
 								{
 									var text = child as SchText;
-									string net_name = (string) text[SysPropId.NetName];
+									string net_name = (string) text[SysPropId.SchTextSubNet];
 									if (net_name != null && net_name == subnet.Name)
 									{
 										texts_to_delete.Add(text);
@@ -181,7 +181,7 @@ namespace MelriRex.Forms.PropPages
 									else
 									{
 										text.String = name_str;
-										text[SysPropId.NetName] = name_str;
+										text[SysPropId.SchTextSubNet] = name_str;
 									}
 								}
 							}
@@ -205,15 +205,15 @@ namespace MelriRex.Forms.PropPages
 					if (! color.Equals(this._propForm.SpecialColor))
 					{
 						if (color.Equals(this._propForm.DefaultWireColor))
-							wire[SysPropId.WireColor] = null;
+							wire[SysPropId.SchWireColor] = null;
 						else if (color.RGBEquals(this._propForm.SpecialColor))
 						{
-							CadColor c = ((CadColor?) wire[SysPropId.WireColor]).GetValueOrDefault();
+							CadColor c = ((CadColor?) wire[SysPropId.SchWireColor]).GetValueOrDefault();
 							c.A = 255;
-							wire[SysPropId.WireColor] = c;
+							wire[SysPropId.SchWireColor] = c;
 						}
 						else
-							wire[SysPropId.WireColor] = color;
+							wire[SysPropId.SchWireColor] = color;
 					}
 				}
 			}

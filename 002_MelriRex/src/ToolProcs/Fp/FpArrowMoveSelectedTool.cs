@@ -58,7 +58,7 @@ namespace MelriRex.ToolProcs.Fp
         {
             switch (obj.ClassId)
             {
-                case DbClassId.Pad:
+                case DbClassId.PcbPad:
                     Pad pad = obj as Pad;
                     pad.Location += delta;
                     break;

@@ -55,7 +55,7 @@ namespace MelriRex.ToolProcs.Fp
         /// <param name="delta">The displacement vector.</param>
         void MoveObject(DbBase obj, Pnt delta) {
             switch (obj.ClassId) {
-                case DbClassId.Pad:
+                case DbClassId.PcbPad:
                     Pad pad = obj as Pad;
                     pad.Location += delta;
                     break;

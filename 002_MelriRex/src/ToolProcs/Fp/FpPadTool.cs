@@ -149,7 +149,7 @@ namespace MelriRex.ToolProcs.Fp
 					break;
 
 				case "BacksidePad":
-					if ((msg.Flags & CadKeys.MK_SET) != 0)
+					if ((msg.Flags & MsgFlags.Checked) != 0)
 						_pad.Layer = Layer.cmp_L30;
 					else
 						_pad.Layer = Layer.cmp_L1;
@@ -217,9 +217,9 @@ namespace MelriRex.ToolProcs.Fp
 					break;
 					
 				case "PadIsRound":
-					if((msg.Flags & CadKeys.MK_SET) != 0)
+					if((msg.Flags & MsgFlags.Checked) != 0)
 						_pad.IsRound = true;
-					else if ((msg.Flags & CadKeys.MK_CLEAR) != 0)
+					else if ((msg.Flags & MsgFlags.Unchecked) != 0)
 						_pad.IsRound = false;
 					break;
 

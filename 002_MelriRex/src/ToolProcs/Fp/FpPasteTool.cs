@@ -37,14 +37,14 @@ namespace MelriRex.ToolProcs.Fp
 		{
 			switch (obj.ClassId)
 			{
-				case DbClassId.PAD:
+				case DbClassId.PcbPad:
 					{
 						var pad = obj as Pad;
 						pad.Location += delta;
 					}
 					break;
 
-				case DbClassId.POLY:
+				case DbClassId.PcbPoly:
 					{
 						var poly = obj as PcbPoly;
 						var shape = new Geom.Poly(poly.LocalCorners);
@@ -53,7 +53,7 @@ namespace MelriRex.ToolProcs.Fp
 						break;
 					}
 
-				case DbClassId.TEXT:
+				case DbClassId.PcbText:
 					{
 						var text = obj as PcbText;
 						text.Location += delta;
@@ -103,23 +103,23 @@ namespace MelriRex.ToolProcs.Fp
 			{
 				switch (obj.ClassId)
 				{
-					case DbClassId.PAD:
+					case DbClassId.PcbPad:
 						var pad = obj as Pad;
 						// Pads add only their location point to the bounds. Texts and polygons add
 						// their full world bounds.
 						_bounds.Union(pad.Location);
 						break;
-					case DbClassId.TEXT:
-					case DbClassId.POLY:
+					case DbClassId.PcbText:
+					case DbClassId.PcbPoly:
 						_bounds.Union(obj.WorldBounds);
 						break;
 				}
 
 				switch (obj.ClassId)
 				{
-					case DbClassId.PAD:
-					case DbClassId.TEXT:
-					case DbClassId.POLY:
+					case DbClassId.PcbPad:
+					case DbClassId.PcbText:
+					case DbClassId.PcbPoly:
 						break;
 					// Objects of other classes still count toward the bounds above but are not
 					// pasted.

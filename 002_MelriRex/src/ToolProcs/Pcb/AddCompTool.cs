@@ -54,7 +54,7 @@ namespace MelriRex.ToolProcs.Pcb
                 CadFramework.CurrentController.OpenUndoFrame("Move comp " + comp.RefDes);
                 _bAddingNew = false;
                 PcbController cont = CadFramework.CurrentController as PcbController;
-                Pnt dim = cont.PcbBoard[SysPropId.Gridce] as Pnt;
+                Pnt dim = cont.PcbBoard[SysPropId.PcbGridSize] as Pnt;
                 // Snaps the part onto the grid by removing the remainder. Grid 25 and location
                 // (110, 60) give (10, 10), so the part moves to (100, 50).
                 int xMod = (int)comp.Location.X % dim.X;
@@ -116,7 +116,7 @@ namespace MelriRex.ToolProcs.Pcb
 
             else
             {
-                _comp[SysPropId.IsUnconnected] = true;
+                _comp[SysPropId.CompUnconnected] = true;
                 
                 CadFramework.CurrentController.CloseUndoFrame();
             }
@@ -185,7 +185,7 @@ namespace MelriRex.ToolProcs.Pcb
                 case "Drag":
                     Pnt newLocation;
                     // A locked part ends the tool on the first move with nothing recorded.
-                    if ((bool?)_comp[SysPropId.Locked] == true)
+                    if ((bool?)_comp[SysPropId.CompLocked] == true)
                     {
                         MessageBox.Show(CadFramework.Rm.GetString("AddCompTool_CompIsLocked"));
                         EndTool(false);

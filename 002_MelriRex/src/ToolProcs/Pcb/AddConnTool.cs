@@ -174,7 +174,7 @@ namespace MelriRex.ToolProcs.Pcb
                 case "LayerChanged":
                     // Switches to the routing tool only while no connection is in progress and the
                     // layer is not Top; a pending track would otherwise be abandoned.
-                    if (_startTie==null && (Layer)_pcbDoc.PcbBoard[SysPropId.CurrentLayer] != Layer.Top)
+                    if (_startTie==null && (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] != Layer.Top)
                     {
                         Dispatcher.PopTool();
                         Dispatcher.PushTool(new AddRouteTool(_selTool));

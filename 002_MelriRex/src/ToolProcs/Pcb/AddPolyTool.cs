@@ -118,7 +118,7 @@ namespace MelriRex.ToolProcs.Pcb
                         _pcbPoly.Type = _lastType;
 
                         MelriRex.Controllers.PcbController pcbDoc = _selTool.doc as MelriRex.Controllers.PcbController;
-                        _pcbPoly.Layer = (Layer)pcbDoc.PcbBoard[SysPropId.CurrentLayer];
+                        _pcbPoly.Layer = (Layer)pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer];
 
                         _pcbPoly.LineWidth = _lastWidth;
                         _pcbPoly.AddCorner(new PolyPnt(_selTool._view.CurrentGriddedLoc));
@@ -207,7 +207,7 @@ namespace MelriRex.ToolProcs.Pcb
                     {
                         MelriRex.Controllers.PcbController pcbDoc = _selTool.doc as MelriRex.Controllers.PcbController;
                         // The polygon in progress follows the board's current layer.
-                        _pcbPoly.Layer = (Layer)pcbDoc.PcbBoard[SysPropId.CurrentLayer];
+                        _pcbPoly.Layer = (Layer)pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer];
                     }
                     break;
 

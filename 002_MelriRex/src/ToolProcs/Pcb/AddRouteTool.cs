@@ -49,7 +49,7 @@ namespace MelriRex.ToolProcs.Pcb
                     PickTicket pt = _selTool.PickTrackOrTie(1.0);
                     if (pt.BestObject == null)
                         break;
-                    Layer layer = (Layer)_pcbDoc.PcbBoard[SysPropId.CurrentLayer];
+                    Layer layer = (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer];
                     Pnt new_pnt = new Pnt();
                     if (pt.BestObject.ClassId == SysClassId.Route)
                     {
@@ -93,7 +93,7 @@ namespace MelriRex.ToolProcs.Pcb
                         pt.BestNet = pad.Net;
                         new_pnt = pad.WorldLocation;
                         // The pad decides the final layer from the current one.
-                        layer = pad.GetFinalLayer((Layer)_pcbDoc.PcbBoard[SysPropId.CurrentLayer]);
+                        layer = pad.GetFinalLayer((Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer]);
                     }
                     pt.BestLayer = layer;
                     pt.PickLoc = new_pnt;
@@ -121,7 +121,7 @@ namespace MelriRex.ToolProcs.Pcb
                 case "LayerChanged":
                     // Top layer goes back to the connection tool, mirroring the switch in
                     // AddConnTool.
-                    if ((Layer)_pcbDoc.PcbBoard[SysPropId.CurrentLayer] == Layer.Top)
+                    if ((Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] == Layer.Top)
                     {
                         Dispatcher.PopTool();
                         Dispatcher.PushTool(new AddConnTool(_selTool));

@@ -369,31 +369,31 @@ namespace MelriRex.ToolProcs.Pcb {
         /// </summary>
         private void NextLayer() {
             PcbController controller = (_stage1._selTool.doc as PcbController);
-            Layer mTop = (Layer)controller.PcbBoard[SysPropId.TopSignalLayer];
+            Layer mTop = (Layer)controller.PcbBoard[SysPropId.PcbCurrentLayer];
             // Last inner layer index: with 4 inner layers and top at 0 it is 4 - 1 + 2 = 5, after
             // which the cycle goes to bottom.
-            int mNextBot = (int)controller.PcbBoard[SysPropId.InnerSignalLayers] - 1 + 2;
+            int mNextBot = (int)controller.PcbBoard[SysPropId.PcbLayerCount] - 1 + 2;
             if ((mTop == Layer.BottomSignalLayer)) {
-                controller.PcbBoard[SysPropId.TopSignalLayer] = Layer.TopSignalLayer;
+                controller.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.TopSignalLayer;
             }
             else if ((int)mTop == (byte)mNextBot) { // we are at next bot
-                controller.PcbBoard[SysPropId.TopSignalLayer] = Layer.BottomSignalLayer;
+                controller.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.BottomSignalLayer;
             }
             else {
-                controller.PcbBoard[SysPropId.TopSignalLayer] =
+                controller.PcbBoard[SysPropId.PcbCurrentLayer] =
                     (Layer)((byte)mTop + 1);
             }
 
             _track.SetCornerLayer(_trackCrn - 1,
-                                  (Layer)controller.PcbBoard[SysPropId.TopSignalLayer]);
-            _layer = (Layer)controller.PcbBoard[SysPropId.TopSignalLayer];
+                                  (Layer)controller.PcbBoard[SysPropId.PcbCurrentLayer]);
+            _layer = (Layer)controller.PcbBoard[SysPropId.PcbCurrentLayer];
         }
 
         public void ChangeLayer(Layer newLayer) {
             PcbController controller = (_stage1._selTool.doc as PcbController);
             // Refuses layers beyond the last inner layer but below bottom, and any layer past
             // bottom.
-            if (((int)newLayer > (int)controller.PcbBoard[SysPropId.InnerSignalLayers] + 1) && (newLayer < Layer.BottomSignalLayer) ||
+            if (((int)newLayer > (int)controller.PcbBoard[SysPropId.PcbLayerCount] + 1) && (newLayer < Layer.BottomSignalLayer) ||
                 (newLayer > Layer.BottomSignalLayer)) {
                 return;
             }
@@ -401,7 +401,7 @@ namespace MelriRex.ToolProcs.Pcb {
             _track.SetCornerLayer(_trackCrn - 1, newLayer);
             _layer = newLayer;
             // The board's current layer is also set so the next track starts on it.
-            controller.PcbBoard[SysPropId.TopSignalLayer] = newLayer;
+            controller.PcbBoard[SysPropId.PcbCurrentLayer] = newLayer;
         }
     }
 }

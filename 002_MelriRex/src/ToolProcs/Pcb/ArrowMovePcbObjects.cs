@@ -39,9 +39,9 @@ namespace MelriRex.ToolProcs.Pcb
             {
                 switch (obj.ClassId)
                 {
-                    case DbClassId.Comp:
-                    case DbClassId.Route:
-                    case DbClassId.Pad:
+                    case DbClassId.PcbComp:
+                    case DbClassId.PcbRoute:
+                    case DbClassId.PcbPad:
                     case DbClassId.PcbText:
                     case DbClassId.PcbPoly:
                         AddObjectToList(obj);
@@ -134,18 +134,18 @@ namespace MelriRex.ToolProcs.Pcb
         {
             switch (obj.ClassId)
             {
-                case DbClassId.Pad:
-                case DbClassId.Tie:
+                case DbClassId.PcbPad:
+                case DbClassId.PcbTie:
                     var pad = obj as Tie;
                     pad.Location += delta;
                     break;
-                case DbClassId.Comp:
+                case DbClassId.PcbComp:
                     var comp = obj as Comp;
                     comp.Location += delta;
                     // Flags the component as moved, presumably so 3D state is refreshed.
-                    comp[SysPropId.FPObj3dMotion] = true;
+                    comp[SysPropId.CompPlacedByUser] = true;
                     break;
-                case DbClassId.Route:
+                case DbClassId.PcbRoute:
                     var route = obj as Route;
                     for (int i = 0; i < route.Count; i++)
                     {
@@ -291,7 +291,7 @@ namespace MelriRex.ToolProcs.Pcb
             // components.
             foreach(var comp in _objList.OfType<Comp>())
             {
-                if ((bool?)comp[SysPropId.FPObjLock] == true)
+                if ((bool?)comp[SysPropId.CompLocked] == true)
                 {
                     refDeses.Add(comp.RefDes);
                 }

@@ -31,8 +31,8 @@ namespace MelriRex.ToolProcs.Pcb
          switch (obj.ClassId)
          {
             // Pins share the tie case, so a pin is moved as a Tie through its location.
-            case DbClassId.PcbPin:
-            case DbClassId.Tie:
+            case DbClassId.PcbPad:
+            case DbClassId.PcbTie:
                {
                   var tie = obj as Tie;
                   tie.Location += delta;
@@ -49,7 +49,7 @@ namespace MelriRex.ToolProcs.Pcb
                }
                break;
 
-            case DbClassId.Route:
+            case DbClassId.PcbRoute:
                {
                   var route = obj as Route;
                   for (int n = 0; n < route.Count; n++)
@@ -61,7 +61,7 @@ namespace MelriRex.ToolProcs.Pcb
                }
                break;
 
-            case DbClassId.Text:
+            case DbClassId.PcbText:
                {
                   var text = obj as PcbText;
                   text.Location += delta;
@@ -103,12 +103,12 @@ namespace MelriRex.ToolProcs.Pcb
          {
             switch (obj.ClassId)
             {
-               case DbClassId.PcbPin:
+               case DbClassId.PcbPad:
                case DbClassId.PcbNet:
-               case DbClassId.Component:
-               case DbClassId.Route:
-               case DbClassId.Tie:
-               case DbClassId.Text:
+               case DbClassId.PcbComp:
+               case DbClassId.PcbRoute:
+               case DbClassId.PcbTie:
+               case DbClassId.PcbText:
                case DbClassId.PcbPoly:
                   {
                      _bounds.Union(obj.WorldBounds);
@@ -145,11 +145,11 @@ namespace MelriRex.ToolProcs.Pcb
             {
                switch (obj.ClassId)
                {
-                  case DbClassId.PcbPin:
+                  case DbClassId.PcbPad:
                   case DbClassId.PcbNet:
-                  case DbClassId.Component:
-                  case DbClassId.Tie:
-                  case DbClassId.Text:
+                  case DbClassId.PcbComp:
+                  case DbClassId.PcbTie:
+                  case DbClassId.PcbText:
                   case DbClassId.PcbPoly:
                      _selTool.doc.RootObj.AddChild(obj);
                      obj.Dragging = false;
@@ -162,7 +162,7 @@ namespace MelriRex.ToolProcs.Pcb
             {
                switch (obj.ClassId)
                {
-                  case DbClassId.Route:
+                  case DbClassId.PcbRoute:
                      Route route = obj as Route;
                      route.Start.Net.AddChild(route);
                      obj.Dragging = false;

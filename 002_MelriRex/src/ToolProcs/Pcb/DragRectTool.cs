@@ -25,13 +25,13 @@ namespace MelriRex.ToolProcs.Pcb
         {
             _selTool = selTool;
             var pcb = _selTool.doc as PcbController;
-            _pickFlags = (PickableFlags)pcb.PcbBoard[SysPropId.CurPickableFlags];
+            _pickFlags = (PickableFlags)pcb.PcbBoard[SysPropId.PcbPickFlags];
             // A layer is treated as visible when its current color has nonzero alpha; index 54 is
             // never set and stays hidden.
             _layerVis = new bool[55];
             for (int i = 0; i < 54; i++)
             {
-                var color = ((CadColor?)pcb.PcbBoard[SysPropId.CurColor, i]).GetValueOrDefault();
+                var color = ((CadColor?)pcb.PcbBoard[SysPropId.PcbLayerColor, i]).GetValueOrDefault();
                 if (color.A > 0)
                     _layerVis[i] = true;
             }
@@ -45,21 +45,21 @@ namespace MelriRex.ToolProcs.Pcb
         {
             switch (obj.ClassId)
             {
-                case DbClassId.Pad:
+                case DbClassId.PcbPad:
                     if ((_pickFlags & PickableFlags.CompPads) == 0)
                         return;
                     var pcb = _selTool.doc as PcbController;
-                    Layer compLayer = (Layer)(byte)pcb.PcbBoard[SysPropId.CurCompLayer];
+                    Layer compLayer = (Layer)(byte)pcb.PcbBoard[SysPropId.PcbCurrentLayer];
                     if (_layerVis[(byte)(obj as Pad).GetFinalLayer(compLayer)])
                         break;
                     return;
 
-                case DbClassId.Comp:
+                case DbClassId.PcbComp:
                     if ((_pickFlags & PickableFlags.CompBounds) == 0)
                         return;
                     break;
 
-                case DbClassId.Route:
+                case DbClassId.PcbRoute:
                     {
                         if ((_pickFlags & PickableFlags.Traces) == 0)
                             return;
@@ -79,7 +79,7 @@ namespace MelriRex.ToolProcs.Pcb
                     }
 
                 // Via ties are never selected by rectangle.
-                case DbClassId.ViaTie:
+                case DbClassId.PcbTie:
                     return;
 
                 case DbClassId.PcbText:
@@ -104,9 +104,9 @@ namespace MelriRex.ToolProcs.Pcb
             bool grabChildren = false;
             switch (obj.ClassId)
             {
-                case DbClassId.Comp:
-                case DbClassId.Section:
-                case DbClassId.Net:
+                case DbClassId.PcbComp:
+                case DbClassId.SchSection:
+                case DbClassId.PcbNet:
                     grabChildren = true;
                     break;
             }

@@ -85,7 +85,7 @@ namespace MelriRex.ToolProcs.Pcb
             var pcb = _selTool.doc as PcbController;
             _poly.Layer = newLayer;
             if (pcb != null)
-                pcb.PcbBoard[SysPropId.CurPolyLayer] = newLayer;
+                pcb.PcbBoard[SysPropId.PcbCurrentLayer] = newLayer;
             if (_poly.Net != null)
             {
                 _poly.Net.ConnectivityValid = false;
@@ -258,25 +258,25 @@ namespace MelriRex.ToolProcs.Pcb
             var pcb = _selTool.doc as PcbController;
             if (pcb != null)
             {
-                var innerCount = (int)_pcbDoc.PcbBoard[SysPropId.CurPcbLayers];
+                var innerCount = (int)_pcbDoc.PcbBoard[SysPropId.PcbLayerCount];
                 // Layer count minus one is taken as the last inner layer index, e.g. 4 layers
                 // gives layer 3.
-                Layer lastLayer = (Layer)(byte)((int)pcb.PcbBoard[SysPropId.CurPcbLayers] - 1);
-                if ((Layer)(byte)_pcbDoc.PcbBoard[SysPropId.CurPolyLayer] == Layer.Top)
+                Layer lastLayer = (Layer)(byte)((int)pcb.PcbBoard[SysPropId.PcbLayerCount] - 1);
+                if ((Layer)(byte)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] == Layer.Top)
                 {
                     if (innerCount == 2) //Use bottom layer if no inners
-                        _pcbDoc.PcbBoard[SysPropId.CurPolyLayer] = Layer.Bottom;
+                        _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bottom;
                     else
-                        _pcbDoc.PcbBoard[SysPropId.CurPolyLayer] = (Layer)2;
+                        _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = (Layer)2;
                 }
-                else if ((Layer)(byte)pcb.PcbBoard[SysPropId.CurPolyLayer] == lastLayer)
-                    pcb.PcbBoard[SysPropId.CurPolyLayer] = Layer.Bottom;
+                else if ((Layer)(byte)pcb.PcbBoard[SysPropId.PcbCurrentLayer] == lastLayer)
+                    pcb.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bottom;
                 else
                 {
-                    Layer curLayer = (Layer)(byte)pcb.PcbBoard[SysPropId.CurPolyLayer];
-                    pcb.PcbBoard[SysPropId.CurPolyLayer] = (Layer)(byte)(curLayer + 1);
+                    Layer curLayer = (Layer)(byte)pcb.PcbBoard[SysPropId.PcbCurrentLayer];
+                    pcb.PcbBoard[SysPropId.PcbCurrentLayer] = (Layer)(byte)(curLayer + 1);
                 }
-                _poly.Layer = (Layer)(byte)pcb.PcbBoard[SysPropId.CurPolyLayer];
+                _poly.Layer = (Layer)(byte)pcb.PcbBoard[SysPropId.PcbCurrentLayer];
             }
             if (_poly.Net != null)
             {

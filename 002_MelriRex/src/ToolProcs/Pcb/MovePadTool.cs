@@ -181,7 +181,7 @@ namespace MelriRex.ToolProcs.Pcb
                 }
 
                 case "BacksidePad":
-                    if ((msg.Flags & CadMsg.Result) != 0)
+                    if ((msg.Flags & MsgFlags.Checked) != 0)
                     {
                         _pad.Layer = Layer.BOTTOM;
                     }
@@ -207,11 +207,11 @@ namespace MelriRex.ToolProcs.Pcb
                     return true;
 
                 case "PadIsRound":
-                    if ((msg.Flags & CadMsg.Result) != 0)
+                    if ((msg.Flags & MsgFlags.Checked) != 0)
                     {
                         _pad.IsRound = true;
                     }
-                    else if ((msg.Flags & CadMsg.Deselect) != 0)
+                    else if ((msg.Flags & MsgFlags.Unchecked) != 0)
                     {
                         _pad.IsRound = false;
                     }

@@ -34,11 +34,11 @@ namespace MelriRex.ToolProcs.Pcb
             {
                 switch (obj.ClassId)
                 {
-                    case DbClassId.PIN:
-                    case DbClassId.COMP:
-                    case DbClassId.ROUTE:
-                    case DbClassId.PCB_TEXT:
-                    case DbClassId.PCBPOLY:
+                    case DbClassId.PcbPad:
+                    case DbClassId.PcbComp:
+                    case DbClassId.PcbRoute:
+                    case DbClassId.PcbText:
+                    case DbClassId.PcbPoly:
                         // Only these kinds of objects can be moved. A pin or other child of a
                         // component is swapped for its parent component, so the whole component
                         // moves as one.
@@ -129,18 +129,18 @@ namespace MelriRex.ToolProcs.Pcb
         {
             switch (obj.ClassId)
             {
-                case DbClassId.PIN:
-                case DbClassId.TIE:
+                case DbClassId.PcbPad:
+                case DbClassId.PcbTie:
                     Tie t = obj as Tie;
                     t.Location = t.Location + delta;
                     break;
 
-                case DbClassId.COMP:
+                case DbClassId.PcbComp:
                     Comp c = obj as Comp;
                     c.Location = c.Location + delta;
                     break;
 
-                case DbClassId.ROUTE:
+                case DbClassId.PcbRoute:
                     Route tr = obj as Route;
                     for (int i = 0; i < tr.Count; i++)
                     {
@@ -150,12 +150,12 @@ namespace MelriRex.ToolProcs.Pcb
                     }
                     break;
 
-                case DbClassId.PCB_TEXT:
+                case DbClassId.PcbText:
                     PcbText txt = obj as PcbText;
                     txt.Location = txt.Location + delta;
                     break;
 
-                case DbClassId.PCBPOLY:
+                case DbClassId.PcbPoly:
                     PcbPoly pl = obj as PcbPoly;
                     Poly p = new Poly(pl.LocalCorners);
                     p.Translate(delta);
@@ -179,7 +179,7 @@ namespace MelriRex.ToolProcs.Pcb
                     {
                         // Marks each component that was moved, but only when the move is
                         // committed.
-                        comp[SysPropId.CompHasBeenMoved] = true;
+                        comp[SysPropId.CompPlacedByUser] = true;
                     }
                 }
                 _doc.CloseUndoFrame(true);

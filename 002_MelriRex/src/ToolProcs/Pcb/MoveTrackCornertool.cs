@@ -48,8 +48,8 @@ namespace MelriRex.ToolProcs.Pcb
             {
                 // Example: via diameter 40 and clearance 10 give 40/2 + 10 = 30, so the box is 60
                 // by 60 centred on the corner.
-                distance = ((int) pcbController.PcbBoard[SysPropId.PCB_VIA_DIAMETER]/2)
-                           + ((int) pcbController.PcbBoard[SysPropId.PCB_VIA_CLR_RADIUS]);
+                distance = ((int) pcbController.PcbBoard[SysPropId.PcbDefaultViaDrill]/2)
+                           + ((int) pcbController.PcbBoard[SysPropId.PcbDefaultSpacing]);
 
                 isVia = true;
             }

@@ -283,7 +283,7 @@ namespace MelriRex.ToolProcs.Pcb
                             poly = new PcbPoly();
                             poly.Type = polyType;
                             PcbController doc = selTool.doc as PcbController;
-                            poly.Layer = (Layer)doc.PcbBoard[SysPropId.DefaultTopLayer];
+                            poly.Layer = (Layer)doc.PcbBoard[SysPropId.PcbCurrentLayer];
                             poly.LineWidth = polyWidth;
                             // Two identical corners are added. Corner 1 then follows the cursor on
                             // MouseMove.

@@ -38,8 +38,8 @@ namespace MelriRex.ToolProcs.Pcb
 			double viewRad = 0.015 * Geom.Geom.UnitToInch( _view.ViewRadius) * pickScale;
 			int tolerance = Geom.Geom.InchToUnit(viewRad);
             var pcbController = this.doc as PcbController;
-            bool show = pcbController.PcbBoard[SysPropId.EnableConn].GetValueOrDefault();
-			var ticket = new PickTicket ( _view.CurrentLoc, pcbController.PcbBoard[SysPropId.Pickable], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.CurrLayer], tolerance, show);
+            bool show = pcbController.PcbBoard[SysPropId.PcbHiContrast].GetValueOrDefault();
+			var ticket = new PickTicket ( _view.CurrentLoc, pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
 
 			// Gather Objects from the quad tree
 			Rct box = new Rct (_view.CurrentLoc, tolerance * 2, tolerance * 2);
@@ -53,7 +53,7 @@ namespace MelriRex.ToolProcs.Pcb
                 var db = dobj.Item as DbBase;
                 if (db.Dragging) continue;
                 var classId = db.ClassId;
-                if (classId == DbClassId.PcbPad || classId == DbClassId.PcbVia)
+                if (classId == DbClassId.PcbPad || classId == DbClassId.PcbTie)
                 {
                     db.Pick(ticket);
                 }
@@ -73,8 +73,8 @@ namespace MelriRex.ToolProcs.Pcb
             double viewRad = 0.01 * Geom.Geom.UnitToInch(_view.ViewRadius) * pickScale;
             int tolerance = Geom.Geom.InchToUnit(viewRad);
             var pcbController = this.doc as PcbController;
-            bool show = pcbController.PcbBoard[SysPropId.EnableConn].GetValueOrDefault();
-            var ticket = new PickTicket(_view.CurrentLoc, pcbController.PcbBoard[SysPropId.Pickable], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.CurrLayer], tolerance, show);
+            bool show = pcbController.PcbBoard[SysPropId.PcbHiContrast].GetValueOrDefault();
+            var ticket = new PickTicket(_view.CurrentLoc, pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
 
             // Gather Objects from the quad tree
             Rct box = new Rct(_view.CurrentLoc, tolerance * 2, tolerance * 2);
@@ -92,7 +92,7 @@ namespace MelriRex.ToolProcs.Pcb
                         break;
                     case DbClassId.PcbRoute:
                         break;
-                    case DbClassId.PcbVia:
+                    case DbClassId.PcbTie:
                         break;
                     default:
                         continue;
@@ -133,11 +133,11 @@ namespace MelriRex.ToolProcs.Pcb
             {
                 // Locked components only get the cursor on hover; the lock warning is shown only
                 // on an actual click, so hovering never raises a message box.
-                case DbClassId.Comp:
+                case DbClassId.PcbComp:
 					_view.SetToolCursor("CompCursor", Rm.GetString("SelectTool_MoveComp"));
                     if (onlyShowCursor) return;
 					var tappedComp = pickedObject as Comp;
-                    bool? locked = tappedComp[SysPropId.Locked];
+                    bool? locked = tappedComp[SysPropId.CompLocked];
                     if (locked == true)
                     {
                         MessageBox.Show(Rm.GetString("AddCompTool_CompIsLocked"));
@@ -178,7 +178,7 @@ namespace MelriRex.ToolProcs.Pcb
                     if (onlyShowCursor) return;
 					Dispatcher.PushTool( new InsertTrackCornerTool(this, ticket));
 					break;
-                case DbClassId.PcbPolygon:
+                case DbClassId.PcbPoly:
                     var poly = pickedObject as PcbPoly;
                     // For polygons the same pick codes mean the opposite of routes: CornerTrace
                     // moves a corner and CornerPad or TraceCorner inserts one. Any other pick code
@@ -225,9 +225,9 @@ namespace MelriRex.ToolProcs.Pcb
 				return;
 			switch (pickedObject.ClassId)
 			{
-				case DbClassId.Comp:
+				case DbClassId.PcbComp:
 					var comp = pickedObject as Comp;
-                    bool? locked = comp[SysPropId.Locked];
+                    bool? locked = comp[SysPropId.CompLocked];
                     if (locked == true)
                     {
                         MessageBox.Show(Rm.GetString("MovePcbObjects_LockedComps"));
@@ -259,7 +259,7 @@ namespace MelriRex.ToolProcs.Pcb
 					var pad = pickedObject as Pad;
 					Dispatcher.PushTool(new MovePadTool(this, pad, true));
 					break;
-                case DbClassId.PcbPolygon:
+                case DbClassId.PcbPoly:
                      var poly = pickedObject as PcbPoly;
                      // The polygon is selected first, so the move tool gets a selection list that
                      // contains it.
@@ -290,8 +290,8 @@ namespace MelriRex.ToolProcs.Pcb
 			double viewRad = 0.015 * Geom.Geom.UnitToInch( _view.ViewRadius);
 			int tolerance = Geom.Geom.InchToUnit(viewRad);
             var pcbController = this.doc as PcbController;
-            bool show = pcbController.PcbBoard[SysPropId.EnableConn].GetValueOrDefault();
-            var ticket = new PickTicket(loc, pcbController.PcbBoard[SysPropId.Pickable], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.CurrLayer], tolerance, show);
+            bool show = pcbController.PcbBoard[SysPropId.PcbHiContrast].GetValueOrDefault();
+            var ticket = new PickTicket(loc, pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
 
 			// Gather Objects from the quad tree
 			var itemList = new List<QtObject<ICadObject>>();
@@ -504,7 +504,7 @@ namespace MelriRex.ToolProcs.Pcb
                         if (pickDlg.ShowDialog() == true)
                         {
                             _view.SetToolCursor("CompCursor", Rm.GetString("SelectTool_MoveComp"));
-                        bool? locked = pickDlg.SelectedComp[SysPropId.Locked];
+                        bool? locked = pickDlg.SelectedComp[SysPropId.CompLocked];
                         if (locked == true)
                         {
                             MessageBox.Show(Rm.GetString("AddCompTool_CompIsLocked"));
@@ -698,7 +698,7 @@ namespace MelriRex.ToolProcs.Pcb
                         foreach (var comp in comps)
                         {
                             // Sets OrtLocked on each component before turning it 90 degrees.
-                            comp[SysPropId.OrtLocked] = true;
+                            comp[SysPropId.CompRotationLocked] = true;
                             comp.Rotate(90.0);
                         }
                         CurrentController.CloseUndoFrame();
@@ -856,7 +856,7 @@ namespace MelriRex.ToolProcs.Pcb
                     Mapper.SetChecked("PcbAddConn", true);
                     // A current layer of 0 starts a ratsnest connection; any other layer starts
                     // routing a track.
-                    if (pcbController.PcbBoard[SysPropId.CurrLayer] != 0)
+                    if (pcbController.PcbBoard[SysPropId.PcbCurrentLayer] != 0)
                         Dispatcher.PushTool(new AddRouteTool(this));
                     else
                         Dispatcher.PushTool(new AddConnTool(this));

@@ -131,8 +131,8 @@ namespace MelriRex.ToolProcs.Sch
 
 							// The dashed thin line is only a chord preview and is deleted once the
 							// end point is fixed.
-							_line[SysPropId.SCHLine_STYLE] = SchLineStyle.DASHED;
-							_line[SysPropId.PG_LINEWIDTH] = DbBase.SchToUnit(0.05);
+							_line[SysPropId.SchLineStyle] = SchLineStyle.DASHED;
+							_line[SysPropId.SchLineWidth] = DbBase.SchToUnit(0.05);
 							_line.DraggingAndSelected = true;
 						}
 						else

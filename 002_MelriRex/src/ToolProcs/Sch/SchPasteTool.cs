@@ -78,7 +78,7 @@ namespace MelriRex.ToolProcs.Sch
 				}
 			}
 
-			var rotBit = DbClassBits.Port | DbClassBits.Section | DbClassBits.Tie | DbClassBits.Wire | DbClassBits.Text;
+			var rotBit = DbClassBits.SchPortBit | DbClassBits.SchSectionBit | DbClassBits.SchTieBit | DbClassBits.SchWireBit | DbClassBits.SchTextBit;
 			// Rotation is offered only when every element is a port, section, tie, wire or text. A
 			// single shape of another kind (rect, arc, circle, poly) turns off both the R key and
 			// the menu item.
@@ -153,14 +153,14 @@ namespace MelriRex.ToolProcs.Sch
 			{
 				switch (oL.ClassId)
 				{
-					case DbClassId.Rect:
-					case DbClassId.Arc:
-					case DbClassId.Circle:
-					case DbClassId.Poly:
-					case DbClassId.Text:
-					case DbClassId.Port:
-					case DbClassId.Wire:
-					case DbClassId.Tie:
+					case DbClassId.SchRect:
+					case DbClassId.SchArc:
+					case DbClassId.SchCircle:
+					case DbClassId.SchPoly:
+					case DbClassId.SchText:
+					case DbClassId.SchPort:
+					case DbClassId.SchWire:
+					case DbClassId.SchTie:
 						// A kind not listed in this switch is dropped from the paste silently and
 						// adds nothing to the bounds.
 						_bounds.Union(oL.WorldBounds);
@@ -173,7 +173,7 @@ namespace MelriRex.ToolProcs.Sch
 						nObj.Hidden = false;
 						_pasteList.Add(nObj);
 						break;
-					case DbClassId.Section:
+					case DbClassId.SchSection:
 						var orgSct = oL as SchSection;
 						// A section is not copied like other elements. It is instantiated again
 						// from the part type, so every paste creates a fresh part instance.
@@ -333,8 +333,8 @@ namespace MelriRex.ToolProcs.Sch
 			if (wire.Count == 1) // A case for single vertex wire objects only; Located directly on top of-and overlapping-Tie and Pin Objects
 			{
 				var loc = wire.GetCornerLoc(0);
-				startCond = PickWireEndObject(loc, DbClassId.Pin);
-				endCond = PickWireEndObject(loc, DbClassId.Tie);
+				startCond = PickWireEndObject(loc, DbClassId.SchPin);
+				endCond = PickWireEndObject(loc, DbClassId.SchTie);
 				if (startCond == null || !(startCond is SchPin) || endCond == null || !(endCond is SchTie))
 				{
 					throw new Exception("Couldn't find appropriate pin and tie for a zero lenght wire");
@@ -505,9 +505,9 @@ namespace MelriRex.ToolProcs.Sch
 		/// </summary>
 		public DbBase PickWireEndObject(Pnt loc)
 		{
-			DbBase pin = PickWireEndObject(loc, DbClassId.Pin);
-			DbBase tie = PickWireEndObject(loc, DbClassId.Tie);
-			DbBase wire = PickWireEndObject(loc, DbClassId.Wire);
+			DbBase pin = PickWireEndObject(loc, DbClassId.SchPin);
+			DbBase tie = PickWireEndObject(loc, DbClassId.SchTie);
+			DbBase wire = PickWireEndObject(loc, DbClassId.SchWire);
 
 			// A pin counts only when it sits exactly on the vertex.
 			if (pin != null && pin.WorldLocation != loc)
@@ -568,25 +568,25 @@ namespace MelriRex.ToolProcs.Sch
         {
             switch (obj.ClassId)
             {
-                case DbClassId.Port:
+                case DbClassId.SchPort:
                     {
                         var copy = obj as SchPort;
                         copy.Location += delta;
                     }
                     break;
-                case DbClassId.Section:
+                case DbClassId.SchSection:
                     {
                         var copy = obj as SchSection;
                         copy.Location += delta;
                     }
                     break;
-                case DbClassId.Tie:
+                case DbClassId.SchTie:
                     {
                         var copy = obj as SchTie;
                         copy.Location += delta;
                     }
                     break;
-                case DbClassId.Wire:
+                case DbClassId.SchWire:
                     {
                         var copy = obj as SchWire;
 						var copyPoly = new Poly(copy.Corners);
@@ -594,7 +594,7 @@ namespace MelriRex.ToolProcs.Sch
 						copy.Corners = copyPoly;
                     }
                     break;
-                case DbClassId.Rect:
+                case DbClassId.SchRect:
                     {
                         var copy = obj as SchRect;
 						var copyRct = new Rct(copy.LocalRect);
@@ -602,7 +602,7 @@ namespace MelriRex.ToolProcs.Sch
 						copy.LocalRect = copyRct;
                     }
                     break;
-                case DbClassId.Circle:
+                case DbClassId.SchCircle:
                     {
                         var copy = obj as SchCircle;
 						var copyCircle = new Circle(copy.LocalCircle);
@@ -610,7 +610,7 @@ namespace MelriRex.ToolProcs.Sch
 						copy.LocalCircle = copyCircle;
                     }
                     break;
-                case DbClassId.Poly:
+                case DbClassId.SchPoly:
                     {
                         var copy = obj as SchPoly;
 						var copyPoly = new Poly(copy.LocalPoly);
@@ -618,7 +618,7 @@ namespace MelriRex.ToolProcs.Sch
 						copy.LocalPoly = copyPoly;
                     }
                     break;
-                case DbClassId.Arc:
+                case DbClassId.SchArc:
                     {
                         var copy = obj as SchArc;
                         var copyArc = new Arc(copy.LocalArc);
@@ -626,7 +626,7 @@ namespace MelriRex.ToolProcs.Sch
                         copy.LocalArc = copyArc;
                     }
                     break;
-                case DbClassId.Text:
+                case DbClassId.SchText:
                     {
                         var copy = obj as SchText;
                         copy.Location += delta;
@@ -784,7 +784,7 @@ namespace MelriRex.ToolProcs.Sch
 					{
 						switch (o.ClassId)
 						{
-							case DbClassId.Port:
+							case DbClassId.SchPort:
 								{
 									SchPort port = o as SchPort;
 									port.Location -= pivot; // DOWN
@@ -800,7 +800,7 @@ namespace MelriRex.ToolProcs.Sch
 									port.Location += _selTool.View.CurrentGriddedLoc; // UP
 								}
 								continue;
-							case DbClassId.Section:
+							case DbClassId.SchSection:
 								{
 									SchSection section = o as SchSection;
 									section.Location -= pivot; // DOWN
@@ -813,7 +813,7 @@ namespace MelriRex.ToolProcs.Sch
 									section.Location += _selTool.View.CurrentGriddedLoc; // UP
 								}
 								continue;
-							case DbClassId.Wire:
+							case DbClassId.SchWire:
 								{
 									SchWire wire = o as SchWire;
 									Poly poly = new Poly(wire.Corners);
@@ -824,7 +824,7 @@ namespace MelriRex.ToolProcs.Sch
 									wire.Corners = poly;
 								}
 								continue;
-							case DbClassId.Tie:
+							case DbClassId.SchTie:
 								{
 									SchTie tie = o as SchTie;
 									Pnt tieLoc = new Pnt(tie.Location);
@@ -834,7 +834,7 @@ namespace MelriRex.ToolProcs.Sch
 									tie.Location = new Pnt(tieLoc);
 								}
 								continue;
-							case DbClassId.Text:
+							case DbClassId.SchText:
 								{
 									SchText text = o as SchText;
 									Pnt textLoc = new Pnt(text.Location);

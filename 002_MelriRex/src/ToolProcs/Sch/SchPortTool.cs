@@ -265,10 +265,10 @@ namespace MelriRex.ToolProcs.Sch
                         double curRot = _port.Rotation;
                         // For these types another port of the same type and net is created right
                         // away, so the user can keep placing copies with repeated clicks.
-                        bool addOne = (    _port.PortType == PortType.Power 
-                                        || _port.PortType == PortType.Ground
-                                        || _port.PortType == PortType.GroundSolid 
-                                        || _port.PortType == PortType.Output);
+                        bool addOne = (    _port.PortType == PortType.Pwr 
+                                        || _port.PortType == PortType.AGnd
+                                        || _port.PortType == PortType.DGnd 
+                                        || _port.PortType == PortType.OffPageOut);
                         if (addOne)
                         {
                             string name = _port.NetName;
@@ -282,16 +282,16 @@ namespace MelriRex.ToolProcs.Sch
 
                         if (addOne)
                         {
-                            if (_port.PortType == PortType.Output)
+                            if (_port.PortType == PortType.OffPageOut)
                             {
                                 // We had the original pin name, now add it to the list if it is the first instance:
                                 bool found = false;
                                 // The number of outputs defaults to 0 when it is not set, so the
                                 // first output port starts the list.
-                                int numNets = ((int?)_selTool.Controller.Schematic[SchSysPropIds.NumberOfOutputs]).GetValueOrDefault();
+                                int numNets = ((int?)_selTool.Controller.Schematic[SysPropId.SchOutputCount]).GetValueOrDefault();
                                 for (int ii = 0; ii < numNets; ii++)
                                 {
-                                    string str = (string)_selTool.Controller.Schematic[SchSysPropIds.OutputPorts, ii];
+                                    string str = (string)_selTool.Controller.Schematic[SysPropId.SchOutputPort, ii];
                                     if (str == name)
                                     {
                                         found = true;
@@ -305,8 +305,8 @@ namespace MelriRex.ToolProcs.Sch
                                 if (!found)
                                 {
                                     numNets += 1;
-                                    _selTool.Controller.Schematic[SchSysPropIds.NumberOfOutputs] = numNets;
-                                    _selTool.Controller.Schematic[SchSysPropIds.OutputPorts, numNets - 1] = name;
+                                    _selTool.Controller.Schematic[SysPropId.SchOutputCount] = numNets;
+                                    _selTool.Controller.Schematic[SysPropId.SchOutputPort, numNets - 1] = name;
                                 }
                             }
                         }

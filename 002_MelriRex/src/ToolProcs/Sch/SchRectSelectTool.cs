@@ -38,7 +38,7 @@ namespace MelriRex.ToolProcs.Sch
         {
             Rct wb;
             // Objects flagged NoSelect are skipped together with all their children.
-            if (!((bool?)obj[SchSysPropIds.NoSelect]).GetValueOrDefault())
+            if (!((bool?)obj[SysPropId.SchNoSelect]).GetValueOrDefault())
             {
                 // Pages and the schematic are only containers; they are never selected themselves,
                 // but their children are searched.

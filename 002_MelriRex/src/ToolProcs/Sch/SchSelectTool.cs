@@ -124,10 +124,10 @@ namespace MelriRex.ToolProcs.Sch
 							Dispatcher.PushTool(rtool);
 						}
 						break;
-					case OutCode.TR:
-					case OutCode.BR:
-					case OutCode.TL:
-					case OutCode.BL:
+					case OutCode.RightTop:
+					case OutCode.RightBottom:
+					case OutCode.LeftTop:
+					case OutCode.LeftBottom:
 						View.SetToolCursor("RectCrnCursor", CadFramework.Rm.GetString("SchSelectTool_AdjustRectCorner"));
 						if (!onlyShowCursor)
 						{
@@ -474,10 +474,10 @@ namespace MelriRex.ToolProcs.Sch
                             stext.PointHeight = 12;
                             stext.Location = _contextMenuClickLoc;
 
-                            stext.Justify = TextJust.BC;
+                            stext.Justify = TextJust.LowerCenter;
                             // The label carries the net name as a property as well as visible
                             // text, which ties the text to the net.
-                            stext[SysPropId.Net] = subnet.Name;
+                            stext[SysPropId.SchTextSubNet] = subnet.Name;
 
                             SchPage schPage = Controller.Schematic.ActivePage;
                             // With no active page the undo frame is still closed, just without a
@@ -766,12 +766,12 @@ namespace MelriRex.ToolProcs.Sch
                             count++;
                         }
 
-                        page[SysPropId.Sheet] = DocFormat.GetDocFormat(
-                            DocFormat.FindDocFormatCode((Pnt)Controller.Schematic[SysPropId.GridSizeInch])).FormatName;
-                        int width = (int)page[SysPropId.SheetWidth];
-                        int height = (int)page[SysPropId.SheetHeight];
-                        page[SysPropId.SheetCtr] = new Pnt(width / 2, height / 2);
-                        page[SysPropId.ViewScale] = width / 2;
+                        page[SysPropId.SchPageFormat] = DocFormat.GetDocFormat(
+                            DocFormat.FindDocFormatCode((Pnt)Controller.Schematic[SysPropId.DesignDefaultPageSize])).FormatName;
+                        int width = (int)page[SysPropId.SchPageWidth];
+                        int height = (int)page[SysPropId.SchPageHeight];
+                        page[SysPropId.SchPageViewCenter] = new Pnt(width / 2, height / 2);
+                        page[SysPropId.SchPageViewRadius] = width / 2;
 
                         Controller.OpenUndoFrame("Add schematic page.");
                         Controller.Schematic.AddChild(page);
@@ -855,8 +855,7 @@ namespace MelriRex.ToolProcs.Sch
                 case "DGndPort":
                     CadFramework.Mapper.SendMessage("Cancel");
                     CadFramework.Mapper.SetChecked("DGndPort", true);
-                    // Note that the DGndPort command places a port of type Notconn.
-                    Dispatcher.PushTool(new SchPortTool(this, null, PortType.Notconn, null));
+                    Dispatcher.PushTool(new SchPortTool(this, null, PortType.DGnd, null));
                     return true;
 
                 case "AGndPort":
@@ -868,7 +867,7 @@ namespace MelriRex.ToolProcs.Sch
                 case "ChassisGndPort":
                     CadFramework.Mapper.SendMessage("Cancel");
                     CadFramework.Mapper.SetChecked("ChassisGndPort", true);
-                    Dispatcher.PushTool(new SchPortTool(this, null, PortType.ChassisGnd, null));
+                    Dispatcher.PushTool(new SchPortTool(this, null, PortType.EarthGnd, null));
                     return true;
 
                 case "InputPort":
@@ -883,7 +882,7 @@ namespace MelriRex.ToolProcs.Sch
                         {
                             if (PortNameList.Count > 0)
                             {
-                                Dispatcher.PushTool(new SchPortTool(this, null, PortType.Input, PortNameList.Dequeue()));
+                                Dispatcher.PushTool(new SchPortTool(this, null, PortType.OffPageIn, PortNameList.Dequeue()));
                             }
                             else
                             {
@@ -905,7 +904,7 @@ namespace MelriRex.ToolProcs.Sch
                         {
                             if (PortNameList.Count > 0)
                             {
-                                Dispatcher.PushTool(new SchPortTool(this, null, PortType.Output, PortNameList.Dequeue()));
+                                Dispatcher.PushTool(new SchPortTool(this, null, PortType.OffPageOut, PortNameList.Dequeue()));
                             }
                             else
                             {
@@ -927,7 +926,7 @@ namespace MelriRex.ToolProcs.Sch
                         {
                             if (PortNameList.Count > 0)
                             {
-                                Dispatcher.PushTool(new SchPortTool(this, null, PortType.Bidir, PortNameList.Dequeue()));
+                                Dispatcher.PushTool(new SchPortTool(this, null, PortType.OffPageBiDi, PortNameList.Dequeue()));
                             }
                             else
                             {
@@ -942,12 +941,12 @@ namespace MelriRex.ToolProcs.Sch
 
                 case "AddVoltagePort":
                     CadFramework.Mapper.SendMessage("Cancel");
-                    Dispatcher.PushTool(new SchPortTool(this, null, PortType.PWR, msg.Extra as string));
+                    Dispatcher.PushTool(new SchPortTool(this, null, PortType.Pwr, msg.Extra as string));
                     return true;
 
                 case "VPort":
                     CadFramework.Mapper.SendMessage("Cancel");
-                    Dispatcher.PushTool(new SchPortTool(this, null, PortType.PWR, msg.Extra as string));
+                    Dispatcher.PushTool(new SchPortTool(this, null, PortType.Pwr, msg.Extra as string));
                     return true;
 
                 case "SchDraw":

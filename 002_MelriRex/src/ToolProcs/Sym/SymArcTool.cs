@@ -164,8 +164,8 @@ namespace MelriRex.ToolProcs.Sym {
                             _line = new SchLine();
                             _line.Start = _startPt;
                             _line.End = _endPt;
-                            _line[SysPropId.LineCap] = SchLineStyle.Flat;
-                            _line[SysPropId.LineWidth] = DbBase.SchToUnit(0.05);
+                            _line[SysPropId.SchLineStyle] = SchLineStyle.Flat;
+                            _line[SysPropId.SchLineWidth] = DbBase.SchToUnit(0.05);
                             _line.Dragging = true;
                         }
                     }

@@ -51,7 +51,7 @@ namespace MelriRex.ToolProcs.Sym {
 			Pnt pt;
 			switch (obj.ClassId) {
 				// Move the line.
-				case DbClassId.LINE: {
+				case DbClassId.SchLine: {
 						var line = obj as SchLine;
 						line.Start = new Pnt(line.Start + delta);
 						line.End = new Pnt(line.End + delta);
@@ -59,7 +59,7 @@ namespace MelriRex.ToolProcs.Sym {
 					}
 
 				// Move the rect.
-				case DbClassId.RECT: {
+				case DbClassId.SchRect: {
 						var rect = obj as SchRect;
 						Rct newRct = new Rct(rect.LocalRect);
 						newRct += delta;
@@ -68,7 +68,7 @@ namespace MelriRex.ToolProcs.Sym {
 					}
 
 				// Move the arc.
-				case DbClassId.ARC: {
+				case DbClassId.SchArc: {
 						var arc = obj as SchArc;
 						Arc newArc = new Arc(arc.LocalArc);
 						newArc.Translate(delta);
@@ -77,7 +77,7 @@ namespace MelriRex.ToolProcs.Sym {
 					}
 
 				// Move the circle.
-				case DbClassId.CIRCLE: {
+				case DbClassId.SchCircle: {
 						var cir = obj as SchCircle;
 						Circle newCircle = new Circle(cir.LocalCircle);
 						newCircle.Translate(delta);
@@ -86,7 +86,7 @@ namespace MelriRex.ToolProcs.Sym {
 					}
 
 				// Move the polygon.
-				case DbClassId.POLY: {
+				case DbClassId.SchPoly: {
 						var poly = obj as SchPoly;
 						Poly newPoly = new Poly(poly.LocalPoly);
 						newPoly.Translate(delta);
@@ -95,7 +95,7 @@ namespace MelriRex.ToolProcs.Sym {
 					}
 
 				// Move the text.
-				case DbClassId.TEXT: {
+				case DbClassId.SchText: {
 						var text = obj as SchText;
 						pt = new Pnt(text.Location);
 						pt += delta;
@@ -104,7 +104,7 @@ namespace MelriRex.ToolProcs.Sym {
 					}
 
 				// Move the pin.
-				case DbClassId.PIN: {
+				case DbClassId.SchPin: {
 						var pin = obj as SchPin;
 						pt = new Pnt(pin.Location);
 						pt += delta;

@@ -38,69 +38,69 @@ namespace MelriRex.ToolProcs.Sym {
         // =============================================================
 		private void Shift(DbBase obj, Pnt delta) {
 			switch (obj.ClassId) {
-				case DbClassId.PORT: {
+				case DbClassId.SchPort: {
 						var port = obj as SchPort;
 						port.Location += delta;
 						break;
 					}
-				case DbClassId.SECTION: {
+				case DbClassId.SchSection: {
 						var section = obj as SchSection;
 						section.Location += delta;
 						break;
 					}
-				case DbClassId.TIE: {
+				case DbClassId.SchTie: {
 						var tie = obj as SchTie;
 						tie.Location += delta;
 						break;
 					}
-				case DbClassId.WIRE: {
+				case DbClassId.SchWire: {
 						var wire = obj as SchWire;
 						Poly newWire = new Poly(wire.Corners);
 						newWire.Translate(delta);
 						wire.Corners = newWire;
 						break;
 					}
-				case DbClassId.RECT: {
+				case DbClassId.SchRect: {
 						var rect = obj as SchRect;
 						Rct newRct = new Rct(rect.LocalRect);
 						newRct.Translate(delta);
 						rect.LocalRect = newRct;
 						break;
 					}
-				case DbClassId.CIRCLE: {
+				case DbClassId.SchCircle: {
 						var cir = obj as SchCircle;
 						Circle newCircle = new Circle(cir.LocalCircle);
 						newCircle.Translate(delta);
 						cir.LocalCircle = newCircle;
 						break;
 					}
-				case DbClassId.PIN: {
+				case DbClassId.SchPin: {
 						var pin = obj as SchPin;
 						pin.Location += delta;
 						break;
 					}
-				case DbClassId.LINE: {
+				case DbClassId.SchLine: {
 						var line = obj as SchLine;
 						Seg newLine = new Seg(line.LocalSeg);
 						newLine.Translate(delta);
 						line.LocalSeg = newLine;
 						break;
 					}
-				case DbClassId.POLY: {
+				case DbClassId.SchPoly: {
 						var poly = obj as SchPoly;
 						Poly newPoly = new Poly(poly.LocalPoly);
 						newPoly.Translate(delta);
 						poly.LocalPoly = newPoly;
 						break;
 					}
-				case DbClassId.ARC: {
+				case DbClassId.SchArc: {
 						var arc = obj as SchArc;
 						Arc newArc = new Arc(arc.LocalArc);
 						newArc.Translate(delta);
 						arc.LocalArc = newArc;
 						break;
 					}
-				case DbClassId.TEXT: {
+				case DbClassId.SchText: {
 						var text = obj as SchText;
 						text.Location += delta;
 						break;
@@ -118,7 +118,7 @@ namespace MelriRex.ToolProcs.Sym {
 
 			bool hasPin = false;
 			foreach (DbBase obj in objList) {
-				if (obj.ClassId == DbClassId.PIN) hasPin = true;
+				if (obj.ClassId == DbClassId.SchPin) hasPin = true;
 				DbBase copy = obj.DeepCopy() as DbBase;
 				copy.Hidden = true;
 				_origList.Add(copy);
@@ -148,18 +148,18 @@ namespace MelriRex.ToolProcs.Sym {
 			foreach (DbBase obj in copyRoot) {
 				// Types not listed here, such as sections, are dropped from the paste.
 				switch (obj.ClassId) {
-					case DbClassId.PIN:
-					case DbClassId.LINE:
-					case DbClassId.RECT:
-					case DbClassId.ARC:
-					case DbClassId.CIRCLE:
-					case DbClassId.POLY:
-					case DbClassId.TEXT:
-					case DbClassId.PORT:
-					case DbClassId.TIE:
-					case DbClassId.WIRE:
+					case DbClassId.SchPin:
+					case DbClassId.SchLine:
+					case DbClassId.SchRect:
+					case DbClassId.SchArc:
+					case DbClassId.SchCircle:
+					case DbClassId.SchPoly:
+					case DbClassId.SchText:
+					case DbClassId.SchPort:
+					case DbClassId.SchTie:
+					case DbClassId.SchWire:
 						// Make sure the pin numbers are unique.
-						if (obj.ClassId == DbClassId.PIN) {
+						if (obj.ClassId == DbClassId.SchPin) {
 							// Takes the first number not already used, counting up from "1". If 1
 							// and 2 are taken, the pin gets "3" and the name "A2".
 							string num = "1";
@@ -220,7 +220,7 @@ namespace MelriRex.ToolProcs.Sym {
 			// already added to the section and are not touched.
 			foreach (DbBase obj in _pasteList) {
 				if (!(obj is SchSection)) {
-					if (obj.ClassId == DbClassId.PIN) {
+					if (obj.ClassId == DbClassId.SchPin) {
 						_doc.PinCount--;
 						_doc.PinNumbers.Remove((obj as SchPin).PinNum);
 					}
@@ -312,7 +312,7 @@ namespace MelriRex.ToolProcs.Sym {
 				case "KeyUp":
 					if (msg.ControlValue == "R") {
 						// Rotating with R only works when the paste is a single pin.
-						if (_pasteList.Count == 1 && _pasteList[0].ClassId == DbClassId.PIN) {
+						if (_pasteList.Count == 1 && _pasteList[0].ClassId == DbClassId.SchPin) {
 							SchPin pin = _pasteList[0] as SchPin;
 							pin.Rotate();
 							return true;

@@ -32,7 +32,7 @@ namespace MelriRex.ToolProcs.Sym {
 		// ===========================================================
 		internal void GetObjectsInRect(Rct r, DbBase obj, List<DbBase> selList) {
 			// Ports and sections are never picked themselves, but their children still are.
-			if (obj.ClassId != DbClassId.PORT && obj.ClassId != DbClassId.SECTION) {
+			if (obj.ClassId != DbClassId.SchPort && obj.ClassId != DbClassId.SchSection) {
 				Rct objRct = obj.WorldBounds;
 				// Touching counts: any overlap of bounds selects the object, not only full
 				// containment.

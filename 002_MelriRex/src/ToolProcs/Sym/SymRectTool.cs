@@ -48,13 +48,13 @@ namespace MelriRex.ToolProcs.Sym {
 						case Geom.OutCode.Bottom:
 						    _view.SetToolCursor("RectEdgeCursor", CadFramework.Rm.GetString("SymRectTool_AdjustSide"));
 							break;
-                        case Geom.OutCode.TopLeft:
-                        case Geom.OutCode.TopRight:
-                        case Geom.OutCode.BottomLeft:
-                        case Geom.OutCode.BottomRight:
+                        case Geom.OutCode.LeftTop:
+                        case Geom.OutCode.RightTop:
+                        case Geom.OutCode.LeftBottom:
+                        case Geom.OutCode.RightBottom:
 							_view.SetToolCursor("RectCrnCursor", CadFramework.Rm.GetString("SymRectTool_AdjustCorner"));
 							break;
-						case Geom.OutCode.Inside:
+						case Geom.OutCode.DirNone:
 							_view.SetToolCursor("MoveCursor", CadFramework.Rm.GetString("SymRectTool_MoveRectangle"));
 							// Only a whole move needs a start point; side and corner edits use the
 							// cursor directly.
@@ -123,19 +123,19 @@ namespace MelriRex.ToolProcs.Sym {
 								case Geom.OutCode.Bottom:
 									curRect.Top = _view.GriddedCursorPos.Y;
 									break;
-								case Geom.OutCode.TopRight:
+								case Geom.OutCode.RightTop:
 									curRect.URCorner = _view.GriddedCursorPos;
 									break;
-								case Geom.OutCode.TopLeft:
+								case Geom.OutCode.LeftTop:
 									curRect.ULCorner = _view.GriddedCursorPos;
 									break;
-								case Geom.OutCode.BottomRight:
+								case Geom.OutCode.RightBottom:
 									curRect.LRCorner = _view.GriddedCursorPos;
 									break;
-								case Geom.OutCode.BottomLeft:
+								case Geom.OutCode.LeftBottom:
 									curRect.LLCorner = _view.GriddedCursorPos;
 									break;
-								case Geom.OutCode.Inside:
+								case Geom.OutCode.DirNone:
 									Geom.Pnt vector = _view.GriddedCursorPos - _startPnt;
 									curRect.Translate(vector);
 									_startPnt = _view.GriddedCursorPos;

@@ -64,7 +64,7 @@ namespace MelriRex.View.BOMView
 						row.BOMLinks.Add(link);
 					}
 					
-					s = (string)part[SysPropId.MPN];
+					s = (string)part[SysPropId.SchPartNum];
 					s = (s == null) ? "" : s;
 					if (BrandUtils.usePartCatalog(PartCatalogs.RocketSalt)){
 						s = (string)part["MOUSERPARTNUMBER"];
@@ -73,7 +73,7 @@ namespace MelriRex.View.BOMView
 						if (row.OtherDocUri.Length > 0)
 						    row.CatPartLink = row.OtherDocUri;
 					} else if (BrandUtils.usePartCatalog(PartCatalogs.Digikey)){
-						s = (string)part[SysPropId.MPN];
+						s = (string)part[SysPropId.SchPartNum];
 						s = (s == null) ? "" : s;	
 						row.CatPartNumber = s;
 						if (row.CatPartNumber.Length > 0)
@@ -91,7 +91,7 @@ namespace MelriRex.View.BOMView
 					}
 					
 
-					s = (string)part[SysPropId.PART_SUMMARY];
+					s = (string)part[SysPropId.SchPartDesc];
 					if (string.IsNullOrEmpty(s)){
 						s = (string)part["DESCRIPTION"];
 					}

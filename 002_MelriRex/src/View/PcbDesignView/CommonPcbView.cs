@@ -386,8 +386,8 @@ namespace MelriRex.View.PcbDesignView
             ViewRadius = xy.Item2;
             // The fitted view is stored on the board as properties, so it is kept with the
             // document.
-            doc.PcbBoard[SysPropId.ViewCenter] = new Pnt(ViewCenter);
-            doc.PcbBoard[SysPropId.ViewRadius] = ViewRadius;
+            doc.PcbBoard[SysPropId.PcbViewCenter] = new Pnt(ViewCenter);
+            doc.PcbBoard[SysPropId.PcbViewRadius] = ViewRadius;
             CalcViewport();
             CalcPageCenter();
 
@@ -504,7 +504,7 @@ namespace MelriRex.View.PcbDesignView
                         // The unit change goes through the change queue, so the Begin and End
                         // calls must stay paired around it.
                         DbBase.BeginQueueChanges();
-                        doc.PcbBoard[SysPropId.Units] = (Units)n;
+                        doc.PcbBoard[SysPropId.PcbCurrentUnits] = (Units)n;
                         DbBase.EndQueueChanges();
                     }
                     // Returns false even after handling, so the message still reaches the base

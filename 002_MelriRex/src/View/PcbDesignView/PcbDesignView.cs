@@ -45,12 +45,12 @@ namespace MelriRex.View.PcbDesignView
         /// </summary>
         public override CadColor GridColor { get {
             PcbController doc = CadFramework.CurrentController as PcbController;
-            return ((CadColor?)doc.PcbBoard[SysPropId.BackColor]).GetValueOrDefault(); 
+            return ((CadColor?)doc.PcbBoard[SysPropId.PcbGridColor]).GetValueOrDefault(); 
             } 
             set
             {
                 PcbController doc = CadFramework.CurrentController as PcbController;
-                doc.PcbBoard[SysPropId.BackColor] = value;
+                doc.PcbBoard[SysPropId.PcbGridColor] = value;
             } 
         }
 
@@ -70,62 +70,62 @@ namespace MelriRex.View.PcbDesignView
             win.ClearMenuItems();
 
             string layerName = null;
-            int maxlayer = ((int?)doc.PcbBoard[SysPropId.NumLayers]).GetValueOrDefault();
+            int maxlayer = ((int?)doc.PcbBoard[SysPropId.PcbLayerCount]).GetValueOrDefault();
             // Starts at 1 and stops before NumLayers, so layer 0 and layer NumLayers get no tab
             // here. Bottom gets its own tab below through Layer.BottomX. A missing or zero count
             // adds no loop tabs.
             for (int i = 1; i < maxlayer; i++)
             {
-                layerName = doc.PcbBoard[SysPropId.LayerName, i] as string;
+                layerName = doc.PcbBoard[SysPropId.PcbLayerName, i] as string;
                 // A layer with no stored name uses the enum name as its tab label.
                 if (layerName == null) layerName = ((Layer)i).ToString();
                 // A direct cast, so a missing colour entry throws here and no label default
                 // applies.
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, i]);
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, i]);
                 win.AddClientTab(((Layer)i).ToString(), layerName, layerColor, (Layer)i, "PCB");
             }
-            layerName = doc.PcbBoard[SysPropId.LayerName, (int)Layer.BottomX] as string;
+            layerName = doc.PcbBoard[SysPropId.PcbLayerName, (int)Layer.BottomX] as string;
             if (layerName == null) layerName = "Bot";
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.BottomX]);
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomX]);
             win.AddClientTab(((Layer)Layer.BottomX).ToString(), layerName, layerColor, Layer.BottomX, "PCB");
             // The mask flag adds both mask tabs at once. Silk has a separate flag for each side.
             // Paste, assembly and fab tabs are always added, whatever the board flags say.
-            bool hasTopMask = ((bool?)doc.PcbBoard[SysPropId.HasTopMask]).GetValueOrDefault();
+            bool hasTopMask = ((bool?)doc.PcbBoard[SysPropId.PcbAddSoldermask]).GetValueOrDefault();
             if(hasTopMask)
             {
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.TopMaskX]);
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.TopMaskX]);
                 win.AddClientTab(((Layer)Layer.TopMaskX).ToString(), "Top Mask", layerColor, Layer.TopMaskX, "PCB");
 
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.BottomMaskX]);
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomMaskX]);
                 win.AddClientTab(((Layer)Layer.BottomMaskX).ToString(), "Bottom Mask", layerColor, Layer.BottomMaskX, "PCB");
             }
-            bool hasTopSilk = ((bool?)doc.PcbBoard[SysPropId.HasTopSilk]).GetValueOrDefault();
+            bool hasTopSilk = ((bool?)doc.PcbBoard[SysPropId.PcbTopSilk]).GetValueOrDefault();
             if (hasTopSilk)
             {
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.TopSilkX]);
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.TopSilkX]);
                 win.AddClientTab(((Layer)Layer.TopSilkX).ToString(), "Top Silk", layerColor, Layer.TopSilkX, "PCB");
             }
-            bool hasBottomSilk = ((bool?)doc.PcbBoard[SysPropId.HasBottomSilk]).GetValueOrDefault();
+            bool hasBottomSilk = ((bool?)doc.PcbBoard[SysPropId.PcbBotSilk]).GetValueOrDefault();
             if (hasBottomSilk)
             {
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.BottomSilkX]);
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomSilkX]);
                 win.AddClientTab(((Layer)Layer.BottomSilkX).ToString(), "Bottom Silk", layerColor, Layer.BottomSilkX, "PCB");
             }
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.TopPasteX]);
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.TopPasteX]);
             win.AddClientTab(((Layer)Layer.TopPasteX).ToString(), "Top Paste", layerColor, Layer.TopPasteX, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.BottomPasteX]);
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomPasteX]);
             win.AddClientTab(((Layer)Layer.BottomPasteX).ToString(), "Bottom Paste", layerColor, Layer.BottomPasteX, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.TopAssyX]);
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.TopAssyX]);
             win.AddClientTab(((Layer)Layer.TopAssyX).ToString(), "Top Assy", layerColor, Layer.TopAssyX, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.BottomAssyX]);
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomAssyX]);
             win.AddClientTab(((Layer)Layer.BottomAssyX).ToString(), "Bottom Assy", layerColor, Layer.BottomAssyX, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.Fab1X]);
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.Fab1X]);
             win.AddClientTab(((Layer)Layer.Fab1X).ToString(), "Fab1", layerColor, Layer.Fab1X, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.LayerColor, (int)Layer.Fab2X]);
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.Fab2X]);
             win.AddClientTab(((Layer)Layer.Fab2X).ToString(), "Fab2", layerColor, Layer.Fab2X, "PCB");
 
             // Done after every tab exists, so the current layer has a tab to select.
-            win.SelectClientTab((Layer)doc.PcbBoard[SysPropId.CurrentLayer]);
+            win.SelectClientTab((Layer)doc.PcbBoard[SysPropId.PcbCurrentLayer]);
         }
 
         public override void ZoomTo(Pnt center, int radius)
@@ -137,8 +137,8 @@ namespace MelriRex.View.PcbDesignView
                 // change together and not a centre with the old radius.
                 DbBase.BeginQueueChanges();
                 // Stores a new Pnt so the board does not share the caller's instance.
-                doc.PcbBoard[SysPropId.ViewCenter] = new Pnt(center);
-                doc.PcbBoard[SysPropId.ViewRadius] = radius;
+                doc.PcbBoard[SysPropId.PcbViewCenter] = new Pnt(center);
+                doc.PcbBoard[SysPropId.PcbViewRadius] = radius;
                 DbBase.EndQueueChanges(true);
             }
             base.ZoomTo(center, radius);
@@ -162,16 +162,16 @@ namespace MelriRex.View.PcbDesignView
 
                     doc = CadFramework.CurrentController as PcbController;
                     // Each menu check mirrors one bit of the board's PickableFlags.
-                    CadFramework.Mapper.SetChecked("CompsPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PickableFlags] & (int)PickableFlags.Component) != 0);
-                    CadFramework.Mapper.SetChecked("PadsPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PickableFlags] & (int)PickableFlags.Pad) != 0);
-                    CadFramework.Mapper.SetChecked("RoutesPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PickableFlags] & (int)PickableFlags.SingleRoute) != 0);
-                    CadFramework.Mapper.SetChecked("PolysPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PickableFlags] & (int)PickableFlags.Polygon) != 0);
-                    CadFramework.Mapper.SetChecked("TextPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PickableFlags] & (int)PickableFlags.Text) != 0);
+                    CadFramework.Mapper.SetChecked("CompsPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.Component) != 0);
+                    CadFramework.Mapper.SetChecked("PadsPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.Pad) != 0);
+                    CadFramework.Mapper.SetChecked("RoutesPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.SingleRoute) != 0);
+                    CadFramework.Mapper.SetChecked("PolysPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.Polygon) != 0);
+                    CadFramework.Mapper.SetChecked("TextPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.Text) != 0);
 
                     // Writing the current layer back to itself fires PropChanged for CurrentLayer,
                     // so the tab selection, graphic view layer and grid are synced without copying
                     // that code here.
-                    doc.PcbBoard[SysPropId.CurrentLayer] = doc.PcbBoard[SysPropId.CurrentLayer];
+                    doc.PcbBoard[SysPropId.PcbCurrentLayer] = doc.PcbBoard[SysPropId.PcbCurrentLayer];
                     return true;
 
                 case "Can_CompsPickable":
@@ -183,11 +183,11 @@ namespace MelriRex.View.PcbDesignView
                     doc = CadFramework.CurrentController as PcbController;
                     // Only this one bit is set or cleared. The other pickable kinds stay as they
                     // were.
-                    if ((msg.Flags & (uint)MsgFlags.Checked) != 0)
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                    if ((msg.Flags & MsgFlags.Checked) != 0)
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             | PickableFlags.Component;
                     else
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             & ~PickableFlags.Component;
                     return true;
 
@@ -196,11 +196,11 @@ namespace MelriRex.View.PcbDesignView
                 case "PadsPickable":
                     CadFramework.Mapper.SendMessage("Cancel", null);
                     doc = CadFramework.CurrentController as PcbController;
-                    if ((msg.Flags & (uint)MsgFlags.Checked) != 0)
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                    if ((msg.Flags & MsgFlags.Checked) != 0)
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             | PickableFlags.Pad;
                     else
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             & ~PickableFlags.Pad;
                     return true;
 
@@ -209,11 +209,11 @@ namespace MelriRex.View.PcbDesignView
                 case "RoutesPickable":
                     CadFramework.Mapper.SendMessage("Cancel", null);
                     doc = CadFramework.CurrentController as PcbController;
-                    if ((msg.Flags & (uint)MsgFlags.Checked) != 0)
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                    if ((msg.Flags & MsgFlags.Checked) != 0)
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             | PickableFlags.SingleRoute;
                     else
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             & ~PickableFlags.SingleRoute;
                     return true;
 
@@ -222,11 +222,11 @@ namespace MelriRex.View.PcbDesignView
                 case "PolysPickable":
                     CadFramework.Mapper.SendMessage("Cancel", null);
                     doc = CadFramework.CurrentController as PcbController;
-                    if ((msg.Flags & (uint)MsgFlags.Checked) != 0)
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                    if ((msg.Flags & MsgFlags.Checked) != 0)
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             | PickableFlags.Polygon;
                     else
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             & ~PickableFlags.Polygon;
                     return true;
 
@@ -235,11 +235,11 @@ namespace MelriRex.View.PcbDesignView
                 case "TextPickable":
                     CadFramework.Mapper.SendMessage("Cancel", null);
                     doc = CadFramework.CurrentController as PcbController;
-                    if ((msg.Flags & (uint)MsgFlags.Checked) != 0)
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                    if ((msg.Flags & MsgFlags.Checked) != 0)
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             | PickableFlags.Text;
                     else
-                        doc.PcbBoard[SysPropId.PickableFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PickableFlags])
+                        doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
                             & ~PickableFlags.Text;
                     return true;
 
@@ -256,7 +256,7 @@ namespace MelriRex.View.PcbDesignView
                     if (!_preventRace)
                     {
                         doc = CadFramework.CurrentController as PcbController;
-                        doc.PcbBoard[SysPropId.CurrentLayer] = (Layer)msg.Extra;
+                        doc.PcbBoard[SysPropId.PcbCurrentLayer] = (Layer)msg.Extra;
                         _gv.GraphicView.ChangeCurrentLayer((int)(Layer)msg.Extra);
                         _gv.GraphicView.DrawGrid(GridSize.X, ViewCenter, _unitsPerPix, GridColor);
 
@@ -294,7 +294,7 @@ namespace MelriRex.View.PcbDesignView
                             int layer = e.Key - Key.D0;
                             if ((Keyboard.Modifiers & ModifierKeys.Control) > 0)
                                 layer += 10;
-                            int maxlayer = ((int?)doc.PcbBoard[SysPropId.NumLayers]).GetValueOrDefault();
+                            int maxlayer = ((int?)doc.PcbBoard[SysPropId.PcbLayerCount]).GetValueOrDefault();
                             // With NumLayers 6, layers 0..4 can be reached. Counts under 2 are
                             // left as they are, so a count of 1 still lets key 1 through.
                             if (maxlayer >= 2)
@@ -304,7 +304,7 @@ namespace MelriRex.View.PcbDesignView
                                 // Goes through byte before Layer, so the sum is cut to the enum's
                                 // byte range before the cast.
                                 Layer newLayer = (Layer)(byte)(Layer.Top + layer);
-                                doc.PcbBoard[SysPropId.CurrentLayer] = newLayer;
+                                doc.PcbBoard[SysPropId.PcbCurrentLayer] = newLayer;
                             }
 
                             return true;
@@ -315,28 +315,28 @@ namespace MelriRex.View.PcbDesignView
                                 return true;
                             if ((Keyboard.Modifiers & ModifierKeys.Control) > 0)
                             {
-                                int cnt = ((int?)doc.PcbBoard[SysPropId.NumLayers]).GetValueOrDefault();
+                                int cnt = ((int?)doc.PcbBoard[SysPropId.PcbLayerCount]).GetValueOrDefault();
                                 if (cnt >= 2)
                                     cnt -= 2;
                                 // Ctrl+0 means inner layer 10. It is used only when the board has
                                 // at least 10 layers past the two counted off, which matches the
                                 // check for the number keys.
                                 if (cnt >= 10)
-                                    doc.PcbBoard[SysPropId.CurrentLayer] = Layer.Inner10;
+                                    doc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Inner10;
                             }
                             else
-                                doc.PcbBoard[SysPropId.CurrentLayer] = default(Layer);
+                                doc.PcbBoard[SysPropId.PcbCurrentLayer] = default(Layer);
                             return true;
 
                         case Key.T:
                             doc = CadFramework.CurrentController as PcbController;
-                            doc.PcbBoard[SysPropId.CurrentLayer] = Layer.Top;
+                            doc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Top;
 
                             return true;
 
                         case Key.B:
                             doc = CadFramework.CurrentController as PcbController;
-                            doc.PcbBoard[SysPropId.CurrentLayer] = Layer.BottomX;
+                            doc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.BottomX;
 
                             return true;
                     }
@@ -358,18 +358,18 @@ namespace MelriRex.View.PcbDesignView
             PcbController doc;
             switch ((SysPropId)propId)
             {
-                case SysPropId.HasTopMask:
-                case SysPropId.HasTopSilk:
-                case SysPropId.HasBottomSilk:
-                case SysPropId.NumLayers:
+                case SysPropId.PcbAddSoldermask:
+                case SysPropId.PcbTopSilk:
+                case SysPropId.PcbBotSilk:
+                case SysPropId.PcbLayerCount:
                     SetClientTabs();
                     break;
 
-                case SysPropId.BackColor:
+                case SysPropId.PcbGridColor:
                     _gv.GraphicView.DrawGrid(GridSize.X, ViewCenter, _unitsPerPix, GridColor);
                     break;
 
-                case SysPropId.CurrentLayer:
+                case SysPropId.PcbCurrentLayer:
                     doc = CadFramework.CurrentController as PcbController;
                     MainWindow win = (MainWindow)Application.Current.MainWindow;
                     // Set before SelectClientTab and cleared after it: selecting a tab can raise a
@@ -378,33 +378,33 @@ namespace MelriRex.View.PcbDesignView
                     _preventRace = true;
                     // Read back from the board, not from oldVal, so the view follows the stored
                     // value.
-                    Layer layer = (Layer)doc.PcbBoard[SysPropId.CurrentLayer];
+                    Layer layer = (Layer)doc.PcbBoard[SysPropId.PcbCurrentLayer];
                     win.SelectClientTab(layer);
                     _gv.GraphicView.ChangeCurrentLayer((int)layer);
                     _gv.GraphicView.DrawGrid(GridSize.X, ViewCenter, _unitsPerPix, GridColor);
                     _preventRace = false;
                     break;
 
-                case SysPropId.GridSize:
+                case SysPropId.PcbGridSize:
                     doc = CadFramework.CurrentController as PcbController;
                     // The view keeps its own copy of the grid size, and DrawGrid uses only the X
                     // part of it.
-                    GridSize = (Pnt)doc.PcbBoard[SysPropId.GridSize];
+                    GridSize = (Pnt)doc.PcbBoard[SysPropId.PcbGridSize];
                     _gv.GraphicView.DrawGrid(GridSize.X, ViewCenter, _unitsPerPix, GridColor);
                     break;
 
                 case SysPropId.HighlightColor:
-                case SysPropId.SelectionColor:
+                case SysPropId.PcbSelectionColor:
                     Repaint();
                     break;
 
-                case SysPropId.HasTopAsseblyLayer:
+                case SysPropId.PcbHasTopAssembly:
                     break;
 
-                case SysPropId.HasBottomAsseblyLayer:
+                case SysPropId.PcbHasBotAssembly:
                     break;
 
-                case SysPropId.HasTopPasteLayer:
+                case SysPropId.PcbHasPaste:
                     break;
             }
             // Runs for every property, so the tabs are rebuilt after any change, including the
@@ -421,7 +421,7 @@ namespace MelriRex.View.PcbDesignView
         void ClientTabMenu(CadMsg msg)
         {
             PcbController doc = Framework.CadFramework.CurrentController as PcbController;
-            CadColor layerColor = (CadColor)doc.PcbBoard[SysPropId.LayerColor, (int)(Layer)msg.Extra];
+            CadColor layerColor = (CadColor)doc.PcbBoard[SysPropId.PcbLayerColor, (int)(Layer)msg.Extra];
             RadioButton rb = msg.Control as RadioButton;
 
             ContextMenu contextMenu = new ContextMenu();
@@ -439,7 +439,7 @@ namespace MelriRex.View.PcbDesignView
                     layerColor.A = 0;
                     // The colour is captured when the menu is built. If the colour changes while
                     // the menu is open, clicking writes back the old RGB.
-                    doc.PcbBoard[SysPropId.LayerColor, (int)(Layer)msg.Extra] = layerColor;
+                    doc.PcbBoard[SysPropId.PcbLayerColor, (int)(Layer)msg.Extra] = layerColor;
                     // The tab background is updated here directly, as well as going through the
                     // board's colour change.
                     rb.Background = layerColor.ToSolidBrush();
@@ -451,7 +451,7 @@ namespace MelriRex.View.PcbDesignView
                 item.Click += (o, e) =>
                 {
                     layerColor.A = 0xFF;
-                    doc.PcbBoard[SysPropId.LayerColor, (int)(Layer)msg.Extra] = layerColor;
+                    doc.PcbBoard[SysPropId.PcbLayerColor, (int)(Layer)msg.Extra] = layerColor;
                     rb.Background = layerColor.ToSolidBrush();
                 };
             }

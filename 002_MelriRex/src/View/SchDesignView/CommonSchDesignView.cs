@@ -181,8 +181,8 @@ namespace MelriRex.View.SchDesignView
 
 			var page = schController.Schematic.ActivePage;
 
-			page[SysPropId._ViewCenter] = new Pnt(ViewCenter);
-			page[SysPropId._ViewRadius] = ViewRadius;
+			page[SysPropId.SchPageViewCenter] = new Pnt(ViewCenter);
+			page[SysPropId.SchPageViewRadius] = ViewRadius;
 
 			CalcViewport();
 			CalcPageCenter();
@@ -476,8 +476,8 @@ namespace MelriRex.View.SchDesignView
 			SchController schController = Framework.CadFramework.CurrentController as SchController;
 			var schPage = schController.Schematic.ActivePage;
 			int pageWidth, pageHeight;
-			pageWidth = (int?)schPage[SysPropId._PageWidth] ?? 0;
-			pageHeight = (int?)schPage[SysPropId._PageHeight] ?? 0;
+			pageWidth = (int?)schPage[SysPropId.SchPageWidth] ?? 0;
+			pageHeight = (int?)schPage[SysPropId.SchPageHeight] ?? 0;
 			Rct schPageRct = new Rct(0, 0, pageWidth, pageHeight);
 
 			// The scroll ranges only ever grow to cover the page rectangle. They are never shrunk
@@ -510,8 +510,8 @@ namespace MelriRex.View.SchDesignView
 			SchController schController = Framework.CadFramework.CurrentController as SchController;
 			var schPage = schController.Schematic.ActivePage;
 			int pageWidth, pageHeight;
-			pageWidth = (int?)schPage[SysPropId._PageWidth] ?? 0;
-			pageHeight = (int?)schPage[SysPropId._PageHeight] ?? 0;
+			pageWidth = (int?)schPage[SysPropId.SchPageWidth] ?? 0;
+			pageHeight = (int?)schPage[SysPropId.SchPageHeight] ?? 0;
 
 			// The whole-page view centres on the page with half its larger side as the radius.
 			// Example: 11000 by 8500 gives centre (5500, 4250) and radius 5500.
@@ -569,8 +569,8 @@ namespace MelriRex.View.SchDesignView
 			{
 				// The centre and radius are stored on the active page so that each page keeps its
 				// own view position.
-				schController.Schematic.ActivePage[SysPropId._ViewCenter] = new Pnt(ViewCenter);
-				schController.Schematic.ActivePage[SysPropId._ViewRadius] = ViewRadius;
+				schController.Schematic.ActivePage[SysPropId.SchPageViewCenter] = new Pnt(ViewCenter);
+				schController.Schematic.ActivePage[SysPropId.SchPageViewRadius] = ViewRadius;
 			}
 
 			CalcViewport();
@@ -599,8 +599,8 @@ namespace MelriRex.View.SchDesignView
 			_panned = true;
 			_gv._SchGraphicView.PaintGrid(GridSize.X, ViewCenter, _unitsPerPix);
 			SchController schController = Framework.CadFramework.CurrentController as SchController;
-			schController.Schematic.ActivePage[SysPropId._ViewCenter] = new Pnt(ViewCenter);
-			schController.Schematic.ActivePage[SysPropId._ViewRadius] = ViewRadius;
+			schController.Schematic.ActivePage[SysPropId.SchPageViewCenter] = new Pnt(ViewCenter);
+			schController.Schematic.ActivePage[SysPropId.SchPageViewRadius] = ViewRadius;
 
 			var HasZoomToFit = schController != null ? schController.Schematic.ActivePage.ChildList.Any(x => x.InitView == false) : false;
 			if (HasZoomToFit)
@@ -705,7 +705,7 @@ namespace MelriRex.View.SchDesignView
 			if (obj is SchPage)
 			{
 				// paint the grid
-				if (propId == (int)SysPropId._SchGridSize)
+				if (propId == (int)SysPropId.SchPageGridSize)
 				{
 					_gv._SchGraphicView.PaintGrid(GridSize.X, ViewCenter, _unitsPerPix);
 				}

@@ -151,7 +151,7 @@ namespace MelriRex.View.SchDesignView
                     {
                         // Only a tab selection that carries a page acts; the "+" tab has no page
                         // object attached.
-                        if (msg.Extra != null && (msg.Flags & MsgFlags.Selected) == MsgFlags.Selected)
+                        if (msg.Extra != null && (msg.Flags & MsgFlags.Checked) == MsgFlags.Checked)
                         {
                             controller = CurrentController as SchController;
                             var p1 = controller.Schematic.ActivePage;

@@ -23,7 +23,9 @@ namespace Framework.CadObject.Sch
 		UpperLeft,		NotUsed2,
 		LowerCenter,	LowerRight,
 		NotUsed3,		NotUsed4,
-		LowerLeft
+		LowerLeft,
+		/// <summary>No justification chosen (13); never stored on a text.</summary>
+		Undef
 	}
 
 	public enum PortType
