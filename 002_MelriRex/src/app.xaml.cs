@@ -193,7 +193,7 @@ namespace MelriRex
             return value == null ? value : value.Replace("\"", "\\\"");
         }
 
-        private bool CheckForUpdates(string cmdLineDoc, PcbAppClass pcbApp)
+        internal bool CheckForUpdates(string cmdLineDoc, PcbAppClass pcbApp)
         {
             try
             {
@@ -332,7 +332,7 @@ namespace MelriRex
             if (myStringCollection.Count > 0)
             {
                 string filename = myStringCollection[0];
-                CadFramework.Mapper.SendMessage("FileOpenLocalDesign", filename);
+                CadFramework.Mapper.SendMessage("FileOpenLocalDesignDrop", filename);
             }
         }
 

@@ -429,6 +429,11 @@ namespace MelriRex.Controllers
                 case "Can_HelpFeatureRequest":
                 case "Can_HelpCheckForUpdates":
                     return true;
+                case "HelpCheckForUpdates":
+                    // The open design's file is reopened after the update, as the start-up check
+                    // does with the file the program was started with.
+                    ((MelriRex.App)Application.Current).CheckForUpdates((CadFramework.CurrentDesign.Design as DbDesign)[SysPropId.DesignFilename] as string, (PcbAppClass)CadFramework.App);
+                    return true;
                 case "HelpResources":
                 {
                     var helpResources = new HelpResources.HelpResources { Owner = Application.Current.MainWindow as MainWindow};
@@ -671,9 +676,9 @@ namespace MelriRex.Controllers
                 if (dbObj is PcbPoly)
                 {
                     PcbPoly poly = (PcbPoly)dbObj;
-                    // Antipads, cutouts and teardrop-removal polys stay out of the spatial map,
+                    // Pour erase polys (antipads, cutouts) stay out of the spatial map,
                     // but they are still added to the view.
-                    if (poly.Type == PcbPolyType.Antipad || poly.Type == PcbPolyType.Cutout || poly.Type == PcbPolyType.TeardropRemovalPoly)
+                    if (poly.Type == PcbPolyType.PourErase)
                     {
                         doNotMap = true;
                     }

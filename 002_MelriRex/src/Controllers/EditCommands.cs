@@ -482,7 +482,7 @@ namespace MelriRex.Controllers
 					case DbClassId.PcbPoly:
 						PcbPoly poly = dbo as PcbPoly;
 						// Copper pours are never copied.
-						if (poly.Type == PcbPolyType.Pour)
+						if (poly.Type == PcbPolyType.PourFill)
 							continue;
 						// Pads, polygons and texts that belong to a component are skipped, since
 						// components themselves are not copied.

@@ -106,7 +106,7 @@ namespace MelriRex.Controllers
                     currentView.ZoomTo((Pnt) PcbBoard[SysPropId.PcbViewCenter], (int) PcbBoard[SysPropId.PcbViewRadius]);
                     PcbBoard.ShowAll();
 
-                    PcbBoard[SysPropId.PcbCurrentLayer] = Layer.TopLayer;
+                    PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Top;
 
                     currentView.SuspendGraphicsUpdates = false;
                     RemapData();
@@ -148,7 +148,7 @@ namespace MelriRex.Controllers
                                 case DbClassId.PcbPoly:
                                     PcbPoly poly = (dbBase as PcbPoly);
                                     // Fill polys never enable cut or copy, whoever owns them.
-                                    if (!(poly.Type == PcbPolyType.Fill))
+                                    if (!(poly.Type == PcbPolyType.PourFill))
                                     {
                                         if (poly.Parent == null || !(poly.Parent is Comp))
                                         {
@@ -487,7 +487,7 @@ namespace MelriRex.Controllers
                         {
                             PcbNet net = obj as PcbNet;
                             Framework.CadObject.MST mst = new Framework.CadObject.MST();
-                            mst.Minimize(net, ReconnType.MoveTie);
+                            mst.Minimize(net, ReconnType.Euclidian);
                         }
                     }
                     return true;
@@ -583,7 +583,7 @@ namespace MelriRex.Controllers
             {
                 // Fill polys and violations are left out of the selection; every other top-level
                 // child is selected.
-                if (!(dbBase is PcbPoly) || ((dbBase as PcbPoly).Type != PcbPolyType.Fill))
+                if (!(dbBase is PcbPoly) || ((dbBase as PcbPoly).Type != PcbPolyType.PourFill))
                 {
                     if (!(dbBase is PcbViolation))
                     {
@@ -686,7 +686,7 @@ namespace MelriRex.Controllers
                 {
                     // Only poured polys are erased and refilled; other poly types keep their
                     // geometry as it is.
-                    if (poly.Type == PcbPolyType.Poured)
+                    if (poly.Type == PcbPolyType.Filled)
                     {
                         poly.EraseFill();
                         poly.PourFill(PcbBoard);

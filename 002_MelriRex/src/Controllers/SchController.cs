@@ -101,7 +101,7 @@ namespace MelriRex.Controllers
 
                 Pnt zoomCenter = (Pnt)page[SysPropId.SchPageViewCenter];
                 // A page with no stored zoom amount uses 0.
-                int zoomAmount = page[SysPropId.SchPageViewRadius] ?? 0;
+                int zoomAmount = (int?)page[SysPropId.SchPageViewRadius] ?? 0;
 
                 schView.ZoomTo(zoomCenter, zoomAmount);
 
@@ -144,7 +144,7 @@ namespace MelriRex.Controllers
                 }
 
                 Pnt zoomCenter = (Pnt)Schematic.ActivePage[SysPropId.SchPageViewCenter];
-                int zoomAmount = Schematic.ActivePage[SysPropId.SchPageViewRadius] ?? 0;
+                int zoomAmount = (int?)Schematic.ActivePage[SysPropId.SchPageViewRadius] ?? 0;
 
                 schView.SuspendGraphicsUpdates = false;
 
@@ -389,7 +389,7 @@ namespace MelriRex.Controllers
             foreach (DbBase child in page.ChildList)
             {
                 // Skips locked children; a missing Locked value counts as unlocked.
-                if (child[SysPropId.CompLocked] != true)
+                if ((bool?)child[SysPropId.CompLocked] != true)
                     selectObjs.Add(child);
             }
 

@@ -398,7 +398,7 @@ namespace MelriRex.DXView
                 {
                     // This via test must match the one in AddTrackToScene, so every drawn via ring
                     // has a hole in the drill list.
-                    if ((route.GetCornerLayer(i) != Layer.Copper && route.GetCornerLayer(i + 1) != Layer.Copper) || route.IsCornerFanoutVia(i + 1))
+                    if ((route.GetCornerLayer(i) != Layer.Rats && route.GetCornerLayer(i + 1) != Layer.Rats) || route.IsCornerFanoutVia(i + 1))
                     {
                         Circle viaPad = new Circle(route.GetCornerLoc(i + 1), viaRad);
                         viaPad.Translate(delta);
@@ -501,7 +501,7 @@ namespace MelriRex.DXView
             int lineWidth = GetLineWidth(pcbText);
             int zIndex = GetZIndex(pcbText, 4);
 
-            int zIndexBack = GetZIndex(pcbText, Layer.Bottom, 4);
+            int zIndexBack = GetZIndex(pcbText, Layer.Bot, 4);
 
             foreach (var seg in segs)
             {
@@ -519,7 +519,7 @@ namespace MelriRex.DXView
                 return null;
 
             Layer boardAssembly;
-            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
+            boardAssembly = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
             Poly poly = pcbPoly.Corners.CreateFlattenedCopy();
 
@@ -531,12 +531,12 @@ namespace MelriRex.DXView
             Layer layer = pcbPoly.Layer;
             PcbPolyType type = pcbPoly.Type;
 
-            // Top silkscreen polys produce no objects.
-            if (type == PcbPolyType.TopSilk)
+            // Board outline polys produce no objects here.
+            if (type == PcbPolyType.BoardOutline)
             {
                 return null;
             }
-            else if (type == PcbPolyType.Route)
+            else if (type == PcbPolyType.Outline)
             {
 
                 List<DXObject> dxObjects = new List<DXObject>(2 * (poly.Count - 1));
@@ -552,7 +552,7 @@ namespace MelriRex.DXView
                 return dxObjects;
 
             }
-            else if (type == PcbPolyType.Copper)
+            else if (type == PcbPolyType.Filled)
             {
 
                 List<DXObject> dxObjects = new List<DXObject>();
@@ -595,14 +595,14 @@ namespace MelriRex.DXView
                             // zIndex is overwritten by each child, so the combined pour uses the Z
                             // of the last PcbPoly child.
                             zIndex = GetZIndex(childPoly);
-                            if (childPoly.Type == PcbPolyType.HatchFill)
+                            if (childPoly.Type == PcbPolyType.PourFill)
                             {
 
                                 polyEx.AddFills(childPoly.Corners);
 
                                 dxObjects.AddRange(DrawSpokes(childPoly, zIndex, delta));
                             }
-                            else if (childPoly.Type == PcbPolyType.Clearance)
+                            else if (childPoly.Type == PcbPolyType.PourErase)
                             {
                                 polyEx.AddHoles(childPoly.Corners);
                             }
@@ -631,7 +631,7 @@ namespace MelriRex.DXView
             // otherwise. Only Spoke children are drawn.
             foreach (PcbPoly child in parent.ChildList)
             {
-                if (((PcbPoly)child).Type == PcbPolyType.Spoke)
+                if (((PcbPoly)child).Type == PcbPolyType.PourSpoke)
                 {
                     Geom.Poly spokePoly = child.Corners.CreateFlattenedCopy();
                     spokePoly.Translate(delta);
@@ -678,7 +678,7 @@ namespace MelriRex.DXView
 
             var editView = pcbController.CurrentView;
 
-            Shape shape = pad.GetGeometry();
+            Shape shape = pad.GetGeometry(0);
 
             if (shape == null)
                 return null;
@@ -688,13 +688,13 @@ namespace MelriRex.DXView
 
 
             Layer boardAssembly;
-            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
+            boardAssembly = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
 
             pad.GetFinalLayer(boardAssembly);
             List<DXObject> dxObjects = new List<DXObject>();
             int pad1ZIndex = GetZIndex(pad, 2);
-            int pad2ZIndex = GetZIndex(pad, pad.Layer == Layer.Top ? Layer.Bottom : Layer.Top, 2);
+            int pad2ZIndex = GetZIndex(pad, pad.Layer == Layer.Top ? Layer.Bot : Layer.Top, 2);
 
             int colorIdx = GetColorIdx(pcbPadColor);
             
@@ -735,7 +735,7 @@ namespace MelriRex.DXView
             int maxSegments = Math.Max(numberOfSegments, route.Count);
 
             Layer boardAssembly;
-            boardAssembly = (Layer)(int)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
+            boardAssembly = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
             // Each via is drawn twice, with ids 2*i and 2*i+1, at the Z of the corners on each
             // side of the layer change.
@@ -745,7 +745,7 @@ namespace MelriRex.DXView
                 int pad2Layer = GetZIndex(route, i + 1, 1);
                 if (route.GetCornerLayer(i) != route.GetCornerLayer(i + 1))
                 {
-                    if ((route.GetCornerLayer(i) != Layer.Copper && route.GetCornerLayer(i + 1) != Layer.Copper) || route.IsCornerFanoutVia(i + 1))
+                    if ((route.GetCornerLayer(i) != Layer.Rats && route.GetCornerLayer(i + 1) != Layer.Rats) || route.IsCornerFanoutVia(i + 1))
                     {
                         Circle viaPad = new Circle(route.GetCornerLoc(i + 1), viaRad);
                         viaPad.Translate(delta);
@@ -766,8 +766,8 @@ namespace MelriRex.DXView
             int lineWidth = GetColorIdx(pcbRouteColor);
             for (int i = 0; i < route.Count - 1; i++)
             {
-                // Segments that start on a corner in Layer.Copper are not drawn.
-                if (route.GetCornerLayer(i) != Layer.Copper)
+                // Segments that start on a corner in Layer.Rats are not drawn.
+                if (route.GetCornerLayer(i) != Layer.Rats)
                 {
                     int zIndex = GetZIndex(route, i, 1);
                     var seg = route.GetThickSegment(i);
@@ -815,7 +815,7 @@ namespace MelriRex.DXView
         int GetColorIdx(PcbPoly pcbPoly)
         {
             // Silkscreen polys are always white.
-            if (pcbPoly.Layer == Layer.TopSilk || pcbPoly.Layer == Layer.BottomSilk)
+            if (pcbPoly.Layer == Layer.SsTop || pcbPoly.Layer == Layer.SsBot)
             {
                 return GetColorIdx(Color4.White);
             }
@@ -871,26 +871,26 @@ namespace MelriRex.DXView
         private bool isTopLayer(Layer layer)
         {
             return (layer == Layer.Top ||
-                layer == Layer.TopSilk ||
-                layer == Layer.TopAssembly ||
-                    layer == Layer.TopSolderMask ||
-                    layer == Layer.TopPaste);
+                layer == Layer.SsTop ||
+                layer == Layer.AsTop ||
+                    layer == Layer.SmTop ||
+                    layer == Layer.SpTop);
         }
 
         private bool isBottomLayer(Layer layer)
         {
-            return (layer == Layer.Bottom ||
-                        layer == Layer.BottomSilk ||
-                    layer == Layer.BottomAssembly ||
-                        layer == Layer.BottomSolderMask ||
-                        layer == Layer.BottomPaste);
+            return (layer == Layer.Bot ||
+                        layer == Layer.SsBot ||
+                    layer == Layer.AsBot ||
+                        layer == Layer.SmBot ||
+                        layer == Layer.SpBot);
         }
 
         private bool isVisibleLayer(Layer layer)
         {
-            // Multiple and Copper count as visible, along with all top and bottom layers.
-            return (layer == Layer.Multiple ||
-                layer == Layer.Copper ||
+            // AllLayers and Rats count as visible, along with all top and bottom layers.
+            return (layer == Layer.AllLayers ||
+                layer == Layer.Rats ||
                 isTopLayer(layer) ||
                 isBottomLayer(layer));
         }
@@ -900,7 +900,7 @@ namespace MelriRex.DXView
         private bool isOnBoard(DbBase obj, PcbPoly board)
         {
             // Objects crossing the board outline are not contained, so they are skipped.
-            return board.GetGeometry().Contains(obj.GetGeometry());
+            return board.GetGeometry(0).Contains(obj.GetGeometry(0));
 
         }
 

@@ -27,18 +27,18 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
     // routingCount; the solder layer is then added after them.
     for (int i = 1; i < routingCount; i++)
         _layerList.Add((Layer)(int)(byte)i);
-    _layerList.Add(Layer.SolderLayer);
+    _layerList.Add(Layer.Bot);
     if (((bool?)controller.PcbBoard[SysPropId.PcbUsePads]) == true)
     {
-        _layerList.Add(Layer.TopSignal);
-        _layerList.Add(Layer.BottomSignal);
-        _layerList.Add(Layer.TopPads);
-        _layerList.Add(Layer.BottomPads);
+        _layerList.Add(Layer.Top);
+        _layerList.Add(Layer.Bot);
+        _layerList.Add(Layer.Top);
+        _layerList.Add(Layer.Bot);
     }
     if (((bool?)controller.PcbBoard[SysPropId.PcbUseVias]) == true)
-        _layerList.Add(Layer.Vias);
+        _layerList.Add(Layer.AllLayers);
     if (((bool?)controller.PcbBoard[SysPropId.PcbUseUnroutedVias]) == true)
-        _layerList.Add(Layer.UnroutedVias);
+        _layerList.Add(Layer.Rats);
     // Set up the layer combo box.
     foreach (Layer layer in _layerList)
     {
@@ -68,7 +68,7 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
     }
 
     // Calculate the properties of the polys.
-    Layer firstLayer = Layer.Invalid;
+    Layer firstLayer = Layer.Rats;
     int firstWidth = -1;
     PcbNet firstNet = null;
     bool? firstFilledState = null;
@@ -84,8 +84,8 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
     Title = "Polygon Properties (" + _polyList.Count.ToString() + " selected)";
     foreach (var poly in _polyList)
     {
-        // Layer.Invalid marks that no poly has been seen yet.
-        if (firstLayer == Layer.Invalid)
+        // Layer.Rats marks that no poly has been seen yet.
+        if (firstLayer == Layer.Rats)
             firstLayer = poly.Layer;
         else if (poly.Layer != firstLayer)
             // Layers don't match.
@@ -103,20 +103,20 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
             netsSame = false;
         if (firstFilledState == null)
         {
-            if (poly.Type == PcbPolyType.FilledPolygon)
+            if (poly.Type == PcbPolyType.Filled)
                 firstFilledState = true;
             else
                 firstFilledState = false;
         }
         else
         {
-            if ((poly.Type == PcbPolyType.FilledPolygon && firstFilledState == false) ||
-                (poly.Type != PcbPolyType.FilledPolygon && firstFilledState == true))
+            if ((poly.Type == PcbPolyType.Filled && firstFilledState == false) ||
+                (poly.Type != PcbPolyType.Filled && firstFilledState == true))
                 filledStatesSame = false;
         }
         // Filled polys have no outline width, so one filled poly disables the width box;
         // firstWidth = -1 means no unfilled poly was seen.
-        if (poly.Type == PcbPolyType.FilledPolygon)
+        if (poly.Type == PcbPolyType.Filled)
             allowWidth = false;
         else if (firstWidth == -1)
             firstWidth = poly.LineWidth;
@@ -146,7 +146,7 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
         NetCombo.SelectedItem = null;
     if (polyLayersSame)
     {
-        if (firstLayer != Layer.Invalid)
+        if (firstLayer != Layer.Rats)
         {
             foreach (ComboBoxItem item in LayerCombo.Items)
                 if ((Layer)item.Tag == firstLayer)
@@ -174,7 +174,7 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
     bool unrouted = false;
     foreach (var poly in polyList)
     {
-        if (poly.Type == PcbPolyType.UnroutedPoly)
+        if (poly.Type == PcbPolyType.PourFill)
         {
             unrouted = true;
             break;
@@ -239,7 +239,7 @@ private void OKButton_Click(object sender, RoutedEventArgs e)
     PcbNet newNet = null;
     int width = 0;
     // This default is used only when changeLayer is set.
-    Layer layer = Layer.ComponentLayer;
+    Layer layer = Layer.Top;
     bool filled = false;
     bool changeNet = false;
     bool changeLayer = false;
@@ -302,7 +302,7 @@ private void OKButton_Click(object sender, RoutedEventArgs e)
     {
         var poly = _polyList[i];
         // Unrouted polys are never changed, even when other polys in the same selection are.
-        if (poly.Type == PcbPolyType.UnroutedPoly)
+        if (poly.Type == PcbPolyType.PourFill)
             continue;
         if (changeNet)
         {
@@ -327,9 +327,9 @@ private void OKButton_Click(object sender, RoutedEventArgs e)
         if (changeFilled)
         {
             if (filled)
-                poly.Type = PcbPolyType.FilledPolygon;
+                poly.Type = PcbPolyType.Filled;
             else
-                poly.Type = PcbPolyType.Polygon;
+                poly.Type = PcbPolyType.Outline;
         }
         // The owning net's connectivity is refreshed after net, layer or type changes, since any
         // of them can alter what the poly connects to.

@@ -33,18 +33,18 @@ namespace MelriRex.Forms
 			this.doc = doc;
 			this.board = doc.PcbBoard;
 			Framework.CadObject.PcbPoly bo = (PcbPoly)board.BoardOutline;
-			// Only an outline of six corners laid out as two half-arcs (centre, arc, through-point
+			// Only an outline of six corners laid out as two half-arcs (start, centre, end
 			// each) is read as a circle; anything else keeps the radius at zero.
 			if ( bo.Corners.Count == 6 && 
-					bo.Corners[0].Flags == CrnFlags.ArcCence &&
-					bo.Corners [3].Flags == CrnFlags.ArcCence &&
-					bo.Corners [1].Flags == CrnFlags.Arc &&
-					bo.Corners [4].Flags == CrnFlags.Arc &&
-					bo.Corners [2].Flags == CrnFlags.ArcThru &&
-					bo.Corners [5].Flags == CrnFlags.ArcThru )
+					bo.Corners[0].Flags == CrnFlags.Arcbeg &&
+					bo.Corners [3].Flags == CrnFlags.Arcbeg &&
+					bo.Corners [1].Flags == CrnFlags.Arcctr &&
+					bo.Corners [4].Flags == CrnFlags.Arcctr &&
+					bo.Corners [2].Flags == CrnFlags.Arcend &&
+					bo.Corners [5].Flags == CrnFlags.Arcend )
 			{
-				// Corners 0 and 3 are the two arc centres here, so half their distance is taken as
-				// the radius, e.g. 2000 apart gives 1000.
+				// Corners 0 and 3 are the two arc starts, opposite each other, so half their
+				// distance is taken as the radius, e.g. 2000 apart gives 1000.
 				Radius = ((Pnt)bo.Corners[0]).Distance((Pnt)bo.Corners[3]) / 2;
 				radius.Text = UnitFuncs.ToString(Radius, CadFramework.CurrentController.CurrentUnits);
 			}

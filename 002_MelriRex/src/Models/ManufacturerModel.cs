@@ -295,10 +295,10 @@ namespace MelriRex.Models
                 {
                     // Only one drill error is reported. The finished-hole rule is consulted only
                     // when the plain minimum-drill rule finds nothing.
-                    PcbViolation drillsize = _board.FindViolation(RulesDeck, ViolationCategory.MIN_DRILL_HOLE);
+                    PcbViolation drillsize = _board.FindViolation(RulesDeck, ViolationCategory.MinDrill);
                     if (drillsize == null)
                     {
-                        drillsize = _board.FindViolation(RulesDeck, ViolationCategory.MIN_FINISHED_DRILL_HOLE);
+                        drillsize = _board.FindViolation(RulesDeck, ViolationCategory.MinDrill);
                     }
                     if (drillsize != null)
                     {

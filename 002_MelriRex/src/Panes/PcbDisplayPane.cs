@@ -84,9 +84,9 @@ namespace MelriRex.Panes
             swatch.ColorChanged += new ColorRect
                                    .ColorEventHandler(layerSwatch_ColorChanged);
 
-            if (layer != Layer.TopCopper)
+            if (layer != Layer.Top)
             {
-                // Each swatch except TopCopper is pulled up by one unit so that neighbouring
+                // Each swatch except Top is pulled up by one unit so that neighbouring
                 // borders overlap. This matches the margin on the fixed swatches in the XAML.
                 swatch.Margin = new Thickness(0, -1, 0, 0);
             }
@@ -182,32 +182,32 @@ namespace MelriRex.Panes
             }
 
             // Swatches are appended, so the order of these calls is the order on screen.
-            AddLayerSwatch(Layer.SolderMask);
+            AddLayerSwatch(Layer.Bot);
 
             // A missing flag is treated as false, and that set of layers is left out.
             if ((bool?)pcbCont.PcbBoard[SysPropId.PcbHasPaste] ?? false)
             {                
-                AddLayerSwatch(Layer.TopPaste);
-                AddLayerSwatch(Layer.BottomPaste);
-                AddLayerSwatch(Layer.PastePads);
-                AddLayerSwatch(Layer.PasteCenter);
+                AddLayerSwatch(Layer.SpTop);
+                AddLayerSwatch(Layer.SpBot);
+                AddLayerSwatch(Layer.SmTop);
+                AddLayerSwatch(Layer.SmBot);
             }
 
             // add the rest, only when the board has copper
             if ((bool?)pcbCont.PcbBoard[SysPropId.PcbHasCopper] ?? false)
             {
-                AddLayerSwatch(Layer.CopperFills);
+                AddLayerSwatch(Layer.SsTop);
             }
 
             if ((bool?)pcbCont.PcbBoard[SysPropId.PcbHasHoles] ?? false)
             {
-                AddLayerSwatch(Layer.Holes);
+                AddLayerSwatch(Layer.SsBot);
             }
             
-            AddLayerSwatch(Layer.Annotations);
-            AddLayerSwatch(Layer.Component);
-            AddLayerSwatch(Layer.ComponentHeight);
-            AddLayerSwatch(Layer.Stackup);
+            AddLayerSwatch(Layer.Fab1);
+            AddLayerSwatch(Layer.AsTop);
+            AddLayerSwatch(Layer.AsBot);
+            AddLayerSwatch(Layer.Fab2);
 
             // add the other swatches
             ModifySwatch(pcbCont, _hiContrastColor, HiContrastSwatch, 

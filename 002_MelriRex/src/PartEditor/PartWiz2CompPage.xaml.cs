@@ -967,6 +967,7 @@ namespace MelriRex.PartEditor
             {
                 mainWindow.UpdateCustomParts();
             }
+            CadFramework.Mapper.SendMessage("UpdateCustomPartsList");
         }
         void ProcessResponse(object obj)
         {
@@ -1019,6 +1020,7 @@ namespace MelriRex.PartEditor
             {
                 mainWindow.UpdateCustomParts();
             }
+            CadFramework.Mapper.SendMessage("UpdateCustomPartsList");
         }
         void EnableToolbarButtons()
         {

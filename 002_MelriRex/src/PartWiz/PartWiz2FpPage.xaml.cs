@@ -119,6 +119,10 @@ namespace MelriRex.PartWiz
                     GridEdit.Text = UnitFuncs.ToString(_view.PartWizView.WorkingGrid, CadFramework.CurrentController.CurrentUnits);
                     return true;
 
+                case "LineWidthChanged":
+                    LineWidthEdit.Text = UnitFuncs.ToString(_view.PartWizView.LineWidth, CadFramework.CurrentController.CurrentUnits);
+                    return true;
+
                 case CadMessage.Can_EditPaste:
                     // Returning false from a Can_ message reports the command as unavailable.
                     if ( MelriRex.Controllers.EditCommands.CanPaste == false )
@@ -628,23 +632,23 @@ namespace MelriRex.PartWiz
                     return true;
 
                 case CadMessage.SurfaceTab:
-                    _view.PartWizView.CurrentLayer = Layer.Surface;
+                    _view.PartWizView.CurrentLayer = Layer.FpSurface;
                     return true;
 
                 case CadMessage.SMTab:
-                    _view.PartWizView.CurrentLayer = Layer.Solder;
+                    _view.PartWizView.CurrentLayer = Layer.FpMask;
                     return true;
 
                 case CadMessage.SPTab:
-                    _view.PartWizView.CurrentLayer = Layer.SilkTop;
+                    _view.PartWizView.CurrentLayer = Layer.FpPaste;
                     return true;
 
                 case CadMessage.SSTab:
-                    _view.PartWizView.CurrentLayer = Layer.SilkBottom;
+                    _view.PartWizView.CurrentLayer = Layer.FpSilk;
                     return true;
 
                 case CadMessage.ASTab:
-                    _view.PartWizView.CurrentLayer = Layer.Assembly;
+                    _view.PartWizView.CurrentLayer = Layer.FpAssy;
                     return true;
 
                 case CadMessage.Cancel:
@@ -770,9 +774,9 @@ namespace MelriRex.PartWiz
                     return;
                 }
 
-                // PickPoly is a corner hit: the corner is moved. A side hit inserts a new corner,
+                // PickCorner is a corner hit: the corner is moved. A side hit inserts a new corner,
                 // and a slot hit adjusts the arc.
-                if (ticket.PickCode == PickCode.PickPoly)
+                if (ticket.PickCode == PickCode.PickCorner)
                 {
                     _view.PartWizView.SetToolCursor("MoveTrackCornerCursor", CadFramework.Rm.GetString("PartWiz2FpPage_MovePolygonCorner"));
 
@@ -783,7 +787,7 @@ namespace MelriRex.PartWiz
                         Framework.Dispatcher.PushTool(tool);
                     }
                 }
-                else if (ticket.PickCode == PickCode.PickSide0 || ticket.PickCode == PickCode.PickSide1)
+                else if (ticket.PickCode == PickCode.PickSeg || ticket.PickCode == PickCode.PickReverse)
                 {
                     _view.PartWizView.SetToolCursor("InsertTrackCornerCursor", CadFramework.Rm.GetString("PartWiz2FpPage_InsertPolygonCorner"));
 
@@ -794,7 +798,7 @@ namespace MelriRex.PartWiz
                         Framework.Dispatcher.PushTool(tool);
                     }
                 }
-                else if (ticket.PickCode == PickCode.PickSlot0 || ticket.PickCode == PickCode.PickSlot1)
+                else if (ticket.PickCode == PickCode.PickArcStart || ticket.PickCode == PickCode.PickArcEnd)
                 {
                     PcbPoly item = ticket.BestObject as PcbPoly;
 
@@ -804,7 +808,7 @@ namespace MelriRex.PartWiz
                     {
                         // Circles get the arc cursor, but only show a message when a tool would
                         // start.
-                        if (item.Type == PcbPolyType.Circle)
+                        if (item.Type == PcbPolyType.BoardOutline)
                         {
                             System.Windows.MessageBox.Show("You cannot currently drag circular board outlines.");
                             return;
@@ -858,7 +862,7 @@ namespace MelriRex.PartWiz
             double factor = 0.02 * Geom.Geom.UnitToInch(_view.PartWizView.ZoomRadius);
             int maxdelta = Geom.Geom.InchToUnit(factor);
 
-            PickTicket ticket = new PickTicket(loc, PickableFlags.All, PartEditor.Fp, _view.PartWizView.CurrentLayer, maxdelta, false);
+            PickTicket ticket = new PickTicket(loc, PickableFlags.AllPickable, PartEditor.Fp, _view.PartWizView.CurrentLayer, maxdelta, false);
 
             // gather the list of objects possibly under the cursor
             List<QtObject<ICadObject>> list = new List<QtObject<ICadObject>>();
@@ -977,6 +981,7 @@ namespace MelriRex.PartWiz
                 // "FP_SOIC8" becomes "SOIC8".
                 string newFpName = epr.State.ToString().Remove(0, 3);
                 MessageBox.Show(string.Format(CadFramework.Rm.GetString("PartWiz2FpPage_FootprintSaved"), newFpName));
+                CadFramework.Mapper.SendMessage("UpdateCustomPartsList");
             }
             else
             {
@@ -999,6 +1004,7 @@ namespace MelriRex.PartWiz
             if (epr != null && epr.Exception == null)
             {
                MessageBox.Show(string.Format( CadFramework.Rm.GetString("PartWiz2FpPage_FootprintSaved"), PartEditor.Fp.Name));
+               CadFramework.Mapper.SendMessage("UpdateCustomPartsList");
             }
             else
             {

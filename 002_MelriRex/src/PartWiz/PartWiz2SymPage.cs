@@ -556,7 +556,7 @@ namespace MelriRex.PartWiz
                 var arc = ticket.BestObject as SchArc;
                 // A pick on the top or bottom radius edits the arc in one mode. Any other pick
                 // uses the other mode, flagged when the pick was at the right angle.
-                if (ticket.PickCode == PickCode.ArcRadTopBottom)
+                if (ticket.PickCode == PickCode.PickArcSeg)
                 {
                     if (!onlyShowCursor)
                     {
@@ -570,7 +570,7 @@ namespace MelriRex.PartWiz
                     if (!onlyShowCursor)
                     {
                         var tool = new SymModArcTool(this, WizRoot.SymbolController, _view.PartWizView,
-                            arc, true, ticket.PickCode == PickCode.ArcRightAngle, dragging);
+                            arc, true, ticket.PickCode == PickCode.PickArcStart, dragging);
                         Framework.Dispatcher.PushTool(tool);
                     }
                 }
@@ -602,7 +602,7 @@ namespace MelriRex.PartWiz
                 _view.PartWizView.SetToolCursor("PolyCursor",
                     CadFramework.Rm.GetString("PartWiz2SymPage_SelectPolygon"));
                 var poly = ticket.BestObject as SchPoly;
-                if (ticket.PickCode == PickCode.CornerLt)
+                if (ticket.PickCode == PickCode.PickCorner)
                 {
                     // This overrides the PolyCursor set just above.
                     _view.PartWizView.SetToolCursor("MoveTrackCornerCursor",
@@ -614,8 +614,8 @@ namespace MelriRex.PartWiz
                         Framework.Dispatcher.PushTool(tool);
                     }
                 }
-                else if (ticket.PickCode == PickCode.LineLt ||
-                         ticket.PickCode == PickCode.LineRt)
+                else if (ticket.PickCode == PickCode.PickSeg ||
+                         ticket.PickCode == PickCode.PickReverse)
                 {
                     _view.PartWizView.SetToolCursor("InsertTrackCornerCursor",
                         CadFramework.Rm.GetString("PartWiz2SymPage_InsertPolygonCorner"));
@@ -626,7 +626,7 @@ namespace MelriRex.PartWiz
                         Framework.Dispatcher.PushTool(tool);
                     }
                 }
-                else if (ticket.PickCode == PickCode.In)
+                else if (ticket.PickCode == PickCode.PickObject)
                 {
                     // A pick inside a polygon starts a move only when dragging; a plain click
                     // inside does nothing.
@@ -892,6 +892,7 @@ namespace MelriRex.PartWiz
                 symName = symName.Remove(0, 3); // remove SS_
 
                 MessageBox.Show(String.Format(CadFramework.Rm.GetString("PartWiz2SymPage_SymbolSaved"), symName));
+                CadFramework.Mapper.SendMessage("UpdateCustomPartsList");
             }
             else
             {
@@ -914,6 +915,7 @@ namespace MelriRex.PartWiz
             if (endpointResponse != null && endpointResponse.Exception == null)
             {
                 MessageBox.Show(String.Format(CadFramework.Rm.GetString("PartWiz2SymPage_SymbolSaved"), WizRoot.Symbol.Name));
+                CadFramework.Mapper.SendMessage("UpdateCustomPartsList");
             }
             else
             {

@@ -95,7 +95,7 @@ namespace MelriRex.Widgets
                     Grid.SetColumn(tb, i + 1);
                     _grid.Children.Add(tb);
 
-                    DbColumnType colType = DbColumnType.String;
+                    DbColumnType colType = DbColumnType.Atomic;
                     var attribs = Attribute.GetCustomAttributes(propInfo);
                     foreach (var attrib in attribs)
                     {
@@ -118,12 +118,10 @@ namespace MelriRex.Widgets
                             UIElement e = null;
                             switch (colType)
                             {
-                                case DbColumnType.String:
-                                case DbColumnType.Double:
-                                case DbColumnType.Bool:
+                                case DbColumnType.Atomic:
                                     e = new TextBlock() { Text = objValue.ToString(), Style = (Style)Resources["CellTextBlockStyle"] };
                                     break;
-                                case DbColumnType.RawLength:
+                                case DbColumnType.Unit:
                                     // RawLength cells must hold a boxed int; any other type throws
                                     // InvalidCastException.
                                     int rawLen = (int)objValue;
@@ -133,7 +131,7 @@ namespace MelriRex.Widgets
                                     Pnt pnt = (Pnt)objValue;
                                     e = new TextBlock() { Text = pnt.ToString(CadFramework.CurrentController.CurrentUnits), Style = (Style)Resources["CellTextBlockStyle"] };
                                     break;
-                                case DbColumnType.NestedList:
+                                case DbColumnType.ObjList:
                                     // A nested sub-table is built recursively and starts
                                     // collapsed. Its own constructor sets IsChecked to true first,
                                     // so this assignment fires Unchecked and hides its children.

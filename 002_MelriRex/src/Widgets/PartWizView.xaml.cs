@@ -29,7 +29,7 @@ namespace MelriRex.Widgets
         public int CurrentPageCenteredRadius { get; set; }
 
 
-        private Framework.CadObject.Layer _currentLayer = Framework.CadObject.Layer.Unrouted;
+        private Framework.CadObject.Layer _currentLayer = Framework.CadObject.Layer.FpSurface;
         /// <summary>
         /// Setting the layer notifies listeners, but only once a Mapper exists.
         /// </summary>
@@ -1255,7 +1255,7 @@ namespace MelriRex.Widgets
                     shape.StrokeDashArray.Add(3);
                     shape.StrokeDashArray.Add(2);
                     break;
-                case SchLineStyle.DashDot:
+                case SchLineStyle.DotDash:
                     shape.StrokeDashArray.Add(3);
                     shape.StrokeDashArray.Add(2);
                     shape.StrokeDashArray.Add(1);
@@ -1374,8 +1374,8 @@ namespace MelriRex.Widgets
             double screenCircleRadius = UnitsToScreen(DbBase.SchToUnit(0.25));
             // A dot marker has a radius of 0.25 schematic units. It is drawn only for dot and
             // dot_triangle pins, above the pin line (Z 21 against 20).
-            if (pin.PinShape == PinShape.dot ||
-                pin.PinShape == PinShape.dot_triangle)
+            if (pin.PinShape == PinShape.Inverted ||
+                pin.PinShape == PinShape.InvertedClock)
             {
                 markerCircle = new Ellipse();
                 markerCircle.IsHitTestVisible = false;
@@ -1398,8 +1398,8 @@ namespace MelriRex.Widgets
             screenLine.Y1 = screenP0.Y;
 
             Polyline linePolyline = null;
-            if (pin.PinShape == PinShape.triangle ||
-                pin.PinShape == PinShape.dot_triangle)
+            if (pin.PinShape == PinShape.Clock ||
+                pin.PinShape == PinShape.InvertedClock)
             {
                 Pnt nameP0;
                 Pnt nameP1;
@@ -1945,32 +1945,32 @@ namespace MelriRex.Widgets
 
             // The colour comes from the layer. Layers not listed here are not drawn and get no
             // _objPrims entry.
-            if (pcbPoly.Layer == Framework.CadObject.Layer.SilkTop ||
-                pcbPoly.Layer == Framework.CadObject.Layer.SilkBottom ||
-                pcbPoly.Layer == Framework.CadObject.Layer.SilkScreen)
+            if (pcbPoly.Layer == Framework.CadObject.Layer.SsTop ||
+                pcbPoly.Layer == Framework.CadObject.Layer.SsBot ||
+                pcbPoly.Layer == Framework.CadObject.Layer.FpSilk)
             {
                 brush = _whiteBrush;
             }
-            else if (pcbPoly.Layer == Framework.CadObject.Layer.PasteTop ||
-                        pcbPoly.Layer == Framework.CadObject.Layer.PasteBottom ||
-                        pcbPoly.Layer == Framework.CadObject.Layer.SolderPaste)
+            else if (pcbPoly.Layer == Framework.CadObject.Layer.SpTop ||
+                        pcbPoly.Layer == Framework.CadObject.Layer.SpBot ||
+                        pcbPoly.Layer == Framework.CadObject.Layer.FpPaste)
             {
                 brush = new SolidColorBrush(Color.FromArgb(255, 255, 255, 0));// yellow
             }
-            else if ((pcbPoly.Layer >= Framework.CadObject.Layer.Layer1 && pcbPoly.Layer <= Framework.CadObject.Layer.Layer30) ||
-                        pcbPoly.Layer == Framework.CadObject.Layer.Unrouted)
+            else if ((pcbPoly.Layer >= Framework.CadObject.Layer.Top && pcbPoly.Layer <= Framework.CadObject.Layer.Bot) ||
+                        pcbPoly.Layer == Framework.CadObject.Layer.FpSurface)
             {
                 brush = _redBrush;
             }
-            else if (pcbPoly.Layer == Framework.CadObject.Layer.PlaceTop ||
-                        pcbPoly.Layer == Framework.CadObject.Layer.PlaceBottom ||
-                        pcbPoly.Layer == Framework.CadObject.Layer.PlaceMirror)
+            else if (pcbPoly.Layer == Framework.CadObject.Layer.Fab1 ||
+                        pcbPoly.Layer == Framework.CadObject.Layer.Fab2 ||
+                        pcbPoly.Layer == Framework.CadObject.Layer.FpFab)
             {
                 brush = new SolidColorBrush(Color.FromArgb(255, 0, 128, 0));// green
             }
-            else if (pcbPoly.Layer == Framework.CadObject.Layer.AssemblyTop ||
-                        pcbPoly.Layer == Framework.CadObject.Layer.AssemblyBottom ||
-                        pcbPoly.Layer == Framework.CadObject.Layer.AssemblyMirror)
+            else if (pcbPoly.Layer == Framework.CadObject.Layer.AsTop ||
+                        pcbPoly.Layer == Framework.CadObject.Layer.AsBot ||
+                        pcbPoly.Layer == Framework.CadObject.Layer.FpAssy)
             {
                 brush = new SolidColorBrush(Color.FromArgb(255, 148, 0, 211));// blue violet
             }
@@ -1983,7 +1983,7 @@ namespace MelriRex.Widgets
             // The highlight brush repeats every 0.04 of the shape's bounds along the diagonal.
             // Each period is the layer colour up to 0.1 and transparent after 0.101, which gives
             // thin diagonal stripes.
-            if (pcbPoly.Type == PcbPolyType.PcbHiliteCusp)
+            if (pcbPoly.Type == PcbPolyType.Keepout)
             {
                 Color c = new CadColor(brush.Color).ToSilverlightColor();
 
@@ -2016,7 +2016,7 @@ namespace MelriRex.Widgets
 
             // A trace is drawn as one round-capped Line per segment, each of width LineWidth, with
             // one prim per segment. Other types are filled polygons.
-            if (pcbPoly.Type == PcbPolyType.Trace || pcbPoly.Type == PcbPolyType.PcbHiliteTrace)
+            if (pcbPoly.Type == PcbPolyType.Outline || pcbPoly.Type == PcbPolyType.BoardOutline)
             {
                 Prim[] segPrims = new Prim[flatCorers.Count - 1];
                 _objPrims[pcbPoly] = segPrims;
@@ -2070,7 +2070,7 @@ namespace MelriRex.Widgets
         void AddPcbPadToScene(Pad pad)
         {
             // shapes may be added to or redrawn.. so save or remove prims if necc.
-            Geom.Shape dbaseShape = pad.GetGeometry();
+            Geom.Shape dbaseShape = pad.GetGeometry(0);
             if (dbaseShape == null)
                 return;
 
@@ -2085,8 +2085,8 @@ namespace MelriRex.Widgets
             int shapeX = 0;
 
             Brush brush = _redBrush;
-            // Pads on Layer30 are drawn blue. All other pads are red.
-            if (pad.Layer == Framework.CadObject.Layer.Layer30)
+            // Pads on Bot are drawn blue. All other pads are red.
+            if (pad.Layer == Framework.CadObject.Layer.Bot)
             {
                 brush = _blueBrush;
             }
@@ -2339,7 +2339,7 @@ namespace MelriRex.Widgets
             }
             loc = loc + pad.WorldLocation;
 
-            List<Seg> list = Geom.StrokedFont.GetTextSegs(pad.Name, h, loc, nameRotate);
+            List<Seg> list = Geom.StrokedFont.GetTextSegs(pad.Name, h, loc, nameRotate, false);
 
             GeometryGroup geomGroup = new GeometryGroup();
 
@@ -2381,32 +2381,32 @@ namespace MelriRex.Widgets
         {
             SolidColorBrush brush;
 
-            if (text.Layer == Framework.CadObject.Layer.SilkTop ||
-                text.Layer == Framework.CadObject.Layer.SilkBottom ||
-                text.Layer == Framework.CadObject.Layer.SilkScreen)
+            if (text.Layer == Framework.CadObject.Layer.SsTop ||
+                text.Layer == Framework.CadObject.Layer.SsBot ||
+                text.Layer == Framework.CadObject.Layer.FpSilk)
             {
                 brush = _whiteBrush;
             }
-            else if (text.Layer == Framework.CadObject.Layer.PlaceTop ||
-                        text.Layer == Framework.CadObject.Layer.PlaceBottom ||
-                        text.Layer == Framework.CadObject.Layer.PlaceMirror)
+            else if (text.Layer == Framework.CadObject.Layer.Fab1 ||
+                        text.Layer == Framework.CadObject.Layer.Fab2 ||
+                        text.Layer == Framework.CadObject.Layer.FpFab)
             {
                 brush = new SolidColorBrush(Color.FromArgb(255, 0, 128, 0)); // green
             }
-            else if (text.Layer == Framework.CadObject.Layer.AssemblyTop ||
-                        text.Layer == Framework.CadObject.Layer.AssemblyBottom ||
-                        text.Layer == Framework.CadObject.Layer.AssemblyMirror)
+            else if (text.Layer == Framework.CadObject.Layer.AsTop ||
+                        text.Layer == Framework.CadObject.Layer.AsBot ||
+                        text.Layer == Framework.CadObject.Layer.FpAssy)
             {
                 brush = new SolidColorBrush(Color.FromArgb(255, 148, 0, 211)); // blue-violet
             }
-            else if (text.Layer == Framework.CadObject.Layer.PasteTop ||
-                        text.Layer == Framework.CadObject.Layer.PasteBottom ||
-                        text.Layer == Framework.CadObject.Layer.SolderPaste)
+            else if (text.Layer == Framework.CadObject.Layer.SpTop ||
+                        text.Layer == Framework.CadObject.Layer.SpBot ||
+                        text.Layer == Framework.CadObject.Layer.FpPaste)
             {
                 brush = new SolidColorBrush(Color.FromArgb(255, 255, 255, 0)); // yellow
             }
-            else if ((text.Layer >= Framework.CadObject.Layer.Layer1 && text.Layer <= Framework.CadObject.Layer.Layer30) ||
-                        text.Layer == Framework.CadObject.Layer.Unrouted)
+            else if ((text.Layer >= Framework.CadObject.Layer.Top && text.Layer <= Framework.CadObject.Layer.Bot) ||
+                        text.Layer == Framework.CadObject.Layer.FpSurface)
             {
                 if (text.Hovered || text.Selected)
                 {

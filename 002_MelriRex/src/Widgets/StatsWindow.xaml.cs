@@ -80,7 +80,7 @@ namespace MelriRex.Widgets
                   // Only the outline polygon sets the area, and a later outline replaces an
                   // earlier one rather than adding to it. The absolute value makes clockwise and
                   // counterclockwise corner order give the same area.
-                  if (type == PcbPolyType.PcbOutline)
+                  if (type == PcbPolyType.BoardOutline)
                      _boardArea = System.Math.Abs(Poly.PolyArea(poly.Corners, con.CurrentUnits));
                }
                break;
@@ -115,7 +115,7 @@ namespace MelriRex.Widgets
                   // start corner has no layer.
                   for (int j = 0; j < route.Count - 1; j++)
                   {
-                     if (route.GetCornerLayer(j) == Layer.NoLayer)
+                     if (route.GetCornerLayer(j) == Layer.Rats)
                         _unrouteLen += route.GetSegment(j).Length;
                      else
                         _routedLen += route.GetSegment(j).Length;

@@ -167,10 +167,10 @@ namespace MelriRex.Forms.PropPages
                     firstRot = true;
                 }
 
-                // Only GerberRed shows as Top. Every other layer shows as Bottom.
+                // Only Top shows as Top. Every other layer shows as Bottom.
                 if(firstLayer)
                 {
-                    if (pad.Layer == Layer.GerberRed)
+                    if (pad.Layer == Layer.Top)
                     {
                         if (BottomRadio.IsChecked == true)
                             BottomRadio.IsChecked = false;
@@ -184,7 +184,7 @@ namespace MelriRex.Forms.PropPages
 
                 else
                 {
-                    if (pad.Layer == Layer.GerberRed)
+                    if (pad.Layer == Layer.Top)
                         TopRadio.IsChecked = true;
                     else
                         BottomRadio.IsChecked = true;
@@ -437,18 +437,18 @@ namespace MelriRex.Forms.PropPages
                     spad.Rotation = radRot;
                 }
 
-                // Only the GerberRed/GerberBlue pair is swapped. Pads on any other layer keep
+                // Only the Top/Bot pair is swapped. Pads on any other layer keep
                 // their layer even when a side is chosen.
                 if (TopRadio.IsChecked == true)
                 {
-                    if (spad.Layer == Layer.GerberBlue)
-                        spad.Layer = Layer.GerberRed;
+                    if (spad.Layer == Layer.Bot)
+                        spad.Layer = Layer.Top;
                 }
 
                 else if (BottomRadio.IsChecked == true)
                 {
-                    if (spad.Layer == Layer.GerberRed)
-                        spad.Layer = Layer.GerberBlue;
+                    if (spad.Layer == Layer.Top)
+                        spad.Layer = Layer.Bot;
                 }
 
                 if (NonPlatedCheck.IsChecked == true)

@@ -55,51 +55,51 @@ namespace MelriRex.Forms.PropPages
             if (CadFramework.CurrentController is PcbController)
             {
                 PcbController pcbController = CadFramework.CurrentController as PcbController;
-                // Inner copper layers are numbered 1 to LayerCount-1, and Layer.Copper is added
-                // after them. For example, LayerCount 4 gives layers 1, 2, 3, then Copper.
+                // Inner copper layers are numbered 1 to LayerCount-1, and Layer.Bot is added
+                // after them. For example, LayerCount 4 gives layers 1, 2, 3, then Bot.
                 int copperLayerCount = (int)pcbController.PcbBoard[SysPropId.PcbLayerCount];
                 for(int layerNum = 1; layerNum < copperLayerCount; layerNum++)
                 {
                     layerList.Add((Layer)(byte)layerNum);
                 }
-                layerList.Add(Layer.Copper);
+                layerList.Add(Layer.Bot);
 
                 // A null board property counts as off, the same as false.
                 if ((bool?)pcbController.PcbBoard[SysPropId.PcbHasPaste] == true)
                 {
-                    layerList.Add(Layer.PasteTop);
-                    layerList.Add(Layer.PasteBottom);
-                    layerList.Add(Layer.GlueTop);
-                    layerList.Add(Layer.GlueBottom);
+                    layerList.Add(Layer.SpTop);
+                    layerList.Add(Layer.SpBot);
+                    layerList.Add(Layer.AsTop);
+                    layerList.Add(Layer.AsBot);
                 }
 
                 if ((bool?)pcbController.PcbBoard[SysPropId.PcbTopSilk] == true)
                 {
-                    layerList.Add(Layer.SilkTop);
+                    layerList.Add(Layer.SsTop);
                 }
 
                 if ((bool?)pcbController.PcbBoard[SysPropId.PcbAddSoldermask] == true)
                 {
-                    layerList.Add(Layer.MaskTop);
+                    layerList.Add(Layer.SmTop);
                 }
 
                 if ((bool?)pcbController.PcbBoard[SysPropId.PcbTopSilk] == true)
                 {
-                    layerList.Add(Layer.SilkBottom);
+                    layerList.Add(Layer.SsBot);
                 }
 
                 if ((bool?)pcbController.PcbBoard[SysPropId.PcbAddSoldermask] == true)
                 {
-                    layerList.Add(Layer.MaskBottom);
+                    layerList.Add(Layer.SmBot);
                 }
             }
             else
             {
-                layerList.Add(Layer.BoardOutline);
-                layerList.Add(Layer.Design);
-                layerList.Add(Layer.BoardCutout);
-                layerList.Add(Layer.Dimension);
-                layerList.Add(Layer.Comment);
+                layerList.Add(Layer.FpSurface);
+                layerList.Add(Layer.FpMask);
+                layerList.Add(Layer.FpSilk);
+                layerList.Add(Layer.FpPaste);
+                layerList.Add(Layer.FpAssy);
             }
 
             foreach (Layer layer in layerList)
@@ -215,7 +215,7 @@ namespace MelriRex.Forms.PropPages
                                 }
                                 break;
                             case 2:
-                                if (poly.Type != PcbPolyType.XNet)
+                                if (poly.Type != PcbPolyType.Filled)
                                 {
                                     TypeCombo.SelectedIndex = -1;
                                 }
@@ -236,7 +236,7 @@ namespace MelriRex.Forms.PropPages
                         case PcbPolyType.Outline:
                             TypeCombo.SelectedIndex = 1;
                             break;
-                        case PcbPolyType.XNet:
+                        case PcbPolyType.Filled:
                             TypeCombo.SelectedIndex = 2;
                             break;
                         case PcbPolyType.Keepout:
@@ -334,16 +334,16 @@ namespace MelriRex.Forms.PropPages
         {
             int count = PolyList.Count;
 
-            // Layer.Unknown and PcbPolyType.Normal mark "no change". Mixed fields and rejected
+            // Layer.Rats and PcbPolyType.BadType mark "no change". Mixed fields and rejected
             // choices keep these values, so the polygons are not touched.
-            Layer layer = Layer.Unknown;
+            Layer layer = Layer.Rats;
             if (LayerCombo.SelectedIndex >= 0)
             {
                 var item = LayerCombo.SelectedItem as ComboBoxItem;
                 layer = (Layer)item.Tag;
             }
 
-            PcbPolyType type = PcbPolyType.Normal;
+            PcbPolyType type = PcbPolyType.BadType;
             // The type is disabled when the selection holds a board outline, so no polygon's type
             // changes then.
             if (TypeCombo.IsEnabled)
@@ -362,7 +362,7 @@ namespace MelriRex.Forms.PropPages
                     case 1:
                         // The vertex count is read from the first selected polygon. A closed shape
                         // needs more than 3 corners and an open one needs at least 3. On failure
-                        // the type stays Normal.
+                        // the type stays BadType.
                         if (PolyList[0].Count <= 3 && PolyList[0].Corners.Closed ||
                             PolyList[0].Count < 3 && PolyList[0].Corners.Closed == false)
                         {
@@ -371,7 +371,7 @@ namespace MelriRex.Forms.PropPages
                         }
                         type = PcbPolyType.Outline;
                         break;
-                    case 2: type = PcbPolyType.XNet; break;
+                    case 2: type = PcbPolyType.Filled; break;
                     case 3: type = PcbPolyType.Keepout; break;
                 }
             }
@@ -421,19 +421,19 @@ namespace MelriRex.Forms.PropPages
                     }
                 }
 
-                if (layer != Layer.Unknown)
+                if (layer != Layer.Rats)
                 {
                     poly.Layer = layer;
                 }
-                if (type != PcbPolyType.Normal)
+                if (type != PcbPolyType.BadType)
                 {
                     poly.Type = type;
                 }
                 if (type == PcbPolyType.Outline)
                 {
-                    // An open outline whose first corner is CrnFlags.Normal is closed by appending
+                    // An open outline whose first corner is CrnFlags.Corner is closed by appending
                     // a copy of its first corner. The pour is then recomputed for the new shape.
-                    if (!poly.LocalCorners.Closed && poly.LocalCorners[0].Flags == CrnFlags.Normal)
+                    if (!poly.LocalCorners.Closed && poly.LocalCorners[0].Flags == CrnFlags.Corner)
                     {
                         poly.AddCorner(new PolyPnt(poly.GetCorner(0)));
                     }

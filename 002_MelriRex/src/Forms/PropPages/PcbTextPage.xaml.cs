@@ -52,7 +52,7 @@ namespace MelriRex.Forms.PropPages
                 // of 4 adds layers 1, 2 and 3.
                 for (int i = 1 ; i < copperCnt ; i++)
                     layerList.Add((Layer)(byte)i);
-                layerList.Add(Layer.Dielectric);
+                layerList.Add(Layer.Bot);
 
                 // The board property is cast to bool?, so a null value counts as false and adds no
                 // layers.
@@ -60,46 +60,46 @@ namespace MelriRex.Forms.PropPages
                     (bool?)controller.PcbBoard[
                         SysPropId.PcbTopSilk] == true)
                 {
-                    layerList.Add(Layer.TopSilk);
-                    layerList.Add(Layer.BottomSilk);
-                    layerList.Add(Layer.TopAssembly);
-                    layerList.Add(Layer.BottomAsssembly);
+                    layerList.Add(Layer.SsTop);
+                    layerList.Add(Layer.SsBot);
+                    layerList.Add(Layer.AsTop);
+                    layerList.Add(Layer.AsBot);
                 }
 
                 if (
                     (bool?)controller.PcbBoard[
                         SysPropId.PcbAddSoldermask] == true)
                 {
-                    layerList.Add(Layer.TopMask);
+                    layerList.Add(Layer.SmTop);
                 }
 
                 if (
                     (bool?)controller.PcbBoard[
                         SysPropId.PcbHasPaste] == true)
                 {
-                    layerList.Add(Layer.BottomMask);
+                    layerList.Add(Layer.SmBot);
                 }
 
                 if (
                     (bool?)controller.PcbBoard[
                         SysPropId.PcbAddSoldermask] == true)
-                    layerList.Add(Layer.TopPaste);
+                    layerList.Add(Layer.SpTop);
 
                 if (
                     (bool?)controller.PcbBoard[
                         SysPropId.PcbHasPaste] == true)
-                    layerList.Add(Layer.BottomPaste);
+                    layerList.Add(Layer.SpBot);
             }
             else
             {
-                layerList.Add(Layer.Pad);
-                layerList.Add(Layer.Pin);
-                layerList.Add(Layer.Lead);
-                layerList.Add(Layer.Body);
-                layerList.Add(Layer.Courtyard);
-                layerList.Add(Layer.Assembly);   
-                layerList.Add(Layer.Stack);
-                layerList.Add(Layer.Physical);
+                layerList.Add(Layer.FpSurface);
+                layerList.Add(Layer.FpMask);
+                layerList.Add(Layer.FpSilk);
+                layerList.Add(Layer.FpHeight);
+                layerList.Add(Layer.FpCourt);
+                layerList.Add(Layer.FpAssy);   
+                layerList.Add(Layer.FpPaste);
+                layerList.Add(Layer.FpFab);
             }
             foreach (Layer layer in layerList)
             {
@@ -339,9 +339,9 @@ namespace MelriRex.Forms.PropPages
             if (rotationStr.Length > 0)
                 rotation = global::Geom.Geom.StringToAngle(rotationStr);
 
-            // NonConductive stands for "no layer chosen", so when the combo is blank no item's
+            // Rats stands for "no layer chosen", so when the combo is blank no item's
             // layer changes.
-            Layer lay = Layer.NonConductive;
+            Layer lay = Layer.Rats;
             if (this.LayerCombo.SelectedIndex >= 0)
             {
                 var comboBoxItem = this.LayerCombo.SelectedItem as ComboBoxItem;
@@ -375,7 +375,7 @@ namespace MelriRex.Forms.PropPages
                 if (rotationStr.Length > 0)
                     text.Rotation = rotation;
 
-                if (lay != Layer.NonConductive)
+                if (lay != Layer.Rats)
                     text.Layer = lay;
 
                 // A null (mixed) check state leaves each item's mirroring unchanged.

@@ -74,7 +74,7 @@ namespace MelriRex.ToolProcs.Fp
 				_arc = ticket.BestObject as PcbPoly;
 
 				//  Identify start, mid, and end point indexes
-				if (ticket.PickCode == PickCode.ArcStartPoint)
+				if (ticket.PickCode == PickCode.PickArcStart)
 				{
 					_startIndex = ticket.BestCorner;
 					// An arc is stored as three consecutive corners, start, middle and end, so the
@@ -180,7 +180,7 @@ namespace MelriRex.ToolProcs.Fp
 
 							//  Add line and drag the second point
 							_line = new PcbPoly();
-							_line.Type = PcbPolyType.LinePoly;
+							_line.Type = PcbPolyType.Outline;
 							_line.Layer = _view.CurrentLayer;
 							_line.AddCorner(new PolyPnt(_startPt));
 							_line.AddCorner(new PolyPnt(_endPt));
@@ -206,7 +206,7 @@ namespace MelriRex.ToolProcs.Fp
 
 								//  Draw an arc and start dragging the center point
 								_arc = new PcbPoly();
-								_arc.Type = PcbPolyType.LinePoly;
+								_arc.Type = PcbPolyType.Outline;
 								_arc.Layer = _view.CurrentLayer;
 								_arc.LineWidth = _lastWidth;
 								_arc.LocalCorners = arc.ArcToPoly();
@@ -233,7 +233,7 @@ namespace MelriRex.ToolProcs.Fp
 						{
 							//  Create a new arc and begin dragging the center point  
 							_arc = new PcbPoly();
-							_arc.Type = PcbPolyType.LinePoly;
+							_arc.Type = PcbPolyType.Outline;
 							_arc.Layer = _view.CurrentLayer;
 							_arc.LineWidth = _lastWidth;
 							_doc.SetDraggingAndSelected(_arc);
@@ -417,7 +417,7 @@ namespace MelriRex.ToolProcs.Fp
 
 							//  Draw an arc and start dragging the center point
 							_arc = new PcbPoly();
-							_arc.Type = PcbPolyType.LinePoly;
+							_arc.Type = PcbPolyType.Outline;
 							_arc.Layer = _view.CurrentLayer;
 							_arc.LineWidth = _lastWidth;
 							_arc.LocalCorners = arc.ArcToPoly();

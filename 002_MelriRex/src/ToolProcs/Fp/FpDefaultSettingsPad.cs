@@ -15,7 +15,7 @@ namespace MelriRex.ToolProcs.Fp
         /// Zero drill means a new pad has no hole.
         /// </summary>
         public int Drill = Geom.Geom.InchToUnit(.0);
-        public Layer Layer = Layer.Comp;
+        public Layer Layer = Layer.Top;
         public bool IsRound = true;
         public double Rotation = 0.0;
 

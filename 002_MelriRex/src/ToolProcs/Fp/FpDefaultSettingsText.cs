@@ -5,7 +5,7 @@ namespace MelriRex.ToolProcs.Fp
 {
     public class FpDefaultSettingsText
     {
-        public Layer Layer = Layer.Comp;
+        public Layer Layer = Layer.Top;
         /// <summary>
         /// New texts start 0.1 inch high with a 0.01 inch stroke, converted to internal units.
         /// </summary>

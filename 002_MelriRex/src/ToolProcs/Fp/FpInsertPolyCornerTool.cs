@@ -36,7 +36,7 @@ namespace MelriRex.ToolProcs.Fp
 			CadFramework.CurrentController.OpenUndoFrame("Insert poly corner");
 
 			// Reverse the best corner if we are dragging
-			if (ticket.PickCode == PickCode.ObjectDrag)
+			if (ticket.PickCode == PickCode.PickObject)
 				ticket.BestCorner = _poly.Reverse(ticket.BestCorner);
 
 			_doc.SetHoveredObject(null);

@@ -128,7 +128,7 @@ namespace MelriRex.ToolProcs.Fp
 						popUp.AddCheckboxItem("PadIsRound", CadFramework.Rm.GetString("FpPadTool_RoundPad"), _pad.IsRound);
                         // The backside choice is offered only for pads with no drill.
                         if (_pad.Drill == 0)
-							popUp.AddCheckboxItem("BacksidePad", CadFramework.Rm.GetString("FpPadTool_Backside"), _pad.Layer == Layer.cmp_L30);
+							popUp.AddCheckboxItem("BacksidePad", CadFramework.Rm.GetString("FpPadTool_Backside"), _pad.Layer == Layer.Bot);
 						popUp.AddEditItem("PadXLoc", CadFramework.Rm.GetString("FpPadTool_XLoc"), UnitFuncs.ToString(_pad.Location.X, _view.CurrentUnits));
 						popUp.AddEditItem("PadYLoc", CadFramework.Rm.GetString("FpPadTool_YLoc"), UnitFuncs.ToString(_pad.Location.Y, _view.CurrentUnits));
 						popUp.AddEditItem("PadWidth", CadFramework.Rm.GetString("FpPadTool_Width"), UnitFuncs.ToString(_pad.Width, _view.CurrentUnits));
@@ -150,9 +150,9 @@ namespace MelriRex.ToolProcs.Fp
 
 				case "BacksidePad":
 					if ((msg.Flags & MsgFlags.Checked) != 0)
-						_pad.Layer = Layer.cmp_L30;
+						_pad.Layer = Layer.Bot;
 					else
-						_pad.Layer = Layer.cmp_L1;
+						_pad.Layer = Layer.Top;
 					break;
 
 				case "PadXLoc":

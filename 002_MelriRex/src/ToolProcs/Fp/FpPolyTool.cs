@@ -23,7 +23,7 @@ namespace MelriRex.ToolProcs.Fp
 		private Footprint _footprint;
 		private PcbPoly _poly;
 		private int _lastWidth = Geom.Geom.InchToUnit(.01);
-		private PcbPolyType _lastType = PcbPolyType.LinePoly;
+		private PcbPolyType _lastType = PcbPolyType.Outline;
 		private bool _fromDrag;
 		private int _currentCrn;
 
@@ -172,11 +172,11 @@ namespace MelriRex.ToolProcs.Fp
 
 				case "FilledPoly":
 					// These assume a poly is in progress; with _poly null they throw.
-					_poly.Type = PcbPolyType.FilledPoly;
+					_poly.Type = PcbPolyType.Filled;
 					return true;
 
 				case "LinePoly":
-					_poly.Type = PcbPolyType.LinePoly;
+					_poly.Type = PcbPolyType.Outline;
 					return true;
 
 				case "Properties":

@@ -68,7 +68,7 @@ namespace MelriRex.ToolProcs.Pcb
                         if (net != null)
                         {
                             MST mst = new MST();
-                            mst.Minimize(net, ReconnType.Connect);
+                            mst.Minimize(net, ReconnType.Euclidian);
                             net.CheckNet();
                         }
                     }

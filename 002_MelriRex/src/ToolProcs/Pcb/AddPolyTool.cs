@@ -24,7 +24,7 @@ namespace MelriRex.ToolProcs.Pcb
         /// Default line width 0.010 inch, converted to internal units.
         /// </summary>
         private int _lastWidth = Geom.Geom.InchToUnit(0.010);
-        private PcbPolyType _lastType = PcbPolyType.Line;
+        private PcbPolyType _lastType = PcbPolyType.Outline;
         private bool _isFilled = false;
 
         public AddPolyTool(SelectToolBase selTool, bool isFilled = false)
@@ -166,7 +166,7 @@ namespace MelriRex.ToolProcs.Pcb
                     menu.AddSeparator();
                     // The fill choice only appears once more than two corners exist; Line is
                     // always offered when the last type is Filled.
-                    if (_lastType == PcbPolyType.Line)
+                    if (_lastType == PcbPolyType.Outline)
                     {
                         if (_pcbPoly != null && _pcbPoly.Count > 2)
                         {
@@ -221,8 +221,8 @@ namespace MelriRex.ToolProcs.Pcb
 
                 case "LinePoly":
                     if (_pcbPoly != null)
-                        _pcbPoly.Type = PcbPolyType.Line;
-                    _lastType = PcbPolyType.Line;
+                        _pcbPoly.Type = PcbPolyType.Outline;
+                    _lastType = PcbPolyType.Outline;
                     break;
 
                 case "Properties":

@@ -51,28 +51,28 @@ namespace MelriRex.ToolProcs.Pcb
                         break;
                     Layer layer = (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer];
                     Pnt new_pnt = new Pnt();
-                    if (pt.BestObject.ClassId == SysClassId.Route)
+                    if (pt.BestObject.ClassId == DbClassId.PcbRoute)
                     {
                         Route trk = pt.BestObject as Route;
                         // A click on a track's first or last joint is treated as a click on its
                         // end tie, so the route starts from that pad rather than mid-track.
-                        if (pt.PickCode == PickCode.JointNode && pt.BestCorner == 0)
+                        if (pt.PickCode == PickCode.PickCorner && pt.BestCorner == 0)
                         {
                             pt.BestObject = trk.Start; //Start tie, not trk
                         }
-                        else if (pt.PickCode == PickCode.JointNode && pt.BestCorner == trk.Count - 1)
+                        else if (pt.PickCode == PickCode.PickCorner && pt.BestCorner == trk.Count - 1)
                         {
                             pt.BestObject = trk.End; //End tie, not trk
                         }
                     }
                     // Tested again because the block above may have replaced the route with its
                     // tie.
-                    if (pt.BestObject.ClassId == SysClassId.Route)
+                    if (pt.BestObject.ClassId == DbClassId.PcbRoute)
                     {
                         Route trk = pt.BestObject as Route;
-                        if (trk.Parent != null && trk.Parent.ClassId == SysClassId.PcbNet)
+                        if (trk.Parent != null && trk.Parent.ClassId == DbClassId.PcbNet)
                             pt.BestNet = trk.Parent as PcbNet;
-                        if (pt.PickCode == PickCode.AddTrackNode || pt.PickCode == PickCode.TrackSegment)
+                        if (pt.PickCode == PickCode.PickSeg || pt.PickCode == PickCode.PickReverse)
                         {
                             // On a segment, the start snaps to the nearest point between corners
                             // BestCorner and BestCorner+1 from the gridded cursor.
@@ -87,7 +87,7 @@ namespace MelriRex.ToolProcs.Pcb
                         layer = trk.GetCornerLayer(pt.BestCorner);
 
                     }
-                    else if (pt.BestObject.ClassId == SysClassId.Pad)
+                    else if (pt.BestObject.ClassId == DbClassId.PcbPad)
                     {
                         Pad pad = pt.BestObject as Pad;
                         pt.BestNet = pad.Net;

@@ -31,9 +31,9 @@ namespace MelriRex.ToolProcs.Pcb {
             // Two corners at the same start point: corner 0 stays anchored and corner 1 follows
             // the mouse, so the track always has one live segment.
             _track.AddCorner(new Crn(ticket.PickLoc, Geom.Geom.InchToUnit(0.007), ticket.BestLayer,
-                                       CornerFlags.None));
+                                       CornerFlags.NoFlags));
             _track.AddCorner(new Crn(ticket.PickLoc, Geom.Geom.InchToUnit(0.007), ticket.BestLayer,
-                                       CornerFlags.None));
+                                       CornerFlags.NoFlags));
             // Index of the corner that follows the mouse; AddCrn moves it forward as corners are
             // fixed.
             _trackCrn = 1;
@@ -72,7 +72,7 @@ namespace MelriRex.ToolProcs.Pcb {
             _trackCrn = _track.Reduce(_trackCrn, false);
             _track.AddCorner(new Crn(p, _track.GetCornerWidth(_trackCrn - 1),
                                      _track.GetCornerLayer(_trackCrn - 1),
-                                     CornerFlags.None));
+                                     CornerFlags.NoFlags));
             // The new corner becomes the one that follows the mouse.
             _trackCrn++;
         }
@@ -138,7 +138,7 @@ namespace MelriRex.ToolProcs.Pcb {
                                  (endTicket.BestObject is Route) &&
                                  (endTicket.BestDistance <= Geom.Geom.InchToUnit(0.007))) {
                             Route route = endTicket.BestObject as Route;
-                            if (route.Parent != null && route.Parent.ClassId == PcbNet.ID) {
+                            if (route.Parent != null && route.Parent.ClassId == DbClassId.PcbNet) {
                                 PcbNet net = route.Parent as PcbNet;
                                 if (startNet != null && startNet != net) {
                                     // Ending on a route of another net is treated like any other
@@ -148,8 +148,8 @@ namespace MelriRex.ToolProcs.Pcb {
                                 }
 
                                 if (startNet == null) startNet = net;
-                                if (endTicket.PickCode == PickCode.RtSegment ||
-                                    endTicket.PickCode == PickCode.RtArcSegment) {
+                                if (endTicket.PickCode == PickCode.PickSeg ||
+                                    endTicket.PickCode == PickCode.PickReverse) {
                                     // On a segment hit the end snaps to the nearest point on that
                                     // segment; on a corner hit it uses the corner itself.
                                     loc = _stage1._selTool._view.CurrentGriddedLoc.ClosestPoint(
@@ -317,37 +317,37 @@ namespace MelriRex.ToolProcs.Pcb {
                             return true;
 
                         case "T":
-                            ChangeLayer(Layer.TopSignalLayer);
+                            ChangeLayer(Layer.Top);
                             return true;
 
                         case "B":
-                            ChangeLayer(Layer.BottomSignalLayer);
+                            ChangeLayer(Layer.Bot);
                             return true;
 
                         case "D1":
                             // D1 to D6 select inner layers counted from the top; ChangeLayer
                             // ignores ones past the board's inner layer count.
-                            ChangeLayer(Layer.TopSignalLayer + 1);
+                            ChangeLayer(Layer.Top + 1);
                             return true;
 
                         case "D2":
-                            ChangeLayer(Layer.TopSignalLayer + 2);
+                            ChangeLayer(Layer.Top + 2);
                             return true;
 
                         case "D3":
-                            ChangeLayer(Layer.TopSignalLayer + 3);
+                            ChangeLayer(Layer.Top + 3);
                             return true;
 
                         case "D4":
-                            ChangeLayer(Layer.TopSignalLayer + 4);
+                            ChangeLayer(Layer.Top + 4);
                             return true;
 
                         case "D5":
-                            ChangeLayer(Layer.TopSignalLayer + 5);
+                            ChangeLayer(Layer.Top + 5);
                             return true;
 
                         case "D6":
-                            ChangeLayer(Layer.TopSignalLayer + 6);
+                            ChangeLayer(Layer.Top + 6);
                             return true;
                     }
                     // Unhandled keys fall through to return false rather than going to stage 1.
@@ -373,11 +373,11 @@ namespace MelriRex.ToolProcs.Pcb {
             // Last inner layer index: with 4 inner layers and top at 0 it is 4 - 1 + 2 = 5, after
             // which the cycle goes to bottom.
             int mNextBot = (int)controller.PcbBoard[SysPropId.PcbLayerCount] - 1 + 2;
-            if ((mTop == Layer.BottomSignalLayer)) {
-                controller.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.TopSignalLayer;
+            if ((mTop == Layer.Bot)) {
+                controller.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Top;
             }
             else if ((int)mTop == (byte)mNextBot) { // we are at next bot
-                controller.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.BottomSignalLayer;
+                controller.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
             }
             else {
                 controller.PcbBoard[SysPropId.PcbCurrentLayer] =
@@ -393,8 +393,8 @@ namespace MelriRex.ToolProcs.Pcb {
             PcbController controller = (_stage1._selTool.doc as PcbController);
             // Refuses layers beyond the last inner layer but below bottom, and any layer past
             // bottom.
-            if (((int)newLayer > (int)controller.PcbBoard[SysPropId.PcbLayerCount] + 1) && (newLayer < Layer.BottomSignalLayer) ||
-                (newLayer > Layer.BottomSignalLayer)) {
+            if (((int)newLayer > (int)controller.PcbBoard[SysPropId.PcbLayerCount] + 1) && (newLayer < Layer.Bot) ||
+                (newLayer > Layer.Bot)) {
                 return;
             }
 

@@ -29,7 +29,7 @@ namespace MelriRex.ToolProcs.Pcb {
         /// Instance fields, so the defaults hold for each new tool and are not carried across
         /// tools.
         /// </summary>
-        private Layer _lastLayer = Layer.SilkTopSide;
+        private Layer _lastLayer = Layer.SsTop;
 
 
         //######################################################################
@@ -56,7 +56,7 @@ namespace MelriRex.ToolProcs.Pcb {
                 _arc = ticket.BestObject as PcbPoly;
                 // Picking the segment keeps the stored order; picking otherwise swaps start and
                 // end, with the center always the middle corner.
-                if (ticket.PickCode == PickCode.PcbPolySegment) {
+                if (ticket.PickCode == PickCode.PickArcStart) {
                     _startIndex = ticket.BestCorner;
                     _endIndex = ticket.BestCorner + 2;
                 }
@@ -161,9 +161,9 @@ namespace MelriRex.ToolProcs.Pcb {
                         _arc.LocalCorners = nArc.ArcToPoly();
                     }
                     else {
-                        _arc.SetCorner(_startIndex, new PolyPnt(nArc.Start, CrnFlags.Arc));
-                        _arc.SetCorner(_centerIndex, new PolyPnt(nArc.Center, CrnFlags.Center));
-                        _arc.SetCorner(_endIndex, new PolyPnt(nArc.End, CrnFlags.Pt));
+                        _arc.SetCorner(_startIndex, new PolyPnt(nArc.Start, CrnFlags.Arcbeg));
+                        _arc.SetCorner(_centerIndex, new PolyPnt(nArc.Center, CrnFlags.Arcctr));
+                        _arc.SetCorner(_endIndex, new PolyPnt(nArc.End, CrnFlags.Arcend));
                     }
                     return true;
                 case "ContextMenu":
@@ -181,7 +181,7 @@ namespace MelriRex.ToolProcs.Pcb {
                             _startPt = _selTool._view.CurrentGriddedLoc;
                             _endPt = _startPt;
                             _line = new PcbPoly();
-                            _line.Type = PcbPolyType.Segments;
+                            _line.Type = PcbPolyType.Outline;
                             _line.Layer = _lastLayer;
                             _line.LineWidth = _lastWidth;
                             _line.AddCorner(new PolyPnt(_startPt));
@@ -198,7 +198,7 @@ namespace MelriRex.ToolProcs.Pcb {
                                 // moves then reshape it.
                                 Arc arc = new Arc(_startPt, _endPt, line.MidPnt());
                                 _arc = new PcbPoly();
-                                _arc.Type = PcbPolyType.Segments;
+                                _arc.Type = PcbPolyType.Outline;
                                 _arc.Layer = _lastLayer;
                                 _arc.LineWidth = _lastWidth;
                                 _arc.LocalCorners = arc.ArcToPoly();

@@ -171,7 +171,7 @@ namespace MelriRex.ToolProcs.Pcb
                         }
                         // Copper pours are refilled after every step because their fill depends on
                         // position.
-                        if (poly.Type == PcbPolyType.Copper_Pour)
+                        if (poly.Type == PcbPolyType.Filled)
                         {
                             poly.PourFill((_doc as PcbController).PcbBoard);
                         }

@@ -46,7 +46,7 @@ namespace MelriRex.ToolProcs.Pcb
             switch (obj.ClassId)
             {
                 case DbClassId.PcbPad:
-                    if ((_pickFlags & PickableFlags.CompPads) == 0)
+                    if ((_pickFlags & PickableFlags.PadsPickable) == 0)
                         return;
                     var pcb = _selTool.doc as PcbController;
                     Layer compLayer = (Layer)(byte)pcb.PcbBoard[SysPropId.PcbCurrentLayer];
@@ -55,22 +55,22 @@ namespace MelriRex.ToolProcs.Pcb
                     return;
 
                 case DbClassId.PcbComp:
-                    if ((_pickFlags & PickableFlags.CompBounds) == 0)
+                    if ((_pickFlags & PickableFlags.CompsPickable) == 0)
                         return;
                     break;
 
                 case DbClassId.PcbRoute:
                     {
-                        if ((_pickFlags & PickableFlags.Traces) == 0)
+                        if ((_pickFlags & PickableFlags.RoutesPickable) == 0)
                             return;
                         var visible = false;
                         var rt = obj as Route;
-                        // A route is pickable if any segment lies on a visible layer; a None-layer
+                        // A route is pickable if any segment lies on a visible layer; a Rats-layer
                         // corner counts only when unconnected.
                         for (int i = 0; i < rt.Count - 1 && !visible; i++)
                         {
                             Layer layer = rt.GetCornerLayer(i);
-                            if (_layerVis[(byte)layer] && (layer != Layer.None || !rt.GetCornerConnected(i)))
+                            if (_layerVis[(byte)layer] && (layer != Layer.Rats || !rt.GetCornerConnected(i)))
                                 visible = true;
                         }
                         if (visible)
@@ -83,7 +83,7 @@ namespace MelriRex.ToolProcs.Pcb
                     return;
 
                 case DbClassId.PcbText:
-                    if ((_pickFlags & PickableFlags.BoardText) == 0)
+                    if ((_pickFlags & PickableFlags.TextPickable) == 0)
                         return;
                     if (_layerVis[(byte)obj.Layer])
                     {
@@ -92,7 +92,7 @@ namespace MelriRex.ToolProcs.Pcb
                     return;
 
                 case DbClassId.PcbPoly:
-                    if ((_pickFlags & PickableFlags.PcbPoly) == 0)
+                    if ((_pickFlags & PickableFlags.PolysPickable) == 0)
                         return;
                     if (_layerVis[(byte)obj.Layer])
                         break;
@@ -116,7 +116,7 @@ namespace MelriRex.ToolProcs.Pcb
 
                 // A fully enclosed pad selects its component when component bounds are pickable,
                 // and is skipped once the component is already listed.
-                if (obj.Parent != null && obj.Parent is Comp && (_pickFlags & PickableFlags.CompBounds) == PickableFlags.CompBounds && !selList.Contains(obj.Parent))
+                if (obj.Parent != null && obj.Parent is Comp && (_pickFlags & PickableFlags.CompsPickable) == PickableFlags.CompsPickable && !selList.Contains(obj.Parent))
                     selList.Add(obj.Parent);
                 else
                     selList.Add(obj);
@@ -129,7 +129,7 @@ namespace MelriRex.ToolProcs.Pcb
                     {
                         PcbPoly p = child as PcbPoly;
                         // The board outline is never picked by rectangle drag.
-                        if (p.Type == PcbPolyType.Board_Outline)
+                        if (p.Type == PcbPolyType.BoardOutline)
                             continue;
                     }
                     GetObjectsInRect(r, child, selList);

@@ -39,7 +39,7 @@ namespace MelriRex.ToolProcs.Pcb
             {
                 _origPoly = new Poly(_poly.LocalCorners);
                 CadFramework.CurrentController.OpenUndoFrame("Insert poly corner");
-                if(ticket.PickCode == PickCode.PickSegment)
+                if(ticket.PickCode == PickCode.PickSeg)
                 {
                     // A segment pick maps the corner index through Reverse before a duplicate is
                     // inserted after it.
@@ -76,7 +76,7 @@ namespace MelriRex.ToolProcs.Pcb
             _selTool._view.SetToolCursor("", CadFramework.Rm.GetString("InsertPolyCrnTool_Select"));
             _selTool.doc.ClearDraggingAndSelected();
             //Calculate new pourfill
-            if(_poly.Type == PcbPolyType.Copper_Pour)
+            if(_poly.Type == PcbPolyType.Filled)
                 _poly.PourFill(_pcbDoc.PcbBoard);
         }
 
@@ -128,8 +128,8 @@ namespace MelriRex.ToolProcs.Pcb
                         // Reduce, whose return gives the corner's new index.
                         if(angle != 180 && angle != 0)
                         {
-                            _currentCrn = _poly.Reduce(_currentCrn, doDisturb: false);
-                            if (_poly.Type == PcbPolyType.Board_Outline)
+                            _currentCrn = _poly.Reduce(_currentCrn, false);
+                            if (_poly.Type == PcbPolyType.BoardOutline)
                             {
                                 // A board outline needs more than three corners and no
                                 // self-intersection; on failure the original shape is restored and
@@ -165,7 +165,7 @@ namespace MelriRex.ToolProcs.Pcb
                 case "ContextMenu":
                     WpfPopupMenu menu = new WpfPopupMenu(CadFramework.Rm.GetString("InsertPolyCrnTool_InsertCornerTool"));
                     menu.AddTextItem("Cancel", "Cancel", "Esc");
-                    if (_poly.Type != PcbPolyType.Copper_Pour)
+                    if (_poly.Type != PcbPolyType.Filled)
                     {
                         menu.AddSeparator();
                         menu.AddEditItem("ChangeWidth", CadFramework.Rm.GetString("InsertPolyCrnTool_LineWidth"), Geom.UnitFuncs.ToString(_poly.LineWidth, CadFramework.CurrentController.CurrentUnits));
@@ -213,7 +213,7 @@ namespace MelriRex.ToolProcs.Pcb
                             ChangeLayer(Layer.Top);
                             return true;
                         case "B":
-                            ChangeLayer(Layer.Bottom);
+                            ChangeLayer(Layer.Bot);
                             return true;
                         case "D1":
                             // D1 to D6 select the layers that many steps after Top.
@@ -265,12 +265,12 @@ namespace MelriRex.ToolProcs.Pcb
                 if ((Layer)(byte)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] == Layer.Top)
                 {
                     if (innerCount == 2) //Use bottom layer if no inners
-                        _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bottom;
+                        _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
                     else
                         _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = (Layer)2;
                 }
                 else if ((Layer)(byte)pcb.PcbBoard[SysPropId.PcbCurrentLayer] == lastLayer)
-                    pcb.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bottom;
+                    pcb.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
                 else
                 {
                     Layer curLayer = (Layer)(byte)pcb.PcbBoard[SysPropId.PcbCurrentLayer];

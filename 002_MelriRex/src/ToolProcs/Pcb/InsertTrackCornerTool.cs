@@ -29,7 +29,7 @@ namespace MelriRex.ToolProcs.Pcb
             _selTool.doc.PerformInteractiveDRC = true;
             _track = ticket.BestObject as Route;
             CurrentController.OpenUndoFrame("Insert track corner");
-            if (ticket.PickCode == PickCode.EndCornerSegment)
+            if (ticket.PickCode == PickCode.PickReverse)
             {
                 // Reversing the track turns an end-segment pick into a start-segment pick, so the
                 // same insert-after logic works for both ends. BestCorner is remapped to match the
@@ -46,7 +46,7 @@ namespace MelriRex.ToolProcs.Pcb
             _layer = _track.GetCornerLayer(_currentCrn);
             // The floating corner has no layer while it is being placed. Its original layer is
             // kept in _layer and given back when a click fixes it.
-            _track.SetCornerLayer(_currentCrn, Layer.InvalidLayer);
+            _track.SetCornerLayer(_currentCrn, Layer.Rats);
 
         }
 
@@ -76,17 +76,17 @@ namespace MelriRex.ToolProcs.Pcb
             PcbController doc = _selTool.doc as PcbController;
             // Rejects inner layers that this board does not have. For example, on a 4-layer board
             // any layer above TOP+4 and below BOTTOM is ignored.
-            if (newLayer > doc.PcbBoard.Layers + Layer.TOP && newLayer < Layer.BOTTOM )
+            if (newLayer > (Layer)(byte)((int)doc.PcbBoard[SysPropId.PcbLayerCount] + (int)Layer.Top) && newLayer < Layer.Bot )
             {
                 return;
             }
-            if (newLayer > Layer.BOTTOM)
+            if (newLayer > Layer.Bot)
                 return;
             // The segment being routed is owned by the corner before the floating one, so the
             // layer change is applied there and not at _currentCrn.
             _track.SetCornerLayer(_currentCrn - 1, newLayer);
             _layer = newLayer;
-            doc.PcbBoard.EditingLayer = newLayer;
+            doc.PcbBoard[SysPropId.PcbCurrentLayer] = newLayer;
             _track.Net.ConnectivityValid = false;
         }
 
@@ -222,35 +222,35 @@ namespace MelriRex.ToolProcs.Pcb
                             return true;
 
                         case "T":
-                            ChangeLayer(Layer.TOP);
+                            ChangeLayer(Layer.Top);
                             return true;
 
                         case "B":
-                            ChangeLayer(Layer.BOTTOM);
+                            ChangeLayer(Layer.Bot);
                             return true;
 
                         case "D1":
-                            ChangeLayer(Layer.L2);
+                            ChangeLayer(Layer.In1);
                             return true;
 
                         case "D2":
-                            ChangeLayer(Layer.L3);
+                            ChangeLayer(Layer.In2);
                             return true;
 
                         case "D3":
-                            ChangeLayer(Layer.L4);
+                            ChangeLayer(Layer.In3);
                             return true;
 
                         case "D4":
-                            ChangeLayer(Layer.L5);
+                            ChangeLayer(Layer.In4);
                             return true;
 
                         case "D5":
-                            ChangeLayer(Layer.L6);
+                            ChangeLayer(Layer.In5);
                             return true;
 
                         case "D6":
-                            ChangeLayer(Layer.L7);
+                            ChangeLayer(Layer.In6);
                             return true;
                     }
                     return false;
@@ -270,7 +270,7 @@ namespace MelriRex.ToolProcs.Pcb
                         _currentCrn--;
                         // The new floating corner goes back to having no layer, the same as in the
                         // constructor.
-                        _track.SetCornerLayer(_currentCrn, Layer.InvalidLayer);
+                        _track.SetCornerLayer(_currentCrn, Layer.Rats);
                     }
                     return true;
 
@@ -287,7 +287,7 @@ namespace MelriRex.ToolProcs.Pcb
         {
             // The via corner drops its own layer, and a fixed duplicate after it carries the
             // fanout. The tool then ends, which removes the trailing floating corner.
-            _track.SetCornerLayer(_currentCrn, Layer.InvalidLayer);
+            _track.SetCornerLayer(_currentCrn, Layer.Rats);
             _track.SetCornerFanoutVia(_currentCrn, true);
             _track.InsertCorner(_currentCrn + 1, new Crn(_track.GetCorner(_currentCrn)));
             _track.Net.ConnectivityValid = false;
@@ -298,36 +298,36 @@ namespace MelriRex.ToolProcs.Pcb
         private void NextLayer()
         {
             PcbController doc = _selTool.doc as PcbController;
-            int maxLayerIndex = (int)_pcbDoc.PcbBoard.Layers;
+            int maxLayerIndex = (int)_pcbDoc.PcbBoard[SysPropId.PcbLayerCount];
             // This works out to maxLayerIndex, the highest inner layer number. Inner layers step
             // up until that value, and after it the next layer is BOTTOM.
             int penLayer = 2 + (maxLayerIndex - 2);
-            if (_pcbDoc.PcbBoard.EditingLayer == Layer.TOP)
+            if ((Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] == Layer.Top)
             {
                 // A 2-layer board has no inner layers, so TOP goes straight to BOTTOM.
                 if (maxLayerIndex == 2)
                 {
-                    _pcbDoc.PcbBoard.EditingLayer = Layer.BOTTOM;
+                    _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
                 }
                 else
                 {
-                    _pcbDoc.PcbBoard.EditingLayer = Layer.L2;
+                    _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.In1;
                 }
             }
-            else if (_pcbDoc.PcbBoard.EditingLayer == Layer.BOTTOM)
+            else if ((Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] == Layer.Bot)
             {
-                _pcbDoc.PcbBoard.EditingLayer = Layer.TOP;
+                _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Top;
             }
-            else if ((int)_pcbDoc.PcbBoard.EditingLayer < penLayer)
+            else if ((int)(Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] < penLayer)
             {
-                _pcbDoc.PcbBoard.EditingLayer++;
+                _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] + 1;
             }
             else
             {
-                _pcbDoc.PcbBoard.EditingLayer = Layer.BOTTOM;
+                _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
             }
-            _track.SetCornerLayer(_currentCrn - 1, doc.PcbBoard.EditingLayer);
-            _layer = doc.PcbBoard.EditingLayer;
+            _track.SetCornerLayer(_currentCrn - 1, (Layer)doc.PcbBoard[SysPropId.PcbCurrentLayer]);
+            _layer = (Layer)doc.PcbBoard[SysPropId.PcbCurrentLayer];
             _track.Net.ConnectivityValid = false;
         }
     }

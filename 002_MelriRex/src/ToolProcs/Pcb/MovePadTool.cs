@@ -24,7 +24,7 @@ namespace MelriRex.ToolProcs.Pcb
         private static int _lastWidth = Geom.Geom.InchToUnit(0.055);
         private static int _lastHeight = Geom.Geom.InchToUnit(0.055);
         private static int _lastDrill = Geom.Geom.InchToUnit(0);
-        private static Layer _lastLayer = Layer.TOP;
+        private static Layer _lastLayer = Layer.Top;
         private static double _lastRot = 0;
         private static bool _lastIsRound = true;
         /// <summary>
@@ -170,7 +170,7 @@ namespace MelriRex.ToolProcs.Pcb
                     // those pads have a layer choice that matters.
                     if (_pad.Drill == 0)
                     {
-                        popup.AddCheckboxItem("BacksidePad", Rm.GetString("MovePadTool_Backside"), _pad.Layer == Layer.BOTTOM);
+                        popup.AddCheckboxItem("BacksidePad", Rm.GetString("MovePadTool_Backside"), _pad.Layer == Layer.Bot);
                     }
                     popup.AddEditItem("PadWidth", Rm.GetString("MovePadTool_Width"), Geom.UnitFuncs.ToString(_pad.Width, doc.CurrentUnits));
                     popup.AddEditItem("PadHeight", Rm.GetString("MovePadTool_Height"), Geom.UnitFuncs.ToString(_pad.Height, doc.CurrentUnits));
@@ -183,11 +183,11 @@ namespace MelriRex.ToolProcs.Pcb
                 case "BacksidePad":
                     if ((msg.Flags & MsgFlags.Checked) != 0)
                     {
-                        _pad.Layer = Layer.BOTTOM;
+                        _pad.Layer = Layer.Bot;
                     }
                     else
                     {
-                        _pad.Layer = Layer.TOP;
+                        _pad.Layer = Layer.Top;
                     }
                     return true;
 

@@ -46,7 +46,7 @@ namespace MelriRex.ToolProcs.Pcb
 
             // Only a filled polygon needs its copper poured again to follow the new shape, and
             // only once the move is kept.
-            if (recordChange && _pcbPoly.Type == PcbPolyType.POLY_TYPE_FILLED_POLYGON)
+            if (recordChange && _pcbPoly.Type == PcbPolyType.Filled)
             {
                 MelriRex.Controllers.PcbController boardMgr = _selTool.doc as MelriRex.Controllers.PcbController;
                 if (boardMgr != null)
@@ -112,7 +112,7 @@ namespace MelriRex.ToolProcs.Pcb
                     // Count before the outline checks below.
                     _pcbPoly.Reduce(0, false);
 
-                    if (_pcbPoly.Type == PcbPolyType.POLY_TYPE_BOARD_OUTLINE)
+                    if (_pcbPoly.Type == PcbPolyType.BoardOutline)
                     {
                         // Count includes the closing corner that repeats the first, so fewer than
                         // 4 means fewer than 3 distinct vertices.

@@ -40,7 +40,7 @@ namespace MelriRex.ToolProcs.Pcb
         /// </summary>
         int selectDistance = Geom.Geom.InchToUnit(0.05);
         int polyWidth = Geom.Geom.InchToUnit(0.001);
-        PcbPolyType polyType = PcbPolyType.FreeSpace;
+        PcbPolyType polyType = PcbPolyType.Ruler;
 
         public PcbRulerTool(SelectToolBase selTool)
         {
@@ -159,7 +159,7 @@ namespace MelriRex.ToolProcs.Pcb
             {
                 result = this.closestPoint(obj, current, true);
             }
-            else if (SelectPolygons && obj is PcbPoly && !object.ReferenceEquals(obj, this.poly) && (obj as PcbPoly).Type != PcbPolyType.Trace && shape.Distance(current) < this.selectDistance)
+            else if (SelectPolygons && obj is PcbPoly && !object.ReferenceEquals(obj, this.poly) && (obj as PcbPoly).Type != PcbPolyType.Outline && shape.Distance(current) < this.selectDistance)
             {
                 // The ruler's own polygon is excluded, or the measurement would snap onto itself.
                 // Snap points are skipped here.

@@ -24,7 +24,7 @@ namespace MelriRex.ToolProcs.Pcb {
         // last used parameters
         private static int _lastTextHeight = Geom.Geom.InchToUnit(0.1);
         private static int _lastLineWidth = Geom.Geom.InchToUnit(0.01);
-        private static Layer _lastLayer = Layer.TopSignalLayer;
+        private static Layer _lastLayer = Layer.Top;
         private static double _lastRot;
         private static bool _lastMirror;
         private bool _cancel;

@@ -61,9 +61,9 @@ namespace MelriRex.ToolProcs.Pcb
             if (crnIdx == 0)
             {
                 var startPad = track.Start as Pad;
-                _layer = startPad.GetFinalLayer(_pcbDoc.PcbBoard.RouteLayer);
-                if (_layer != _pcbDoc.PcbBoard.RouteLayer)
-                    _pcbDoc.PcbBoard.RouteLayer = _layer;
+                _layer = startPad.GetFinalLayer((Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer]);
+                if (_layer != (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer])
+                    _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = _layer;
                 _width = _route.Net.Width;
                 _spacing = _route.Net.Spacing;
             }
@@ -78,24 +78,24 @@ namespace MelriRex.ToolProcs.Pcb
                 // layer is kept instead of the segment's layer.
                 if (_route.IsCornerFanoutVia(crnIdx))
                 {
-                    _layer = _pcbDoc.PcbBoard.RouteLayer;
+                    _layer = (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer];
                 } 
                 else
                 { 
                     _layer = _route.Corners[crnIdx-1].Layer;
-                    if (_layer != _pcbDoc.PcbBoard.RouteLayer)
-                        _pcbDoc.PcbBoard.RouteLayer = _layer;
+                    if (_layer != (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer])
+                        _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = _layer;
                 }
             }
 
             // Defaults apply when the route has no setting of its own. A zero width or spacing
             // falls back to the board's route values.
-            if (_layer == Layer.None)
+            if (_layer == Layer.Rats)
                 _layer = Layer.Top;
             if (_width == 0)
-                _width = ((int?)_pcbDoc.PcbBoard.RouteWidth).GetValueOrDefault();
+                _width = ((int?)_pcbDoc.PcbBoard[SysPropId.PcbDefaultTraceWidth]).GetValueOrDefault();
             if (_spacing == 0)
-                _spacing = ((int?)_pcbDoc.PcbBoard.RouteSpacing).GetValueOrDefault();
+                _spacing = ((int?)_pcbDoc.PcbBoard[SysPropId.PcbDefaultSpacing]).GetValueOrDefault();
 
             _selTool.doc.SetDraggingAndSelected(_route);
 
@@ -104,9 +104,9 @@ namespace MelriRex.ToolProcs.Pcb
             _route.SetCornerWidth(_crnIdx, _width);
 
             // Add another unused corner to db pickup all mouse movement
-            var snapAngle = _pcbDoc.PcbBoard.RouteOptions as Pnt;
+            var snapAngle = _pcbDoc.PcbBoard[SysPropId.PcbGridSize] as Pnt;
             var angIns = Pnt.AngleSnap(fromLoc, _selTool._view.CurrentLoc, 45, snapAngle.X);
-            var corner = new Crn(angIns, _width, Layer.None);
+            var corner = new Crn(angIns, _width, Layer.Rats);
             _route.InsertCorner(_crnIdx+1, corner);
             _crnIdx++;
         }
@@ -138,7 +138,7 @@ namespace MelriRex.ToolProcs.Pcb
         {
             if (_crnIdx > 1)
             {
-                _route.SetCornerLayer(_crnIdx-1, Layer.None);
+                _route.SetCornerLayer(_crnIdx-1, Layer.Rats);
                 _route.RemoveCorner(_crnIdx--);
             }
         }
@@ -152,7 +152,7 @@ namespace MelriRex.ToolProcs.Pcb
                 case "Cancel":
                     _route.RemoveCorner(_crnIdx);
                     _route.Net.ConnectivityValid = false;
-                    _route.SetCornerLayer(_crnIdx - 1, Layer.None);
+                    _route.SetCornerLayer(_crnIdx - 1, Layer.Rats);
                     _route.Reduce(_crnIdx - 1, true);
                     EndTool();
                     return true;
@@ -165,7 +165,7 @@ namespace MelriRex.ToolProcs.Pcb
                     {
                         _route.RemoveCorner(_crnIdx);
                         _crnIdx--;
-                        _route.SetCornerLayer(_crnIdx, Layer.None);
+                        _route.SetCornerLayer(_crnIdx, Layer.Rats);
                     }
                     return true;
 
@@ -173,11 +173,11 @@ namespace MelriRex.ToolProcs.Pcb
                     return true;
 
                 case "LayerChanged":
-                    var newLayer = _pcbDoc.PcbBoard.RouteLayer;
+                    var newLayer = (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer];
                     // Layers outside the Top..Bottom range, such as non-copper layers chosen in
                     // the combo, are ignored. Returning false lets the combo change still reach
                     // other handlers.
-                    if (newLayer < Layer.Top || newLayer > Layer.Bottom)
+                    if (newLayer < Layer.Top || newLayer > Layer.Bot)
                         return true;
 
                     // On the first segment, if the start pad sits on one layer only, a corner is
@@ -187,7 +187,7 @@ namespace MelriRex.ToolProcs.Pcb
                     if (_crnIdx == 1)
                     {
                         var loc = _route.Start.Layer;
-                        if (loc != Layer.PadStack && loc != newLayer)
+                        if (loc != Layer.AllLayers && loc != newLayer)
                         {
                             _route.SetCornerLayer(0, loc);
 
@@ -252,7 +252,7 @@ namespace MelriRex.ToolProcs.Pcb
 
                         _route.SetCornerLayer(_crnIdx, _layer);
                         _route.SetCornerWidth(_crnIdx, _width);
-                        var corner = new Crn(lastCrnOfTrack.Location, _width, Layer.None);
+                        var corner = new Crn(lastCrnOfTrack.Location, _width, Layer.Rats);
                         _route.InsertCorner(++_crnIdx, corner);
                         _route.Net.ConnectivityValid = false;  
                         
@@ -368,53 +368,53 @@ namespace MelriRex.ToolProcs.Pcb
                             return true;
 
                         // Letter keys come as key names, so the digit row arrives as D0–D9. D1
-                        // maps to L2, and D0 maps to L11.
+                        // maps to In1, and D0 maps to In10.
                         case "T":                        
                             ChangeLayer(Layer.Top);
                             return true;
 
                         case "B":                         
-                            ChangeLayer(Layer.Bottom);
+                            ChangeLayer(Layer.Bot);
                             return true;
 
                         case "D1":
-                            ChangeLayer(Layer.L2);
+                            ChangeLayer(Layer.In1);
                             return true;
 
                         case "D2":
-                            ChangeLayer(Layer.L3);
+                            ChangeLayer(Layer.In2);
                             return true;
 
                         case "D3":
-                            ChangeLayer(Layer.L4);
+                            ChangeLayer(Layer.In3);
                             return true;
 
                         case "D4":
-                            ChangeLayer(Layer.L5);
+                            ChangeLayer(Layer.In4);
                             return true;
 
                         case "D5":
-                            ChangeLayer(Layer.L6);
+                            ChangeLayer(Layer.In5);
                             return true;
 
                         case "D6":
-                            ChangeLayer(Layer.L7);
+                            ChangeLayer(Layer.In6);
                             return true;
 
                         case "D7":
-                            ChangeLayer(Layer.L8);
+                            ChangeLayer(Layer.In7);
                             return true;
 
                         case "D8":
-                            ChangeLayer(Layer.L9);
+                            ChangeLayer(Layer.In8);
                             return true;
 
                         case "D9":
-                            ChangeLayer(Layer.L10);
+                            ChangeLayer(Layer.In9);
                             return true;
 
                         case "D0":
-                            ChangeLayer(Layer.L11);
+                            ChangeLayer(Layer.In10);
                             return true;
                     }
                     return false;
@@ -437,41 +437,41 @@ namespace MelriRex.ToolProcs.Pcb
         private void FanoutVia()
         {
             _route.RemoveCorner(_crnIdx);
-            _route.SetCornerLayer(_crnIdx-1, Layer.None);
+            _route.SetCornerLayer(_crnIdx-1, Layer.Rats);
             _route.SetCornerFanoutVia(_crnIdx-1, true);
             _route.Net.ConnectivityValid = false;
             EndTool();
         }
 
         /// <summary>
-        /// Cycles through the layers in the order Top, L2, up to the last inner layer, Bottom, then
+        /// Cycles through the layers in the order Top, In1, up to the last inner layer, Bottom, then
         /// back to Top. A two-layer board goes straight from Top to Bottom.
         /// </summary>
         private void NextLayer()
         {
-            int layerCount = (int)_pcbDoc.PcbBoard.NumLayers;
-            int layerMaxNum = (int)_pcbDoc.PcbBoard.NumLayers - 1;
+            int layerCount = (int)_pcbDoc.PcbBoard[SysPropId.PcbLayerCount];
+            int layerMaxNum = (int)_pcbDoc.PcbBoard[SysPropId.PcbLayerCount] - 1;
 
-            if (_pcbDoc.PcbBoard.RouteLayer == Layer.Top)
+            if ((Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] == Layer.Top)
             {
                 if (layerCount == 2)
-                    _pcbDoc.PcbBoard.RouteLayer = Layer.Bottom;
+                    _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
                 else
-                    _pcbDoc.PcbBoard.RouteLayer = Layer.L2;
+                    _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.In1;
             }
-            else if (_pcbDoc.PcbBoard.RouteLayer == Layer.Bottom)
-                _pcbDoc.PcbBoard.RouteLayer = Layer.Top;
-            else if (_pcbDoc.PcbBoard.RouteLayer < (Layer)layerMaxNum)
-                _pcbDoc.PcbBoard.RouteLayer = _pcbDoc.PcbBoard.RouteLayer + 1;
+            else if ((Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] == Layer.Bot)
+                _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Top;
+            else if ((Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] < (Layer)layerMaxNum)
+                _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] + 1;
             else
-                _pcbDoc.PcbBoard.RouteLayer = Layer.Bottom;
+                _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
 
-            _layer = _pcbDoc.PcbBoard.RouteLayer;
+            _layer = (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer];
 
             if (_crnIdx == 1)
             {
                 var loc = _route.Start.Layer;
-                if (loc != Layer.PadStack && loc != _layer)
+                if (loc != Layer.AllLayers && loc != _layer)
                 {
                     _route.SetCornerLayer(0, loc);
 
@@ -481,7 +481,7 @@ namespace MelriRex.ToolProcs.Pcb
                 }
             }
 
-            _route.SetCornerLayer(_crnIdx-1, _pcbDoc.PcbBoard.RouteLayer);
+            _route.SetCornerLayer(_crnIdx-1, (Layer)_pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer]);
             _route.Net.ConnectivityValid = false;
         }
 
@@ -490,13 +490,13 @@ namespace MelriRex.ToolProcs.Pcb
             switch (newLayer)
             {
                 case Layer.Top:
-                case Layer.Bottom:
+                case Layer.Bot:
                 break;
 
                 default:
-                    // Inner layers run from L2 to L2 + NumLayers - 3. For example, a 4-layer board
-                    // allows only L2 and L3, and other layer choices are ignored.
-                    if (newLayer < Layer.L2 || newLayer >= Layer.L2 + (int) _pcbDoc.PcbBoard.NumLayers - 2)
+                    // Inner layers run from In1 to In1 + NumLayers - 3. For example, a 4-layer board
+                    // allows only In1 and In2, and other layer choices are ignored.
+                    if (newLayer < Layer.In1 || newLayer >= (Layer)(byte)((int)Layer.In1 + (int)_pcbDoc.PcbBoard[SysPropId.PcbLayerCount] - 2))
                         return;
                     break;
             }
@@ -504,7 +504,7 @@ namespace MelriRex.ToolProcs.Pcb
             if (_crnIdx == 1)
             {
                 var loc = _route.Start.Layer;
-                if (loc != Layer.PadStack && loc != newLayer)
+                if (loc != Layer.AllLayers && loc != newLayer)
                 {
                     _route.SetCornerLayer(0, loc);
 
@@ -516,7 +516,7 @@ namespace MelriRex.ToolProcs.Pcb
 
             _route.SetCornerLayer(_crnIdx - 1, newLayer);
             _layer = newLayer;
-            _pcbDoc.PcbBoard.RouteLayer = newLayer;
+            _pcbDoc.PcbBoard[SysPropId.PcbCurrentLayer] = newLayer;
             _route.Net.ConnectivityValid = false;
         }
     }

@@ -40,9 +40,9 @@ namespace MelriRex.ToolProcs.Pcb
             // Both fields are still zero here, so width and spacing always start from the board
             // route defaults, not from the track.
             if (_width == 0)
-                _width = ((int?) _pcbDoc.PcbBoard.RouteWidth).GetValueOrDefault();
+                _width = ((int?) _pcbDoc.PcbBoard[SysPropId.PcbDefaultTraceWidth]).GetValueOrDefault();
             if (_spacing == 0)
-                _spacing = ((int?) _pcbDoc.PcbBoard.RouteSpacing).GetValueOrDefault();
+                _spacing = ((int?) _pcbDoc.PcbBoard[SysPropId.PcbDefaultSpacing]).GetValueOrDefault();
 
             _crnIdx = crnIdx;
 

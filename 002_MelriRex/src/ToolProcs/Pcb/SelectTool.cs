@@ -38,8 +38,8 @@ namespace MelriRex.ToolProcs.Pcb
 			double viewRad = 0.015 * Geom.Geom.UnitToInch( _view.ViewRadius) * pickScale;
 			int tolerance = Geom.Geom.InchToUnit(viewRad);
             var pcbController = this.doc as PcbController;
-            bool show = pcbController.PcbBoard[SysPropId.PcbHiContrast].GetValueOrDefault();
-			var ticket = new PickTicket ( _view.CurrentLoc, pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
+            bool show = ((bool?)pcbController.PcbBoard[SysPropId.PcbHiContrast]).GetValueOrDefault();
+			var ticket = new PickTicket ( _view.CurrentLoc, (PickableFlags)pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
 
 			// Gather Objects from the quad tree
 			Rct box = new Rct (_view.CurrentLoc, tolerance * 2, tolerance * 2);
@@ -73,8 +73,8 @@ namespace MelriRex.ToolProcs.Pcb
             double viewRad = 0.01 * Geom.Geom.UnitToInch(_view.ViewRadius) * pickScale;
             int tolerance = Geom.Geom.InchToUnit(viewRad);
             var pcbController = this.doc as PcbController;
-            bool show = pcbController.PcbBoard[SysPropId.PcbHiContrast].GetValueOrDefault();
-            var ticket = new PickTicket(_view.CurrentLoc, pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
+            bool show = ((bool?)pcbController.PcbBoard[SysPropId.PcbHiContrast]).GetValueOrDefault();
+            var ticket = new PickTicket(_view.CurrentLoc, (PickableFlags)pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
 
             // Gather Objects from the quad tree
             Rct box = new Rct(_view.CurrentLoc, tolerance * 2, tolerance * 2);
@@ -137,7 +137,7 @@ namespace MelriRex.ToolProcs.Pcb
 					_view.SetToolCursor("CompCursor", Rm.GetString("SelectTool_MoveComp"));
                     if (onlyShowCursor) return;
 					var tappedComp = pickedObject as Comp;
-                    bool? locked = tappedComp[SysPropId.CompLocked];
+                    bool? locked = (bool?)tappedComp[SysPropId.CompLocked];
                     if (locked == true)
                     {
                         MessageBox.Show(Rm.GetString("AddCompTool_CompIsLocked"));
@@ -153,19 +153,19 @@ namespace MelriRex.ToolProcs.Pcb
 					break;
 				case DbClassId.PcbRoute:
 					var route = pickedObject as Route;
-					// A corner pick on a connection that has no layer (Layer.Unset) starts routing
+					// A corner pick on a connection that has no layer (Layer.Rats) starts routing
 					// it. On a routed track the same pick falls through and inserts a corner.
-					if ((ticket.PickCode == PickCode.CornerPad) || (ticket.PickCode == PickCode.TraceCorner)) // Start conn
+					if ((ticket.PickCode == PickCode.PickSeg) || (ticket.PickCode == PickCode.PickReverse)) // Start conn
 					{
-						if (route.GetCornerLayer(ticket.BestCorner) == Layer.Unset)
+						if (route.GetCornerLayer(ticket.BestCorner) == Layer.Rats)
 						{
 							_view.SetToolCursor("RouteCursor", Rm.GetString("SelectTool_RouteConn"));
                             if (onlyShowCursor) return;
-							Dispatcher.PushTool( new RouteConnTool(this, route, ticket.BestCorner, ticket.PickCode == PickCode.TraceCorner));
+							Dispatcher.PushTool( new RouteConnTool(this, route, ticket.BestCorner, ticket.PickCode == PickCode.PickReverse));
 							break;
 						}
 					}
-					else if ((ticket.PickCode == PickCode.CornerTrace) || (ticket.PickCode == PickCode.CornerVia)) // Move track or via
+					else if ((ticket.PickCode == PickCode.PickCorner) || (ticket.PickCode == PickCode.PickVia)) // Move track or via
 					{
 						_view.SetToolCursor("MoveTrackCornerCursor", Rm.GetString("SelectTool_MoveTrackCrn"));
                         if (onlyShowCursor) return;
@@ -180,28 +180,28 @@ namespace MelriRex.ToolProcs.Pcb
 					break;
                 case DbClassId.PcbPoly:
                     var poly = pickedObject as PcbPoly;
-                    // For polygons the same pick codes mean the opposite of routes: CornerTrace
-                    // moves a corner and CornerPad or TraceCorner inserts one. Any other pick code
+                    // For polygons the same pick codes mean the opposite of routes: PickCorner
+                    // moves a corner and PickSeg or PickReverse inserts one. Any other pick code
                     // pushes no tool.
-                    if (ticket.PickCode == PickCode.CornerTrace)
+                    if (ticket.PickCode == PickCode.PickCorner)
                     {
                         // move corner of pour
                         _view.SetToolCursor("MoveTrackCornerCursor", "Click to move polygon corner");
                         if (onlyShowCursor) return;
                         Dispatcher.PushTool(new MovePolyCornerTool(this, poly, ticket.BestCorner));
                     }
-                    else if (ticket.PickCode == PickCode.CornerPad || ticket.PickCode == PickCode.TraceCorner)
+                    else if (ticket.PickCode == PickCode.PickSeg || ticket.PickCode == PickCode.PickReverse)
                     {
                         _view.SetToolCursor("InsertTrackCornerCursor", Rm.GetString("SelectTool_InsertPolyCrn"));
                         if (onlyShowCursor) return;
                         Dispatcher.PushTool(new InsertPolyCornerTool(this, ticket));
                     }
-                    else if (ticket.PickCode == PickCode.TraceArc || ticket.PickCode == PickCode.CornerArc)
+                    else if (ticket.PickCode == PickCode.PickArcStart || ticket.PickCode == PickCode.PickArcEnd)
                     {
                         // adjust arc radius
                         _view.SetToolCursor("ArcCursor", "Adjust arc radius");
                         if (onlyShowCursor) return;
-                        if (poly.Type == PcbPolyType.Circle)
+                        if (poly.Type == PcbPolyType.BoardOutline)
                         {
                             Dispatcher.PushTool(new CircleBoardTool(this, poly));
                         }
@@ -227,7 +227,7 @@ namespace MelriRex.ToolProcs.Pcb
 			{
 				case DbClassId.PcbComp:
 					var comp = pickedObject as Comp;
-                    bool? locked = comp[SysPropId.CompLocked];
+                    bool? locked = (bool?)comp[SysPropId.CompLocked];
                     if (locked == true)
                     {
                         MessageBox.Show(Rm.GetString("MovePcbObjects_LockedComps"));
@@ -238,18 +238,18 @@ namespace MelriRex.ToolProcs.Pcb
 					break;
 				case DbClassId.PcbRoute:
 					var route = pickedObject as Route;
-					if ((ticket.PickCode == PickCode.CornerPad) || (ticket.PickCode == PickCode.TraceCorner))
+					if ((ticket.PickCode == PickCode.PickSeg) || (ticket.PickCode == PickCode.PickReverse))
 					{
 						// Dragging a corner of a routed track moves the whole segment. On an
 						// unrouted connection the pick pushes nothing, and the break below leaves
 						// the select tool active.
-						if (route.GetCornerLayer(ticket.BestCorner) != Layer.Unset)
+						if (route.GetCornerLayer(ticket.BestCorner) != Layer.Rats)
 						{
 							Dispatcher.PushTool(new MoveTrackSegTool(this, route, ticket.BestCorner));
 							break;
 						}
 					}
-					else if ((ticket.PickCode == PickCode.CornerTrace) || (ticket.PickCode == PickCode.CornerVia))
+					else if ((ticket.PickCode == PickCode.PickCorner) || (ticket.PickCode == PickCode.PickVia))
 					{
 						Dispatcher.PushTool(new MoveTrackCornerTool(this, route, ticket.BestCorner, true));
 						break;
@@ -290,8 +290,8 @@ namespace MelriRex.ToolProcs.Pcb
 			double viewRad = 0.015 * Geom.Geom.UnitToInch( _view.ViewRadius);
 			int tolerance = Geom.Geom.InchToUnit(viewRad);
             var pcbController = this.doc as PcbController;
-            bool show = pcbController.PcbBoard[SysPropId.PcbHiContrast].GetValueOrDefault();
-            var ticket = new PickTicket(loc, pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
+            bool show = ((bool?)pcbController.PcbBoard[SysPropId.PcbHiContrast]).GetValueOrDefault();
+            var ticket = new PickTicket(loc, (PickableFlags)pcbController.PcbBoard[SysPropId.PcbPickFlags], pcbController.PcbBoard, (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer], tolerance, show);
 
 			// Gather Objects from the quad tree
 			var itemList = new List<QtObject<ICadObject>>();
@@ -387,17 +387,17 @@ namespace MelriRex.ToolProcs.Pcb
                     if (doc.SelectionList.Count == 1 && doc.SelectionList[0] is PcbPoly)
                     {
                         var poly = (PcbPoly)doc.SelectionList[0];
-                        if (poly.Type == PcbPolyType.Circle)
+                        if (poly.Type == PcbPolyType.BoardOutline)
                         {
                             // Clears the selection, so the selection-based entries further down
                             // see an empty selection for a circle outline.
                             doc.ClearDraggingAndSelected();
                             // A circle board outline counts as a true circle when it has six
-                            // corners in two arcs of end, start and centre flags. In that case it
+                            // corners in two arcs of start, centre and end flags. In that case it
                             // offers circle edits; otherwise it offers rectangle edits.
-                            if (poly.Corners.Count == 6 && poly.Corners[0].Flags == CrnFlags.ArcEnd && poly.Corners[3].Flags == CrnFlags.ArcEnd
-                                && poly.Corners[1].Flags == CrnFlags.ArcStart && poly.Corners[4].Flags == CrnFlags.ArcStart
-                                && poly.Corners[2].Flags == CrnFlags.ArcCenter && poly.Corners[5].Flags == CrnFlags.ArcCenter)
+                            if (poly.Corners.Count == 6 && poly.Corners[0].Flags == CrnFlags.Arcbeg && poly.Corners[3].Flags == CrnFlags.Arcbeg
+                                && poly.Corners[1].Flags == CrnFlags.Arcctr && poly.Corners[4].Flags == CrnFlags.Arcctr
+                                && poly.Corners[2].Flags == CrnFlags.Arcend && poly.Corners[5].Flags == CrnFlags.Arcend)
                             {
                                 popup.AddTextItem("ConvertToRect", "Convert to rectangle...", "");
                                 popup.AddTextItem("ChangeRadius", "Change Radius", "");
@@ -424,9 +424,9 @@ namespace MelriRex.ToolProcs.Pcb
                     {
                         // Delete is left out for a circular board outline, whether it is hovered
                         // or the only item selected.
-                        if (!(doc.HoveredObject is PcbPoly) || ((PcbPoly)doc.HoveredObject).Type != PcbPolyType.Circle)
+                        if (!(doc.HoveredObject is PcbPoly) || ((PcbPoly)doc.HoveredObject).Type != PcbPolyType.BoardOutline)
                         {
-                            if (doc.SelectionList.Count != 1 || !(doc.SelectionList[0] is PcbPoly) || ((PcbPoly)doc.SelectionList[0]).Type != PcbPolyType.Circle)
+                            if (doc.SelectionList.Count != 1 || !(doc.SelectionList[0] is PcbPoly) || ((PcbPoly)doc.SelectionList[0]).Type != PcbPolyType.BoardOutline)
                             {
                                 popup.AddSeparator();
                                 popup.AddTextItem("DelObj", Rm.GetString("SelectTool_DeleteObj"), "");
@@ -504,7 +504,7 @@ namespace MelriRex.ToolProcs.Pcb
                         if (pickDlg.ShowDialog() == true)
                         {
                             _view.SetToolCursor("CompCursor", Rm.GetString("SelectTool_MoveComp"));
-                        bool? locked = pickDlg.SelectedComp[SysPropId.CompLocked];
+                        bool? locked = (bool?)pickDlg.SelectedComp[SysPropId.CompLocked];
                         if (locked == true)
                         {
                             MessageBox.Show(Rm.GetString("AddCompTool_CompIsLocked"));
@@ -566,10 +566,10 @@ namespace MelriRex.ToolProcs.Pcb
                             colorPoly.AddCorner(new PolyPnt(seg.P1));
                             colorPoly.AddCorner(new PolyPnt(seg.P2));
                             colorPoly.Corners.Closed = true;
-                            // Each Voronoi edge is added as a closed two-corner ZCopper polygon
+                            // Each Voronoi edge is added as a closed two-corner Outline polygon
                             // with a line width of 100000 units.
                             colorPoly.LineWidth = 100000;	// 0.1 inch wide!
-                            colorPoly.Type = PcbPolyType.ZCopper;
+                            colorPoly.Type = PcbPolyType.Outline;
                             doc.RootObj.AddChild(colorPoly);
                         }
 
@@ -585,16 +585,16 @@ namespace MelriRex.ToolProcs.Pcb
                         var poly2 = new Geom.Poly(mp2.Corners);
                         List<Geom.Poly> result;
                         List<Geom.Poly> holes;
-                        Geom.PolyBool.PolygonBooleanOperations.PolyBoolean(poly1, poly2, Geom.PolyBool.PolygonBooleanOperations.BooleanOp.or, out result, out holes);
+                        Geom.PolyBool.PolygonBooleanOperations.PolyBoolean(poly1, poly2, Geom.PolyBool.PolygonBooleanOperations.BooleanOp.Union, out result, out holes);
                         foreach (var poly in result)
                         {
-                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = poly, Layer = Framework.CadObject.Layer.ZCopper };
+                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = poly, Layer = Framework.CadObject.Layer.Top };
                             pcbController.PcbBoard.AddChild(pcbPoly);
                         }
-                        // Each result and each hole is added as its own ZCopper polygon.
+                        // Each result and each hole is added as its own Top-layer polygon.
                         foreach (var hole in holes)
                         {
-                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = hole, Layer = Framework.CadObject.Layer.ZCopper };
+                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = hole, Layer = Framework.CadObject.Layer.Top };
                             pcbController.PcbBoard.AddChild(pcbPoly);
                         }
                          return true;
@@ -607,15 +607,15 @@ namespace MelriRex.ToolProcs.Pcb
                         var poly2 = new Geom.Poly(mp2.Corners);
                         List<Geom.Poly> result;
                         List<Geom.Poly> holes;
-                        Geom.PolyBool.PolygonBooleanOperations.PolyBoolean(poly1, poly2, Geom.PolyBool.PolygonBooleanOperations.BooleanOp.and, out result, out holes);
+                        Geom.PolyBool.PolygonBooleanOperations.PolyBoolean(poly1, poly2, Geom.PolyBool.PolygonBooleanOperations.BooleanOp.Intersect, out result, out holes);
                         foreach (var poly in result)
                         {
-                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = poly, Layer = Framework.CadObject.Layer.ZCopper };
+                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = poly, Layer = Framework.CadObject.Layer.Top };
                             pcbController.PcbBoard.AddChild(pcbPoly);
                         }
                         foreach (var hole in holes)
                         {
-                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = hole, Layer = Framework.CadObject.Layer.ZCopper };
+                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = hole, Layer = Framework.CadObject.Layer.Top };
                             pcbController.PcbBoard.AddChild(pcbPoly);
                         }
                         return true;
@@ -628,15 +628,15 @@ namespace MelriRex.ToolProcs.Pcb
                         var poly2 = new Geom.Poly(mp2.Corners);
                         List<Geom.Poly> result;
                         List<Geom.Poly> holes;
-                        Geom.PolyBool.PolygonBooleanOperations.PolyBoolean(poly1, poly2, Geom.PolyBool.PolygonBooleanOperations.BooleanOp.notinverted, out result, out holes);
+                        Geom.PolyBool.PolygonBooleanOperations.PolyBoolean(poly1, poly2, Geom.PolyBool.PolygonBooleanOperations.BooleanOp.Difference, out result, out holes);
                         foreach (var poly in result)
                         {
-                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = poly, Layer = Framework.CadObject.Layer.ZCopper };
+                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = poly, Layer = Framework.CadObject.Layer.Top };
                             pcbController.PcbBoard.AddChild(pcbPoly);
                         }
                         foreach (var hole in holes)
                         {
-                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = hole, Layer = Framework.CadObject.Layer.ZCopper };
+                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = hole, Layer = Framework.CadObject.Layer.Top };
                             pcbController.PcbBoard.AddChild(pcbPoly);
                         }
                         return true;
@@ -651,15 +651,15 @@ namespace MelriRex.ToolProcs.Pcb
                         List<Geom.Poly> holes;
                         // Same operation as PolyASubB with the operands swapped, so this computes
                         // B minus A.
-                        Geom.PolyBool.PolygonBooleanOperations.PolyBoolean(poly2, poly1, Geom.PolyBool.PolygonBooleanOperations.BooleanOp.notinverted, out result, out holes);
+                        Geom.PolyBool.PolygonBooleanOperations.PolyBoolean(poly2, poly1, Geom.PolyBool.PolygonBooleanOperations.BooleanOp.Difference, out result, out holes);
                         foreach (var poly in result)
                         {
-                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = poly, Layer = Framework.CadObject.Layer.ZCopper };
+                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = poly, Layer = Framework.CadObject.Layer.Top };
                             pcbController.PcbBoard.AddChild(pcbPoly);
                         }
                         foreach (var hole in holes)
                         {
-                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = hole, Layer = Framework.CadObject.Layer.ZCopper };
+                            var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = hole, Layer = Framework.CadObject.Layer.Top };
                             pcbController.PcbBoard.AddChild(pcbPoly);
                         }
                         return true;
@@ -670,7 +670,7 @@ namespace MelriRex.ToolProcs.Pcb
                         var mp1 = doc.SelectionList[0] as PcbPoly;
                         var poly1 = new Geom.Poly(mp1.Corners);
                         var result = Geom.PolyBool.PolygonBooleanOperations.ConvexHull(poly1);
-                        var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = result, Layer = Framework.CadObject.Layer.ZCopper };
+                        var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = result, Layer = Framework.CadObject.Layer.Top };
                         pcbController.PcbBoard.AddChild(pcbPoly);
                         return true;
                     }
@@ -681,7 +681,7 @@ namespace MelriRex.ToolProcs.Pcb
                         // Scales the polygon in place by -1000000 units, and the result is added
                         // as a new polygon.
                         var result = Geom.PolyBool.PolygonBooleanOperations.ScaleByInplace(poly1,-1000000);
-                        var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = result, Layer = Framework.CadObject.Layer.ZCopper };
+                        var pcbPoly = new Framework.CadObject.PcbPoly() { LocalCorners = result, Layer = Framework.CadObject.Layer.Top };
                         pcbController.PcbBoard.AddChild(pcbPoly);
                         return true;
                     }
@@ -856,7 +856,7 @@ namespace MelriRex.ToolProcs.Pcb
                     Mapper.SetChecked("PcbAddConn", true);
                     // A current layer of 0 starts a ratsnest connection; any other layer starts
                     // routing a track.
-                    if (pcbController.PcbBoard[SysPropId.PcbCurrentLayer] != 0)
+                    if ((Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer] != 0)
                         Dispatcher.PushTool(new AddRouteTool(this));
                     else
                         Dispatcher.PushTool(new AddConnTool(this));

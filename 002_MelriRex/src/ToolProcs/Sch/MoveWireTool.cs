@@ -28,9 +28,9 @@ namespace MelriRex.ToolProcs.Sch
             _movingCorner = false;
             // A partial-touch pick reverses the wire and remaps the corner index. A wire picked at
             // its second-last corner is reversed so the dragged segment always starts at corner 0.
-            if (ticket.PickCode == PickCode.PartialTouch)
+            if (ticket.PickCode == PickCode.PickReverse)
                 ticket.BestCorner = _wire.Reverse(ticket.BestCorner);
-            else if (ticket.PickCode == PickCode.WidePoint)
+            else if (ticket.PickCode == PickCode.PickCorner)
                 _movingCorner = true;
             _corner = ticket.BestCorner;
             if (_corner == _wire.Count - 2)

@@ -62,7 +62,7 @@ namespace MelriRex.ToolProcs.Sch
 							_selTool.Controller.OpenUndoFrame("No-connect");
 							// Toggles NC and PASSIVE, so any other pin type clicked becomes NC,
 							// and clicking again gives PASSIVE, not the type it had before.
-							p.PinType = p.PinType == PinType.NC ? PinType.PASSIVE : PinType.NC;
+							p.PinType = p.PinType == PinType.NC ? PinType.Passive : PinType.NC;
 							_selTool.Controller.CloseUndoFrame(true);
 						}
 					}

@@ -58,11 +58,11 @@ namespace MelriRex.ToolProcs.Sch
 				_bEndPointClicked = true;
 				_startPt = arc.LocalArc.Start;
 				_endPt = arc.LocalArc.End;
-				// Only ARCSTART and ARCEND end-point moves set _moveArc; any other non-NONE code
+				// Only PickArcStart and PickArcEnd end-point moves set _moveArc; any other non-NoPick code
 				// clears it again below, leaving a whole-arc drag.
-				if(code != PickCode.NONE) _moveArc = true;
-				if(code == PickCode.ARCSTART) _moveArcStart = true;
-				else if(code == PickCode.ARCEND) _moveArcStart = false;
+				if(code != PickCode.NoPick) _moveArc = true;
+				if(code == PickCode.PickArcStart) _moveArcStart = true;
+				else if(code == PickCode.PickArcEnd) _moveArcStart = false;
 				else _moveArc = false;
 
 				// Reference for incremental moves: each move adds the gridded delta from here,
@@ -131,7 +131,7 @@ namespace MelriRex.ToolProcs.Sch
 
 							// The dashed thin line is only a chord preview and is deleted once the
 							// end point is fixed.
-							_line[SysPropId.SchLineStyle] = SchLineStyle.DASHED;
+							_line[SysPropId.SchLineStyle] = SchLineStyle.Dash;
 							_line[SysPropId.SchLineWidth] = DbBase.SchToUnit(0.05);
 							_line.DraggingAndSelected = true;
 						}

@@ -25,7 +25,7 @@ namespace MelriRex.ToolProcs.Sch
 
 			_poly = ticket.BestObject as SchPoly;
 			CadFramework.CurrentController.OpenUndoFrame("Insert poly corner");
-			if(ticket.PickCode == PickCode.POLYSIDE)
+			if(ticket.PickCode == PickCode.PickReverse)
 				ticket.BestCorner = _poly.Reverse(ticket.BestCorner);
 
 			_selTool.Controller.SetHoveredObject(null);

@@ -140,7 +140,7 @@ namespace MelriRex.ToolProcs.Sch
                         // The last corner is the one following the mouse, so it is dropped before
                         // the poly is finished; Reduce then tidies the remaining points.
                         _poly.RemoveCorner(_currentCrn);
-                        _poly.Poly.Reduce();
+                        _poly.Poly.Reduce(0);
                         FinishAddingPoly();
                     }
                     break;

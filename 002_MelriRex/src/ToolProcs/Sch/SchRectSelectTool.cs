@@ -42,7 +42,7 @@ namespace MelriRex.ToolProcs.Sch
             {
                 // Pages and the schematic are only containers; they are never selected themselves,
                 // but their children are searched.
-                if ((obj.ClassId != ClassId.SchPage) && (obj.ClassId != ClassId.Schematic))
+                if ((obj.ClassId != DbClassId.SchPage) && (obj.ClassId != DbClassId.Schematic))
                 {
                     wb = obj.WorldBounds;
                     if (r.Contains(wb))

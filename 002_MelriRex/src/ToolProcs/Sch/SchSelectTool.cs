@@ -154,15 +154,15 @@ namespace MelriRex.ToolProcs.Sch
 			}
 			else if (ticket.BestObject is SchArc)
 			{
-				if (ticket.PickCode == PickCode.Radius)
+				if (ticket.PickCode == PickCode.PickArcSeg)
 				{
 					View.SetToolCursor("ArcCursor", "Adjust arc radius");
 				}
-				else if (ticket.PickCode == PickCode.ArcStart)
+				else if (ticket.PickCode == PickCode.PickArcStart)
 				{
 					View.SetToolCursor("ArcCursor", "Drag arc point");
 				}
-				else if (ticket.PickCode == PickCode.ArcEnd)
+				else if (ticket.PickCode == PickCode.PickArcEnd)
 				{
 					View.SetToolCursor("ArcCursor", "Drag arc point");
 				}
@@ -181,7 +181,7 @@ namespace MelriRex.ToolProcs.Sch
 				SchPoly poly = ticket.BestObject as SchPoly;
 				// The generic polygon cursor set above is replaced by a more specific one when a
 				// corner or segment is hit.
-				if (ticket.PickCode == PickCode.InCorner)
+				if (ticket.PickCode == PickCode.PickCorner)
 				{
 					View.SetToolCursor("MoveTrackCornerCursor", CadFramework.Rm.GetString("Sch_MovePolygonCorner"));
 					if (!onlyShowCursor)
@@ -190,7 +190,7 @@ namespace MelriRex.ToolProcs.Sch
 						Dispatcher.PushTool(ptool);
 					}
 				}
-				else if (ticket.PickCode == PickCode.OnSegment || ticket.PickCode == PickCode.InSegment)
+				else if (ticket.PickCode == PickCode.PickSeg || ticket.PickCode == PickCode.PickReverse)
 				{
 					View.SetToolCursor("InsertTrackCornerCursor", CadFramework.Rm.GetString("Sch_InsertPolygonCorner"));
 					if (!onlyShowCursor)
@@ -199,7 +199,7 @@ namespace MelriRex.ToolProcs.Sch
 						Dispatcher.PushTool(ptool);
 					}
 				}
-				else if (ticket.PickCode == PickCode.Inside)
+				else if (ticket.PickCode == PickCode.PickObject)
 				{
 					// A click inside a polygon does nothing. Only a drag inside it moves the whole
 					// polygon.

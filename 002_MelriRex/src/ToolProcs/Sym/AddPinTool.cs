@@ -84,8 +84,8 @@ namespace MelriRex.ToolProcs.Sym {
             }
             string newPinNum = "1";
             PinOri newPinOri = PinOri.Right;
-            PinType newPinType = PinType.Unspecified;
-            PinShape newPinShape = PinShape.Line;
+            PinType newPinType = PinType.Passive;
+            PinShape newPinShape = PinShape.Normal;
             SchPin lastPin = _section.GetLastPin();
             if (lastPin != null) {
                 newPinNum = lastPin.PinNum;

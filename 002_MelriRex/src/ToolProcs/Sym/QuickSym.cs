@@ -253,7 +253,7 @@ namespace MelriRex.ToolProcs.Sym {
                             if (_sides == 4) {
                                 for (int j = 0; j < columnCount && idx < MAX_PINS; j++) {
                                     _pinBucket[idx].Dragging = true;
-                                    _pinBucket[idx].PinOri = PinOri.Up;
+                                    _pinBucket[idx].PinOri = PinOri.Top;
 
                                     _pinBucket[idx].Location = new Pnt(xOffset, rect.Bottom - (unitGrid * 2));
 
@@ -280,7 +280,7 @@ namespace MelriRex.ToolProcs.Sym {
                             if (_sides == 4) {
                                 for (int j = 0; j < columnCount && idx < MAX_PINS; j++) {
                                     _pinBucket[idx].Dragging = true;
-                                    _pinBucket[idx].PinOri = PinOri.Down;
+                                    _pinBucket[idx].PinOri = PinOri.Bottom;
 
                                     _pinBucket[idx].Location = new Pnt(xOffset, rect.Top + (unitGrid * 2));
 

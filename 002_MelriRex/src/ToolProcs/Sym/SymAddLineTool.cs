@@ -168,7 +168,7 @@ namespace MelriRex.ToolProcs.Sym
                             // A body pick moves both ends by the same delta; any other pick moves
                             // only the end at the chosen corner, 0 for Start and any other value
                             // for End.
-                            if ((_pickCode == PickCode.WholeSeg) || (_pickCode == PickCode.Line))
+                            if ((_pickCode == PickCode.PickSeg) || (_pickCode == PickCode.PickReverse))
                             {
                                 // With the start at (10,10) and the cursor at (12,10), the delta
                                 // is (2,0) and both endpoints shift 2 to the right.

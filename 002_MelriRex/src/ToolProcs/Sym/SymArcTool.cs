@@ -164,7 +164,7 @@ namespace MelriRex.ToolProcs.Sym {
                             _line = new SchLine();
                             _line.Start = _startPt;
                             _line.End = _endPt;
-                            _line[SysPropId.SchLineStyle] = SchLineStyle.Flat;
+                            _line[SysPropId.SchLineStyle] = SchLineStyle.Solid;
                             _line[SysPropId.SchLineWidth] = DbBase.SchToUnit(0.05);
                             _line.Dragging = true;
                         }

@@ -41,7 +41,7 @@ namespace MelriRex.ToolProcs.Sym
 
             // A line pick reverses the polygon, and the picked corner index is remapped so it
             // names the same point in the new order.
-            if (ticket.PickCode == PickCode.Line)
+            if (ticket.PickCode == PickCode.PickReverse)
                 ticket.BestCorner = _poly.Reverse(ticket.BestCorner);
 
             _doc.SetHoveredObject(null);

@@ -72,7 +72,7 @@ namespace MelriRex.View.PcbDesignView
             string layerName = null;
             int maxlayer = ((int?)doc.PcbBoard[SysPropId.PcbLayerCount]).GetValueOrDefault();
             // Starts at 1 and stops before NumLayers, so layer 0 and layer NumLayers get no tab
-            // here. Bottom gets its own tab below through Layer.BottomX. A missing or zero count
+            // here. Bottom gets its own tab below through Layer.Bot. A missing or zero count
             // adds no loop tabs.
             for (int i = 1; i < maxlayer; i++)
             {
@@ -84,45 +84,45 @@ namespace MelriRex.View.PcbDesignView
                 layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, i]);
                 win.AddClientTab(((Layer)i).ToString(), layerName, layerColor, (Layer)i, "PCB");
             }
-            layerName = doc.PcbBoard[SysPropId.PcbLayerName, (int)Layer.BottomX] as string;
+            layerName = doc.PcbBoard[SysPropId.PcbLayerName, (int)Layer.Bot] as string;
             if (layerName == null) layerName = "Bot";
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomX]);
-            win.AddClientTab(((Layer)Layer.BottomX).ToString(), layerName, layerColor, Layer.BottomX, "PCB");
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.Bot]);
+            win.AddClientTab(((Layer)Layer.Bot).ToString(), layerName, layerColor, Layer.Bot, "PCB");
             // The mask flag adds both mask tabs at once. Silk has a separate flag for each side.
             // Paste, assembly and fab tabs are always added, whatever the board flags say.
             bool hasTopMask = ((bool?)doc.PcbBoard[SysPropId.PcbAddSoldermask]).GetValueOrDefault();
             if(hasTopMask)
             {
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.TopMaskX]);
-                win.AddClientTab(((Layer)Layer.TopMaskX).ToString(), "Top Mask", layerColor, Layer.TopMaskX, "PCB");
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.SmTop]);
+                win.AddClientTab(((Layer)Layer.SmTop).ToString(), "Top Mask", layerColor, Layer.SmTop, "PCB");
 
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomMaskX]);
-                win.AddClientTab(((Layer)Layer.BottomMaskX).ToString(), "Bottom Mask", layerColor, Layer.BottomMaskX, "PCB");
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.SmBot]);
+                win.AddClientTab(((Layer)Layer.SmBot).ToString(), "Bottom Mask", layerColor, Layer.SmBot, "PCB");
             }
             bool hasTopSilk = ((bool?)doc.PcbBoard[SysPropId.PcbTopSilk]).GetValueOrDefault();
             if (hasTopSilk)
             {
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.TopSilkX]);
-                win.AddClientTab(((Layer)Layer.TopSilkX).ToString(), "Top Silk", layerColor, Layer.TopSilkX, "PCB");
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.SsTop]);
+                win.AddClientTab(((Layer)Layer.SsTop).ToString(), "Top Silk", layerColor, Layer.SsTop, "PCB");
             }
             bool hasBottomSilk = ((bool?)doc.PcbBoard[SysPropId.PcbBotSilk]).GetValueOrDefault();
             if (hasBottomSilk)
             {
-                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomSilkX]);
-                win.AddClientTab(((Layer)Layer.BottomSilkX).ToString(), "Bottom Silk", layerColor, Layer.BottomSilkX, "PCB");
+                layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.SsBot]);
+                win.AddClientTab(((Layer)Layer.SsBot).ToString(), "Bottom Silk", layerColor, Layer.SsBot, "PCB");
             }
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.TopPasteX]);
-            win.AddClientTab(((Layer)Layer.TopPasteX).ToString(), "Top Paste", layerColor, Layer.TopPasteX, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomPasteX]);
-            win.AddClientTab(((Layer)Layer.BottomPasteX).ToString(), "Bottom Paste", layerColor, Layer.BottomPasteX, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.TopAssyX]);
-            win.AddClientTab(((Layer)Layer.TopAssyX).ToString(), "Top Assy", layerColor, Layer.TopAssyX, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.BottomAssyX]);
-            win.AddClientTab(((Layer)Layer.BottomAssyX).ToString(), "Bottom Assy", layerColor, Layer.BottomAssyX, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.Fab1X]);
-            win.AddClientTab(((Layer)Layer.Fab1X).ToString(), "Fab1", layerColor, Layer.Fab1X, "PCB");
-            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.Fab2X]);
-            win.AddClientTab(((Layer)Layer.Fab2X).ToString(), "Fab2", layerColor, Layer.Fab2X, "PCB");
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.SpTop]);
+            win.AddClientTab(((Layer)Layer.SpTop).ToString(), "Top Paste", layerColor, Layer.SpTop, "PCB");
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.SpBot]);
+            win.AddClientTab(((Layer)Layer.SpBot).ToString(), "Bottom Paste", layerColor, Layer.SpBot, "PCB");
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.AsTop]);
+            win.AddClientTab(((Layer)Layer.AsTop).ToString(), "Top Assy", layerColor, Layer.AsTop, "PCB");
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.AsBot]);
+            win.AddClientTab(((Layer)Layer.AsBot).ToString(), "Bottom Assy", layerColor, Layer.AsBot, "PCB");
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.Fab1]);
+            win.AddClientTab(((Layer)Layer.Fab1).ToString(), "Fab1", layerColor, Layer.Fab1, "PCB");
+            layerColor = (CadColor)(doc.PcbBoard[SysPropId.PcbLayerColor, (int)Layer.Fab2]);
+            win.AddClientTab(((Layer)Layer.Fab2).ToString(), "Fab2", layerColor, Layer.Fab2, "PCB");
 
             // Done after every tab exists, so the current layer has a tab to select.
             win.SelectClientTab((Layer)doc.PcbBoard[SysPropId.PcbCurrentLayer]);
@@ -162,11 +162,11 @@ namespace MelriRex.View.PcbDesignView
 
                     doc = CadFramework.CurrentController as PcbController;
                     // Each menu check mirrors one bit of the board's PickableFlags.
-                    CadFramework.Mapper.SetChecked("CompsPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.Component) != 0);
-                    CadFramework.Mapper.SetChecked("PadsPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.Pad) != 0);
-                    CadFramework.Mapper.SetChecked("RoutesPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.SingleRoute) != 0);
-                    CadFramework.Mapper.SetChecked("PolysPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.Polygon) != 0);
-                    CadFramework.Mapper.SetChecked("TextPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.Text) != 0);
+                    CadFramework.Mapper.SetChecked("CompsPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.CompsPickable) != 0);
+                    CadFramework.Mapper.SetChecked("PadsPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.PadsPickable) != 0);
+                    CadFramework.Mapper.SetChecked("RoutesPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.RoutesPickable) != 0);
+                    CadFramework.Mapper.SetChecked("PolysPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.PolysPickable) != 0);
+                    CadFramework.Mapper.SetChecked("TextPickable", ((int)(PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags] & (int)PickableFlags.TextPickable) != 0);
 
                     // Writing the current layer back to itself fires PropChanged for CurrentLayer,
                     // so the tab selection, graphic view layer and grid are synced without copying
@@ -185,10 +185,10 @@ namespace MelriRex.View.PcbDesignView
                     // were.
                     if ((msg.Flags & MsgFlags.Checked) != 0)
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            | PickableFlags.Component;
+                            | PickableFlags.CompsPickable;
                     else
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            & ~PickableFlags.Component;
+                            & ~PickableFlags.CompsPickable;
                     return true;
 
                 case "Can_PadsPickable":
@@ -198,10 +198,10 @@ namespace MelriRex.View.PcbDesignView
                     doc = CadFramework.CurrentController as PcbController;
                     if ((msg.Flags & MsgFlags.Checked) != 0)
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            | PickableFlags.Pad;
+                            | PickableFlags.PadsPickable;
                     else
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            & ~PickableFlags.Pad;
+                            & ~PickableFlags.PadsPickable;
                     return true;
 
                 case "Can_RoutesPickable":
@@ -211,10 +211,10 @@ namespace MelriRex.View.PcbDesignView
                     doc = CadFramework.CurrentController as PcbController;
                     if ((msg.Flags & MsgFlags.Checked) != 0)
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            | PickableFlags.SingleRoute;
+                            | PickableFlags.RoutesPickable;
                     else
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            & ~PickableFlags.SingleRoute;
+                            & ~PickableFlags.RoutesPickable;
                     return true;
 
                 case "Can_PolysPickable":
@@ -224,10 +224,10 @@ namespace MelriRex.View.PcbDesignView
                     doc = CadFramework.CurrentController as PcbController;
                     if ((msg.Flags & MsgFlags.Checked) != 0)
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            | PickableFlags.Polygon;
+                            | PickableFlags.PolysPickable;
                     else
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            & ~PickableFlags.Polygon;
+                            & ~PickableFlags.PolysPickable;
                     return true;
 
                 case "Can_TextPickable":
@@ -237,10 +237,10 @@ namespace MelriRex.View.PcbDesignView
                     doc = CadFramework.CurrentController as PcbController;
                     if ((msg.Flags & MsgFlags.Checked) != 0)
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            | PickableFlags.Text;
+                            | PickableFlags.TextPickable;
                     else
                         doc.PcbBoard[SysPropId.PcbPickFlags] = ((PickableFlags)doc.PcbBoard[SysPropId.PcbPickFlags])
-                            & ~PickableFlags.Text;
+                            & ~PickableFlags.TextPickable;
                     return true;
 
                 case "Can_ConfigButton":
@@ -303,7 +303,7 @@ namespace MelriRex.View.PcbDesignView
                             {
                                 // Goes through byte before Layer, so the sum is cut to the enum's
                                 // byte range before the cast.
-                                Layer newLayer = (Layer)(byte)(Layer.Top + layer);
+                                Layer newLayer = (Layer)(byte)((int)Layer.Top + layer);
                                 doc.PcbBoard[SysPropId.PcbCurrentLayer] = newLayer;
                             }
 
@@ -322,7 +322,7 @@ namespace MelriRex.View.PcbDesignView
                                 // at least 10 layers past the two counted off, which matches the
                                 // check for the number keys.
                                 if (cnt >= 10)
-                                    doc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Inner10;
+                                    doc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.In10;
                             }
                             else
                                 doc.PcbBoard[SysPropId.PcbCurrentLayer] = default(Layer);
@@ -336,7 +336,7 @@ namespace MelriRex.View.PcbDesignView
 
                         case Key.B:
                             doc = CadFramework.CurrentController as PcbController;
-                            doc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.BottomX;
+                            doc.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
 
                             return true;
                     }

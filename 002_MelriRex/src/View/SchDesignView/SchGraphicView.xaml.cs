@@ -339,9 +339,10 @@ namespace MelriRex.View.SchDesignView
 
         private void PortMouseClick(object sender, MouseButtonEventArgs e)
         {
-            // The sender must be a Grid whose Name identifies the port passed to AddPort.
+            // The sender must be a Grid whose Name is the net name of the power port passed to
+            // AddVoltagePort.
             Grid g = sender as Grid;
-            Framework.CadFramework.Mapper.SendMessage("AddPort", 0, (Control)null, "", g.Name);
+            Framework.CadFramework.Mapper.SendMessage("AddVoltagePort", 0, (Control)null, "", g.Name);
         }
     }
 }
