@@ -510,7 +510,7 @@ namespace MelriRex
                 {
                     string appLocation = System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase;
                     appLocation = appLocation.Replace(@"file:///", "");
-                    string args = "-C " + filename;
+                    string args = "-C \"" + filename + "\"";
                     Process.Start(appLocation, args);
                 }
                 catch (Exception e1)

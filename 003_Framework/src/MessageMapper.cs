@@ -526,15 +526,14 @@ namespace Framework {
 
         /// <summary>
         /// The first command that has the accelerator gets it, in dictionary order; returns false
-        /// if none has it.
+        /// if none has it or its message went unhandled, so the caller can still pass the key on.
         /// </summary>
         public bool TranslateKey(Key key, ModifierKeys modifiers = ModifierKeys.None) {
             Accel accel = new Accel(key, modifiers);
             foreach (CadCommand cmd in _commandMap.Values) {
                 if (cmd.Accels != null && cmd.Accels.Contains(accel)) {
                     CadMsg msg = new CadMsg();
-                    msg.Send(cmd.MsgName, MsgFlags.FromAccel);
-                    return true;
+                    return msg.Send(cmd.MsgName, MsgFlags.FromAccel);
                 }
             }
             return false;
@@ -548,8 +547,7 @@ namespace Framework {
             foreach (CadCommand cmd in _commandMap.Values) {
                 if (cmd.Accels != null && cmd.Accels.Contains(accel)) {
                     CadMsg msg = new CadMsg();
-                    msg.Send(cmd.MsgName, MsgFlags.FromAccel);
-                    return true;
+                    return msg.Send(cmd.MsgName, MsgFlags.FromAccel);
                 }
             }
             return false;

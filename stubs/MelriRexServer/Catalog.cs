@@ -141,12 +141,14 @@ namespace MelriRexServer
             var kw = (c.F("keywords") ?? "").Split(new[] { ' ', ',', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             bool fullInfo = c.F("fullinfo") == "1";
             string vendor = c.F("vendor"), category = c.F("category");
-            var hits = Catalog.Where(p => (!fullInfo || p.FullInfo) && (string.IsNullOrEmpty(vendor) || p.VendorId.ToString() == vendor))
+            // vendor is a comma list of vendor ids (every vendor checked in the filter).
+            var hits = Catalog.Where(p => (!fullInfo || p.FullInfo) && (string.IsNullOrEmpty(vendor) || vendor.Split(',').Contains(p.VendorId.ToString())))
                 .Select(p => (p, score: kw.Length == 0 ? 1 : Score(p, kw))).Where(x => x.score > 0).ToList();
             if (string.IsNullOrEmpty(category))
             {
-                // Keyword search: matches grouped by family, best match = highest score.
-                if (kw.Length == 0) hits.Clear();
+                // Keyword search: matches grouped by family, best match = highest score. Without keywords only a vendor
+                // filter selects (the client then searches by vendor alone).
+                if (kw.Length == 0 && string.IsNullOrEmpty(vendor)) hits.Clear();
                 Http.Xml(c, 200, new XElement("categories", hits.GroupBy(x => x.p.FamilyId).OrderBy(g => g.Key).Select(g =>
                 {
                     var best = g.OrderByDescending(x => x.score).ThenBy(x => x.p.Id).First().p;
@@ -159,7 +161,8 @@ namespace MelriRexServer
             // Family search: the family's attribute values (ids are stable hashes), then its parts filtered by the chosen values
             // (any chosen value of an attribute, every attribute that has a choice).
             var fam = hits.Where(x => x.p.FamilyId.ToString() == category).Select(x => x.p).ToList();
-            var chosen = Http.All(c.Form, "properties[]").ToHashSet();
+            // The client puts a raw space between repeated properties[] entries, so values are trimmed.
+            var chosen = Http.All(c.Form, "properties[]").Select(v => v.Trim()).ToHashSet();
             var attrs = fam.SelectMany(p => p.Attrs).GroupBy(a => a.Key).Select(g => (name: g.Key, values: g.Select(a => a.Value).Distinct().ToList())).ToList();
             var parts = fam.Where(p => attrs.All(a =>
             {

@@ -71,6 +71,7 @@ namespace MelriRexServer
             Store = Path.Combine(Root, "store");
             Directory.CreateDirectory(Store);
             LoadUsers();
+            LoadSessions();
             LoadCatalog();
             LoadDecks();
             LoadCustomParts();
@@ -200,6 +201,18 @@ namespace MelriRexServer
             }
         }
 
+        // Sessions outlive a restart of this server (kept in store/sessions.txt): the client keeps its cookie and, while it
+        // thinks it is logged in, answers a 401 only by resending the request.
+        static string SessionsFile => Path.Combine(Store, "sessions.txt");
+
+        static void LoadSessions()
+        {
+            foreach (var f in File.Exists(SessionsFile) ? File.ReadAllLines(SessionsFile).Select(l => l.Split('|')) : new string[0][])
+                if (f.Length == 2 && Users.ContainsKey(f[1])) Sessions[f[0]] = f[1];
+        }
+
+        static void SaveSessions() => File.WriteAllLines(SessionsFile, Sessions.Select(kv => kv.Key + "|" + kv.Value));
+
         static string HashPassword(string salt, string pw) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(salt + pw))).ToLowerInvariant();
 
         static XElement UserElem(User u) => new XElement("user", new XElement("access", u.Access), new XElement("company", u.Company),
@@ -215,6 +228,7 @@ namespace MelriRexServer
             }
             var tok = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
             Sessions[tok] = u.Email;
+            SaveSessions();
             c.Res.AppendHeader("Set-Cookie", $"session={tok}; Path=/");
             Http.Xml(c, 200, new XElement("status", "ok"), UserElem(u));
         }
@@ -223,6 +237,7 @@ namespace MelriRexServer
         {
             var tok = c.Req.Cookies["session"]?.Value;
             bool had = tok != null && Sessions.Remove(tok);
+            if (had) SaveSessions();
             c.Res.AppendHeader("Set-Cookie", "session=; Path=/; Expires=Thu, 01 Jan 1970 00:00:00 GMT");
             Http.Xml(c, 200, new XElement("status", "ok"), new XElement("loggedOut", had));
         }
@@ -348,7 +363,7 @@ namespace MelriRexServer
             .Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split('|')).Where(f => f.Length >= 4).ToList();
 
         static void HelpVideosXml(Ctx c) => Http.Send(c, 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(
-            new XElement("HelpVideosList", new XAttribute("Name", "Help Videos"), new XAttribute("Action", "HelpVideos"),
+            new XElement("HelpVideosList", new XAttribute("Name", "Help Videos"), new XAttribute("Action", "Watch"),
                 new XElement("Categories", Videos().GroupBy(f => f[0]).Select(g => new XElement("Category", new XAttribute("Name", g.Key),
                     new XElement("HelpVideosItems", g.Select(f => new XElement("HelpVideosItem", new XAttribute("Name", f[1]),
                         new XAttribute("Link", $"{c.Host}/videos/{f[3]}"), new XAttribute("Duration", f[2])))))))).ToString()));

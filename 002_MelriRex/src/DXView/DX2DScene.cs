@@ -54,6 +54,11 @@ namespace MelriRex.DXView
         private Layer currentLayer = Layer.Top;
 
         /// <summary>
+        /// The window size the projection was last made for.
+        /// </summary>
+        private float zoomedWidth, zoomedHeight;
+
+        /// <summary>
         /// The schematic grid covers the page, so the grid settings are kept until a page is
         /// mapped.
         /// </summary>
@@ -98,6 +103,16 @@ namespace MelriRex.DXView
         public override void RenderScene(DrawEventArgs args)
         {
             FPS?.AddFrame(args.TotalTime);
+
+            // ZoomTo works from the window size, which only a frame brings: the view zooms before
+            // its first frame and on resizes, so the projection and the screen-to-design scale are
+            // made again when a frame comes with another size.
+            if (WindowWidth != zoomedWidth || WindowHeight != zoomedHeight)
+            {
+                zoomedWidth = WindowWidth;
+                zoomedHeight = WindowHeight;
+                ZoomTo(ViewCenter, ViewRadius);
+            }
 
             Device device = Renderer.Device;
             if (device == null || dxRenderers == null)

@@ -10,7 +10,9 @@ namespace MelriRex.Widgets
     /// Lists one row per board house (a DrcViolationsMfgServiceCtrl each) with its violation
     /// count; clicking a row, or ShowMfgServiceCtrl, shows that house's violation list in place of
     /// the rows. The back button, or the BoardhousesButton of a given BoardhouseHeader, returns to
-    /// the rows. Only the shown control is active, so only it answers "SelectNextViolation".
+    /// the rows. Only the shown control is active, so only it answers "SelectNextViolation". All
+    /// controls stay in ServiceHost (the others collapsed): one taken out of the tree would unload
+    /// and stop listening.
     /// </summary>
     public partial class DRCGrid : UserControl
     {
@@ -41,6 +43,8 @@ namespace MelriRex.Widgets
         public void AddMfgServiceCtrl(DrcViolationsMfgServiceCtrl ctrl)
         {
             _ctrls.Add(ctrl);
+            ctrl.Visibility = Visibility.Collapsed;
+            ServiceHost.Children.Add(ctrl);
             var row = new Button { Tag = ctrl, HorizontalContentAlignment = HorizontalAlignment.Stretch, Margin = new Thickness(0, 1, 0, 1) };
             row.Click += (s, e) => ShowMfgServiceCtrl(ctrl);
             ServiceList.Children.Add(row);
@@ -50,7 +54,7 @@ namespace MelriRex.Widgets
         public void ClearMfgServiceCtrls()
         {
             ShowList();
-            ServiceHost.Content = null;
+            ServiceHost.Children.Clear();
             _ctrls.Clear();
             ServiceList.Children.Clear();
         }
@@ -72,8 +76,10 @@ namespace MelriRex.Widgets
         public void ShowMfgServiceCtrl(DrcViolationsMfgServiceCtrl ctrl)
         {
             foreach (DrcViolationsMfgServiceCtrl one in _ctrls)
+            {
                 one.IsActive = one == ctrl;
-            ServiceHost.Content = ctrl;
+                one.Visibility = one == ctrl ? Visibility.Visible : Visibility.Collapsed;
+            }
             ServiceList.Visibility = Visibility.Collapsed;
             ServiceView.Visibility = Visibility.Visible;
             if (_boardhouseHeader != null)

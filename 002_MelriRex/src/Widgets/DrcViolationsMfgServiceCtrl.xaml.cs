@@ -196,11 +196,11 @@ namespace MelriRex.Widgets
 				vio.BackColor = ( ViolationCount & 1 ) == 1 ? colorA : colorB;
 				// Markers are matched by hash code, so a rebuilt list reselects the same violation
 				// even though its row object is new.
+				this._VioListBox.Items.Add( vio );
 				if ( selectedVio != null && vio.Marker.GetHashCode() == selectedVio.GetHashCode() )
 				{
 					this._VioListBox.SelectedItem = vio;
 				}
-				this._VioListBox.Items.Add( vio );
 			}
 			foreach ( OneViolation vio in contractors )
 			{
