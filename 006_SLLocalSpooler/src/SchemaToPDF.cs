@@ -30,6 +30,7 @@ namespace SLLocalSpooler
         {
             // The Core build of PDFsharp finds the Windows fonts only when told to.
             GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            WindowsFontResolver.Register();
             var installedFonts = new System.Drawing.Text.InstalledFontCollection();
             foreach (var f in installedFonts.Families)
             {

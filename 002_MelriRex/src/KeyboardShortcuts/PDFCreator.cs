@@ -45,6 +45,7 @@ namespace MelriRex.KeyboardShortcuts
       // The Y cursor is static, so it is reset on every build; two builds running at once would
       // share it.
       _currentYPoint = 84;
+      SLLocalSpooler.WindowsFontResolver.Register();
 
       var document = new PdfDocument();
       document.Info.Title = "Keyboard Shortcuts";
