@@ -15,7 +15,7 @@ namespace Geom
 		/// <summary>Returned by ParseArea for text that is not an area.</summary>
 		public const double BadDouble = double.MaxValue;
 
-		/// <summary>The units Units.Display and ToString(int) stand for; Framework sets it.</summary>
+		/// <summary>The units Units.Display and ToString(int) stand for; Mil unless a caller sets it.</summary>
 		public static Units DisplayUnits = Units.Mil;
 
 		// Suffixes that may be typed, longest first within each group of shared endings.

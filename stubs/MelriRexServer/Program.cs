@@ -355,18 +355,18 @@ namespace MelriRexServer
             return cats;
         }
 
-        static void UpdateInfoXml(Ctx c) => Http.Send(c, 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(
+        static void UpdateInfoXml(Ctx c) => Http.XmlDoc(c,
             new XElement("UpdateInfoList", new XElement("Categories", ReleaseNotes().Select(k => new XElement("Category", new XAttribute("Name", k.name),
-                new XElement("Items", k.items.Select(i => new XElement("Item", new XElement("Description", i)))))))).ToString()));
+                new XElement("Items", k.items.Select(i => new XElement("Item", new XElement("Description", i)))))))));
 
         static List<string[]> Videos() => File.ReadAllLines(Path.Combine(Data, "help-videos.txt"))
             .Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split('|')).Where(f => f.Length >= 4).ToList();
 
-        static void HelpVideosXml(Ctx c) => Http.Send(c, 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(
+        static void HelpVideosXml(Ctx c) => Http.XmlDoc(c,
             new XElement("HelpVideosList", new XAttribute("Name", "Help Videos"), new XAttribute("Action", "Watch"),
                 new XElement("Categories", Videos().GroupBy(f => f[0]).Select(g => new XElement("Category", new XAttribute("Name", g.Key),
                     new XElement("HelpVideosItems", g.Select(f => new XElement("HelpVideosItem", new XAttribute("Name", f[1]),
-                        new XAttribute("Link", $"{c.Host}/videos/{f[3]}"), new XAttribute("Duration", f[2])))))))).ToString()));
+                        new XAttribute("Link", $"{c.Host}/videos/{f[3]}"), new XAttribute("Duration", f[2])))))))));
 
         static void VideoPage(Ctx c, string slug)
         {

@@ -41,13 +41,10 @@ namespace WpfDX
     public static class DXSharing
     {
         /// <summary>
-        /// The app's string resources, shared with the renderers.
+        /// The app's string resources; the stand-in renderers show no text, so they are not kept.
         /// </summary>
-        public static ResourceManager RM { get; private set; }
-
         public static void InitRM(ResourceManager rm)
         {
-            RM = rm;
         }
     }
 }

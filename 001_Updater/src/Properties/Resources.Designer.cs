@@ -1,5 +1,4 @@
 namespace Updater.Properties {
-    using System.Globalization;
     using System.Resources;
 
     /// <summary>
@@ -18,21 +17,19 @@ namespace Updater.Properties {
             }
         }
 
-        internal static CultureInfo Culture { get; set; }
-
         /// <summary>Downloading {0} version {1}... ({0} product, {1} version)</summary>
         internal static string DownloadingUpdate {
-            get { return ResourceManager.GetString("DownloadingUpdate", Culture); }
+            get { return ResourceManager.GetString("DownloadingUpdate"); }
         }
 
         /// <summary>Could not connect to the internet...</summary>
         internal static string InternetConnectionError {
-            get { return ResourceManager.GetString("InternetConnectionError", Culture); }
+            get { return ResourceManager.GetString("InternetConnectionError"); }
         }
 
         /// <summary>The update failed: {0} ... from {1}. ({0} error message, {1} host)</summary>
         internal static string UpdateFailed {
-            get { return ResourceManager.GetString("UpdateFailed", Culture); }
+            get { return ResourceManager.GetString("UpdateFailed"); }
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Reflection;
 using System.Windows;
 using CadCore;
-using Framework;
 
 namespace MelriRex.Forms
 {
@@ -16,13 +15,8 @@ namespace MelriRex.Forms
             ProductText.Text = BrandUtils.BrandName;
             // The version shown is the assembly version of this executable, as the update check
             // compares it.
-            VersionText.Text = CadFramework.Rm.GetString("About_Version") + " " + Assembly.GetExecutingAssembly().GetName().Version;
-            CopyrightText.Text = CadFramework.Rm.GetString("About_Copyright") + " \u00a9 TalvoLix, LLC";
-        }
-
-        private void OkButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = true;
+            VersionText.Text = StringLibrary.About_Version + " " + Assembly.GetExecutingAssembly().GetName().Version;
+            CopyrightText.Text = StringLibrary.About_Copyright + " \u00a9 TalvoLix, LLC";
         }
     }
 }

@@ -8,14 +8,11 @@ namespace MelriRex.Widgets
 {
     /// <summary>
     /// A colour swatch for the property pages. Clicking it opens a ColorPicker2 below it; a pick
-    /// repaints the swatch and raises ColorChanged. The visible check stays hidden unless a page
-    /// shows it; toggling it raises ColorChanged with the unchanged colour.
+    /// repaints the swatch. The visible check stays hidden unless a page shows it.
     /// </summary>
     public partial class ColorRect : UserControl, IColorable
     {
         public delegate void ColorEventHandler(object sender, ColorEventArgs e);
-
-        public event ColorEventHandler ColorChanged;
 
         private CadColor _color = new CadColor(255, 0, 0, 0);
         private Popup _popup;
@@ -23,7 +20,6 @@ namespace MelriRex.Widgets
         public ColorRect()
         {
             InitializeComponent();
-            _VisibleCheck.Click += (s, e) => OnColorChanged(new ColorEventArgs(Color));
         }
 
         /// <summary>
@@ -39,18 +35,11 @@ namespace MelriRex.Widgets
             }
         }
 
-        public virtual void OnColorChanged(ColorEventArgs e)
-        {
-            if (ColorChanged != null)
-                ColorChanged(this, e);
-        }
-
         public void ChangeColor(CadColor newColor)
         {
             if (_popup != null)
                 _popup.IsOpen = false;
             Color = newColor;
-            OnColorChanged(new ColorEventArgs(Color));
         }
 
         private void ColorBorder_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -63,7 +52,7 @@ namespace MelriRex.Widgets
                 Placement = PlacementMode.Bottom,
                 PlacementTarget = ColorBorder
             };
-            _popup.Child = new ColorPicker2(Color, this) { Tag = _popup };
+            _popup.Child = new ColorPicker2(Color, this);
             _popup.IsOpen = true;
             e.Handled = true;
         }

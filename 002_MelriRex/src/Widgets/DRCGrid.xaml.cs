@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Framework;
@@ -16,7 +15,6 @@ namespace MelriRex.Widgets
     /// </summary>
     public partial class DRCGrid : UserControl
     {
-        private readonly List<DrcViolationsMfgServiceCtrl> _ctrls = new List<DrcViolationsMfgServiceCtrl>();
         private ChangeBoardhouseHeader _boardhouseHeader;
 
         public DRCGrid()
@@ -42,7 +40,6 @@ namespace MelriRex.Widgets
 
         public void AddMfgServiceCtrl(DrcViolationsMfgServiceCtrl ctrl)
         {
-            _ctrls.Add(ctrl);
             ctrl.Visibility = Visibility.Collapsed;
             ServiceHost.Children.Add(ctrl);
             var row = new Button { Tag = ctrl, HorizontalContentAlignment = HorizontalAlignment.Stretch, Margin = new Thickness(0, 1, 0, 1) };
@@ -55,7 +52,6 @@ namespace MelriRex.Widgets
         {
             ShowList();
             ServiceHost.Children.Clear();
-            _ctrls.Clear();
             ServiceList.Children.Clear();
         }
 
@@ -67,7 +63,7 @@ namespace MelriRex.Widgets
             DbDesign design = CadFramework.CurrentDesign.Design as DbDesign;
             if (design == null || design.PcbBoard == null)
                 return;
-            foreach (DrcViolationsMfgServiceCtrl ctrl in _ctrls)
+            foreach (DrcViolationsMfgServiceCtrl ctrl in ServiceHost.Children)
                 ctrl.ShowDesignViolations(design.PcbBoard);
             foreach (Button row in ServiceList.Children)
                 UpdateRow(row);
@@ -75,7 +71,7 @@ namespace MelriRex.Widgets
 
         public void ShowMfgServiceCtrl(DrcViolationsMfgServiceCtrl ctrl)
         {
-            foreach (DrcViolationsMfgServiceCtrl one in _ctrls)
+            foreach (DrcViolationsMfgServiceCtrl one in ServiceHost.Children)
             {
                 one.IsActive = one == ctrl;
                 one.Visibility = one == ctrl ? Visibility.Visible : Visibility.Collapsed;
@@ -88,7 +84,7 @@ namespace MelriRex.Widgets
 
         private void ShowList()
         {
-            foreach (DrcViolationsMfgServiceCtrl one in _ctrls)
+            foreach (DrcViolationsMfgServiceCtrl one in ServiceHost.Children)
                 one.IsActive = false;
             ServiceView.Visibility = Visibility.Collapsed;
             ServiceList.Visibility = Visibility.Visible;

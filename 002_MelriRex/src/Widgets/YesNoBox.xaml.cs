@@ -24,7 +24,7 @@ namespace MelriRex.Widgets
 
         private void Answer(bool yes)
         {
-            if (_onAnswer == null || _onAnswer(yes))
+            if (_onAnswer(yes))
             {
                 Close();
             }

@@ -7,8 +7,8 @@ using System.Windows.Media;
 namespace CadCore
 {
     /// <summary>
-    /// A palette of colour squares shown as the child of a popup (the owner keeps the popup in Tag
-    /// and closes it). Clicking a square hands its colour to the owner's ChangeColor. Rows are 12
+    /// A palette of colour squares shown as the child of a popup (the owner closes it).
+    /// Clicking a square hands its colour to the owner's ChangeColor. Rows are 12
     /// hues from dark to light, then a row of greys; the initial colour's alpha is kept (an
     /// invisible initial colour gives opaque picks), and its square is outlined.
     /// </summary>
