@@ -103,7 +103,9 @@ namespace Framework
                 { Mapper.SendMessage("DocDeactivate", null); }
 
                 _currentController = value;
-                
+                // Geom's one-argument UnitFuncs.ToString writes in the current controller's units.
+                if (_currentController != null) UnitFuncs.DisplayUnits = _currentController.CurrentUnits;
+
                 if (_currentController != null && Mapper != null) 
                 { Mapper.SendMessage("DocActivate", null); }
             }

@@ -9,6 +9,8 @@ using G = Geom.Geom;
 
 namespace MelriRex.Tests
 {
+    // UnitFuncs.DisplayUnits is shared with the tests that set CadFramework.CurrentController.
+    [Collection("CadFramework")]
     public class GeomTests
     {
         static Poly Square(double l, double b, double r, double t) =>
