@@ -70,7 +70,7 @@ namespace MelriRex
                     case "-v":
 			            System.IO.File.WriteAllText(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "pcbwebversion.txt"), version.ToString());
                         Shutdown();
-                        continue;
+                        return;
 				}
 
                 cmdLineDoc = arg;

@@ -145,6 +145,17 @@ public class AppTests : IClassFixture<AppTests.StandInServer>
     }
 
     [Fact]
+    public void TheProgramCarriesAStampedVersionThatTheServersInstallerIsAbove()
+    {
+        // -v, About, the "Config" analytics and the update check (NewVersion > Version) read this version.
+        Version version = AssemblyName.GetAssemblyName(typeof(PartManagerModel).Assembly.Location).Version;
+        using var http = new HttpClient();
+        string offered = http.GetStringAsync(BrandUtils.APIDomain + "/updates.txt").Result.Split("\r\n").Single(l => l.StartsWith("Version="));
+        Assert.NotEqual(new Version(0, 0, 0, 0), version);
+        Assert.True(new Version(offered.Substring("Version=".Length)) > version);
+    }
+
+    [Fact]
     public void LoginKeepsTheSessionCookieAndSendsIdAndPasswordFormEncoded()
     {
         Assert.Equal("fail", (string)LogIn(Demo, "demo1235").Element("status"));
