@@ -19,6 +19,7 @@ using Microsoft.Win32;
 using MelriRex.Controllers;
 using MelriRex.Forms;
 using MelriRex.Models;
+using MelriRex.Models.PartManagerModels;
 using MelriRex.REST;
 using MelriRex.Widgets;
 using SLLocalSpooler;
@@ -32,6 +33,8 @@ namespace MelriRex
       System.Windows.Interop.ComponentDispatcher.ThreadIdle += OnIdle;
       Framework.Dispatcher.AddListener("InternetConnectionUp", this);
       Framework.Dispatcher.AddListener("InternetConnectionDown", this);
+      // The shared price models listen for "PartTypeLoaded" from the start, before any design loads.
+      _ = PartManagerModel.PriceModels;
     }
 
     private static readonly BoardManufacturingModel _boardModel = new BoardManufacturingModel();

@@ -28,8 +28,6 @@ namespace SLLocalSpooler
         /// </summary>
         public SchemaToPDF()
         {
-            // The Core build of PDFsharp finds the Windows fonts only when told to.
-            GlobalFontSettings.UseWindowsFontsUnderWindows = true;
             WindowsFontResolver.Register();
             var installedFonts = new System.Drawing.Text.InstalledFontCollection();
             foreach (var f in installedFonts.Families)

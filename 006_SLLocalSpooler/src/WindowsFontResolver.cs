@@ -18,12 +18,17 @@ namespace SLLocalSpooler
         private readonly Dictionary<string, string> _faces = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
-        /// PDFsharp takes one resolver for the whole process, before the first font is made.
+        /// PDFsharp takes one resolver, and one UseWindowsFontsUnderWindows setting, for the whole
+        /// process, before the first font is made; both PDF paths call this first.
         /// </summary>
         public static void Register()
         {
             if (GlobalFontSettings.FontResolver == null)
+            {
+                // The Core build of PDFsharp's own resolver finds the Windows fonts only when told to.
+                GlobalFontSettings.UseWindowsFontsUnderWindows = true;
                 GlobalFontSettings.FontResolver = new WindowsFontResolver();
+            }
         }
 
         private WindowsFontResolver()

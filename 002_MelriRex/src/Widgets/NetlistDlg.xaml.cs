@@ -38,6 +38,9 @@ namespace MelriRex.Widgets
                         {
                            var pin = child as SchPin;
                            var part = pin.Part as SchPart;
+                           // A port's pin (ground, power, off-page) belongs to no part and gives no connection.
+                           if (part == null)
+                              continue;
                            // Wrap before the ninth pin so each line holds at most eight
                            // references; ten pins give one line of eight and one of two.
                            if (cnt >= 8)

@@ -35,8 +35,8 @@ namespace MelriRex.Models.PartManagerModels
 
         public PartPriceModels()
         {
-            // Registration happens in the constructor, so only part types loaded after this object
-            // exists get a price model.
+            // Only part types loaded after this object exists get a price model, so the program
+            // creates it at its start.
             Dispatcher.AddListener("PartTypeLoaded", this);
         }
 
@@ -113,9 +113,8 @@ namespace MelriRex.Models.PartManagerModels
 
                 foreach (var partTypeCountPair in partTypeCountDictionary)
                 {
-                    // Indexing assumes every counted name already has a model from a
-                    // PartTypeLoaded message; a name that was never registered throws
-                    // KeyNotFoundException.
+                    // Every counted name has a model from its PartTypeLoaded message: the program
+                    // creates these models at its start (PcbAppClass), before any design loads.
                     totalCost += _priceModels[partTypeCountPair.Key].GetUnitPrice(partTypeCountPair.Value * kitQty) * partTypeCountPair.Value;
                 }
             }
