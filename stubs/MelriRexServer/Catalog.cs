@@ -208,7 +208,8 @@ namespace MelriRexServer
                 {
                     var root = XElement.Parse(x);
                     var e = root.Name == elem ? root : root.Descendants(elem).FirstOrDefault() ?? throw new HttpError(400, $"{xmlField} holds no {elem}.");
-                    if (e.Attribute("LibGuid") == null) e.SetAttributeValue("LibGuid", Guid.NewGuid());
+                    // The client writes an all-zero LibGuid for an object never saved: that id is not yet assigned.
+                    if (!Guid.TryParse((string)e.Attribute("LibGuid"), out var id) || id == Guid.Empty) e.SetAttributeValue("LibGuid", Guid.NewGuid());
                     return new XElement(e);
                 }
                 var g = c.F(guidField);

@@ -1,7 +1,7 @@
 // Stand-in for the program's web server (the real one cannot be had): one loopback host that serves every endpoint the
 // client calls (account, telemetry, My Parts, parts catalogue and prices, rules decks, quotes and orders, publishing,
-// updates, help lists) as /work/shared/SERVER.md describes them. Replies are computed from the request and from the files
-// in data/; what users store goes to store/. Start: dotnet run --project stubs/MelriRexServer -- --port 8765 [--root DIR]
+// updates, help lists), as README.md ("The stand-in server") describes. Replies are computed from the request and from
+// the files in data/; what users store goes to store/. Start: dotnet run --project stubs/MelriRexServer -- --port 8765 [--root DIR]
 using System;
 using System.Collections.Generic;
 using System.IO;
