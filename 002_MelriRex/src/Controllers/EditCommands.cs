@@ -529,12 +529,19 @@ namespace MelriRex.Controllers
 						CopySchTextToList(dbo as Framework.CadObject.Sch.SchText);
 						break;
 
-					// Tracks are not copied from the selection; they come only through the helpers
-					// above, and only when both ends are selected.
+					// Tracks are copied from the selection in a second pass below, and only when
+					// both ends are selected.
 					case DbClassId.PcbRoute:
 						//Skip tracks until after all pads are copied.
 						break;
 				}
+			}
+
+			//Copy tracks after all the pads and ties
+			foreach (DbBase dbo in doc.SelectionList)
+			{
+				if (dbo is Route)
+					CloneTrack(dbo as Route);
 			}
 
 			// The clipboard is replaced, not added to, and the working map and list are released
