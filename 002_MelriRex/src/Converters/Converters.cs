@@ -33,9 +33,9 @@ namespace MelriRex.Converters
 
             Pnt pnt;
 
-            // The TryParse result is ignored, so text that fails to parse still returns whatever
-            // pnt holds after the call.
-            Pnt.TryParse(value.ToString(), CadFramework.CurrentController.CurrentUnits, out pnt);
+            // Text that fails to parse produces no value, so the source keeps its coordinate.
+            if (!Pnt.TryParse(value.ToString(), CadFramework.CurrentController.CurrentUnits, out pnt))
+                return DependencyProperty.UnsetValue;
 
             return pnt;
         }
@@ -70,9 +70,8 @@ namespace MelriRex.Converters
             // G29 drops trailing zeros, e.g. 12.500 becomes "12.5", giving one currency decimal
             // place.
             string toParse = String.Format("{0:G29}", (decimal)value);
-            // With no '.', IndexOf gives -1 and the whole string is counted, so 12 gives two
-            // places and 1500 gives four.
-            int decimalPlaces = toParse.Substring(toParse.IndexOf('.') + 1).Length;
+            // With no '.', the value is whole and gets no decimal places.
+            int decimalPlaces = toParse.IndexOf('.') < 0 ? 0 : toParse.Substring(toParse.IndexOf('.') + 1).Length;
             string format = "{0:C" + decimalPlaces + "}";
 
             return String.Format(format, System.Convert.ToDecimal(toParse));
