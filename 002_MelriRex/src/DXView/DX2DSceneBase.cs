@@ -119,9 +119,10 @@ namespace MelriRex.DXView
         public Pnt ScreenToUnits(System.Windows.Point point)
         {
             // Screen Y points down and design Y points up, so the Y offset is subtracted; both
-            // axes use pixelSize.X.
-            var x = ViewCenter.X + (point.X - WindowWidth / 2) *pixelSize.X;
-            var y = ViewCenter.Y - (point.Y - WindowHeight / 2) * pixelSize.X;
+            // axes use the larger per-pixel size, which spans the shorter side.
+            var scale = Math.Max(pixelSize.X, pixelSize.Y);
+            var x = ViewCenter.X + (point.X - WindowWidth / 2) * scale;
+            var y = ViewCenter.Y - (point.Y - WindowHeight / 2) * scale;
             // Scene values are treated as mils and converted to design units.
             return new Pnt(Geom.Geom.MilToUnit(x), Geom.Geom.MilToUnit(y));
         }
