@@ -18,6 +18,7 @@ namespace MelriRex.DXView.Pcb3DView
     public partial class DXPcb3DView : UserControl
     {
         static SharpDX.WPF.DXElement dxElement;
+        static DXPcb3DView dxElementOwner;
 
         public SharpDX.WPF.DXElement DxElement
         {
@@ -56,6 +57,11 @@ namespace MelriRex.DXView.Pcb3DView
             }
             // Z-index -1 keeps the 3D surface behind the FPS and status text.
             dxElement.SetValue(Grid.ZIndexProperty, -1);
+            if (dxElementOwner != null)
+            {
+                dxElement.SizeChanged -= dxElementOwner.dxelem_SizeChanged;
+            }
+            dxElementOwner = this;
             dxElement.SizeChanged += dxelem_SizeChanged;
 
             this.LayoutRoot.Children.Add(dxElement);
