@@ -72,7 +72,7 @@ namespace MelriRex.Forms
 
                     // Coordinate selection sets the cursor location first, then replays a mouse
                     // move and click, so the active command handles it like a real click there.
-                    if (SelectCheck.IsChecked == true) {
+                    if (SelectCheck.IsChecked == true && view != null) {
                         view.CurrentLoc = loc;
                         view.CurrentGriddedLoc = loc;
 
@@ -131,7 +131,7 @@ namespace MelriRex.Forms
                         view.ZoomTo(loc, Geom.Geom.InchToUnit(0.25));
                     }
 
-                    if (SelectCheck.IsChecked == true) {
+                    if (SelectCheck.IsChecked == true && view != null) {
                         view.CurrentLoc = loc;
                         view.CurrentGriddedLoc = loc;
 
