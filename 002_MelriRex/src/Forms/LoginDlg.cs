@@ -254,14 +254,18 @@ namespace MelriRex.Forms
             // with whatever stored Id there is.
             if (autoLogin && BrandUtils.GetLoginCredentials(out id, out pw))
             {
-                MainWindow mainWin = Application.Current.MainWindow as MainWindow;
-                if (mainWin != null)
+                Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    mainWin.LoginLink.Content = "Logging in...";
-                    mainWin.LoginLink.IsEnabled = false;
-                }
-
-                new LoginEndpoint(id, pw, new SendOrPostCallback(LoginCallback), null);
+                    MainWindow mainWin = Application.Current.MainWindow as MainWindow;
+                    if (mainWin != null)
+                    {
+                        mainWin.LoginLink.Content = "Logging in...";
+                        mainWin.LoginLink.IsEnabled = false;
+                    }
+                    // Made on the UI thread, the endpoint captures its context, so LoginCallback
+                    // runs there.
+                    new LoginEndpoint(id, pw, new SendOrPostCallback(LoginCallback), null);
+                }));
             }
             else //need to login again
             {
@@ -298,14 +302,18 @@ namespace MelriRex.Forms
             string id, pw;
             if (autoLogin && CadCore.BrandUtils.GetLoginCredentials(out id, out pw))
             {
-                MainWindow mainWin = Application.Current.MainWindow as MainWindow;
-                if (mainWin != null)
+                Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    mainWin.LoginLink.Content = "Logging in...";
-                    mainWin.LoginLink.IsEnabled = false;
-                }
-
-                new LoginEndpoint(id, pw, new SendOrPostCallback(LoginCallback), null);
+                    MainWindow mainWin = Application.Current.MainWindow as MainWindow;
+                    if (mainWin != null)
+                    {
+                        mainWin.LoginLink.Content = "Logging in...";
+                        mainWin.LoginLink.IsEnabled = false;
+                    }
+                    // Made on the UI thread, the endpoint captures its context, so LoginCallback
+                    // runs there.
+                    new LoginEndpoint(id, pw, new SendOrPostCallback(LoginCallback), null);
+                }));
                 // Waits for LoginCallback to set the event. Called on the UI thread, this blocks
                 // the dispatcher the callback may need, so use a worker thread as the summary
                 // says.
