@@ -103,12 +103,12 @@ namespace MelriRex.Forms
         }
 
         /// <summary>
-        /// Enter runs CreateProject even when the OK button is disabled, so an empty name can reach
-        /// it.
+        /// Enter runs CreateProject only when a name has been entered, so an empty name cannot
+        /// reach it.
         /// </summary>
         private void ChildWindow_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Key == System.Windows.Input.Key.Return)
+            if (e.Key == System.Windows.Input.Key.Return && ProjectNameEdit.Text.Trim().Length > 0)
                 CreateProject();
         }
     }
