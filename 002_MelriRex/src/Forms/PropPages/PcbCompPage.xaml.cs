@@ -312,7 +312,7 @@ namespace MelriRex.Forms.PropPages
           comp.RefDes=refDesString;
         }
         string refDes=RefDesEdit.Text.ToUpper().Trim();
-        if(RefDesEdit.IsEnabled)
+        if(RefDesEdit.IsEnabled&&refDes.Length>0)
         {
           comp.RefDes=refDes;
         }
