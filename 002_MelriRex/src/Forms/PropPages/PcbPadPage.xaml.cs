@@ -290,11 +290,11 @@ namespace MelriRex.Forms.PropPages
                 }
             }
 
-            // A zero drill skips this check. Otherwise the drill may not exceed the width or
-            // height parsed above.
+            // A zero drill skips this check. Otherwise the drill may not exceed a width or
+            // height entered above; a blank one is not compared.
             if (testD > 0)
             {
-                if (testD > testW || testD > testH)
+                if ((testW > 0 && testD > testW) || (testH > 0 && testD > testH))
                 {
                     MessageBox.Show(CadFramework.Rm.GetString("PcbPadPage_BadPadSize"));
                     DrillSizeEdit.Focus();
