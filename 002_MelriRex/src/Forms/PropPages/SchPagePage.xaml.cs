@@ -177,8 +177,8 @@ namespace MelriRex.Forms.PropPages
 
             // Check custom width and height values
             ComboBoxItem item = PageSizeCombo.SelectedItem as ComboBoxItem;
-            DocFormatCode code = (DocFormatCode)item.Tag;
-            if (code == DocFormatCode.Custom)
+            DocFormatCode code = item != null ? (DocFormatCode)item.Tag : default(DocFormatCode);
+            if (item != null && code == DocFormatCode.Custom)
             {
                 string width = PageWidthEdit.Text.Trim();
                 string height = PageHeightEdit.Text.Trim();
@@ -240,8 +240,8 @@ namespace MelriRex.Forms.PropPages
             page[SysPropId.SchPageTitle] = PageTitleEdit.Text.Trim();
 
             ComboBoxItem item = PageSizeCombo.SelectedItem as ComboBoxItem;
-            DocFormatCode code = (DocFormatCode)item.Tag;
-            if (code == DocFormatCode.Custom)
+            DocFormatCode code = item != null ? (DocFormatCode)item.Tag : default(DocFormatCode);
+            if (item != null && code == DocFormatCode.Custom)
             {
                 string width = PageWidthEdit.Text.Trim();
                 string height = PageHeightEdit.Text.Trim();
@@ -260,7 +260,7 @@ namespace MelriRex.Forms.PropPages
                 format.HeightInches = Geom.Geom.UnitToInch(cy);
                 page[SysPropId.SchPageFormat] = format.FormatName;
             }
-            else
+            else if (item != null)
             {
                 // For a standard format only the name is stored; the page's width and height
                 // properties keep their earlier values.
