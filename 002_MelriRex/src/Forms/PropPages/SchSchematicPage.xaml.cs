@@ -100,7 +100,7 @@ namespace MelriRex.Forms.PropPages
             else
                 {
                 PageSizeCombo.SelectedIndex = 3;
-                Pnt p = DocFormat.GetDocFormat ( (DocFormatCode) PageSizeCombo.SelectedIndex ).GetPageSize ( );
+                Pnt p = DocFormat.GetDocFormat ( (DocFormatCode) ( PageSizeCombo.SelectedIndex + 1 ) ).GetPageSize ( );
                 PageWidthEdit.Text = UnitFuncs.ToString ( p.X, Units.In );
                 PageHeightEdit.Text = UnitFuncs.ToString ( p.Y, Units.In );
 
