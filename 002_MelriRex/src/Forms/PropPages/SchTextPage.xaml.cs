@@ -188,8 +188,8 @@ namespace MelriRex.Forms.PropPages
 		}
 
 		/// <summary>
-		/// Blank location fields are allowed and mean "keep each text's own value". Text size is
-		/// always required: an empty box fails TryParse.
+		/// Blank location fields are allowed and mean "keep each text's own value". A blank text
+		/// size likewise keeps each text's own size.
 		/// </summary>
 		public bool CheckValues()
 		{
@@ -206,7 +206,7 @@ namespace MelriRex.Forms.PropPages
 			string ts_str = this.TextSizeEdit.Text.Trim();
 			double point_height = 0.0;
 			// Accepted size range is above 0 and at most 200 points.
-			if (!Double.TryParse(ts_str, out point_height) || point_height <= 0.0 || point_height > 200.0)
+			if (ts_str.Length > 0 && (!Double.TryParse(ts_str, out point_height) || point_height <= 0.0 || point_height > 200.0))
 			{
 				MB.Show(CadFramework.Rm.GetString("SchTextPage_BadTextSize"));
 				this.TextSizeEdit.Focus();
