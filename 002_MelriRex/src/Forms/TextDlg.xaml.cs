@@ -18,6 +18,7 @@ namespace MelriRex.Forms
         PcbText _text;
         CadController _doc;
         PartWizView _wizView;
+        bool _initialized;
 
         public TextDlg(CadController doc, PcbText text, PartWizView wizView)
         {
@@ -29,12 +30,16 @@ namespace MelriRex.Forms
         }
 
         /// <summary>
-        /// This runs on every activation, not only the first. So the combo is cleared before
-        /// refilling, and the fields are reloaded from _text each time.
+        /// This runs on every activation, but only the first fills the combo and loads the fields
+        /// from _text, so the user's edits and the focus on a rejected field survive a message box.
         /// </summary>
         protected override void OnActivated(EventArgs e)
         {
             base.OnActivated(e);
+
+            if (_initialized)
+                return;
+            _initialized = true;
 
             // Fill in layers combo box
             LayerCombo.Items.Clear();
