@@ -43,22 +43,20 @@ namespace MelriRex.HelpResources.GuidedTours
 
         #region Clearing Popups and Arrows
         /// <summary>
-        /// Tips and arrows are removed by index in pairs. This relies on AddArrow adding exactly
-        /// one arrow per tip, and an unknown ArrowPosition adds none, which would break the
-        /// pairing.
+        /// Tips and arrows are removed as separate lists, so a tip with an unknown ArrowPosition,
+        /// which adds no arrow, is still removed properly.
         /// </summary>
         private static void ClearPopups()
         {
             var tips = _mainWindow.MainGrid.Children.OfType<TipPopup>().ToList();
             var arrows = _mainWindow.MainGrid.Children.OfType<ArrowPopup>().ToList();
             
-            //If you pair them this way, they should be removed properly
+            //Removing each list on its own keeps them removed properly
 
             for (int i = 0; i < tips.Count; i++)
-            {
                 _mainWindow.MainGrid.Children.Remove(tips[i]);
+            for (int i = 0; i < arrows.Count; i++)
                 _mainWindow.MainGrid.Children.Remove(arrows[i]);
-            }
         }
         #endregion
         
