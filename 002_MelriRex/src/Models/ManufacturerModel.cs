@@ -889,11 +889,12 @@ namespace MelriRex.Models
         }
         private void OrderCallback(object data)
         {
-            // If the transport throws, the order consumer is never called.
+            // If the transport throws, the order consumer is given the exception message.
             EndpointResponse response = (EndpointResponse)data;
             // Handle the exceptions
             if (response.Exception != null)
             {
+                _orderDelegate.Invoke(response.Exception.Message);
                 return;
             }
             response.State = (Boolean)false;
