@@ -122,9 +122,9 @@ namespace MelriRex.Models
                     {
                         return 0;
                     }
-                    if (_desiredTurnTime > turnTimes.Last())
+                    if (!priceTier.IsSupportedTurnTime(_desiredTurnTime))
                     {
-                        desiredTurn = turnTimes.Last();
+                        desiredTurn = turnTimes.Last(t => t <= _desiredTurnTime);
                     }
                     return priceTier.UnitPrice(desiredTurn);
                 }
@@ -168,9 +168,9 @@ namespace MelriRex.Models
                     {
                         desiredTurn = 0;
                     }
-                    else if (_desiredTurnTime > turnTimes.Last())
+                    else if (!priceTier.IsSupportedTurnTime(_desiredTurnTime))
                     {
-                        desiredTurn = turnTimes.Last();
+                        desiredTurn = turnTimes.Last(t => t <= _desiredTurnTime);
                     }
                     if (desiredTurn != 0)
                     {
