@@ -52,7 +52,8 @@ namespace MelriRex.Panes
             };
 
             // choose the correct color and set the checkboxes
-            if (layer == _currentLayer)
+            if (layer == _currentLayer &&
+                MatchesStored(_currentColor, (CadColor?)pcbCont.PcbBoard[SysPropId.PcbLayerColor, (int)layer] ?? default(CadColor)))
             {
                 swatch.Color = _currentColor;
             }
@@ -232,8 +233,9 @@ namespace MelriRex.Panes
         private void ModifySwatch(PcbController doc, CadColor color, 
                                   DisplaySettingsColorRect swatch, SysPropId sysPropId)
         {
-            // if no color has been picked yet
-            if (color.Equals(default(CadColor)))
+            // if no color has been picked yet, or the board no longer holds it
+            if (color.Equals(default(CadColor)) ||
+                !MatchesStored(color, (CadColor?)doc.PcbBoard[sysPropId] ?? default(CadColor)))
             {
                 // go get the variable and set it
                 swatch.Color = (CadColor?)doc.PcbBoard[sysPropId] ?? 
@@ -290,6 +292,22 @@ namespace MelriRex.Panes
             }
 
             return color;
+        }
+
+        /// <summary>
+        /// True when the stored value is what picking this color would have stored.
+        /// </summary>
+        private static bool MatchesStored(CadColor picked, CadColor stored)
+        {
+            if (stored.A == 0)
+            {
+                picked.A = 0;
+            }
+            else if (picked.A == 0)
+            {
+                picked.A = 1;
+            }
+            return picked.Equals(stored);
         }
 
         public bool HandleMessage(CadMsg msg)
