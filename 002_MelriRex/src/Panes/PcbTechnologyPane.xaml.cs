@@ -186,7 +186,7 @@ namespace MelriRex.Panes
             var layerText = _LayerCountEdit.Text ?? string.Empty;
             var spaceIndex = layerText.IndexOf(' ');
             // Accepts "6" or "6 layers". Only the text before the first space is parsed.
-            if (!int.TryParse(spaceIndex < 0 ? layerText : layerText.Substring(0, spaceIndex), out newValue))
+            if (!int.TryParse(spaceIndex < 0 ? layerText : layerText.Substring(0, spaceIndex), out newValue) || newValue <= 0)
             {
                 _LayerCountEdit.Text = string.Format("{0} layers", oldValue);
                 return;
