@@ -299,6 +299,7 @@ namespace MelriRex.REST
 				catch(WebException)
 				{
 					EndpointServices.NoInternet = true;
+					_checkConnectionSemaphore.Wait();
 
 					// Dialogs are shown on the UI thread.
 					Dispatcher dispatcher = Application.Current.Dispatcher;
@@ -341,7 +342,7 @@ namespace MelriRex.REST
                 if (cd.ShowDialog() ?? false)
                 {
                     _checkConnectionSemaphore.Release();
-                    CheckConnection(inst);
+                    ThreadPool.QueueUserWorkItem(CheckConnection, inst);
                 }
                 else
                 {
