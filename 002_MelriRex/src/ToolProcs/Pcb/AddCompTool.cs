@@ -179,6 +179,7 @@ namespace MelriRex.ToolProcs.Pcb
                     _comp.MoveTo(_comp.Location, false);
                     return true;
                 case "FlipSide":
+                    _hasRotated = true;
                     _comp.FlipSide();
                     return true;
                 case "MouseMove":
