@@ -51,8 +51,9 @@ namespace MelriRex.ToolProcs.Pcb
                 _pcbPoly.AddCorner(new PolyPnt(_pcbPoly.GetCorner(0)));
             _pcbPoly.Dragging = false;
 
-            // Fewer than two corners is not a usable shape and is discarded instead of added.
-            if (_pcbPoly.Count >= 2)
+            // Fewer than two corners, or only two on a filled shape, is not usable and is discarded
+            // instead of added.
+            if (_pcbPoly.Count > 2 || (_pcbPoly.Count == 2 && _pcbPoly.Type != PcbPolyType.Filled && !_isFilled))
             {
                 CadFramework.CurrentController.OpenUndoFrame("Add Polygon");
                 _selTool.doc.RootObj.AddChild(_pcbPoly);
