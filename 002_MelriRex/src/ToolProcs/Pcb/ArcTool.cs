@@ -128,6 +128,9 @@ namespace MelriRex.ToolProcs.Pcb {
                     Pnt c = seg.Center;
                     int radius1 = c.Distance(_startPt);
                     int radius2 = c.Distance(_selTool._view.CurrentGriddedLoc);
+                    if (radius2 == 0) {
+                        return true;
+                    }
                     // Radius through both chord ends and the cursor: half-chord 3 and cursor 1
                     // from the midpoint gives (9 + 1) / 2 = 5.
                     double r2 = (double)radius1 * radius1 + (double)radius2 * radius2;
