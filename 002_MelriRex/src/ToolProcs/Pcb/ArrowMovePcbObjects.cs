@@ -63,6 +63,18 @@ namespace MelriRex.ToolProcs.Pcb
                         route.Visited = true;
                     }
                 }
+                else if(item is Tie)
+                {
+                    // A standalone pad has no component to carry its tracks, so list them here.
+                    foreach(var track in (item as Tie).TrackList)
+                    {
+                        if(!track.Visited)
+                        {
+                            _endPointList.Add(track);
+                            track.Visited = true;
+                        }
+                    }
+                }
                 else if(item is Comp)
                 {
                     var comp = item as Comp;
