@@ -18,6 +18,7 @@ namespace MelriRex.ToolProcs.Pcb
         private PcbController _pcbDoc;
         private Route _track;
         private int _currentCrn;
+        private int _firstCrn;
         private Layer _layer;
 
         public InsertTrackCornerTool(SelectTool selTool, PickTicket ticket)
@@ -43,6 +44,7 @@ namespace MelriRex.ToolProcs.Pcb
             // corner that mouse moves drag around.
             _track.InsertCorner(ticket.BestCorner+1, new Crn(_track.GetCorner(ticket.BestCorner)));
             _currentCrn = ticket.BestCorner + 1;            
+            _firstCrn = _currentCrn;
             _layer = _track.GetCornerLayer(_currentCrn);
             // The floating corner has no layer while it is being placed. Its original layer is
             // kept in _layer and given back when a click fixes it.
@@ -262,9 +264,9 @@ namespace MelriRex.ToolProcs.Pcb
 
                 case "Delete":
                 case "EditDelete":
-                    // Only removes corners added during this session. Index 1 was the first
+                    // Only removes corners added during this session. _firstCrn was the first
                     // floating corner, so the original track corners before it are kept.
-                    if (_currentCrn > 1)
+                    if (_currentCrn > _firstCrn)
                     {
                         _track.RemoveCorner(_currentCrn);
                         _currentCrn--;
