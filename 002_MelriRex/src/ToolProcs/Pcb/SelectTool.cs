@@ -51,7 +51,7 @@ namespace MelriRex.ToolProcs.Pcb
                 // The spatial map may also hold items that are not DbBase, and for them db is
                 // null.
                 var db = dobj.Item as DbBase;
-                if (db.Dragging) continue;
+                if (db == null || db.Dragging) continue;
                 var classId = db.ClassId;
                 if (classId == DbClassId.PcbPad || classId == DbClassId.PcbTie)
                 {
@@ -84,7 +84,7 @@ namespace MelriRex.ToolProcs.Pcb
             foreach (var dobj in itemList)
             {
                 var db = dobj.Item as DbBase;
-                if (db.Dragging) continue;
+                if (db == null || db.Dragging) continue;
                 var classId = db.ClassId;
                 switch (classId)
                 {
@@ -302,7 +302,7 @@ namespace MelriRex.ToolProcs.Pcb
 			foreach( var dobj in itemList)
 			{
 				var db = dobj.Item as DbBase;
-				if (pickViolations || db as PcbViolation == null)
+				if (db != null && (pickViolations || db as PcbViolation == null))
 					db.Pick(ticket);
 			}
 			return ticket;
