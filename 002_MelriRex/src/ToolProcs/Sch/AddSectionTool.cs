@@ -263,6 +263,7 @@ namespace MelriRex.ToolProcs.Sch
 
                 case "RotateImmed":
                     {
+                        _hasRotated = true;
                         _moveUtil.Unmap();
                         // The section is translated so the pivot is at the origin, rotated, and
                         // then moved to the current gridded point. Extra must be a Pnt.
@@ -278,9 +279,9 @@ namespace MelriRex.ToolProcs.Sch
                         _section.Location += _selTool.View.CurrentGriddedLoc;
 
                         // Rotate and move the wires
+                        _moveUtil.RotateWires(90);
                         _moveUtil.Map();
                         _moveUtil.AutoWire();
-                        _moveUtil.RotateWires(90);
 
                         // This waits for wiring so validity is known, then ends the tool
                         // immediately. The return value reports whether the placement was valid.
