@@ -130,6 +130,8 @@ namespace MelriRex.ToolProcs.Sch
                     if (_tie != null)
                         _tie.Delete();
                     _selTool.Controller.SetHoveredObject(null);
+                    _selTool.View.DraggingAllowed = true;
+                    _selTool.View.OnlyGridMoves = false;
                     Dispatcher.PopTool();
                     break;
 
@@ -354,8 +356,8 @@ namespace MelriRex.ToolProcs.Sch
 
                             // The last segment is re-routed into the pin itself: the old final
                             // corner is replaced by a path from the second-to-last corner to the
-                            // exact pin location. If no path is found the click returns early,
-                            // leaving the undo frame open.
+                            // exact pin location. If no path is found the corners already routed
+                            // to the pin are kept.
                             if (_wire.Count > 1)
                             {
                                 _cornerCount = _wire.Count;
@@ -363,11 +365,11 @@ namespace MelriRex.ToolProcs.Sch
                                 Poly pv =
                                     _router.FindPath(_wire.GetCornerLoc(_cornerCount - 2),
                                                      pin.WorldLocation, new List<SchWire>());
-                                if (ReferenceEquals(pv, null))
-                                    return true;
-
-                                _wire.Corners.Remove(_cornerCount - 1);
-                                _wire.Corners.Add(pv);
+                                if (!ReferenceEquals(pv, null))
+                                {
+                                    _wire.Corners.Remove(_cornerCount - 1);
+                                    _wire.Corners.Add(pv);
+                                }
                                 _router.MapObject(_wire, false);
                             }
 
@@ -375,6 +377,8 @@ namespace MelriRex.ToolProcs.Sch
                             otherSub = pin.SubNet;
                             if (pin.IsPort())
                                 otherPort = pin.GetPort();
+                            else if (otherSub != null && otherSub.Port != null)
+                                otherPort = otherSub.Port;
                         }
                         else if (_endObj is SchTie)
                         {
@@ -384,6 +388,8 @@ namespace MelriRex.ToolProcs.Sch
                             otherSub = otherEnd.SubNet;
                             if (otherEnd.IsPort())
                                 otherPort = otherEnd.GetPort();
+                            else if (otherSub != null && otherSub.Port != null)
+                                otherPort = otherSub.Port;
                         }
                         else if (_endObj is SchWire)
                         {
@@ -391,7 +397,7 @@ namespace MelriRex.ToolProcs.Sch
                             // which becomes this wire's end.
                             SchWire wire = _endObj as SchWire;
                             otherSub = wire.SubNet;
-                            if (otherSub.Port != null)
+                            if (otherSub != null && otherSub.Port != null)
                                 otherPort = otherSub.Port;
 
                             var tie = new SchTie { Location = _selTool.View.CurrentGriddedLoc, };
