@@ -51,8 +51,10 @@ namespace MelriRex.ToolProcs.Sch
 		/// <param name="recordChange">if set to <c>true</c> [record change].</param>
 		private void EndTool(bool recordChange = true)
 		{
-			// No undo frame is closed here and the dragging state is not cleared, unlike the other
-			// tools.
+			// The move's undo frame is closed here; the dragging state is not cleared, unlike the
+			// other tools.
+			if(!_bAddingNew)
+				CadFramework.CurrentController.CloseUndoFrame(recordChange);
 			CadFramework.Mapper.SetChecked("SymSelect", true);
 			_selTool.View.OnlyGridMoves = false;
 
@@ -72,7 +74,7 @@ namespace MelriRex.ToolProcs.Sch
 				case "Cancel":
 					// The first Cancel only discards an unfinished line; a second Cancel, with no
 					// line pending, leaves the tool.
-					if(_line == null)
+					if(_line == null || !_bAddingNew)
 						EndTool(false);
 
 					// destroy the line we created here.
@@ -125,8 +127,16 @@ namespace MelriRex.ToolProcs.Sch
 					return true;
 
 				case "EndDrag":
-					// Ends the tool even while adding new, so a drag finishes line drawing without
-					// adding the line.
+					// Adds a line drawn by a drag; otherwise ends the tool.
+					if(_bAddingNew && _line != null)
+					{
+						_line.Dragging = false;
+						CadFramework.CurrentController.OpenUndoFrame("Add line");
+						_selTool.Controller.Schematic.ActivePage.AddChild(_line);
+						CadFramework.CurrentController.CloseUndoFrame(true);
+						_line = null;
+						return true;
+					}
 					EndTool(true);
 					return true;
 			}
