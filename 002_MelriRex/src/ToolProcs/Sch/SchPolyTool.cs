@@ -84,10 +84,10 @@ namespace MelriRex.ToolProcs.Sch
         {
             // If we have at least a three sided poly, lets clean things up and add it.
             _poly.Dragging = false;
-            // A poly always starts with two corners (the anchor and the rubber-band corner), so a
-            // count of two or more is kept; anything shorter is discarded instead of added to the
-            // page.
-            if (_poly.Count >= 2)
+            // A poly always starts with two corners (the anchor and the rubber-band corner), so
+            // only a count of three or more is kept; anything shorter is discarded instead of
+            // added to the page.
+            if (_poly.Count >= 3)
             {
                 // The add is wrapped in its own frame so each finished poly is a single undo step,
                 // independent of any later poly drawn in the same session.
