@@ -166,12 +166,12 @@ namespace MelriRex.ToolProcs.Sch
                     // Do the rotation around the ship center
                     _moveUtil.Unmap();
                     // The port is rotated about the point passed in Extra: shift it so that point
-                    // is the origin, rotate, then shift back by the current gridded location. For
+                    // is the origin, rotate, then shift back by that same point. For
                     // example, the point (10,0) relative to that center becomes (0,10).
                     _port.Location -= msg.Extra as Pnt;
                     _port.Rotation = (_port.Rotation + 90) % 360;
                     _port.Location.Rotate(90);
-                    _port.Location += _selTool.View.CurrentGriddedLoc;
+                    _port.Location += msg.Extra as Pnt;
 
                     _moveUtil.Map();
                     _moveUtil.AutoWire();
