@@ -112,6 +112,7 @@ namespace MelriRex.ToolProcs.Sym {
                 break;
             }
             pin.PinNum = newPinNum;
+            _doc.PinNumbers.Add(newPinNum);
 
             while (true) {
                 if (_section.FindPinName(newPinName) != null) {
@@ -142,7 +143,7 @@ namespace MelriRex.ToolProcs.Sym {
                 _doc.ClearDraggingAndSelected();
             }
 
-            _doc.PinCount--;
+            if (_bAddingNew) _doc.PinCount--;
             CadFramework.Mapper.SetChecked("SymSelect", true);
 		    _view.DraggingAllowed = true;
 		    _view.OnlyGridMoves = false;
