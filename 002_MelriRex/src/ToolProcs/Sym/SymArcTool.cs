@@ -24,6 +24,7 @@ namespace MelriRex.ToolProcs.Sym {
         Pnt _startPt;
         Pnt _endPt;
         Pnt _startPnt;
+        Arc _origArc;
 
         bool _fromDrag;
         bool _bAddingNew;
@@ -48,12 +49,13 @@ namespace MelriRex.ToolProcs.Sym {
                 _bAddingNew = true;
                 _view.SetToolCursor("ArcCursor", Rm.GetString("SymArcTool_AddArc"));
             } else {
-                // For a move the undo frame opens here; no branch of this tool closes it.
+                // For a move the undo frame opens here; EndTool closes it.
                 CurrentController.OpenUndoFrame("Move/modify arc");
 
                 _bAddingNew = false;
                 _startPt = arc.LocalArc.Start;
                 _endPt = arc.LocalArc.End;
+                _origArc = arc.LocalArc;
                 _startPnt = _view.GriddedCursorPos;
                 _doc.SetDraggingAndSelected(_arc);
             }
@@ -68,6 +70,9 @@ namespace MelriRex.ToolProcs.Sym {
         private void EndTool(bool recordChange = true) {
             _view.DraggingAllowed = true;
             _view.OnlyGridMoves = false;
+            if (!_bAddingNew) {
+                CurrentController.CloseUndoFrame(recordChange);
+            }
 			Dispatcher.PopTool();
             Mapper.SetChecked("SymSelect", true);
             _view.SetToolCursor("CrosshairCursor", " ");
@@ -88,7 +93,12 @@ namespace MelriRex.ToolProcs.Sym {
                         _line = null;
                     }
                     else {
-                        if (_arc != null) {
+                        if (_arc != null && !_bAddingNew) {
+                            _arc.LocalArc = _origArc;
+                            _arc.Dragging = false;
+                            EndTool(false);
+                        }
+                        else if (_arc != null) {
                             _arc.Dragging = false;
                             _arc.Delete();
                             _arc = null;
@@ -177,9 +187,6 @@ namespace MelriRex.ToolProcs.Sym {
                         }
                         else {
                             _arc.Dragging = false;
-                            CurrentController.OpenUndoFrame("Add Arc");
-                            _section.AddChild(_arc);
-                            CurrentController.CloseUndoFrame(true);
                             _doc.ClearDraggingAndSelected();
                             _arc = null;
 
@@ -216,10 +223,13 @@ namespace MelriRex.ToolProcs.Sym {
                             // 2d.
                             double dHeight              = (double)(centerPnt.Distance(_startPt));
                             int offsetDist              = centerPnt.Distance(_view.GriddedCursorPos);
+                            if (offsetDist == 0) {
+                                return true;
+                            }
                             double hypot                = (dHeight * dHeight) + ((double)offsetDist * offsetDist);
                             // For half-chord 10 and offset 10 this is 10, the radius of a
-                            // semicircle; offsetDist 0 makes it infinite and its int cast
-                            // undefined.
+                            // semicircle; offsetDist 0 would make it infinite, so it returns
+                            // above.
                             double hyptdiv              = hypot / (offsetDist * 2d);
                             int direction;
                             // The center's signed distance from the chord midpoint, radius minus
