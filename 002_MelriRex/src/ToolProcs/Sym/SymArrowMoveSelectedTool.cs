@@ -120,6 +120,8 @@ namespace MelriRex.ToolProcs.Sym {
 			CurrentController.CloseUndoFrame(recordChange);
 			Mapper.SetChecked("SymSelect", true);
 			_view.OnlyGridMoves = false;
+			for (int i = 0; i < _objList.Count; i++)
+				_objList[i].Dragging = false;
 			_view.SetToolCursor("", Framework.CadFramework.Rm.GetString("SchSelect"));
 			// Control returns to whichever tool pushed this one.
 			Dispatcher.PopTool();
