@@ -111,6 +111,9 @@ namespace MelriRex.ToolProcs.Sym {
 							// 0.875, cut to 0 as an int.
 							int cP1Dist = cP2.Distance(p1);
 							int cP3Dist = cP2.Distance(_view.GriddedCursorPos);
+							if (cP3Dist == 0) {
+								break;
+							}
 							double dS = System.Math.Pow(cP1Dist, 2) + System.Math.Pow(cP3Dist, 2);
 							double N = dS / (cP3Dist * 2);
 							int cvDist;
