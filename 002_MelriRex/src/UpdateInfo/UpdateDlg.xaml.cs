@@ -33,8 +33,7 @@ namespace MelriRex.UpdateInfo
 
         /// <summary>
         /// Any download failure is swallowed, so the dialog still opens and _updateInfo keeps its
-        /// empty list. A malformed document is not caught here and will throw out of the
-        /// constructor.
+        /// empty list. A malformed document is likewise ignored and leaves the list empty.
         /// </summary>
         private void LoadUpdateInfo()
         {
@@ -55,7 +54,13 @@ namespace MelriRex.UpdateInfo
                 using (var reader = XmlReader.Create(new StringReader(xml)))
                 {
                     var serializer = new XmlSerializer(typeof(UpdateInfoList));
-                    _updateInfo = (UpdateInfoList)serializer.Deserialize(reader);
+                    try
+                    {
+                        _updateInfo = (UpdateInfoList)serializer.Deserialize(reader);
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
                 }
             }
         }
@@ -72,7 +77,7 @@ namespace MelriRex.UpdateInfo
                 {
                     var catView = new CategoryView { CategoryName = { Text = category.Name } };
 
-                    foreach (var item in category.Items)
+                    foreach (var item in category.Items ?? new List<Item>())
                     {
                         catView.ItemsPanel.Children.Add(new TextBlock
                         {
