@@ -415,8 +415,10 @@ namespace MelriRex.View.BOMView
             }
             else
             {
-                // A row with no links writes no line end, so the next part's values carry on in
-                // the same spreadsheet line.
+                // A row with no links still ends its line here, so the next part's values start
+                // on a new spreadsheet line.
+                if (((List<BOMLink>)value).Count == 0)
+                    swOut.WriteLine();
                 foreach (BOMLink link_l in ((List<BOMLink>)value))
                 {
                     string s = "\"=HYPERLINK(\"\"" + link_l.Uri + "\"\",\"\"" + link_l.Label + "\"\")\"";
