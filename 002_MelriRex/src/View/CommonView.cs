@@ -255,9 +255,9 @@ namespace MelriRex.View
             }
             else
             {
-               // The command is cast to RoutedCommand, so a RepeatButton bound to any other
-               // command type throws here.
-               if (((RoutedCommand)result.Command).Name == command)
+               // Only a RepeatButton bound to a RoutedCommand can match; any other is skipped.
+               var routed = result.Command as RoutedCommand;
+               if (routed != null && routed.Name == command)
                   return result;
             }
          }
