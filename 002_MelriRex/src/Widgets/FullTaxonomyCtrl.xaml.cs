@@ -34,6 +34,7 @@ namespace MelriRex.Widgets
         /// </summary>
         private int _updatedPartCount;
         private int _receivedResponseCount;
+        private bool _listenersRemoved;
         private PartType CustomPartType { get; set; }
         public SchPart CustomPart { get; private set; }
         public SchSymbolSet CustomSymbolSet { get; private set; }
@@ -93,6 +94,7 @@ namespace MelriRex.Widgets
             Framework.Dispatcher.RemoveListener("TaxonomyLoaded", this);
             Framework.Dispatcher.RemoveListener("MyLibTab", this);
             Framework.Dispatcher.RemoveListener("DigikeyTab", this);
+            _listenersRemoved = true;
         }
 
         private void FullTaxonomyCtrl_Loaded(object sender, RoutedEventArgs e)
@@ -100,6 +102,17 @@ namespace MelriRex.Widgets
             // The tab strip gets its back-reference only when resources are present. BuildLists
             // runs here rather than in the constructor, so a LibObjectType set after construction
             // shows in the headers.
+            if (_listenersRemoved)
+            {
+                _listenersRemoved = false;
+                Framework.Dispatcher.AddListener("LoggedIn", this);
+                Framework.Dispatcher.AddListener("LoggedOut", this);
+                Framework.Dispatcher.AddListener("InternetConnectionUp", this);
+                Framework.Dispatcher.AddListener("InternetConnectionDown", this);
+                Framework.Dispatcher.AddListener("TaxonomyLoaded", this);
+                Framework.Dispatcher.AddListener("MyLibTab", this);
+                Framework.Dispatcher.AddListener("DigikeyTab", this);
+            }
             if (CadFramework.Rm != null)
             {
                 _tabStrip.FullTaxonomyCtrl = this;
@@ -1006,14 +1019,14 @@ namespace MelriRex.Widgets
         private void LoadCustomItem(object context)
         {
             var response = (EndpointResponse)context;
-            if (response.Exception != null)
-            {
-                return;
-            }
             var item = response.State as CustomAccordionItem;
             if (item != null)
             {
                 item.StopBusyIndicator();
+            }
+            if (response.Exception != null)
+            {
+                return;
             }
             if (item != null)
             {
@@ -1131,6 +1144,10 @@ namespace MelriRex.Widgets
             // announced with this control as payload, so listeners read CustomFp, CustomSymbolSet
             // and SelectedName from it.
             LoadCustomItem(context);
+            if (((EndpointResponse)context).Exception != null)
+            {
+                return;
+            }
             if (CustomPartType != null)
             {
                 if ((CustomFp != null && CustomSymbolSet != null) || 
