@@ -310,8 +310,8 @@ namespace MelriRex.Widgets
     {
       string text = this.SearchEdit.Text.Trim();
       _matchPattern = text;
-      // The search always starts at the root item, so the tree must already hold the design.
-      TreeViewItem treeViewItem = this.ObjectTree.Items[0] as TreeViewItem;
+      // The search always starts at the root item. An empty tree has no root, so nothing is found.
+      TreeViewItem treeViewItem = this.ObjectTree.Items.Count > 0 ? this.ObjectTree.Items[0] as TreeViewItem : null;
       if (_startedFrom == null)
         _startedFrom = treeViewItem;
       // Find Next is enabled only when a match was found. Otherwise the no-results message follows
