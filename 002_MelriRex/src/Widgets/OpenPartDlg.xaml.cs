@@ -141,7 +141,7 @@ namespace MelriRex.Widgets
                 propRow = new PropRow
                 {
                     Name = prop.Name,
-                    Value = prop.Value.ToString()
+                    Value = prop.Value != null ? prop.Value.ToString() : null
                 };
 
                 propRows[idx++] = propRow;
