@@ -197,6 +197,7 @@ namespace MelriRex.Widgets
         /// </summary>
         public void RemoveTag(string name)
         {
+            SaveCheckStates();
             _tags.Remove(_tags.FirstOrDefault(x => x == name));
             Refresh();
         }
