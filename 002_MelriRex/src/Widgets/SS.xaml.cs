@@ -133,8 +133,9 @@ namespace MelriRex.Widgets {
             _lastCol = cols - 1;
             // One more row slot is allocated than is filled; cells go to indexes 0..rows-1.
             _cellArr = new SSCell[cols, rows + 1];
-            // Both definition collections are cleared, but children from an earlier call are left
-            // in CellGrid.
+            // Both definition collections and the children from an earlier call are cleared from
+            // CellGrid.
+            CellGrid.Children.Clear();
             CellGrid.ColumnDefinitions.Clear();
             CellGrid.RowDefinitions.Clear();
             for (int ic = 0; ic < cols; ic++) {
