@@ -141,6 +141,11 @@ namespace MelriRex.Widgets
 
             if (!BrowseMode)
             {
+                if (_addSecButton != null)
+                {
+                    _addSecButton.Click -= insertNewTab_Click;
+                    LayoutRoot.Children.Remove(_addSecButton);
+                }
                 _addSecButton = new RadioButton();
                 _addSecButton.Content = "+";
                 _addSecButton.FontFamily = new FontFamily("Segoe UI Semibold");
