@@ -965,16 +965,20 @@ namespace MelriRex.Widgets
 
         private void _ResultsDataGrid_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            // Elapsed is raised off the UI thread, so the popup is closed through the dispatcher.
+            // Elapsed is raised off the UI thread, so the pointer check and the popup close run
+            // through the dispatcher.
             // The 300 ms delay lets the pointer reach the popup, whose MouseEnter stops the timer.
             _timer.Start();
             _timer.Elapsed += (o, args) =>
             {
-                if (!_ResultsDataGrid.IsMouseOver)
+                Application.Current.Dispatcher.Invoke(() =>
                 {
-                    Application.Current.Dispatcher.Invoke(() => PartToolTip.IsOpen = false);
-                    _timer.Stop();
-                }
+                    if (!_ResultsDataGrid.IsMouseOver)
+                    {
+                        PartToolTip.IsOpen = false;
+                        _timer.Stop();
+                    }
+                });
             };
         }
 
