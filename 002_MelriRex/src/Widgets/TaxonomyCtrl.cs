@@ -374,6 +374,7 @@ namespace MelriRex.Widgets
 
             taxItem.Tag = cat;
             taxItem.HeaderCtrl.Content = taxCatHeader;
+            taxItem.HeaderCtrl.Tag = taxItem;
             taxItem.HeaderCtrl.Checked += CatCtrl_Checked;
             taxItem.HeaderCtrl.Unchecked += CatCtrl_Unchecked;
 
@@ -778,10 +779,13 @@ namespace MelriRex.Widgets
                         }
 
                         // Last row should have a very small bottom margin
-                        TextBlock last1Tb = (TextBlock)col1StackPanel.Children[col1StackPanel.Children.Count - 1];
-                        last1Tb.Margin = new System.Windows.Thickness(8, 0, 8, 9);
-                        TextBlock last2Tb = (TextBlock)col2StackPanel.Children[col2StackPanel.Children.Count - 1];
-                        last2Tb.Margin = new System.Windows.Thickness(9, 0, 8, 9);
+                        if (col1StackPanel.Children.Count > 0)
+                        {
+                            TextBlock last1Tb = (TextBlock)col1StackPanel.Children[col1StackPanel.Children.Count - 1];
+                            last1Tb.Margin = new System.Windows.Thickness(8, 0, 8, 9);
+                            TextBlock last2Tb = (TextBlock)col2StackPanel.Children[col2StackPanel.Children.Count - 1];
+                            last2Tb.Margin = new System.Windows.Thickness(9, 0, 8, 9);
+                        }
 
                         colContainerStackPanel.Children.Add(col1StackPanel);
 
@@ -937,11 +941,6 @@ namespace MelriRex.Widgets
                         else
                         {
                             _selectedPropsList[childItemCtrl.Title] = item.Tag as string;
-                        }
-
-                        if (parms.Length > 1)
-                        {
-                            parms += " ";
                         }
 
                         string itemString = item.Tag as string;
