@@ -135,9 +135,12 @@ namespace MelriRex.Widgets
 				var args = new PropGridEventArgs(theProp.Prop.Name, oldVal, newVal);
 				OnPropChanging(args);
 
-				// The change is recorded before Cancel is checked, so a cancelled edit still stays
-				// in the changed map even though the text box shows the old value.
-				AddChangedProp(theProp.Prop.Name, newVal, oldVal);
+				// The change is recorded only if not cancelled, so a cancelled edit leaves no
+				// pending value and the text box shows the old value.
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, newVal, oldVal);
 
 				if (args.Cancel)
 					((TextBox) sender).Text = oldVal;
@@ -153,7 +156,10 @@ namespace MelriRex.Widgets
 				var newBoolVal = ((CheckBox) sender).IsChecked;
 				var args = new PropGridEventArgs(theProp.Prop.Name, null, newBoolVal);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, newBoolVal, oldBoolVal);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, newBoolVal, oldBoolVal);
 				if (args.Cancel)
 					((CheckBox) sender).IsChecked = oldBoolVal;
 			}
@@ -169,7 +175,10 @@ namespace MelriRex.Widgets
 
 				var args = new PropGridEventArgs(theProp.Prop.Name, null, val);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, val, oldValue);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, val, oldValue);
 				if (args.Cancel) {
 					((TextBox) sender).Text = oldValue == null ? null : oldValue.ToString();
 					return;
@@ -187,7 +196,10 @@ namespace MelriRex.Widgets
 
 				var args = new PropGridEventArgs(theProp.Prop.Name, null, pt);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, pt, oldValue);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, pt, oldValue);
 				if (args.Cancel) {
 					((TextBox) sender).Text = oldValue == null ? null : oldValue.ToString();
 					return;
@@ -198,7 +210,10 @@ namespace MelriRex.Widgets
 				var newValue = ((TextBox) sender).Text.Trim();
 				var args = new PropGridEventArgs(theProp.Prop.Name, null, newValue);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, newValue, oldValue);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, newValue, oldValue);
 				if (args.Cancel) {
 					((TextBox) sender).Text = oldValue;
 					return;
@@ -210,7 +225,10 @@ namespace MelriRex.Widgets
 				newValue = newValue.ToUpper();
 				var args = new PropGridEventArgs(theProp.Prop.Name, null, newValue);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, newValue, oldValue);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, newValue, oldValue);
 				if (args.Cancel) {
 					((TextBox) sender).Text = oldValue;
 					return;
@@ -230,7 +248,10 @@ namespace MelriRex.Widgets
 
 				var args = new PropGridEventArgs(theProp.Prop.Name, null, newValue);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, newValue, oldValue);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, newValue, oldValue);
 				if (args.Cancel) {
 					((TextBox) sender).Text = oldValue.ToString();
 					return;
@@ -248,7 +269,10 @@ namespace MelriRex.Widgets
 
 				var args = new PropGridEventArgs(theProp.Prop.Name, null, newValue);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, newValue, oldValue);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, newValue, oldValue);
 				if (args.Cancel) {
 					((TextBox) sender).Text = oldValue.ToString();
 					return;
@@ -263,7 +287,10 @@ namespace MelriRex.Widgets
 				CadColor? newColor = new CadColor(colorBrush.Color);
 				var args = new PropGridEventArgs(theProp.Prop.Name, null, newColor);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, newColor, oldValue);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, newColor, oldValue);
 				if (args.Cancel)
 					((TextBlock) sender).Background = oldValue.GetValueOrDefault().ToSolidBrush();
 			}
@@ -279,7 +306,10 @@ namespace MelriRex.Widgets
 
 				PropGridEventArgs args = new PropGridEventArgs(theProp.Prop.Name, null, newValue);
 				OnPropChanging(args);
-				AddChangedProp(theProp.Prop.Name, newValue, oldValue);
+				if (args.Cancel)
+					_changedPropMap.Remove(theProp.Prop.Name);
+				else
+					AddChangedProp(theProp.Prop.Name, newValue, oldValue);
 				if (args.Cancel)
 					((ComboBox) sender).SelectedItem = oldValue;
 			}
