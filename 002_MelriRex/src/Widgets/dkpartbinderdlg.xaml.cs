@@ -73,7 +73,7 @@ namespace MelriRex.Widgets
 		{
 			PropRow datasheetsRow = null;
 			PropRow productPhotosRow = null;
-			int DescriptionIndex = _propRows.IndexOf(_propRows.FirstOrDefault(x => x.Name == Description));
+			int DescriptionIndex = Math.Max(0, _propRows.IndexOf(_propRows.FirstOrDefault(x => x.Name == Description)));
 
 
 			// Copied before _pn.Props.Clear() below, which would otherwise empty the list being
@@ -90,7 +90,8 @@ namespace MelriRex.Widgets
 				}
 			}
 
-			// Added only when missing, right after DESCRIPTION, as N/A if the part type has none.
+			// Added only when missing, right after DESCRIPTION (or the part number when there is no
+			// DESCRIPTION row), as N/A if the part type has none.
 			// tempList has no catalog-number row, so its index is one lower: DESCRIPTION at row 3
 			// puts DATASHEETS at row 4 here and index 3 there.
 			if (_propRows.All(x => x.Name != Datasheets)) {
