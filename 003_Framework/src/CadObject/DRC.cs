@@ -78,6 +78,8 @@ namespace Framework.CadObject
 
         private static DateTime _lastDrcModifiedTime;
 
+        private bool _hasRun;
+
         private readonly HashSet<Pnt> _holeSet                 = new HashSet<Pnt>();
         private readonly List<Tuple<int, RulesDeck>> _maxDrillDiams   = new List<Tuple<int, RulesDeck>>();
         private readonly List<Tuple<int, RulesDeck>> _minAnnulars     = new List<Tuple<int, RulesDeck>>();
@@ -559,7 +561,7 @@ namespace Framework.CadObject
                             if (drill < _minDrill)
                                 _minDrill = drill;
                             CheckPadAnnular(cpPin as Pad);
-                            CheckDrill(cpPin, new Circle(cpPin.Location, drill / 2));
+                            CheckDrill(cpPin, new Circle(cpPin.WorldLocation, drill / 2));
                         }
                     }
                 }
@@ -966,9 +968,9 @@ namespace Framework.CadObject
         /// </summary>
         public void Run(bool forceRun = false)
         {
-            // _lastDrcModifiedTime is static, so all DRC instances share one cache stamp. A run on
-            // one board marks every instance as current until the undo manager's time changes.
-            if (!forceRun && _lastDrcModifiedTime == LastModifiedPcbTime) return;
+            // _lastDrcModifiedTime is static, so all DRC instances that have already run share one
+            // cache stamp; an instance that has never run always runs once.
+            if (!forceRun && _hasRun && _lastDrcModifiedTime == LastModifiedPcbTime) return;
 
             _board.ResetViolations();
             _violations.Clear();
@@ -1007,6 +1009,7 @@ namespace Framework.CadObject
             // The cache stamp is taken only after every check has finished, so a run that throws
             // is repeated next time.
             _lastDrcModifiedTime = LastModifiedPcbTime;
+            _hasRun = true;
         }
 
         /// <summary>
