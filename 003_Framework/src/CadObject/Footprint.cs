@@ -147,11 +147,11 @@ namespace Framework.CadObject
                 case DbClassId.PcbPad:
                 case DbClassId.PcbText:
                 case DbClassId.PcbPoly:
+                case DbClassId.PcbTie:
                     _childList.Add(child);
                     break;
                 default:
-                    // Only pads, text and polys are accepted. DeSerialize also adds Ties through
-                    // AddChild, and those reach this throw.
+                    // Only pads, text, polys and ties are accepted.
                     throw new Exception("Adding invalid child type to footprint.");
             }
         }
@@ -374,8 +374,7 @@ namespace Framework.CadObject
         {
             Location = new Pnt(loc);
             foreach (DbBase child in _childList) {
-                // Footprint children are never Ties through DoAddChild, so this loop only acts on
-                // Ties that got into _childList some other way.
+                // Only Tie children are acted on by this loop.
                 if (child is Tie) {
                     Tie tie = child as Tie;
                     if (tie.Net != null) {
