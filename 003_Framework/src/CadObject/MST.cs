@@ -104,9 +104,9 @@ namespace Framework.CadObject
             for (int i = net.ChildList.Count - 1; i >= 0; i--) {
                 if (net.ChildList[i].ClassId == DbClassId.PcbRoute) {
                     Route track = net.ChildList[i] as Route;
-                    // Two-corner Top-layer tracks are the rat links this class creates, so they
-                    // are thrown away and rebuilt.
-                    if (track.Count == 2 && track.GetCornerLayer(0) == Layer.Top)
+                    // Two-corner Rats-layer tracks are the rat links this class creates, so they
+                    // are thrown away and rebuilt; copper stays.
+                    if (track.IsCompletelyUnrouted())
                         net.RemoveChild(track);
                 }
             }
