@@ -963,7 +963,7 @@ namespace Framework.CadObject
                   // Outlines block the pour along each flattened edge, by half their width plus
                   // spacing.
                   Shape poly2 = new ThickSeg(pp[i].Pnt, pp[i + 1].Pnt, poly.LineWidth / 2 + poly.Spacing);
-                  TransformToWorld(ref poly2);
+                  poly.TransformToWorld(ref poly2);
                   shapeList.Add(poly2);
                 }
               }
@@ -1268,10 +1268,11 @@ namespace Framework.CadObject
       // is rebuilt from the pruned tree below.
       for (int idx = fillRoot.Count - 1; idx >= 0; --idx)
       {
-        AddConnectedFill(fillRoot[idx], qtConnect, viaSpacing / 2);
+        if (!AddConnectedFill(fillRoot[idx], qtConnect, viaSpacing / 2))
+          fillRoot.RemoveAt(idx);
       }
 
-      if (fillRoot.Count > 0)
+      if (fillList.Count > 0)
       {
         fillList.Clear();
       }
