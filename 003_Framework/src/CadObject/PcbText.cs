@@ -220,9 +220,12 @@ namespace Framework.CadObject
 
                 if (mirror)
                 {
-                    // Horizontal flip here...
-                    int newLeft = 2 * this.Location.X - b.Left;
-                    int newRight = 2 * this.Location.X - b.Right;
+                    // Horizontal flip here, about the text's world location...
+                    Pnt worldLoc;
+                    double worldRot;
+                    GetWorldTransform(out worldLoc, out worldRot);
+                    int newLeft = 2 * worldLoc.X - b.Left;
+                    int newRight = 2 * worldLoc.X - b.Right;
                     b.Left = Math.Min(newLeft, newRight);
                     b.Right = Math.Max(newLeft, newRight);
                 }
