@@ -164,7 +164,7 @@ namespace Framework.CadObject
             else if (Obj2 != null)
                 code = Geom.Geom.PerfectlyHashThem(code, Obj2.GetHashCode());
             if (RulesDeck != null)
-                code = Geom.Geom.PerfectlyHashThem(code, Int32.Parse(RulesDeck.ServiceId));
+                code = Geom.Geom.PerfectlyHashThem(code, RulesDeck.GetHashCode());
             return code;
         }
 
@@ -173,10 +173,10 @@ namespace Framework.CadObject
             if (obj == null || !(obj is PcbViolation))
                 return false;
             PcbViolation V2 = obj as PcbViolation;
-            if (_layer == V2._layer && Category == V2.Category)
+            if (_layer == V2._layer && Category == V2.Category && RulesDeck == V2.RulesDeck)
             {
-                // The object pair matches in either order; RulesDeck, description and waiver play
-                // no part in equality.
+                // The object pair matches in either order; violations of different rules decks
+                // stay distinct, and description and waiver play no part in equality.
                 if ((Obj1 == V2.Obj1 && Obj2 == V2.Obj2) || (Obj1 == V2.Obj2 && Obj2 == V2.Obj1))
                     return true;
             }
