@@ -204,7 +204,7 @@ namespace Framework.CadObject
                 UInt32 v2 = ((UInt32?)prop2.Value).GetValueOrDefault();
                 return v1 == v2;
             }
-            if (ReferenceEquals(ctf.PropType, typeof(double)))
+            if (ReferenceEquals(ctf.PropType, typeof(double)) || ReferenceEquals(ctf.PropType, typeof(PhysAreaUnit)))
             {
                 double v1 = ((double?)prop1.Value).GetValueOrDefault();
                 double v2 = ((double?)prop2.Value).GetValueOrDefault();
