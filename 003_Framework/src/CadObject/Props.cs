@@ -60,8 +60,9 @@ namespace Framework.CadObject
             if (_propList == null)
                 return null;
 
+            var upperName = name == null ? null : name.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
             foreach (var prop in _propList)
-                if (!(prop is IndexedProp) && prop.Name == name)
+                if (!(prop is IndexedProp) && (prop.Name == name || prop.Name == upperName))
                     return prop.Value;
 
             return null;
@@ -185,8 +186,8 @@ namespace Framework.CadObject
         // For indexed properties with multiple values
         public object GetProp(string name, int index)
         {
-            // Compares the name as given; indexed entries stored by SetProp are upper-case, so a
-            // lower-case name finds nothing.
+            // Compares the name as given and upper-cased, since indexed entries stored by SetProp
+            // are upper-case.
             if (name == null)
                 throw new Exception("Attempting to get a property with null name.");
 
@@ -198,7 +199,7 @@ namespace Framework.CadObject
                 if (prop is IndexedProp)
                 {
                     var iProp = prop as IndexedProp;
-                    if (iProp.Index == index && prop.Name == name)
+                    if (iProp.Index == index && (prop.Name == name || prop.Name == name.ToUpper()))
                         return prop.Value;
                 }
             }
@@ -396,10 +397,11 @@ namespace Framework.CadObject
 
         public void CopyFrom(Props src)
         {
-            // A source with entries replaces the whole list; an empty source leaves the current
-            // entries in place, and if the list is null nothing is added.
+            // A source with entries replaces the whole list; an empty source leaves the list null.
             if (src.Count > 0)
                 _propList = new List<Prop>();
+            else
+                _propList = null;
 
             foreach (var prop in src.List)
             {
