@@ -348,7 +348,7 @@ namespace Framework.CadObject
             {
                 _end.AddTrack(this);
 
-                if (Count == 0)
+                if (Count == 0 || (Count == 1 && _start != null))
                 {
                     // add a corner
                     Crn c = new Crn(new Geom.Pnt(_end.WorldLocation), 0, Framework.CadObject.Layer.Rats, Framework.CadObject.CornerFlags.NoFlags);
