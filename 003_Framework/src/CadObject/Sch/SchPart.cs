@@ -108,7 +108,11 @@ namespace Framework.CadObject.Sch
 
                 // The part's own current refdes is released first; otherwise setting a part to the
                 // refdes it already has would count as a clash and renumber it.
-                _refDesMap.Remove(_refDes);
+                SchPart owner;
+                if (_refDesMap.TryGetValue(_refDes, out owner) && owner == this)
+                {
+                    _refDesMap.Remove(_refDes);
+                }
                 // On a clash the requested value is replaced by the next free prefix plus number,
                 // so this setter can store a value other than the one given.
                 if (_refDesMap.ContainsKey(value))
@@ -376,9 +380,10 @@ namespace Framework.CadObject.Sch
             part._partType = PartType;
             if (_sections != null)
             {
-                // The sections are deep-copied, but the copy keeps the parent link that its
-                // constructor set on the original empty set, not one pointing at the copied set.
+                // The sections are deep-copied and the copied set's parent link is pointed at the
+                // new part.
                 part._sections = (SchSymbolSet)_sections.DeepCopy();
+                part._sections.Parent = part;
             }
             return part;
         }
