@@ -263,7 +263,7 @@ namespace Framework.CadObject.Sch
             TransformToWorld(ref s);
             // A hit reports distance 0 and the area of the trimmed box, so among overlapping hits
             // the smaller object can be chosen.
-            if (shape.PntInside(ticket.PickLoc))
+            if (s.Bounds().PntInside(ticket.PickLoc))
             {
                 ticket.BestDistance = 0;
                 ticket.BestObject = this;
@@ -309,7 +309,8 @@ namespace Framework.CadObject.Sch
             elem.Add(new XAttribute("Rot", Rotation.ToString()));
 
             elem.Add(new XAttribute("Type", PortType.ToString()));
-            elem.Add(new XAttribute("NetName", NetName));
+            if (NetName != null)
+                elem.Add(new XAttribute("NetName", NetName));
 
             // Child objects
             XElement childElem;
