@@ -392,6 +392,7 @@ namespace Framework.CadObject.Sch
                     // outer 10% on each side marks which edge or corner was hit. Width 200 with a
                     // hit at 15 from Left gives 7.5, so Left is flagged.
                     Pnt rel = new Pnt(ticket.PickLoc.X - Left, ticket.PickLoc.Y - Bottom);
+                    ticket.OutCode = 0;
                     double relX = 100.0 / Width * rel.X;
                     double relY = 100.0 / Height * rel.Y;
 
