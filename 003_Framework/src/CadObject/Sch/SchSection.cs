@@ -260,7 +260,7 @@ namespace Framework.CadObject.Sch
             refDes += SectionName;
             // A part designator and section name that are both empty fall back to the stored
             // designator property.
-            if (refDes.Length == 0) refDes = (string)this[SysPropId.SchRefDes]!;
+            if (refDes.Length == 0) refDes = (string)base[SysPropId.SchRefDes]!;
             if (refDes == null) refDes = prefix + "???";
             return refDes;
         }
@@ -344,7 +344,7 @@ namespace Framework.CadObject.Sch
 
             // A point inside is an exact hit at distance 0. An earlier exact hit with an equal or
             // smaller area wins, so the innermost object takes the pick.
-            if (extents.PntInside(ticket.PickLoc))
+            if (shape.Bounds().PntInside(ticket.PickLoc))
             {
                 if ((ticket.BestDistance <= 0) && (ticket.BestArea <= ((Shape)extents).Area())) return;
 
