@@ -197,6 +197,11 @@ namespace Framework.CadObject.Sch
             sec.Parent = null;
             sec.OwningSymbolSet = this;
 
+            if (object.ReferenceEquals(sec, CurrentSection))
+            {
+                CurrentSection = _childList.Count > 0 ? _childList[0] as SchSection : null;
+            }
+
             return sec;
         }
 
