@@ -211,8 +211,9 @@ namespace Framework.CadObject.Sch
          }
          _partList.Add(part);
          part.Parent = this;
-         // Unlike DoAddChild, this call does not check Mapper for null.
-         CadFramework.Mapper.SendMessage("PartCountChanged", null);
+         // As in DoAddChild, no message is sent while Mapper is null.
+         if (CadFramework.Mapper != null)
+            CadFramework.Mapper.SendMessage("PartCountChanged", null);
          if (CadFramework.CurrentController != null)
          CadFramework.CurrentController.AddUndoOperation(part, RemovePart, part);
       }
