@@ -15,7 +15,7 @@ namespace Framework
         /// <summary>
         /// Commands added by code rather than found from controls; they survive a remap.
         /// </summary>
-        public bool ManuallyAdded { get; private set; }
+        public bool ManuallyAdded { get; internal set; }
 
         /// <summary>
         /// Null until the command gets its first accelerator.

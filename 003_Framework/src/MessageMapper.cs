@@ -502,6 +502,7 @@ namespace Framework {
                 _commandMap[msgName] = cmd;
             } else {
                 cmd = _commandMap[msgName];
+                cmd.ManuallyAdded = true;
                 cmd.AddAccel(accel);
             }
         }
