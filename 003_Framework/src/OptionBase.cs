@@ -165,9 +165,9 @@ namespace Framework
             get
             {
                 double val;
-                // TryParse uses the current culture here, while the limits are parsed with
+                // TryParse uses invariant culture here, as the limits are parsed with
                 // invariant culture.
-                if (!double.TryParse(CurrentValue, out val))
+                if (!double.TryParse(CurrentValue, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
                 {
                     return string.Format(CadFramework.Rm.GetString("RulesDeck_InvalidTextScalarChoice"), Label, MinValue.ToString(CultureInfo.InvariantCulture), MaxValue.ToString(CultureInfo.InvariantCulture));
                 }
