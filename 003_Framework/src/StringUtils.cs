@@ -82,9 +82,9 @@ namespace Framework {
                         num += step;
                         newName += num.ToString();
                         stepped = true;
+                        numCount++;
                     } else {
-                        // Counting stops at the stepped group; numbers after it are copied as they
-                        // stand.
+                        // Every other number is copied as it stands.
                         numCount++;
                         newName += s;
                     }
