@@ -32,8 +32,7 @@ namespace Framework.Undo
         public bool Paused { get { return _paused; } set { _paused = value; } }
         /// <summary>
         /// Compares stack depth with a marked depth; setting it marks the current depth. Once the
-        /// limit is reached, a push and a trim leave the depth unchanged, so a change can read as
-        /// unchanged.
+        /// limit is reached, a trim lowers the marked depths, so a change still reads as changed.
         /// </summary>
         public bool HasChanged { get { return _undoStack.Count != _markDepth; } set { _markDepth = _undoStack.Count; } }
         /// <summary>
@@ -55,6 +54,8 @@ namespace Framework.Undo
             if (_undoStack.Count >= UndoLimit)
             {
                 _undoStack.RemoveAt(_undoStack.Count - 1);
+                _markDepth--;
+                _markLastSaveDepth--;
             }
             _undoStack.Insert(0, frame);
         }
