@@ -247,6 +247,11 @@ namespace Geom
                     {
                         d2 = p1.SquaredDistance(p2);
                         d3 = p4.SquaredDistance(p3);
+                        if (d2 > d3 ? d2 < EpsilonSquared : d3 < EpsilonSquared)
+                        {
+                            outPath.Add(new PolyPnt(d2 > d3 ? p2 : p3));
+                            return;
+                        }
                     }
                     else
                     {
