@@ -383,10 +383,10 @@ namespace Geom
 		}
 
 		/// <summary>
-		/// A segment counts only when exactly one end is inside. A chord with both ends outside
-		/// gives false.
+		/// A segment counts when exactly one end is inside, or when both ends are outside and
+		/// the segment passes through the circle.
 		/// </summary>
-		public Boolean Intersects(Seg s) { return (Contains(s.P1) && !Contains(s.P2)) || (!Contains(s.P1) && Contains(s.P2)); }
+		public Boolean Intersects(Seg s) { return (Contains(s.P1) && !Contains(s.P2)) || (!Contains(s.P1) && Contains(s.P2)) || (!Contains(s.P1) && !Contains(s.P2) && Center.Distance(s) < Radius); }
 
 		public Boolean Intersects(ThickSeg s) { return Intersects(s.GetPath()); }
 
