@@ -170,14 +170,22 @@ namespace Geom
 			}
 		}
 		public Poly Insert (int index, PolyPnt item) {
-			// Insert stores a copy of the item while Add stores the item itself; neither clears
+			// Insert stores a copy of the item while Add stores the item itself; both clear
 			// the cached triangulation.
 			_pnts.Insert (index, new PolyPnt (item));
+			if (_triangulation != null) {
+				_triangulation.Clear ();
+				_triangulation = null;
+			}
 			return this;
 		}
 		public Poly Add (int x, int y) {return Add (new PolyPnt (x,y));}
 		public Poly Add (PolyPnt p) {
 			_pnts.Insert (Count, p);
+			if (_triangulation != null) {
+				_triangulation.Clear ();
+				_triangulation = null;
+			}
 			return this;
 		}
 		public Poly Add (Poly tail) {
@@ -341,6 +349,10 @@ namespace Geom
 			if (factor <= 0.0) {
 				throw new Exception ("Scale must be a number greater than zero.");
 			}
+			if (_triangulation != null) {
+				_triangulation.Clear ();
+				_triangulation = null;
+			}
 			for (int i = 0; i < Count; ++i) {
 				PolyPnt p = _pnts [i];
 				p.Scale(factor, factor);
@@ -348,6 +360,10 @@ namespace Geom
 			}
 		}
 		public override void Mirror() {
+			if (_triangulation != null) {
+				_triangulation.Clear ();
+				_triangulation = null;
+			}
 			for (int i = 0; i < Count; ++i) {
 				PolyPnt p = _pnts [i];
 				p.X = -p.X;
@@ -357,6 +373,10 @@ namespace Geom
 		public override Poly GetPath () {return new Poly (this);}
 
 		public void MirrorVert() {
+			if (_triangulation != null) {
+				_triangulation.Clear ();
+				_triangulation = null;
+			}
 			for (int i = 0; i < Count; ++i) {
 				PolyPnt p = _pnts [i];
 				p.Y = -p.Y;
