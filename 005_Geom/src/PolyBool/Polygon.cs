@@ -22,16 +22,22 @@ namespace Geom.PolyBool
 
         public Polygon(Polygon p)
         {
-            // Copies by following Next until null, so it only ends for an unclosed chain of
-            // vertices.
+            // Copies by following Next until null or back at First, so both an unclosed chain
+            // and a closed ring of vertices are copied.
             First = new Vertex(p.First);
             Vertex v = First;
-            Vertex pV = p.First;
-            while (pV != null)
+            Vertex pV = p.First.Next;
+            while (pV != null && pV != p.First)
             {
                 v.Next = new Vertex(pV);
+                v.Next.Prev = v;
                 pV = pV.Next;
                 v = v.Next;
+            }
+            if (pV == p.First)
+            {
+                v.Next = First;
+                First.Prev = v;
             }
         }
 
