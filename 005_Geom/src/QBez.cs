@@ -43,11 +43,13 @@ namespace Geom {
     }
 
     /// <summary>
-    /// Bounds are computed from the flattened curve, which is rebuilt on every read.
+    /// Bounds are computed from the flattened curve plus both end points, which is rebuilt on every read.
     /// </summary>
     public Rct Bounds {
       get {
         var fp = FlattenBez();
+        fp.Add(new PolyPnt(_p1));
+        fp.Add(new PolyPnt(_p3));
         return fp.Bounds(0);
       }
     }
