@@ -318,16 +318,21 @@ namespace Geom {
         Top = -l;
         return;
       }
-      // For other angles only two corners are rotated. The result spans just those two points, not
+      // For other angles all four corners are rotated. The result is the axis aligned bounds of
       // the full rotated rectangle.
       Pnt ll = new Pnt(Left, Bottom);
       Pnt ur = new Pnt(Right, Top);
+      Pnt lr = new Pnt(Right, Bottom);
+      Pnt ul = new Pnt(Left, Top);
       ll.Rotate(angle);
       ur.Rotate(angle);
-      Left = ll.X;
-      Bottom = ll.Y;
-      Right = ur.X;
-      Top = ur.Y;
+      lr.Rotate(angle);
+      ul.Rotate(angle);
+      Invalidate();
+      Union(ll);
+      Union(ur);
+      Union(lr);
+      Union(ul);
       Sanitize();
     }
     #endregion
@@ -479,13 +484,13 @@ namespace Geom {
     }
     public bool Contians(Circle c) {
       // These are distances from the center to each edge along the axes. The test needs every edge
-      // to be closer than the radius.
+      // to be at least the radius away.
       int dl = c.Center.Distance(new Pnt(Left, c.Center.Y));
       int dr = c.Center.Distance(new Pnt(Right, c.Center.Y));
       int db = c.Center.Distance(new Pnt(c.Center.X, Bottom));
       int dt = c.Center.Distance(new Pnt(c.Center.X, Top));
-      return Contains(c.Center) && dl < c.Radius && dr < c.Radius &&
-        db < c.Radius && dt < c.Radius;
+      return Contains(c.Center) && dl >= c.Radius && dr >= c.Radius &&
+        db >= c.Radius && dt >= c.Radius;
     }
 
     public override bool Contains(Shape shape) {
