@@ -426,13 +426,13 @@ namespace Geom {
                 p2Memb = p1;
             }
 
-            // The radius offset is added from the point on this segment, so the second end lies at
-            // the widened edge of obj2.
-            Double slope = p2Memb.SlopeTo(p1Memb);
+            // The radius offset is added from the point on obj2's centerline toward this segment,
+            // so the first end lies at the widened edge of obj2.
+            Double slope = p1Memb.SlopeTo(p2Memb);
             p1 = new Pnt(obj2.Radius, 0);
             p1.Rotate(slope);
-            p1 += p2Memb;
-            return new Seg(p1Memb, p1);
+            p1 += p1Memb;
+            return new Seg(p1, p2Memb);
         }
 
         public Seg ClosestApproach(Arc obj2) {
@@ -710,6 +710,10 @@ namespace Geom {
         public override Boolean Intersects(Shape shape) {
             if (shape is Pnt) {
                 return IsOnPnt((Pnt)shape);
+            }
+            if (shape is Seg) {
+                Pnt intx;
+                return Intersect((Seg)shape, out intx);
             }
             return shape.Intersects(this);
         }
