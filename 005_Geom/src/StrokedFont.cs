@@ -798,7 +798,7 @@ namespace Geom {
 			glyph.AddSeg(new Pnt(5000000, 6500000), new Pnt(5750000, 6500000));
 			glyph.AddSeg(new Pnt(5750000, 6500000), new Pnt(6500000, 5750000));
 			glyph.AddSeg(new Pnt(6500000, 5750000), new Pnt(6500000, 2000000));
-			glyph.AddSeg(new Pnt(4250000, 5750000), new Pnt(4250000, 4250000));
+			glyph.AddSeg(new Pnt(4250000, 5750000), new Pnt(4250000, 2000000));
 			_glyphs[109] = glyph;
 
 			// character('n')
