@@ -182,11 +182,13 @@ namespace Geom {
 
             Int32 minDist = Int32.MaxValue;
             Pnt p1Memb = new Pnt();
+            Pnt p2Memb = new Pnt();
             Pnt p1 = Seg.P1.ClosestPoint(obj2.P1, obj2.P2);
             Int32 d = Seg.P1.Distance(p1);
             if (d < minDist) {
                 minDist = d;
                 p1Memb = p1;
+                p2Memb = Seg.P1;
             }
 
             p1 = Seg.P2.ClosestPoint(obj2.P1, obj2.P2);
@@ -194,14 +196,14 @@ namespace Geom {
             if (d < minDist) {
                 minDist = d;
                 p1Memb = p1;
+                p2Memb = Seg.P2;
             }
 
-            minDist = Int32.MaxValue;
-            Pnt p2Memb = new Pnt();
             p1 = obj2.P1.ClosestPoint(Seg.P1, Seg.P2);
             d = obj2.P1.Distance(p1);
             if (d < minDist) {
                 minDist = d;
+                p1Memb = obj2.P1;
                 p2Memb = p1;
             }
             
@@ -209,6 +211,7 @@ namespace Geom {
             d = obj2.P2.Distance(p1);
             if (d < minDist) {
                 minDist = d;
+                p1Memb = obj2.P2;
                 p2Memb = p1;
             }
 
