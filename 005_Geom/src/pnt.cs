@@ -333,12 +333,11 @@ namespace Geom {
             if (start > end && m < start)
                 m += 360;
             int res;
-            // Outside the swept range the distance is taken to the endpoint on that side of the
-            // range, not to the nearer endpoint.
+            // Outside the swept range the distance is taken to the nearer of the two endpoints.
             if (m < start)
-                res = Distance(a.Start);
+                res = Math.Min(Distance(a.Start), Distance(a.End));
             else if (m > start + sweep)
-                res = Distance(a.End);
+                res = Math.Min(Distance(a.Start), Distance(a.End));
             else {
                 // dist is from center of arc so subtract out radius...
                 res = Distance(a.Center);
@@ -871,7 +870,7 @@ namespace Geom {
 
             int hypNext = next.Distance(curr);
             double rotNext = next.SlopeTo(curr);
-            rotNext += angleStep / 2;
+            rotNext += angleStepNext / 2;
             rotNext /= angleStepNext;
             rotNext = Math.Floor(rotNext);
             rotNext *= angleStepNext;
@@ -917,7 +916,7 @@ namespace Geom {
 
             int hypNext = next.Distance(curr);
             double rotNext = next.SlopeTo(curr);
-            rotNext += angleStep / 2;
+            rotNext += angleStepNext / 2;
             rotNext /= angleStepNext;
             rotNext = Math.Floor(rotNext);
             rotNext *= angleStepNext;
@@ -1157,6 +1156,6 @@ namespace Geom {
             return res;
         }
 
-        public static Pnt Infinity { get { return new Pnt(int.MaxValue, int.MaxValue); } }
+        public static Pnt Infinity { get { return new Pnt(int.MaxValue - 1, int.MaxValue - 1); } }
     }
 }
