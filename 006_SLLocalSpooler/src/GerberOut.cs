@@ -17,6 +17,7 @@ namespace SLLocalSpooler {
         XElement _el;
         int _lastDCode;
         Pnt _lastPnt = new Pnt(0,0);
+        bool _lastPntValid;
         Dictionary<int, Aperture> dCodeToAppMap = new Dictionary<int, Aperture>();
 
         string UnitToTenKInchDecimal(int val) {
@@ -40,6 +41,7 @@ namespace SLLocalSpooler {
                 StringUtils.WriteLine(_sb, "G54D" + dCode.ToString() + "*");
                 _lastDCode = dCode;
                 _lastPnt = new Pnt(0, 0);
+                _lastPntValid = false;
             }
         }
 
@@ -163,6 +165,7 @@ namespace SLLocalSpooler {
                                 StringUtils.WriteLine(_sb, "X" + UnitToTenKInch(polyPnt.X) + "Y" + UnitToTenKInch(polyPnt.Y) + "D01*");
                             }
                             StringUtils.WriteLine(_sb, "G37*");
+                            _lastPntValid = false;
                         }
                     }
                 } else {
@@ -177,27 +180,31 @@ namespace SLLocalSpooler {
                                 Pnt center = thickSeg.Seg.Center;
                                 StringUtils.WriteLine(_sb, "X" + UnitToTenKInch(center.X) + "Y" +
                                     UnitToTenKInch(center.Y) + "D03*");
+                                _lastPntValid = false;
                                 break;
                             default:
                                 // When a stroke starts where the previous one ended, the move is
                                 // left out so connected segments form one continuous path.
-                                if(thickSeg.Seg.P1 != _lastPnt) {
+                                if(!_lastPntValid || thickSeg.Seg.P1 != _lastPnt) {
                                     StringUtils.WriteLine(_sb, "X" + UnitToTenKInch(thickSeg.Seg.P1.X) + "Y" +
                                         UnitToTenKInch(thickSeg.Seg.P1.Y) + "D02*");
                                 }
                                 StringUtils.WriteLine(_sb, "X" + UnitToTenKInch(thickSeg.Seg.P2.X) + "Y" +
                                     UnitToTenKInch(thickSeg.Seg.P2.Y) + "D01*");
                                 _lastPnt = thickSeg.Seg.P2;
+                                _lastPntValid = true;
                                 break;
                         }
                     } else if (feature.Shape is Circle) {
                         Circle circle = feature.Shape as Circle;
                         StringUtils.WriteLine(_sb, "X" + UnitToTenKInch(circle.Center.X) + "Y" +
                             UnitToTenKInch(circle.Center.Y) + "D03*");
+                        _lastPntValid = false;
                     } else if (feature.Shape is Rct) {
                         Rct rct = feature.Shape as Rct;
                         StringUtils.WriteLine(_sb, "X" + UnitToTenKInch(rct.Center.X) + "Y" +
                             UnitToTenKInch(rct.Center.Y) + "D03*");
+                        _lastPntValid = false;
                     } else if (feature.Shape is Poly) {
                         Aperture app = dCodeToAppMap[feature.DCode];
                         // Only polygons with a rectangular aperture are flashed, at their bounding
@@ -206,6 +213,7 @@ namespace SLLocalSpooler {
                             Rct bounds = feature.Shape.Bounds(0);
                             Pnt center = bounds.Center;
                             StringUtils.WriteLine(_sb, "X" + UnitToTenKInch(center.X) + "Y" + UnitToTenKInch(center.Y) + "D03*");
+                            _lastPntValid = false;
                         }
                     }
                 }

@@ -79,8 +79,8 @@ public class SpoolerTests
         // The mask opens each pad 5 mil wider all round; the via is tented.
         Assert.Equal(new[] { "%LNSTD*%", "%LPD*%", "G54D13*", "X10000Y10000D03*", "G54D15*", "X20000Y10000D03*", "M02*", "" }, Body(files["sm1"]));
         Assert.Equal(new[] { "%LNSTD*%", "%LPD*%", "G54D13*", "X10000Y10000D03*", "M02*", "" }, Body(files["sm2"]));
-        Assert.Equal(new[] { "%LNERASE*%", "%LPC*%", "G54D11*", "X50000Y0D01*", "X50000Y30000D01*", "X0Y30000D01*", "X0Y0D01*",
-            "%LNSTD*%", "%LPD*%", "G54D10*", "X50000Y0D01*", "X50000Y30000D01*", "X0Y30000D01*", "X0Y0D01*", "M02*", "" }, Body(files["outline"]));
+        Assert.Equal(new[] { "%LNERASE*%", "%LPC*%", "G54D11*", "X0Y0D02*", "X50000Y0D01*", "X50000Y30000D01*", "X0Y30000D01*", "X0Y0D01*",
+            "%LNSTD*%", "%LPD*%", "G54D10*", "X0Y0D02*", "X50000Y0D01*", "X50000Y30000D01*", "X0Y30000D01*", "X0Y0D01*", "M02*", "" }, Body(files["outline"]));
 
         Assert.Equal(new[] { "M48", "M72, LZ", "T1C0.0300", "T2C0.0135", "%", "T1", "X1.0000Y1.0000", "T2", "X1.5000Y1.0000", "T00", "M30", "" }, Lines(files["drill"]));
         // Plated holes and vias stay out of the non-plated file.
