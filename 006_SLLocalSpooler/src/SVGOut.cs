@@ -206,12 +206,13 @@ namespace SLLocalSpooler
 				if (feature.Shape is ThickSeg)
 				{
 					ThickSeg seg = feature.Shape as ThickSeg;
-					// Spokes carry no colour attributes, so they rely on inherited or default
-					// styling.
-					_sb.WriteLine("      <line x1=\"" + ToMilsStr(seg.Seg.P1.X) +
-					  "\" y1=\"" + ToMilsStr(seg.Seg.P1.Y) + "\" x2=\"" +
-					  ToMilsStr(seg.Seg.P2.X) + "\" y2=\"" + ToMilsStr(seg.Seg.P2.Y) +
-					  "\" stroke-width=\"" + ToMilsStr(seg.Radius * 2) + "\" />");
+					// Spokes are drawn in the current layer colour, like other lines.
+					Write(_sb, "line", _layerColor,
+						"x1", ToMilsStr(seg.Seg.P1.X),
+						"y1", ToMilsStr(seg.Seg.P1.Y),
+						"x2", ToMilsStr(seg.Seg.P2.X),
+						"y2", ToMilsStr(seg.Seg.P2.Y),
+						"stroke-width", ToMilsStr(seg.Radius * 2));
 				}
 				else
 				{
