@@ -495,19 +495,19 @@ namespace Router
 
         public void AutoWire()
         {
-            if (_autoWireThread != null && _autoWireThread.IsAlive)
+            var oldThread = _autoWireThread;
+            if (oldThread != null && oldThread.IsAlive)
             {
-                // Reset before raising the abort flag, so the wait below ends on the worker's Set
-                // at the end of this run rather than on a signal left over from an earlier run.
+                // Reset before raising the abort flag, so the event is next set by the worker at
+                // the end of this run rather than left over from an earlier run.
                 _autoWireFinished.Reset();
                 _abortAutoWire = true;
-                // The wait is capped at 500 ms, so a worker that has not finished in that time is
-                // still running when the next worker starts, and both share the same router and
-                // from-to list.
-                _autoWireFinished.WaitOne(500); // wait for old thread to die (if stuck in a loop)
+                // The wait lasts until the old worker has exited, so the next worker never shares
+                // the router and from-to list with it.
+                oldThread.Join(); // wait for old thread to die
             }
-            // The flag is cleared before the new thread starts, so an old worker that is still
-            // running after the timeout also stops seeing the abort.
+            // The flag is cleared only after the old worker has exited, so the new worker starts
+            // without an abort.
             _abortAutoWire = false;
             var start = new ThreadStart(AutoWireWorker);
             _autoWireThread = new Thread(start) {Name = "AutoWireWorker"};
@@ -556,20 +556,20 @@ namespace Router
 
         public void WaitOnAutoWire()
         {
-            if (_autoWireThread != null && _autoWireThread.IsAlive)
+            var thread = _autoWireThread;
+            if (thread != null && thread.IsAlive)
             {
-                // The reset happens before an unbounded wait, so this returns only when the
-                // running worker sets the event at its end.
-                _autoWireFinished.Reset();
-                _autoWireFinished.WaitOne();
+                // This returns only when the running worker has exited.
+                thread.Join();
             }
         }
 
         public void WaitAutoWireComplete()
         {
-            if (_autoWireThread != null)
+            var thread = _autoWireThread;
+            if (thread != null)
             {
-                while (_autoWireThread.IsAlive)
+                while (thread.IsAlive)
                     Thread.Sleep(1);
             }
         }
