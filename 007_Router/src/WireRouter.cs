@@ -100,12 +100,7 @@ namespace Router {
             y1 = DbBase.UnitToSch(p1.Y);
             x2 = DbBase.UnitToSch(p2.X);
             y2 = DbBase.UnitToSch(p2.Y);
-            // Low ends are clamped before the swap and high ends only after it, so a reversed
-            // segment keeps whatever the swap brings.
-            if (x1 < 0) x1 = 0;
-            if (x2 >= _mazeWidth) x2 = _mazeWidth - 1;
-            if (y1 < 0) y1 = 0;
-            if (y2 >= _mazeHeight) y2 = _mazeHeight - 1;
+            // Ends are clamped after the swap, so a reversed segment is clamped the same way.
             if (x2 < x1) {
                 int tmp = x1;
                 x1 = x2;
@@ -116,6 +111,10 @@ namespace Router {
                 y1 = y2;
                 y2 = tmp;
             }
+            if (x1 < 0) x1 = 0;
+            if (x2 >= _mazeWidth) x2 = _mazeWidth - 1;
+            if (y1 < 0) y1 = 0;
+            if (y2 >= _mazeHeight) y2 = _mazeHeight - 1;
             for (int y = y1; y <= y2; y++) {
                 for (int x = x1; x <= x2; x++) {
                     // Assignment rather than OR clears any blocked bits here, so the target wave
