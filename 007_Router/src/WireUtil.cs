@@ -61,7 +61,7 @@ namespace Router {
                     break;
                 }
                 Seg seg = new Seg(wireToSplit.GetCornerLoc(i), wireToSplit.GetCornerLoc(i + 1));
-                if(seg.Distance(seg_loc) == 0) {
+                if(seg.Distance(seg_loc) == 0 && seg_loc != wireToSplit.GetCornerLoc(i + 1)) {
                     // A tie lying inside a segment gets its own corner, so both halves share an
                     // exact endpoint.
                     wireToSplit.InsertCorner(i + 1, seg_loc);
@@ -261,7 +261,7 @@ namespace Router {
                 }
             }
             if(!ok) {
-                for(int i = 0; i < changeList.Count; i++) {
+                for(int i = changeList.Count - 1; i >= 0; i--) {
                     WireChange change = changeList[i];
                     // Entries the loop never reached hold no saved value and are skipped.
                     if(object.ReferenceEquals(change.Val, null)) { continue; }
@@ -293,7 +293,7 @@ namespace Router {
                     }
                 }
             }
-            return true;
+            return ok;
         }
     }
 }
