@@ -104,13 +104,14 @@ namespace SVG
             if (translated)
             {
                 x = OX + x;
-                y = OY - y;
+                y = -y;
             }
 
             if (rotated)
             {
                 rx = OX + rx;
                 ry = OY - ry;
+                angle = -angle;
             }
 
             base.Origin(OX, OY);
