@@ -213,9 +213,9 @@ namespace SVG.Text
             rotationX = x = ToMils(worldPnt.X);
             rotationY = y = ToMils(worldPnt.Y);
             rotation = (int)angle;
-            // Positive angles are negated because the Y mirror reverses the rotation direction.
-            // This covers only positive values, and negatives pass through unchanged.
-            if (rotation > 0)
+            // Angles are negated because the Y mirror reverses the rotation direction.
+            // This covers both positive and negative values.
+            if (rotation != 0)
                 rotation = -rotation;
             CalcJustify(schText.Justify);
         }
