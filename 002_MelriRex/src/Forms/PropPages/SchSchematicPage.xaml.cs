@@ -182,7 +182,8 @@ namespace MelriRex.Forms.PropPages
             {
             ComboBoxItem it = PageSizeCombo.SelectedItem as ComboBoxItem;
 
-            DocFormatCode code = (DocFormatCode) it.Tag;
+            // A custom size selects no item, since the combo lists only the standard formats.
+            DocFormatCode code = it != null ? (DocFormatCode) it.Tag : DocFormatCode.Custom;
 
             if ( code == DocFormatCode.Custom )
                 {
@@ -253,7 +254,8 @@ namespace MelriRex.Forms.PropPages
 
             ComboBoxItem it = PageSizeCombo.SelectedItem as ComboBoxItem;
 
-            DocFormatCode code = (DocFormatCode) it.Tag;
+            // A custom size selects no item, since the combo lists only the standard formats.
+            DocFormatCode code = it != null ? (DocFormatCode) it.Tag : DocFormatCode.Custom;
 
             if ( code == DocFormatCode.Custom )
                 {
