@@ -266,7 +266,7 @@ namespace MelriRex.ToolProcs.Sch
                         _hasRotated = true;
                         _moveUtil.Unmap();
                         // The section is translated so the pivot is at the origin, rotated, and
-                        // then moved to the current gridded point. Extra must be a Pnt.
+                        // then shifted back by the pivot. Extra must be a Pnt.
                         Pnt tofrom = msg.Extra as Pnt;
                         bool bIsWireSolutionValid = false;
 
@@ -276,7 +276,7 @@ namespace MelriRex.ToolProcs.Sch
                         _section.Location.Rotate(90);
 
                         // Move to new location
-                        _section.Location += _selTool.View.CurrentGriddedLoc;
+                        _section.Location += tofrom;
 
                         // Rotate and move the wires
                         _moveUtil.RotateWires(90);

@@ -173,9 +173,9 @@ namespace MelriRex.ToolProcs.Sch
                     _port.Location.Rotate(90);
                     _port.Location += msg.Extra as Pnt;
 
+                    _moveUtil.RotateWires(90);
                     _moveUtil.Map();
                     _moveUtil.AutoWire();
-                    _moveUtil.RotateWires(90);
                     // This waits for autowiring to finish so the validity check below sees the
                     // finished routing.
                     _moveUtil.WaitOnAutoWire();
