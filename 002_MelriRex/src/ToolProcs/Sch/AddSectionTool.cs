@@ -303,6 +303,7 @@ namespace MelriRex.ToolProcs.Sch
                         {
                             return false;
                         }
+                        _hasRotated = true;
 
                         _selTool.Controller.SetDraggingAndSelected(_section);
                     }
