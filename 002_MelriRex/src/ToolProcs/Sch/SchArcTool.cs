@@ -219,9 +219,9 @@ namespace MelriRex.ToolProcs.Sch
 						Pnt _center = seg.Center;
 						int radius1 = _center.Distance(_startPt);
 						int radius2 = _center.Distance(_selTool.View.CurrentGriddedLoc);
+						if(radius2 == 0)
+							return true;
 						double area1 = (double)radius1 * radius1 + (double)radius2 * radius2;
-						// Zero when the mouse sits on the chord midpoint, making bulge infinite or
-						// NaN before the int cast.
 						double area2 = (radius2 * 2d);
 
 						double bulge = area1 / area2;
