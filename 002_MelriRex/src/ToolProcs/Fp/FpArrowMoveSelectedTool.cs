@@ -42,7 +42,7 @@ namespace MelriRex.ToolProcs.Fp
             _view.OnlyGridMoves = true;
             for (int n = 0; n < _objList.Count; n++)
             {
-                // Marks the objects as being moved; this tool does not clear the flag in EndTool.
+                // Marks the objects as being moved; EndTool clears the flag.
                 _objList[n].Dragging = true;
             }
             // Every arrow press until the key is released goes into this one undo frame, so one
@@ -87,6 +87,10 @@ namespace MelriRex.ToolProcs.Fp
             CadFramework.CurrentController.CloseUndoFrame(recordChange);
             CadFramework.Mapper.SetChecked("FpSelect", true);
             _view.OnlyGridMoves = false;
+            for (int n = 0; n < _objList.Count; n++)
+            {
+                _objList[n].Dragging = false;
+            }
             _view.SetToolCursor("", CadFramework.Rm.GetString("FpMoveSelectedTool_Select"));
             Dispatcher.PopTool();
         }
