@@ -64,6 +64,18 @@ namespace MelriRex.ToolProcs.Pcb
                         track.Visited = true;
                     }
                 }
+                else if (obj is Tie)
+                {
+                    // A standalone pad or tie has no component to carry its tracks, so list them here.
+                    foreach (Route tr in (obj as Tie).TrackList)
+                    {
+                        if (!tr.Visited)
+                        {
+                            _endPointList.Add(tr);
+                            tr.Visited = true;
+                        }
+                    }
+                }
                 else if (obj is Comp)
                 {
                     Comp comp = obj as Comp;
