@@ -22,6 +22,7 @@ namespace MelriRex.DXView.PcbView
         /// </summary>
         static DX2DScene dxscene;
         static SharpDX.WPF.DXElement dxElement;
+        static DXPcbGraphicView dxElementOwner;
         
         string _cursorTypeName = "";
         private UserControl _cursorCtrl;
@@ -68,6 +69,11 @@ namespace MelriRex.DXView.PcbView
             }
             // Z-index -1 keeps the render surface behind the overlay canvas, palette and readouts.
             dxElement.SetValue(Grid.ZIndexProperty, -1);
+            if (dxElementOwner != null)
+            {
+                dxElement.SizeChanged -= dxElementOwner.dxelem_SizeChanged;
+            }
+            dxElementOwner = this;
             dxElement.SizeChanged += dxelem_SizeChanged;
 
             this.LayoutRoot.Children.Add(dxElement);

@@ -20,6 +20,7 @@ namespace MelriRex.DXView.SchView
         /// </summary>
         private static DX2DScene dxscene = null;
         private static SharpDX.WPF.DXElement dxElement = null;
+        private static DXSchGraphicView dxElementOwner = null;
 
         public SharpDX.WPF.DXElement DxElement {
             get { return dxElement; }
@@ -43,7 +44,10 @@ namespace MelriRex.DXView.SchView
             }
             // ZIndex -1 keeps the rendered scene below the FPS label and the Overlay canvas.
             dxElement.SetValue(Canvas.ZIndexProperty, -1);
-            // Each new view adds another handler to the shared element.
+            if (dxElementOwner != null) {
+                dxElement.SizeChanged -= new SizeChangedEventHandler(dxElementOwner.dxelem_SizeChanged);
+            }
+            dxElementOwner = this;
             dxElement.SizeChanged += new SizeChangedEventHandler(dxelem_SizeChanged);
             this.LayoutRoot.Children.Add(dxElement);
             dxscene.ResetScene();
