@@ -352,15 +352,17 @@ namespace Geom {
                 return new Seg(intx, intx);
             }
 
-            // Each half of the result is taken independently: the first end lies on obj2, the
-            // second lies on this segment.
+            // The closest of the four end-to-segment pairs gives both ends: the first lies on obj2,
+            // the second on this segment.
             Int32 minDist = Int32.MaxValue;
             Pnt p1Memb = new Pnt();
+            Pnt p2Memb = new Pnt();
             Pnt p1 = P1.ClosestPoint(obj2.P1, obj2.P2);
             Int32 d = P1.Distance(p1);
             if (d < minDist) {
                 minDist = d;
                 p1Memb = p1;
+                p2Memb = P1;
             }
 
             p1 = P2.ClosestPoint(obj2.P1, obj2.P2);
@@ -368,14 +370,14 @@ namespace Geom {
             if (d < minDist) {
                 minDist = d;
                 p1Memb = p1;
+                p2Memb = P2;
             }
 
-            minDist = Int32.MaxValue;
-            Pnt p2Memb = new Pnt();
             p1 = obj2.P1.ClosestPoint(P1, P2);
             d = obj2.P1.Distance(p1);
             if (d < minDist) {
                 minDist = d;
+                p1Memb = obj2.P1;
                 p2Memb = p1;
             }
 
@@ -383,6 +385,7 @@ namespace Geom {
             d = obj2.P2.Distance(p1);
             if (d < minDist) {
                 minDist = d;
+                p1Memb = obj2.P2;
                 p2Memb = p1;
             }
             return new Seg(p1Memb, p2Memb);
@@ -397,11 +400,13 @@ namespace Geom {
 
             Int32 minDist = Int32.MaxValue;
             Pnt p1Memb = new Pnt();
+            Pnt p2Memb = new Pnt();
             Pnt p1 = P1.ClosestPoint(obj2.Seg.P1, obj2.Seg.P2);
             Int32 d = P1.Distance(p1);
             if (d < minDist) {
                 minDist = d;
                 p1Memb = p1;
+                p2Memb = P1;
             }
 
             p1 = P2.ClosestPoint(obj2.Seg.P1, obj2.Seg.P2);
@@ -409,13 +414,13 @@ namespace Geom {
             if (d < minDist) {
                 minDist = d;
                 p1Memb = p1;
+                p2Memb = P2;
             }
-            minDist = Int32.MaxValue;
-            Pnt p2Memb = new Pnt();
             p1 = obj2.Seg.P1.ClosestPoint(P1, P2);
             d = obj2.Seg.P1.Distance(p1);
             if (d < minDist) {
                 minDist = d;
+                p1Memb = obj2.Seg.P1;
                 p2Memb = p1;
             }
 
@@ -423,6 +428,7 @@ namespace Geom {
             d = obj2.Seg.P2.Distance(p1);
             if (d < minDist) {
                 minDist = d;
+                p1Memb = obj2.Seg.P2;
                 p2Memb = p1;
             }
 
