@@ -281,6 +281,12 @@ namespace MelriRex.Controllers
 			Route newTrack = new Route();
 			newTrack.Hidden = true;
 			PcbNet newNet = CloneNet(origTrack.Net);
+			// The corners come first, so setting the ends moves the end corners rather than
+			// adding new ones.
+			for (int i = 0; i < origTrack.Count; i++)
+			{
+				newTrack.AddCorner(new Crn(origTrack.GetCorner(i)));
+			}
 			if (origTrack.Start is Pad)
 				newTrack.SetStart((Tie)ClonePad(origTrack.Start as Pad));
 			else
@@ -293,10 +299,6 @@ namespace MelriRex.Controllers
 			// both sides.
 			newTrack.Start.AddTrack(newTrack);
 			newTrack.End.AddTrack(newTrack);
-			for (int i = 0; i < origTrack.Count; i++)
-			{
-				newTrack.AddCorner(new Crn(origTrack.GetCorner(i)));
-			}
 			_copyList.Add(newTrack);
 			return newTrack;
 		}
@@ -789,12 +791,12 @@ namespace MelriRex.Controllers
 					// The Start and End lookups throw if the track's ends were not pasted first;
 					// copy only clones a track whose both ends were selected, and the first loop
 					// registers every pasted tie and pad in the map before this loop runs.
-					newTrack.SetStart((Tie)_oldToNewObjMap[origTrack.Start]);
-					newTrack.SetEnd((Tie)_oldToNewObjMap[origTrack.End]);
 					for (int i = 0; i < origTrack.Count; i++)
 					{
 						newTrack.AddCorner(new Crn(origTrack.GetCorner(i)));
 					}
+					newTrack.SetStart((Tie)_oldToNewObjMap[origTrack.Start]);
+					newTrack.SetEnd((Tie)_oldToNewObjMap[origTrack.End]);
 					_copyList.Add(newTrack);
 				}
 			}
