@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using CadCore;
 using Framework;
 using Framework.CadObject;
+using Framework.CadObject.Sch;
 using Framework.Undo;
 using Geom;
 using Xunit;
@@ -88,6 +90,102 @@ public class DesignTests
 
         var net = new PcbNet { Name = "GND" };
         Assert.DoesNotContain(RunDrc(net, NewPad("1", 1, 0, Layer.Top), NewPad("2", 1.052, 0, Layer.Top)), x => x.Category == ViolationCategory.Spacing);
+    }
+
+    // As the order dialogs run it, unforced, on a board whose DRC has not run yet, after another
+    // board's run: each manufacturer's deck that the gap breaks gets its own violation.
+    [Fact]
+    public void DrcOnANewBoardReportsTheSpacingOncePerBrokenDeck()
+    {
+        RunDrc(NewPad("1", 1, 0, Layer.Top));
+        CadFramework.CurrentController = new BoardController();
+        try
+        {
+            var decks = new[] { new RulesDeck("1") { MaxLayers = 2, MaxBdSizeDimA = int.MaxValue, MaxBdSizeDimB = int.MaxValue, MinSpace = Mil(5) },
+                new RulesDeck("ACME") { MaxLayers = 2, MaxBdSizeDimA = int.MaxValue, MaxBdSizeDimB = int.MaxValue, MinSpace = Mil(4) } };
+            foreach (var deck in decks) CadFramework.AddRulesDeck(deck);
+            var board = new PcbBoard();
+            board.AddDefaultBoardOutline();
+            board.AddChild(NewPad("1", 1, 0, Layer.Top));
+            board.AddChild(NewPad("2", 1.052, 0, Layer.Top));
+
+            board.RunDrc(false);
+
+            Assert.Equal(decks, board.Violations.Where(x => x.Category == ViolationCategory.Spacing).Select(x => x.RulesDeck).OrderBy(d => d.ServiceId));
+        }
+        finally
+        {
+            // ClearRulesDecks would re-add the custom deck, which only the application makes.
+            var map = (Dictionary<string, RulesDeck>)typeof(CadFramework).GetField("_rulesDecksMap", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            map.Remove("ACME");
+            CadFramework.CurrentController = null;
+        }
+    }
+
+    // Each rebuild of a net's ratsnest replaces the rats it made before and keeps a straight copper track.
+    [Fact]
+    public void RatsnestIsRebuiltWithoutDuplicatesAndKeepsCopper()
+    {
+        CadFramework.CurrentController = new BoardController();
+        try
+        {
+            var board = new PcbBoard();
+            var net = new PcbNet { Name = "N1" };
+            board.AddChild(net);
+            var pads = new[] { NewPad("1", 1, 0, Layer.Top), NewPad("2", 2, 0, Layer.Top), NewPad("3", 3, 0, Layer.Top) };
+            foreach (var pad in pads)
+            {
+                board.AddChild(pad);
+                pad.SetNet(net);
+            }
+            var copper = new Route();
+            copper.AddCorner(new Crn(pads[0].WorldLocation, Mil(10), Layer.Top));
+            copper.AddCorner(new Crn(pads[1].WorldLocation, Mil(10), Layer.Top));
+            net.AddChild(copper);
+            copper.SetStart(pads[0]);
+            copper.SetEnd(pads[1]);
+
+            new MST().Minimize(net, ReconnType.Euclidian);
+            new MST().Minimize(net, ReconnType.Euclidian);
+
+            var routes = net.ChildList.OfType<Route>().ToList();
+            Assert.Contains(copper, routes);
+            var rat = Assert.Single(routes, r => r.IsCompletelyUnrouted());
+            Assert.Same(pads[2], rat.Start == pads[2] ? rat.Start : rat.End);
+        }
+        finally { CadFramework.CurrentController = null; }
+    }
+
+    // An edit past the 100-step undo limit still leaves the design changed, so closing asks to save.
+    [Fact]
+    public void EditBeyondTheUndoLimitStillCountsAsAChange()
+    {
+        var undo = new UndoManager();
+        for (int i = 0; i < 100; i++)
+        {
+            undo.OpenUndoFrame();
+            undo.CloseUndoFrame();
+        }
+        undo.HasChanged = false;
+        undo.HasChangedAfterSave = false;
+
+        undo.OpenUndoFrame();
+        undo.CloseUndoFrame();
+
+        Assert.True(undo.HasChanged);
+        Assert.True(undo.HasChangedAfterSave);
+    }
+
+    // A placed section of a part with no designator and no section name falls back to its prefix.
+    [Fact]
+    public void SectionOfAPartWithNoDesignatorGetsItsPrefix()
+    {
+        var part = new SchPart();
+        part.Sections.AddSection(new SchSection());
+
+        SchSection placed = part.DetatchSection(0);
+
+        Assert.EndsWith("???", placed.GetFullRefDes());
     }
 
     private static List<PcbViolation> RunDrc(params DbBase[] objects) => RunDrc(null, objects);

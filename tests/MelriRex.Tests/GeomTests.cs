@@ -130,6 +130,19 @@ namespace MelriRex.Tests
             Assert.Equal(8, tris.SelectMany(t => new[] { (t.A.X, t.A.Y), (t.B.X, t.B.Y), (t.C.X, t.C.Y) }).Distinct().Count());
         }
 
+        // Degenerate input that used to overflow the stack or spin: crossing segments asked through
+        // Shape, and a curve whose four points coincide.
+        [Fact]
+        public void CrossingSegmentsIntersectAndAPointCurveFlattens()
+        {
+            Shape other = new Seg(new Pnt(0, 1000), new Pnt(1000, 0));
+            Assert.True(new Seg(new Pnt(0, 0), new Pnt(1000, 1000)).Intersects(other));
+
+            var p = new PolyPnt(1000, 1000);
+            var flatten = System.Threading.Tasks.Task.Run(() => new CBez(new PolyPnt(p), new PolyPnt(p), new PolyPnt(p), new PolyPnt(p)).FlattenBez());
+            Assert.True(flatten.Wait(TimeSpan.FromSeconds(10)));
+        }
+
         [Fact]
         public void VoronoiOfSquareWithCenter()
         {

@@ -87,6 +87,26 @@ public class SpoolerTests
         Assert.Equal(new[] { "M48", "M72, LZ", "%", "T00", "M30", "" }, Lines(files["drillnpt"]));
     }
 
+    // A flash between two strokes of one aperture moves the plotter: the second stroke, which
+    // starts where the first ended, gets its own move rather than a trace from the flash.
+    [Fact]
+    public void StrokeAfterAFlashStartsWithItsOwnMove()
+    {
+        var spooler = new Spooler();
+        spooler.ApertureMap["C10"] = new Aperture { DCode = 10, Shape = ApertureShape.Round, Width = Mil(10), Height = Mil(10) };
+        var gerber = new GerberOut();
+        var el = new XElement("document");
+        gerber.BeginDocument(el, "l1m", "Top", new Rct(0, 0, In(3, 3).X, In(3, 3).Y), spooler);
+        gerber.ImagePass(new List<Feature> {
+            new Feature(null, new ThickSeg(In(0, 1), In(1, 1), Mil(5)), 10),
+            new Feature(null, new Circle(In(2, 2), Mil(5)), 10),
+            new Feature(null, new ThickSeg(In(1, 1), In(1, 2), Mil(5)), 10) });
+        gerber.EndDocument();
+
+        Assert.Equal(new[] { "%LNSTD*%", "%LPD*%", "G54D10*", "X0Y10000D02*", "X10000Y10000D01*", "X20000Y20000D03*",
+            "X10000Y10000D02*", "X10000Y20000D01*", "M02*", "" }, Body(el.Value));
+    }
+
     [Fact]
     public void NonPlatedPadGoesToTheNptDrillFileOnly()
     {
