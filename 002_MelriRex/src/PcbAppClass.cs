@@ -836,10 +836,10 @@ namespace MelriRex
         case "Can_FileExit":
           return true;
         case "FileExit":
-          var ale = System.Windows.Application.Current.MainWindow as MainWindow;
-          if (ale != null)
+          var exitingWindow = System.Windows.Application.Current.MainWindow as MainWindow;
+          if (exitingWindow != null)
           {
-            ale.Close();
+            exitingWindow.Close();
           }
           return true;
         case "Can_File":
@@ -889,10 +889,10 @@ namespace MelriRex
             mainWindow._ViewTabs.PCBDesignTab.IsChecked = true;
             mainWindow.SidebarStateButton.Margin = new Thickness(0, 0, -2, 0);
 
-            var cpnlDesign = CadFramework.CurrentDesign.Design as DbDesign;
-            if (cpnlDesign != null)
+            var design = CadFramework.CurrentDesign.Design as DbDesign;
+            if (design != null)
             {
-              cpnlDesign.PcbBoard.RunDrc(true);
+              design.PcbBoard.RunDrc(true);
             }
           }
           return true;
@@ -930,10 +930,10 @@ namespace MelriRex
           newDesignWindow.LoadingProjectText.Visibility = Visibility.Collapsed;
           newDesignWindow.fullTaxonomyCtrl1.taxonomyBrowser1.ClearManufacturerFilter();
           MiniPopupWnd.Hide();
-          var cpnlKit = new DbDesign("NewProject");
-          cpnlKit[SysPropId.DesignName] = "NewProject";
+          var newDesign = new DbDesign("NewProject");
+          newDesign[SysPropId.DesignName] = "NewProject";
           CadFramework.Mapper.SendMessage("PartCountChanged");
-          cpnlKit.PcbBoard.RunDrc(true);
+          newDesign.PcbBoard.RunDrc(true);
           return true;
         case "Can_FileGerber":
           return true;
@@ -1000,8 +1000,8 @@ namespace MelriRex
             }
             else
             {
-              var questKit = new DbDesign(root);
-              questKit[SysPropId.DesignName] = outfile;
+              var sampleDesign = new DbDesign(root);
+              sampleDesign[SysPropId.DesignName] = outfile;
             }
             stream.Close();
           }
@@ -1097,8 +1097,8 @@ namespace MelriRex
           if (!AskSaveDesign()) return true;
           if (msg.Extra is string)
           {
-            var hackFilename = msg.Extra as string;
-            LoadFileOrBackup(hackFilename);
+            var droppedFile = msg.Extra as string;
+            LoadFileOrBackup(droppedFile);
           }
           return true;
         }

@@ -203,8 +203,7 @@ namespace MelriRex
                 {
                     UpdateDlg updateDlg = new UpdateDlg();
                     updateDlg.ShowDialog();
-                    bool? foo = updateDlg.DialogResult;
-                    if (foo ?? false)
+                    if (updateDlg.DialogResult ?? false)
                     {
                         string updaterPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MelriRexUpdater.exe");
                         try
@@ -287,25 +286,25 @@ namespace MelriRex
             try
             {
                
-                WebClient vRequest = new WebClient();
-				string filterInfo = null;
-				if (string.IsNullOrEmpty(filterInfo))
-                	filterInfo = vRequest.DownloadString(BrandUtils.UpdateUrl);
-                string[] strArray = filterInfo.Split(new char[2]
+                WebClient client = new WebClient();
+				string updateText = null;
+				if (string.IsNullOrEmpty(updateText))
+                	updateText = client.DownloadString(BrandUtils.UpdateUrl);
+                string[] lines = updateText.Split(new char[2]
                 {
                     '\r',
                     '\n'
                 }, StringSplitOptions.RemoveEmptyEntries);
-                char[] chArray = new char[1] { '=' };
-                foreach (string str1 in strArray)
+                char[] equalsSign = new char[1] { '=' };
+                foreach (string line in lines)
                 {
-                    string[] strArray2 = str1.Split(chArray, 2);
-                    if (strArray2[0] == "UpdateMessage")
-                        updateInfo.UpdateMessage = strArray2[1];
-                    if (strArray2[0] == "Version")
-                        updateInfo.NewVersion = new Version(strArray2[1]);
-                    if (strArray2[0] == "URL")
-                        updateInfo.UrlString = strArray2[1];
+                    string[] keyValue = line.Split(equalsSign, 2);
+                    if (keyValue[0] == "UpdateMessage")
+                        updateInfo.UpdateMessage = keyValue[1];
+                    if (keyValue[0] == "Version")
+                        updateInfo.NewVersion = new Version(keyValue[1]);
+                    if (keyValue[0] == "URL")
+                        updateInfo.UrlString = keyValue[1];
                 }
                 if (updateInfo.NewVersion > updateInfo.Version)
                 {
