@@ -31,18 +31,18 @@ namespace MelriRex.Widgets
       this.InitializeComponent();
       this.MouseEnter += new MouseEventHandler(this.NavCtrl_MouseEnter);
       this.MouseLeave += new MouseEventHandler(this.NavCtrl_MouseLeave);
-      Grid.SetRow((UIElement) content, 1);
+      Grid.SetRow(content, 1);
       // NaN clears any fixed size, so the content stretches to fill row 1.
       content.Width = double.NaN;
       content.Height = double.NaN;
       content.HorizontalAlignment = HorizontalAlignment.Stretch;
       content.VerticalAlignment = VerticalAlignment.Stretch;
-      this.LayoutRoot.Children.Add((UIElement) content);
+      this.LayoutRoot.Children.Add(content);
       this.UpdateLayout();
       _popupHost = new Popup();
       // Needed for the semi-transparent look set on mouse leave.
       _popupHost.AllowsTransparency = true;
-      _popupHost.Child = (UIElement) this;
+      _popupHost.Child = this;
       // Absolute placement makes the offsets screen positions, starting from the framework's saved
       // location.
       _popupHost.Placement = PlacementMode.Absolute;
@@ -79,14 +79,14 @@ namespace MelriRex.Widgets
           _popupHost.Child = (UIElement) null;
           // Index 0 is the title bar, so index 1 is the previous content.
           _instance.LayoutRoot.Children.RemoveAt(1);
-          Grid.SetRow((UIElement) NavigationControl, 1);
+          Grid.SetRow(NavigationControl, 1);
           NavigationControl.Width = double.NaN;
           NavigationControl.Height = double.NaN;
           NavigationControl.HorizontalAlignment = HorizontalAlignment.Stretch;
           NavigationControl.VerticalAlignment = VerticalAlignment.Stretch;
-          _instance.LayoutRoot.Children.Add((UIElement) NavigationControl);
+          _instance.LayoutRoot.Children.Add(NavigationControl);
           _instance.UpdateLayout();
-          _popupHost.Child = (UIElement) _instance;
+          _popupHost.Child = _instance;
           _popupHost.IsOpen = true;
           _popupHost.HorizontalOffset = Framework.CadFramework.PopupXLoc;
           _popupHost.VerticalOffset = Framework.CadFramework.PopupYLoc;
@@ -128,13 +128,13 @@ namespace MelriRex.Widgets
     {
       // Deltas use main-window coordinates, which do not shift when the popup itself moves.
       MainWindow mainWindow = (MainWindow) Application.Current.MainWindow;
-      Point position = e.GetPosition((IInputElement) mainWindow);
-      double num1 = position.X - this._lastTitleMoveLoc.X;
-      double num2 = position.Y - this._lastTitleMoveLoc.Y;
+      Point position = e.GetPosition(mainWindow);
+      double dx = position.X - this._lastTitleMoveLoc.X;
+      double dy = position.Y - this._lastTitleMoveLoc.Y;
       if (this._movingWnd && _popupHost != null)
       {
-        _popupHost.HorizontalOffset += num1;
-        _popupHost.VerticalOffset += num2;
+        _popupHost.HorizontalOffset += dx;
+        _popupHost.VerticalOffset += dy;
       }
       // The last point is stored only while over the title bar, so the next drag starts from a
       // current point.
@@ -170,99 +170,99 @@ namespace MelriRex.Widgets
     /// </summary>
     private void SizeWindow(Point loc)
     {
-      double num1 = loc.X - this._lastBorderMoveLoc.X;
-      double num2 = loc.Y - this._lastBorderMoveLoc.Y;
+      double dx = loc.X - this._lastBorderMoveLoc.X;
+      double dy = loc.Y - this._lastBorderMoveLoc.Y;
       switch (this._lastOutCode)
       {
         case OutCode.Right:
-          if (this.Width + num1 > 24.0)
+          if (this.Width + dx > 24.0)
           {
-            this.Width += num1;
-            _popupHost.Width += num1;
+            this.Width += dx;
+            _popupHost.Width += dx;
             break;
           }
           break;
         case OutCode.Left:
-          if (this.Width - num1 > 24.0)
+          if (this.Width - dx > 24.0)
           {
-            this.Width -= num1;
-            _popupHost.Width -= num1;
-            _popupHost.HorizontalOffset += num1;
+            this.Width -= dx;
+            _popupHost.Width -= dx;
+            _popupHost.HorizontalOffset += dx;
             break;
           }
           break;
         case OutCode.Bottom:
-          if (this.Height + num2 > 24.0)
+          if (this.Height + dy > 24.0)
           {
-            this.Height += num2;
-            _popupHost.Height += num2;
+            this.Height += dy;
+            _popupHost.Height += dy;
             break;
           }
           break;
         case OutCode.Top:
-          if (this.Height - num2 > 24.0)
+          if (this.Height - dy > 24.0)
           {
-            this.Height -= num2;
-            _popupHost.Height -= num2;
-            _popupHost.VerticalOffset += num2;
+            this.Height -= dy;
+            _popupHost.Height -= dy;
+            _popupHost.VerticalOffset += dy;
             break;
           }
           break;
         // For corners, each axis checks its limit on its own, so one axis can change while the
         // other is blocked.
         case OutCode.Top | OutCode.Right:
-          if (this.Width + num1 > 24.0)
+          if (this.Width + dx > 24.0)
           {
-            this.Width += num1;
-            _popupHost.Width += num1;
+            this.Width += dx;
+            _popupHost.Width += dx;
           }
-          if (this.Height - num2 > 24.0)
+          if (this.Height - dy > 24.0)
           {
-            this.Height -= num2;
-            _popupHost.Height -= num2;
-            _popupHost.VerticalOffset += num2;
+            this.Height -= dy;
+            _popupHost.Height -= dy;
+            _popupHost.VerticalOffset += dy;
             break;
           }
           break;
         case OutCode.Top | OutCode.Left:
-          if (this.Width - num1 > 24.0)
+          if (this.Width - dx > 24.0)
           {
-            this.Width -= num1;
-            _popupHost.Width -= num1;
-            _popupHost.HorizontalOffset += num1;
+            this.Width -= dx;
+            _popupHost.Width -= dx;
+            _popupHost.HorizontalOffset += dx;
           }
-          if (this.Height - num2 > 24.0)
+          if (this.Height - dy > 24.0)
           {
-            this.Height -= num2;
-            _popupHost.Height -= num2;
-            _popupHost.VerticalOffset += num2;
+            this.Height -= dy;
+            _popupHost.Height -= dy;
+            _popupHost.VerticalOffset += dy;
             break;
           }
           break;
         case OutCode.Bottom | OutCode.Right:
-          if (this.Width + num1 > 24.0)
+          if (this.Width + dx > 24.0)
           {
-            this.Width += num1;
-            _popupHost.Width += num1;
+            this.Width += dx;
+            _popupHost.Width += dx;
           }
-          if (this.Height + num2 > 24.0)
+          if (this.Height + dy > 24.0)
           {
-            this.Height += num2;
-            _popupHost.Height += num2;
+            this.Height += dy;
+            _popupHost.Height += dy;
             break;
           }
           break;
         case OutCode.Bottom | OutCode.Left:
-          if (this.Width - num1 > 24.0)
+          if (this.Width - dx > 24.0)
           {
-            this.Width -= num1;
-            _popupHost.Width -= num1;
-            _popupHost.HorizontalOffset += num1;
+            this.Width -= dx;
+            _popupHost.Width -= dx;
+            _popupHost.HorizontalOffset += dx;
           }
-          if (this.Height + num2 > 24.0)
+          if (this.Height + dy > 24.0)
           {
-            this.Height += num2;
-            _popupHost.Height += num2;
+            this.Height += dy;
+            _popupHost.Height += dy;
             break;
           }
           break;
@@ -278,11 +278,11 @@ namespace MelriRex.Widgets
       MainWindow mainWindow = (MainWindow) Application.Current.MainWindow;
       if (this._sizingWnd)
       {
-        this.SizeWindow(e.GetPosition((IInputElement) mainWindow));
+        this.SizeWindow(e.GetPosition(mainWindow));
       }
       else
       {
-        Point position = e.GetPosition((IInputElement) this);
+        Point position = e.GetPosition(this);
         OutCode outCode = OutCode.DirNone;
         // Edges are 4 units wide. Left is checked before right, and top before bottom, so the left
         // and top edges win on a very small window.
@@ -327,7 +327,7 @@ namespace MelriRex.Widgets
         }
         // Stored in main-window coordinates so the first SizeWindow delta after a press starts
         // from here.
-        this._lastBorderMoveLoc = e.GetPosition((IInputElement) mainWindow);
+        this._lastBorderMoveLoc = e.GetPosition(mainWindow);
       }
     }
   }

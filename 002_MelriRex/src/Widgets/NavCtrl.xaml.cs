@@ -58,7 +58,7 @@ namespace MelriRex.Widgets
       if (Framework.CadFramework.CurrentDesign == null)
         return;
       TreeViewItem objItem = this.CreateObjItem(Framework.CadFramework.CurrentDesign.Design as DbDesign);
-      this.ObjectTree.Items.Add((object) objItem);
+      this.ObjectTree.Items.Add(objItem);
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ namespace MelriRex.Widgets
       TreeViewItem treeViewItem = new TreeViewItem();
       treeViewItem.FontFamily = new FontFamily("Segoe UI Semibold");
       treeViewItem.Header = info.ObjHeader;
-      treeViewItem.Tag = (object) obj;
+      treeViewItem.Tag = obj;
       foreach (DbInfoGroup group in info.GroupList)
       {
         if (group.ItemList.Count != 0)
@@ -79,7 +79,7 @@ namespace MelriRex.Widgets
           if (group.ItemList.Count == 1)
           {
             if (group.ItemList[0] != null)
-              treeViewItem.Items.Add((object) this.CreateObjItem(group.ItemList[0]));
+              treeViewItem.Items.Add(this.CreateObjItem(group.ItemList[0]));
           }
           else
           {
@@ -87,17 +87,17 @@ namespace MelriRex.Widgets
             grpItem.FontFamily = new FontFamily("Segoe UI Semibold");
             // Example: a group "Pins" with 3 items gets the header "Pins(3)". Only string headers
             // like this are searched by Match.
-            grpItem.Header = (object) (group.GroupName + "(" + (object) group.ItemList.Count + ")");
-            grpItem.Tag = (object) group;
-            foreach (DbBase obj1 in group.ItemList)
+            grpItem.Header = group.GroupName + "(" + group.ItemList.Count + ")";
+            grpItem.Tag = group;
+            foreach (DbBase item in group.ItemList)
             {
-              if (obj1 != null)
+              if (item != null)
               {
-                TreeViewItem objItem = this.CreateObjItem(obj1);
-                grpItem.Items.Add((object) objItem);
+                TreeViewItem objItem = this.CreateObjItem(item);
+                grpItem.Items.Add(objItem);
               }
             }
-            treeViewItem.Items.Add((object) grpItem);
+            treeViewItem.Items.Add(grpItem);
           }
         }
       }
@@ -105,39 +105,39 @@ namespace MelriRex.Widgets
       // on the right. Its header is a StackPanel, so Match never hits it.
       if (info.ValueList.Count > 0)
       {
-        StackPanel stackPanel1 = new StackPanel();
-        StackPanel stackPanel2 = new StackPanel();
+        StackPanel namesPanel = new StackPanel();
+        StackPanel valuesPanel = new StackPanel();
         foreach (DbInfoValue dbInfoValue in info.ValueList)
         {
           // Pairs with a null value are skipped in both columns, so names and values stay aligned
           // row for row.
           if (dbInfoValue.Value != null)
           {
-            TextBlock textBlock1 = new TextBlock();
-            textBlock1.FontFamily = new FontFamily("Segoe UI");
-            textBlock1.Text = dbInfoValue.ValueName;
-            textBlock1.Margin = new Thickness(0.0, 0.0, 8.0, 0.0);
-            stackPanel1.Children.Add((UIElement) textBlock1);
-            TextBlock textBlock2 = new TextBlock();
-            textBlock2.FontFamily = new FontFamily("Segoe UI");
-            textBlock2.FontWeight = FontWeights.Light;
-            textBlock2.Text = dbInfoValue.Value.ToString();
-            stackPanel2.Children.Add((UIElement) textBlock2);
+            TextBlock nameText = new TextBlock();
+            nameText.FontFamily = new FontFamily("Segoe UI");
+            nameText.Text = dbInfoValue.ValueName;
+            nameText.Margin = new Thickness(0.0, 0.0, 8.0, 0.0);
+            namesPanel.Children.Add(nameText);
+            TextBlock valueText = new TextBlock();
+            valueText.FontFamily = new FontFamily("Segoe UI");
+            valueText.FontWeight = FontWeights.Light;
+            valueText.Text = dbInfoValue.Value.ToString();
+            valuesPanel.Children.Add(valueText);
           }
         }
-        StackPanel stackPanel3 = new StackPanel();
-        stackPanel3.Orientation = Orientation.Horizontal;
-        stackPanel3.Children.Add((UIElement) stackPanel1);
+        StackPanel rowPanel = new StackPanel();
+        rowPanel.Orientation = Orientation.Horizontal;
+        rowPanel.Children.Add(namesPanel);
         Rectangle rectangle = new Rectangle();
         rectangle.Width = 1.0;
-        rectangle.Fill = (Brush) new SolidColorBrush(Colors.LightGray);
+        rectangle.Fill = new SolidColorBrush(Colors.LightGray);
         rectangle.VerticalAlignment = VerticalAlignment.Stretch;
         rectangle.Margin = new Thickness(4.0, 0.0, 4.0, 0.0);
-        stackPanel3.Children.Add((UIElement) rectangle);
-        stackPanel3.Children.Add((UIElement) stackPanel2);
-        TreeViewItem treeViewItem1 = new TreeViewItem();
-        treeViewItem1.Header = (object) stackPanel3;
-        treeViewItem.Items.Add((object) treeViewItem1);
+        rowPanel.Children.Add(rectangle);
+        rowPanel.Children.Add(valuesPanel);
+        TreeViewItem valuesItem = new TreeViewItem();
+        valuesItem.Header = rowPanel;
+        treeViewItem.Items.Add(valuesItem);
       }
       return treeViewItem;
     }
@@ -173,7 +173,7 @@ namespace MelriRex.Widgets
           Framework.CadFramework.Mapper.SendMessage("SchematicTab", (object) null);
         currentController = Framework.CadFramework.CurrentController;
         SchController schController = currentController as SchController;
-        if (!object.ReferenceEquals((object) schController.Schematic.ActivePage, (object) targetOwner))
+        if (!object.ReferenceEquals(schController.Schematic.ActivePage, targetOwner))
           schController.SetActivePage(targetOwner as SchPage, false);
         SchDesignView currentView = schController.CurrentView as SchDesignView;
         if (currentView != null)
