@@ -871,10 +871,10 @@ namespace MelriRex.PartWiz
             Rct rct = new Rct(loc, maxdelta * 2, maxdelta * 2);
             PartEditor.FpController.SpatialMap.Gather(rct, list);
 
-            foreach (QtObject<ICadObject> obj_loopVariable in list)
+            foreach (QtObject<ICadObject> item in list)
             {
                 // Spatial map items that are not DbBase are ignored.
-                DbBase obj = obj_loopVariable.Item as DbBase;
+                DbBase obj = item.Item as DbBase;
 
                 if (obj != null)
                 {

@@ -661,9 +661,9 @@ namespace MelriRex.PartWiz
                     CadFramework.Rm.GetString("PartWiz2SymPage_MoveText"));
                 if (!onlyShowCursor)
                 {
-                    var iup = new SymTextTool(this, WizRoot.SymbolController, _view.PartWizView,
+                    var tool = new SymTextTool(this, WizRoot.SymbolController, _view.PartWizView,
                         text, dragging);
-                    Framework.Dispatcher.PushTool(iup);
+                    Framework.Dispatcher.PushTool(tool);
                 }
             }
         }
@@ -1005,9 +1005,9 @@ namespace MelriRex.PartWiz
                     if ((WizRoot.SymbolController.SelectionList.Count > 0) &&
                         !WizRoot.SymbolController.IsUndoFrameOpen)
                     {
-                        var iup = new SymArrowMoveSelectedTool(this, WizRoot.SymbolController, _view.PartWizView,
+                        var tool = new SymArrowMoveSelectedTool(this, WizRoot.SymbolController, _view.PartWizView,
                             WizRoot.SymbolController.SelectionList);
-                        Framework.Dispatcher.PushTool(iup);
+                        Framework.Dispatcher.PushTool(tool);
                         // The arrow message is re-sent after the tool is pushed, so the new tool
                         // receives the same key press that created it.
                         CadFramework.Mapper.SendMessage(msg.Message, msg.Extra);
@@ -1356,9 +1356,9 @@ namespace MelriRex.PartWiz
                         // space starts a rectangle select on the current section.
                         if (ticket.BestObject != null && ticket.BestObject.Selected)
                         {
-                            var iup = new SymMoveSelectedTool(this, WizRoot.SymbolController, _view.PartWizView,
+                            var tool = new SymMoveSelectedTool(this, WizRoot.SymbolController, _view.PartWizView,
                                 WizRoot.SymbolController.SelectionList);
-                            Framework.Dispatcher.PushTool(iup);
+                            Framework.Dispatcher.PushTool(tool);
 
                         }
                         else

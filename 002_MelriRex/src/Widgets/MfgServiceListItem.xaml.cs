@@ -61,7 +61,7 @@ namespace MelriRex.Widgets
       this.TurnTimeInfo.Visibility = Visibility.Hidden;
       this.OtherErrorInfo.Visibility = Visibility.Hidden;
 
-      var hasErrorop = false;
+      var hasError = false;
 
       // A layer count error takes priority: when it is present, no other specific error is
       // checked.
@@ -73,12 +73,12 @@ namespace MelriRex.Widgets
         this.TurnTimeInfo.Visibility = Visibility.Hidden;
         this.PricePerUnitStackPanel.Visibility = Visibility.Hidden;
         this.ErrorStackPanel.Visibility = Visibility.Visible;
-        hasErrorop = true;
+        hasError = true;
       }
 
       // Quantity, turn time, size and drill errors are not exclusive, and all that are present are
       // shown together.
-      if (!hasErrorop)
+      if (!hasError)
       {
         if (!string.IsNullOrEmpty(this.MfgServiceCtrl.Model.BoardQtyError))
         {
@@ -87,7 +87,7 @@ namespace MelriRex.Widgets
           this.PricePerUnitStackPanel.Visibility = Visibility.Hidden;
           this.ErrorStackPanel.Visibility = Visibility.Visible;
   
-          hasErrorop = true;
+          hasError = true;
         }
 
         if (!string.IsNullOrEmpty(this.MfgServiceCtrl.Model.TurnTimeError))
@@ -97,7 +97,7 @@ namespace MelriRex.Widgets
           this.PricePerUnitStackPanel.Visibility = Visibility.Hidden;
           this.ErrorStackPanel.Visibility = Visibility.Visible;
 
-          hasErrorop = true;
+          hasError = true;
         }
 
         if (!string.IsNullOrEmpty(this.MfgServiceCtrl.Model.BoardSizeError))
@@ -107,7 +107,7 @@ namespace MelriRex.Widgets
           this.PricePerUnitStackPanel.Visibility = Visibility.Hidden;
           this.ErrorStackPanel.Visibility = Visibility.Visible;
 
-          hasErrorop = true;
+          hasError = true;
         }
 
         if (!string.IsNullOrEmpty(this.MfgServiceCtrl.Model.DrillSizeError))
@@ -117,13 +117,13 @@ namespace MelriRex.Widgets
           this.PricePerUnitStackPanel.Visibility = Visibility.Hidden;
           this.ErrorStackPanel.Visibility = Visibility.Visible;
 
-          hasErrorop = true;
+          hasError = true;
         }
       }
       
       // The generic list is used only when no specific error was shown, and only its first entry
       // appears. Errors must not be null.
-      if (!hasErrorop && this.MfgServiceCtrl.Model.Errors.Count > 0)
+      if (!hasError && this.MfgServiceCtrl.Model.Errors.Count > 0)
       {
         this.PricePerUnitStackPanel.Visibility = Visibility.Hidden;
         this.ErrorStackPanel.Visibility = Visibility.Visible;

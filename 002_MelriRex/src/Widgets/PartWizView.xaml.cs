@@ -388,13 +388,13 @@ namespace MelriRex.Widgets
 
         bool gridChanged(Window win)
         {
-            GridDlg wind = (GridDlg)win;
+            GridDlg gridDlg = (GridDlg)win;
 
             // The order is erase with the old size, then store the new size, then paint with it.
             // Swapping the first two steps would leave the previous grid's dots on screen.
             EraseGrid();
 
-            WorkingGrid = wind.GridSize;
+            WorkingGrid = gridDlg.GridSize;
 
             PaintGrid();
 
@@ -403,9 +403,9 @@ namespace MelriRex.Widgets
 
         bool lineWidthChanged(Window win)
         {
-            WidthDlg wind = (WidthDlg)win;
+            WidthDlg widthDlg = (WidthDlg)win;
 
-            LineWidth = wind.LineWidth;
+            LineWidth = widthDlg.LineWidth;
 
             if(Framework.CadFramework.Mapper != null)
                 Framework.CadFramework.Mapper.SendMessage("LineWidthChanged", null);
@@ -2435,7 +2435,7 @@ namespace MelriRex.Widgets
             // width follow the zoom.
             List<Seg> list = Geom.StrokedFont.GetTextSegs(text.CookedString, text.TextHeight, loc, rot, text.Mirrored);
 
-            GeometryGroup todGeomGroup = new GeometryGroup();
+            GeometryGroup textGeomGroup = new GeometryGroup();
 
             foreach (Seg seg in list)
             {
@@ -2446,22 +2446,22 @@ namespace MelriRex.Widgets
                 lineGeom.StartPoint = p0;
                 lineGeom.EndPoint = p1;
 
-                todGeomGroup.Children.Add(lineGeom);
+                textGeomGroup.Children.Add(lineGeom);
             }
 
-            Path todPath = new Path();
-            todPath.Data = todGeomGroup;
-            todPath.IsHitTestVisible = false;
-            todPath.StrokeThickness = UnitsToScreen(text.LineWidth);
-            todPath.Stroke = brush;
-            todPath.StrokeStartLineCap = PenLineCap.Round;
-            todPath.StrokeEndLineCap = PenLineCap.Round;
+            Path textPath = new Path();
+            textPath.Data = textGeomGroup;
+            textPath.IsHitTestVisible = false;
+            textPath.StrokeThickness = UnitsToScreen(text.LineWidth);
+            textPath.Stroke = brush;
+            textPath.StrokeStartLineCap = PenLineCap.Round;
+            textPath.StrokeEndLineCap = PenLineCap.Round;
 
             Prim[] prims = new Prim[1];
-            prims[0]._shape = todPath;
+            prims[0]._shape = textPath;
             _objPrims[text] = prims;
 
-            canvas1.Children.Add(todPath);
+            canvas1.Children.Add(textPath);
         }
         #endregion PCB LOGIC: DISPLAY OF SCHEMATIC OBJECTS
         #region PCB LOGIC: SCENE MANAGEMENT

@@ -369,19 +369,19 @@ namespace MelriRex.ToolProcs.Pcb {
         /// </summary>
         private void NextLayer() {
             PcbController controller = (_stage1._selTool.doc as PcbController);
-            Layer mTop = (Layer)controller.PcbBoard[SysPropId.PcbCurrentLayer];
+            Layer currentLayer = (Layer)controller.PcbBoard[SysPropId.PcbCurrentLayer];
             // Last inner layer index: with 4 inner layers and top at 0 it is 4 - 1 + 2 = 5, after
             // which the cycle goes to bottom.
-            int mNextBot = (int)controller.PcbBoard[SysPropId.PcbLayerCount] - 1 + 2;
-            if ((mTop == Layer.Bot)) {
+            int lastInnerLayer = (int)controller.PcbBoard[SysPropId.PcbLayerCount] - 1 + 2;
+            if ((currentLayer == Layer.Bot)) {
                 controller.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Top;
             }
-            else if ((int)mTop == (byte)mNextBot) { // we are at next bot
+            else if ((int)currentLayer == (byte)lastInnerLayer) { // we are at next bot
                 controller.PcbBoard[SysPropId.PcbCurrentLayer] = Layer.Bot;
             }
             else {
                 controller.PcbBoard[SysPropId.PcbCurrentLayer] =
-                    (Layer)((byte)mTop + 1);
+                    (Layer)((byte)currentLayer + 1);
             }
 
             _track.SetCornerLayer(_trackCrn - 1,

@@ -221,10 +221,10 @@ namespace MelriRex.ToolProcs.Sch
 						int radius2 = _center.Distance(_selTool.View.CurrentGriddedLoc);
 						if(radius2 == 0)
 							return true;
-						double area1 = (double)radius1 * radius1 + (double)radius2 * radius2;
-						double area2 = (radius2 * 2d);
+						double rSum = (double)radius1 * radius1 + (double)radius2 * radius2;
+						double denom = (radius2 * 2d);
 
-						double bulge = area1 / area2;
+						double bulge = rSum / denom;
 
 						int offset;
 						// The side of the chord the mouse is on picks the sign of the offset and,
