@@ -931,7 +931,7 @@ namespace MelriRex.PartWiz
             System.Xml.Linq.XElement rootNode = new System.Xml.Linq.XElement("ElectronicDesign");
             System.Xml.Linq.XElement snode = new System.Xml.Linq.XElement("Footprint");
 
-            ((Footprint)PartEditor.Fp).Serialize(snode);
+            PartEditor.Fp.Serialize(snode);
             rootNode.Add(snode);
 
             // 50000 is only the starting capacity; the builder grows if the XML is longer.

@@ -171,7 +171,7 @@ namespace MelriRex.PartWiz
             // stack downward below it.
             if (!ReferenceEquals(refDes, null) && ! refDes.Invisible
                 && (refDes.Location.Y % FPVT_Padding) == 0
-                && (refDes.Location.Y / (int)FPVT_Padding ) >= 0
+                && (refDes.Location.Y / FPVT_Padding ) >= 0
                 && refDes.Location.X == 0)
             {
                 refDes.Location = new Pnt(0, FPVT_Padding );                
@@ -182,7 +182,7 @@ namespace MelriRex.PartWiz
             // therefore never pulled down.
             if (!ReferenceEquals(partNum, null) && !partNum.Invisible
                 && (partNum.Location.Y % FPVT_Padding) == 0
-                && (partNum.Location.Y / (int)FPVT_Padding) <= 0
+                && (partNum.Location.Y / FPVT_Padding) <= 0
                 && partNum.Location.X == 0)
             {
                 partNum.Location = new Pnt(0, -multiple);
@@ -192,7 +192,7 @@ namespace MelriRex.PartWiz
 
             if (!ReferenceEquals(value, null) && ! value.Invisible
                 && (value.Location.Y % FPVT_Padding) == 0
-                && (value.Location.Y / (int)FPVT_Padding) <= 0
+                && (value.Location.Y / FPVT_Padding) <= 0
                 && value.Location.X == 0)
             {
                 value.Location = new Pnt(0, -multiple);
@@ -201,7 +201,7 @@ namespace MelriRex.PartWiz
 
             if (!ReferenceEquals(tolerance, null) && !tolerance.Invisible
                 && (tolerance.Location.Y % FPVT_Padding) == 0
-                && (tolerance.Location.Y / (int)FPVT_Padding ) <= 0
+                && (tolerance.Location.Y / FPVT_Padding ) <= 0
                 && tolerance.Location.X == 0)
             {
                 tolerance.Location = new Pnt(0, -multiple);                

@@ -986,7 +986,7 @@ namespace MelriRex.Widgets
                 e.ScrollEventType == ScrollEventType.ThumbTrack)
             {
                 int val = (int)e.NewValue;
-                Pnt newZoomCenter = new Pnt((int)(val), ZoomCenter.Y);
+                Pnt newZoomCenter = new Pnt(val, ZoomCenter.Y);
                 ZoomTo(newZoomCenter, ZoomRadius);
             }
         }

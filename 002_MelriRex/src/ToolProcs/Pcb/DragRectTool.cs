@@ -152,11 +152,11 @@ namespace MelriRex.ToolProcs.Pcb
                     EndTool();
                     return true;
                 case "Drag":
-                    r = new Rct(((SelectTool)_selTool)._view.DragStartLoc, ((SelectTool)_selTool)._view.CurrentLoc);
-                    ((SelectTool)_selTool)._view.SetSelectRect(r);
+                    r = new Rct(_selTool._view.DragStartLoc, _selTool._view.CurrentLoc);
+                    _selTool._view.SetSelectRect(r);
                     return true;
                 case "EndDrag":
-                    r = new Rct(((SelectTool)_selTool)._view.DragStartLoc, ((SelectTool)_selTool)._view.CurrentLoc);
+                    r = new Rct(_selTool._view.DragStartLoc, _selTool._view.CurrentLoc);
                     // Normalises corners so a drag in any direction gives a valid rectangle.
                     r.Sanitize();
                     //Find objs inside

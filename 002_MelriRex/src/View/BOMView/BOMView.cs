@@ -272,7 +272,7 @@ namespace MelriRex.View.BOMView
 			PartsKit = new PartsKit();
 			// The first kit cost is for a single kit. UpdatePrice just below replaces it using the
 			// quantity read from the main window.
-			PartsKit.CostKit = PartManagerModel.PriceModels.KitPrice((schematic as Schematic).PartList, 1);
+			PartsKit.CostKit = PartManagerModel.PriceModels.KitPrice(schematic.PartList, 1);
             int PartsKitQty = 0;
 			// If the text does not parse, the kit quantity is 0. That makes every tier price
 			// lookup and every cart quantity in UpdateDynamicUri zero.
