@@ -266,9 +266,7 @@ namespace MelriRex.Panes
             if (!ReferenceEquals(grid, null)
                 && grid.X == grid.Y)
             {
-                string temp = UnitFuncs.ToString(grid.X, units);
-
-                _unitsAndGridsPresetsModel.Grid = temp;
+                _unitsAndGridsPresetsModel.Grid = UnitFuncs.ToString(grid.X, units);
 
             }
 
@@ -302,9 +300,7 @@ namespace MelriRex.Panes
                             if (!ReferenceEquals(grid, null)
                                 && grid.X == grid.Y)
                             {
-                                string temp = UnitFuncs.ToString(grid.X, units);
-
-                                _unitsAndGridsPresetsModel.Grid = temp;
+                                _unitsAndGridsPresetsModel.Grid = UnitFuncs.ToString(grid.X, units);
 
                             }
 
@@ -397,8 +393,7 @@ namespace MelriRex.Panes
 
             Units units = controller.CurrentUnits;
 
-            string temp = _GridEdit.Text;
-            int grid = UnitFuncs.Parse(temp, units);
+            int grid = UnitFuncs.Parse(_GridEdit.Text, units);
             if (grid == UnitFuncs.BadValue)
             {
                 // BadValue means the text did not parse. The box is refilled from the board and

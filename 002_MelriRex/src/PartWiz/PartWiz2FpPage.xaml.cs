@@ -691,8 +691,7 @@ namespace MelriRex.PartWiz
 
         private void DisplayGrid()
         {
-            string gridstring = UnitFuncs.ToString(_view.PartWizView.WorkingGrid, _view.PartWizView.CurrentUnits);
-            GridEdit.Text = gridstring;
+            GridEdit.Text = UnitFuncs.ToString(_view.PartWizView.WorkingGrid, _view.PartWizView.CurrentUnits);
         }
 
         private void NewGrid()

@@ -1057,8 +1057,7 @@ namespace MelriRex.Widgets
             // to ZoomCenter.Y plus 200×_unitsPerPix.
             int x = (int)(ZoomCenter.X + (screen.X - (canvas1.ActualWidth / 2)) * _unitsPerPix);
             int y = (int)(ZoomCenter.Y + (((canvas1.ActualHeight) - screen.Y) - (canvas1.ActualHeight / 2)) * _unitsPerPix);
-            Pnt pnt = new Pnt(x, y);
-            return pnt;
+            return new Pnt(x, y);
         }
 
         public double UnitsToScreen(int val)
@@ -1071,8 +1070,7 @@ namespace MelriRex.Widgets
             // shapes keep sub-pixel positions.
             double x = (uPnt.X - ZoomCenter.X) / _unitsPerPix + (canvas1.ActualWidth / 2);
             double y = (canvas1.ActualHeight) - (((uPnt.Y - ZoomCenter.Y) / _unitsPerPix + (canvas1.ActualHeight / 2)));
-            Point screen = new Point(x, y);
-            return screen;
+            return new Point(x, y);
         }
         public Rect UnitsToScreen(Rct uRct)
         {

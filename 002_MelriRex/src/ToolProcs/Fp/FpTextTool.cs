@@ -88,8 +88,7 @@ namespace MelriRex.ToolProcs.Fp
 				case "Rotate":
 					// Rotation steps by 90 degrees per press and is not wrapped here, so repeated
 					// presses keep growing the value.
-					double nr = _text.Rotation + 90.0;
-					_text.Rotation = nr;
+					_text.Rotation += 90.0;
 					break;
 
 				case "KeyDown":

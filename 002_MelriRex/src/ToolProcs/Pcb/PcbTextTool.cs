@@ -149,8 +149,7 @@ namespace MelriRex.ToolProcs.Pcb {
                     dlg.ShowDialog();
                     break;
                 case "Rotate":
-                    double rot = _text.Rotation + 90.0;
-                    _text.Rotation = rot;
+                    _text.Rotation += 90.0;
                     return true;
                 case MsgTypes.KeyDown: // handle key down
                     switch (msg.ControlValue) {

@@ -65,8 +65,7 @@ namespace MelriRex.ToolProcs.Sch
                 set.Add(obj);
             }
 
-            List<DbBase> list = new List<DbBase>(set);
-            return list;
+            return new List<DbBase>(set);
         }
 
         private void EndTool(bool recordChange = true)
