@@ -201,11 +201,11 @@ namespace MelriRex
       var xml = response.Xml;
       if (xml != null)
       {
-        var xKit = xml.Element("projects");
+        var projectsElement = xml.Element("projects");
         {
-          if (xKit != null)
+          if (projectsElement != null)
           {
-            foreach (var xElement in xKit.Elements("project"))
+            foreach (var xElement in projectsElement.Elements("project"))
             {
               var prj = new PublishedProject();
               var idElement = xElement.Element("id");
@@ -595,8 +595,8 @@ namespace MelriRex
 
             // Deck "0" always receives a continuity-pane control ahead of the downloaded decks. It
             // is looked up rather than parsed, so it may be null here.
-            var fixedPins = CadFramework.GetRulesDeck("0");
-            mainWindow.PcbPanes._PcbContinuityPane1.AddMfgServiceCtrl(new DrcViolationsMfgServiceCtrl(fixedPins));
+            var customRulesDeck = CadFramework.GetRulesDeck("0");
+            mainWindow.PcbPanes._PcbContinuityPane1.AddMfgServiceCtrl(new DrcViolationsMfgServiceCtrl(customRulesDeck));
 
             bool error = false;
             var items = root.Elements("list-item");
@@ -940,20 +940,20 @@ namespace MelriRex
         case "FileGerber":
           if (!AskSaveDesign(false))
             return true;
-          DbDesign ps = CadFramework.CurrentDesign.Design as DbDesign;
+          DbDesign currentDesign = CadFramework.CurrentDesign.Design as DbDesign;
           var spooler = new Spooler();
           // An empty path means no output was produced, for example because it was cancelled. In
           // that case nothing is logged or shown.
-          var path = spooler.GenerateManufacturingZipFile(ps, AppPcbController);
+          var path = spooler.GenerateManufacturingZipFile(currentDesign, AppPcbController);
           if (String.IsNullOrEmpty(path)) return true;
           var detailsGerber = new Dictionary<string, string>();
-          if (ps != null)
+          if (currentDesign != null)
           {
-            detailsGerber.Add("ProjectGuid", ps.ProjectGuid.ToString());
+            detailsGerber.Add("ProjectGuid", currentDesign.ProjectGuid.ToString());
             detailsGerber.Add("Operation", "Generate Gerber");
-            detailsGerber.Add("Source", ps[SysPropId.DesignFilename] != null ? "Existing" : "New");
-            detailsGerber.Add("TimeSpent", ps.TimeSinceLoaded.ToString(@"d\.hh\:mm\:ss"));
-            detailsGerber.Add("PartCount", ps.Schematic.PartList.Count.ToString());
+            detailsGerber.Add("Source", currentDesign[SysPropId.DesignFilename] != null ? "Existing" : "New");
+            detailsGerber.Add("TimeSpent", currentDesign.TimeSinceLoaded.ToString(@"d\.hh\:mm\:ss"));
+            detailsGerber.Add("PartCount", currentDesign.Schematic.PartList.Count.ToString());
           }
           detailsGerber.Add("Edits", ((PcbAppClass)CadFramework.App).UndoCount.ToString());
           var ploadAnalyticsEndpoint = new AnalyticsEndpoint("Project", detailsGerber);
@@ -1155,9 +1155,9 @@ namespace MelriRex
             _pdfReaderProcess.Kill();
             _pdfReaderProcess.WaitForExit();
           }
-          var ds = CadFramework.CurrentDesign.Design as DbDesign;
+          var designToPrint = CadFramework.CurrentDesign.Design as DbDesign;
           var printSpooler = new Spooler();
-          var printPath = printSpooler.CreatePDFDocumentation(ds);
+          var printPath = printSpooler.CreatePDFDocumentation(designToPrint);
           if (!String.IsNullOrEmpty(printPath))
           {
             try
@@ -1349,8 +1349,8 @@ namespace MelriRex
           sw.Close();
           if (CadFramework.CurrentController is SchController)
           {
-            SchController si = (SchController)CadFramework.CurrentController;
-            si.RemapData();
+            SchController schController = (SchController)CadFramework.CurrentController;
+            schController.RemapData();
           }
 
           // Clearing the undo-changed flags is what OnIdle reads to drop the "*" from the title

@@ -225,18 +225,17 @@ namespace MelriRex.Controllers
                     {
                         if (Schematic != null)
                         {
-                            SchPage firstPage = null;
+                            SchPage lastPage = null;
 
-                            // The loop keeps the last page, not the first, despite the variable's
-                            // name.
+                            // The loop keeps the last page.
                             foreach (SchPage page in Schematic.Pages)
                             {
-                                firstPage = page;
+                                lastPage = page;
                             }
 
-                            if (firstPage != null)
+                            if (lastPage != null)
                             {
-                                SetActivePage(firstPage);
+                                SetActivePage(lastPage);
                             }
 
                             CadFramework.Mapper.UpdateUI();

@@ -518,8 +518,8 @@ namespace MelriRex.DXView
             if (pcbController == null)
                 return null;
 
-            Layer boardAssembly;
-            boardAssembly = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
+            Layer currentLayer;
+            currentLayer = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
             Poly poly = pcbPoly.Corners.CreateFlattenedCopy();
 
@@ -687,11 +687,11 @@ namespace MelriRex.DXView
             shape.Translate(delta);
 
 
-            Layer boardAssembly;
-            boardAssembly = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
+            Layer currentLayer;
+            currentLayer = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
 
-            pad.GetFinalLayer(boardAssembly);
+            pad.GetFinalLayer(currentLayer);
             List<DXObject> dxObjects = new List<DXObject>();
             int pad1ZIndex = GetZIndex(pad, 2);
             int pad2ZIndex = GetZIndex(pad, pad.Layer == Layer.Top ? Layer.Bot : Layer.Top, 2);
@@ -734,8 +734,8 @@ namespace MelriRex.DXView
             int numberOfSegments = 15;
             int maxSegments = Math.Max(numberOfSegments, route.Count);
 
-            Layer boardAssembly;
-            boardAssembly = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
+            Layer currentLayer;
+            currentLayer = (Layer)pcbController.PcbBoard[SysPropId.PcbCurrentLayer];
 
             // Each via is drawn twice, with ids 2*i and 2*i+1, at the Z of the corners on each
             // side of the layer change.
@@ -763,7 +763,7 @@ namespace MelriRex.DXView
             }
 
 
-            int lineWidth = GetColorIdx(pcbRouteColor);
+            int routeColorIdx = GetColorIdx(pcbRouteColor);
             for (int i = 0; i < route.Count - 1; i++)
             {
                 // Segments that start on a corner in Layer.Rats are not drawn.
@@ -776,7 +776,7 @@ namespace MelriRex.DXView
                     // because the foreach cast throws on any other shape.
                     foreach (Circle drill in drills)
                         seg.Cut(drill);
-                    dxObjects.Add(new DXPLine(route.Uid, i, seg, lineWidth, zIndex));
+                    dxObjects.Add(new DXPLine(route.Uid, i, seg, routeColorIdx, zIndex));
                 }
             }
                       
