@@ -47,7 +47,7 @@ namespace MelriRex.Controllers
 		{
 			bool componentHint = false;
 			Framework.CadFramework.CurrentController.OpenUndoFrame("Delete");
-			DbDesign dbSch = Framework.CadFramework.CurrentDesign.Design as DbDesign;
+			DbDesign design = Framework.CadFramework.CurrentDesign.Design as DbDesign;
 			CommonController doc = Framework.CadFramework.CurrentController as CommonController;
 
 			// With nothing selected, only the hovered object is deleted, if there is one.
@@ -80,7 +80,7 @@ namespace MelriRex.Controllers
 					}
 
 					doc.SetHoveredObject(null);
-					DbUtil.DeleteObject(dbSch, dbo);
+					DbUtil.DeleteObject(design, dbo);
 
 					// In the part editor, removing a pin also updates the pin count and frees its
 					// pin number for reuse.
@@ -115,7 +115,7 @@ namespace MelriRex.Controllers
 						if (!alreadyDeleted.Contains(dbo.Parent))
 						{
 							alreadyDeleted.Add(dbo.Parent);
-							DbUtil.DeleteObject(dbSch, dbo.Parent);
+							DbUtil.DeleteObject(design, dbo.Parent);
 						}
 					}
 					else if (dbo is Comp || (dbo.Parent != null && dbo.Parent is Comp))
@@ -132,7 +132,7 @@ namespace MelriRex.Controllers
 					else
 					{
 						alreadyDeleted.Add(dbo);
-						DbUtil.DeleteObject(dbSch, dbo);
+						DbUtil.DeleteObject(design, dbo);
 
 						if (dbo is Framework.CadObject.Sch.SchPin && doc is PartEditorController)
 						{

@@ -654,10 +654,10 @@ namespace MelriRex.Controllers
                 _pcbBoard.RemoveChild(err);
                 // When the object is Obj1 the partner is Obj2, and the reverse otherwise; a null
                 // partner has no list to clean.
-                DbBase testObj = obj == err.Obj1 ? err.Obj2 : err.Obj1;
-                if (testObj != null)
+                DbBase partner = obj == err.Obj1 ? err.Obj2 : err.Obj1;
+                if (partner != null)
                 {
-                    _errDictionary[testObj].Remove(err);
+                    _errDictionary[partner].Remove(err);
                 }
             }
             // The object's own list is dropped whole after the loop, because removing entries from

@@ -29,7 +29,7 @@ namespace MelriRex.Forms
             get { return _custFpNames; }
         }
 
-        public SaveFpDlg(EndDlgFunc endFunc, string symbolName)
+        public SaveFpDlg(EndDlgFunc endFunc, string fpName)
         {
             InitializeComponent();
 
@@ -37,7 +37,7 @@ namespace MelriRex.Forms
             FpLabels.UpdatePartList();
 
             _endProc = endFunc;
-            FpName = symbolName.ToUpperInvariant();
+            FpName = fpName.ToUpperInvariant();
 
             _fpNameEdit.Text = FpName;
 

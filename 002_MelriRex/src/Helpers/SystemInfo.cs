@@ -19,8 +19,8 @@ namespace MelriRex.Helpers
             var ret = new List<string>();
             try
             {
-                ManagementObjectSearcher objvide = new ManagementObjectSearcher("SELECT * FROM Win32_DisplayConfiguration");
-                foreach (ManagementObject obj in objvide.Get())
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_DisplayConfiguration");
+                foreach (ManagementObject obj in searcher.Get())
                 {
                     foreach (System.Management.PropertyData p in obj.Properties)
                     {

@@ -96,15 +96,15 @@ namespace MelriRex.KeyboardShortcuts
                     {
                         // Select is lazy, so the views are created as the foreach below walks
                         // them. Each is tagged with its area name for the visibility filter.
-                        var shortcuts = activeArea.Shortcuts.Select(type => new ShortcutView
+                        var shortcuts = activeArea.Shortcuts.Select(shortcut => new ShortcutView
                         {
                             Command =
                             {
-                                Text =  type.Command 
+                                Text =  shortcut.Command 
                             },
                             Keys =
                             {
-                                Text = type.Keys 
+                                Text = shortcut.Keys 
                             },
                             Tag = activeArea.Name
                         });

@@ -54,12 +54,12 @@ namespace MelriRex.KeyboardShortcuts
       var graph = XGraphics.FromPdfPage(page);
 
       var uri = new Uri("pack://application:,,,/" + Assembly.GetExecutingAssembly().GetName().Name + ";component/KeyboardShortcuts/MelriRex_Shortcuts_Title.png");
-      var url = System.Windows.Application.GetResourceStream(uri).Stream;
-      var img = XImage.FromStream(url);
+      var imageStream = System.Windows.Application.GetResourceStream(uri).Stream;
+      var img = XImage.FromStream(imageStream);
       graph.DrawImage(img, ImageXPoint, TextMargin);
 
       // Areas with no shortcuts are skipped, and a null Shortcuts list would throw here.
-      var availableShortcuts = keyboardShortcuts.Areas.Where((keyboardShortcut) => keyboardShortcut.Shortcuts.Count > 0);
+      var availableShortcuts = keyboardShortcuts.Areas.Where((area) => area.Shortcuts.Count > 0);
       foreach (Area areaItem in availableShortcuts)
       {
         // A new heading needs room for itself plus some rows, so it breaks to a new page earlier
@@ -80,9 +80,9 @@ namespace MelriRex.KeyboardShortcuts
         var areaBrush = new XSolidBrush(XColor.FromArgb(0xFF, 0x33, 0x33, 0x33));
         graph.DrawString(areaItem.Heading, areaFont, areaBrush, new XRect(TextMargin, _currentYPoint, page.Width.Point, page.Height.Point), XStringFormats.TopLeft);
 
-        var background = new XPen(XColor.FromArgb(0xFF, 0x99, 0x99, 0x99), 0.5);
+        var linePen = new XPen(XColor.FromArgb(0xFF, 0x99, 0x99, 0x99), 0.5);
         _currentYPoint += HeadingBottomMargin;
-        graph.DrawLine(background, LineSideMargin, _currentYPoint, LineLength, _currentYPoint);
+        graph.DrawLine(linePen, LineSideMargin, _currentYPoint, LineLength, _currentYPoint);
 
         foreach (var shortcutItem in areaItem.Shortcuts)
         {
@@ -107,9 +107,9 @@ namespace MelriRex.KeyboardShortcuts
           // edge.
           graph.DrawString(shortcutItem.Keys, font, brush, new XRect(0, _currentYPoint, page.Width.Point - TextMargin, page.Height.Point), keysFormat);
 
-          background = new XPen(XColor.FromArgb(0xFF, 0xDE, 0xDE, 0xDE), 0.25);
+          linePen = new XPen(XColor.FromArgb(0xFF, 0xDE, 0xDE, 0xDE), 0.25);
           _currentYPoint += ShortcutBottomMargin;
-          graph.DrawLine(background, LineSideMargin, _currentYPoint, LineLength, _currentYPoint);
+          graph.DrawLine(linePen, LineSideMargin, _currentYPoint, LineLength, _currentYPoint);
         }
       }
 

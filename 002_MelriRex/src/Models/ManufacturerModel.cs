@@ -792,9 +792,9 @@ namespace MelriRex.Models
         }
         private void UpdateQuote(XElement quote)
         {
-            XElement errortiers = quote.Element("errors");
+            XElement errorsElement = quote.Element("errors");
             List<string> errors = new List<string>();
-            foreach (XElement error in errortiers.Elements())
+            foreach (XElement error in errorsElement.Elements())
             {
                 errors.Add(error.Value);
             }

@@ -208,9 +208,9 @@ namespace MelriRex.DXView.PcbView
         }
 
 
-        public void ChangeCurrentLayer(int p)
+        public void ChangeCurrentLayer(int layer)
         {
-            dxscene.ChangeCurrentLayer(p);
+            dxscene.ChangeCurrentLayer(layer);
             
         }
     }

@@ -349,20 +349,20 @@ namespace MelriRex.Forms.PropPages
           }
         }
         // Starting from each component's own location keeps an axis whose field is blank.
-        Pnt diff=new Pnt(comp.Location);
+        Pnt newLocation=new Pnt(comp.Location);
         if(locXString.Length>0)
         {
-          diff.X=UnitFuncs.Parse(locXString,
+          newLocation.X=UnitFuncs.Parse(locXString,
             CadFramework.CurrentController.CurrentUnits);
         }
         if(locYString.Length>0)
         {
-          diff.Y=UnitFuncs.Parse(locYString,
+          newLocation.Y=UnitFuncs.Parse(locYString,
             CadFramework.CurrentController.CurrentUnits);
         }
-        if(diff!=comp.Location)
+        if(newLocation!=comp.Location)
         {
-          comp.Location=diff;
+          comp.Location=newLocation;
           comp[SysPropId.CompPlacedByUser]=true;
           didSomething=true;
         }

@@ -36,8 +36,8 @@ namespace MelriRex.Forms.PropPages
         public void InitPage()
         {
             int count = PolyList.Count;
-            bool sameLayer = false, sameNet = false;
-            bool sameType = false, sameWidth = false;
+            bool layerSet = false, netSet = false;
+            bool typeSet = false, widthSet = false;
 
             LayerCombo.Items.Clear();
             NetCombo.Items.Clear();
@@ -143,7 +143,7 @@ namespace MelriRex.Forms.PropPages
             // the field is only compared against the rest.
             foreach (PcbPoly poly in PolyList)
             {
-                if (sameLayer)
+                if (layerSet)
                 {
                     if (LayerCombo.SelectedIndex >= 0)
                     {
@@ -168,10 +168,10 @@ namespace MelriRex.Forms.PropPages
                         }
                     }
 
-                    sameLayer = true;
+                    layerSet = true;
                 }
 
-                if (sameNet)
+                if (netSet)
                 {
                     if (NetCombo.SelectedIndex >= 0)
                     {
@@ -196,10 +196,10 @@ namespace MelriRex.Forms.PropPages
                         }
                     }
 
-                    sameNet = true;
+                    netSet = true;
                 }
 
-                if (sameType)
+                if (typeSet)
                 {
                     if (TypeCombo.SelectedIndex >= 0)
                     {
@@ -244,13 +244,13 @@ namespace MelriRex.Forms.PropPages
                             break;
                     }
 
-                    sameType = true;
+                    typeSet = true;
                 }
 
                 // Widths are compared as text formatted in the current units. Two widths that
                 // format the same count as equal.
                 string dimString = UnitFuncs.ToString(poly.LineWidth, CadFramework.CurrentController.CurrentUnits);
-                if (sameWidth)
+                if (widthSet)
                 {
                     if (dimString != LineWidthEdit.Text)
                     {
@@ -260,7 +260,7 @@ namespace MelriRex.Forms.PropPages
                 else
                 {
                     LineWidthEdit.Text = dimString;
-                    sameWidth = true;
+                    widthSet = true;
                 }
             }
 

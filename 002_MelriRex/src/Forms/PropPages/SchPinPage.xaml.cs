@@ -281,9 +281,9 @@ namespace MelriRex.Forms.PropPages
       // ApplyValues runs, because its double.Parse throws on text rejected here.
       string locX = PinLocXEdit.Text.Trim();
       string locY = PinLocYEdit.Text.Trim();
-      double locXFlag = 0;
-      double locYFlag = 0;
-      if (locX.Length > 0 && !double.TryParse(locX, out locXFlag))
+      double locXValue = 0;
+      double locYValue = 0;
+      if (locX.Length > 0 && !double.TryParse(locX, out locXValue))
         {
         MessageBox.Show(Rm.GetString("SchPinPage_BadXLoc"));
         PinLocXEdit.Focus();
@@ -291,7 +291,7 @@ namespace MelriRex.Forms.PropPages
         return false;
         }
 
-      if (locY.Length > 0 && !double.TryParse(locY, out locYFlag))
+      if (locY.Length > 0 && !double.TryParse(locY, out locYValue))
         {
         MessageBox.Show(Rm.GetString("SchPinPage_BadYLoc"));
         PinLocYEdit.Focus();
@@ -303,12 +303,12 @@ namespace MelriRex.Forms.PropPages
       string nameOffY = PinNameOffsetYEdit.Text.Trim();
       string numOffX = PinNumOffsetXEdit.Text.Trim();
       string numOffY = PinNumOffsetYEdit.Text.Trim();
-      double nameOffXFlag = 0;
-      double nameOffYFlag = 0;
-      double numOffXFlag = 0;
-      double numOffYFlag = 0;
+      double nameOffXValue = 0;
+      double nameOffYValue = 0;
+      double numOffXValue = 0;
+      double numOffYValue = 0;
 
-      if (nameOffX.Length > 0 && !double.TryParse(nameOffX, out nameOffXFlag))
+      if (nameOffX.Length > 0 && !double.TryParse(nameOffX, out nameOffXValue))
         {
         MessageBox.Show(Rm.GetString("SchPinPage_BadNameXOff"));
         PinNameOffsetXEdit.Focus();
@@ -316,7 +316,7 @@ namespace MelriRex.Forms.PropPages
         return false;
         }
 
-      if (nameOffY.Length > 0 && !double.TryParse(nameOffY, out nameOffYFlag))
+      if (nameOffY.Length > 0 && !double.TryParse(nameOffY, out nameOffYValue))
         {
         MessageBox.Show(Rm.GetString("SchPinPage_BadNameYOff"));
         PinNameOffsetYEdit.Focus();
@@ -324,7 +324,7 @@ namespace MelriRex.Forms.PropPages
         return false;
         }
 
-      if (numOffX.Length > 0 && !double.TryParse(numOffX, out numOffXFlag))
+      if (numOffX.Length > 0 && !double.TryParse(numOffX, out numOffXValue))
         {
         MessageBox.Show(Rm.GetString("SchPinPage_BadNumXOff"));
         PinNumOffsetXEdit.Focus();
@@ -332,7 +332,7 @@ namespace MelriRex.Forms.PropPages
         return false;
         }
 
-      if (numOffY.Length > 0 && !double.TryParse(numOffY, out numOffYFlag))
+      if (numOffY.Length > 0 && !double.TryParse(numOffY, out numOffYValue))
         {
         MessageBox.Show(Rm.GetString("SchPinPage_BadNumYOff"));
         PinNumOffsetYEdit.Focus();
@@ -363,40 +363,40 @@ namespace MelriRex.Forms.PropPages
 
       string locX = PinLocXEdit.Text.Trim();
       string locY = PinLocYEdit.Text.Trim();
-      double locXFlag = 0;
-      double locYFlag = 0;
+      double locXValue = 0;
+      double locYValue = 0;
       if (locX.Length > 0)
         {
-        locXFlag = double.Parse(locX);
+        locXValue = double.Parse(locX);
         }
       if (locY.Length > 0)
         {
-        locYFlag = double.Parse(locY);
+        locYValue = double.Parse(locY);
         }
 
       string nameOffX = PinNameOffsetXEdit.Text.Trim();
       string nameOffY = PinNameOffsetYEdit.Text.Trim();
       string numOffX = PinNumOffsetXEdit.Text.Trim();
       string numOffY = PinNumOffsetYEdit.Text.Trim();
-      double nameOffXFlag = 0;
-      double nameOffYFlag = 0;
-      double numOffXFlag = 0;
-      double numOffYFlag = 0;
+      double nameOffXValue = 0;
+      double nameOffYValue = 0;
+      double numOffXValue = 0;
+      double numOffYValue = 0;
       if (nameOffX.Length > 0)
         {
-        nameOffXFlag = double.Parse(nameOffX);
+        nameOffXValue = double.Parse(nameOffX);
         }
       if (nameOffY.Length > 0)
         {
-        nameOffYFlag = double.Parse(nameOffY);
+        nameOffYValue = double.Parse(nameOffY);
         }
       if (numOffX.Length > 0)
         {
-        numOffXFlag = double.Parse(numOffX);
+        numOffXValue = double.Parse(numOffX);
         }
       if (numOffY.Length > 0)
         {
-        numOffYFlag = double.Parse(numOffY);
+        numOffYValue = double.Parse(numOffY);
         }
 
       CadColor nameColor = NameColorRect.Color;
@@ -435,11 +435,11 @@ namespace MelriRex.Forms.PropPages
         Pnt pnt = new Pnt(pin.Location);
         if (locX.Length > 0)
           {
-          pnt.X = DbBase.SchToUnit(locXFlag);
+          pnt.X = DbBase.SchToUnit(locXValue);
           }
         if (locY.Length > 0)
           {
-          pnt.Y = DbBase.SchToUnit(locYFlag);
+          pnt.Y = DbBase.SchToUnit(locYValue);
           }
         // The location is assigned only when at least one axis was typed.
         if (locX.Length > 0 || locY.Length > 0)
@@ -450,11 +450,11 @@ namespace MelriRex.Forms.PropPages
         pnt = new Pnt(pin.NameOffset);
         if (nameOffX.Length > 0)
           {
-          pnt.X = DbBase.SchToUnit(nameOffXFlag);
+          pnt.X = DbBase.SchToUnit(nameOffXValue);
           }
         if (nameOffY.Length > 0)
           {
-          pnt.Y = DbBase.SchToUnit(nameOffYFlag);
+          pnt.Y = DbBase.SchToUnit(nameOffYValue);
           }
         if (nameOffX.Length > 0 || nameOffY.Length > 0)
           {
@@ -464,11 +464,11 @@ namespace MelriRex.Forms.PropPages
         pnt = new Pnt(pin.NumOffset);
         if (numOffX.Length > 0)
           {
-          pnt.X = DbBase.SchToUnit(numOffXFlag);
+          pnt.X = DbBase.SchToUnit(numOffXValue);
           }
         if (numOffY.Length > 0)
           {
-          pnt.Y = DbBase.SchToUnit(numOffYFlag);
+          pnt.Y = DbBase.SchToUnit(numOffYValue);
           }
         if (numOffX.Length > 0 || numOffY.Length > 0)
           {

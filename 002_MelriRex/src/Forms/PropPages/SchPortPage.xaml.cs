@@ -32,14 +32,14 @@ namespace MelriRex.Forms.PropPages
         /// </summary>
         public void InitPage()
         {
-            var init5 = false; //ネット名
-            var init10 = false; //色
+            var netNameSet = false; //ネット名
+            var colorSet = false; //色
             foreach (var port in PortList)
             {
-                if (!init5)
+                if (!netNameSet)
                 {
                     PortNameEdit.Text = port.NetName;
-                    init5 = true;
+                    netNameSet = true;
                 }
                 else if (PortNameEdit.Text != port.NetName)
                     PortNameEdit.Text = ""; //その他
@@ -48,7 +48,7 @@ namespace MelriRex.Forms.PropPages
                     PortNameEdit.IsEnabled = false;
                 
                 var color = (CadColor?)port[SysPropId.SchLineColor] ?? new CadColor();
-                if(init10)
+                if(colorSet)
                 {
                     if (!color.Equals(PortColorRect.Color))
                         PortColorRect.Color = _propForm.SpecialColor;
@@ -56,7 +56,7 @@ namespace MelriRex.Forms.PropPages
                 else
                 {
                     PortColorRect.Color = color;
-                    init10 = true;
+                    colorSet = true;
                 }
             }
         }
@@ -84,7 +84,7 @@ namespace MelriRex.Forms.PropPages
 
         public void ApplyValues()
         {
-            var list5 = new List<string>();
+            var askedNetNames = new List<string>();
             var docPortList = new List<SchPort>();
             var schCon = Framework.CadFramework.CurrentController as SchController;
             foreach (var page in schCon.Schematic.Pages)
@@ -102,39 +102,39 @@ namespace MelriRex.Forms.PropPages
                 {
                     // Linked ports are unselected ports sharing this port's current name, so they
                     // must be gathered before this port is renamed below.
-                    var list2 = new List<SchPort>();
+                    var linkedPorts = new List<SchPort>();
                     foreach (var p in docPortList)
                     {
                         if (!ReferenceEquals(p, port) && !PortList.Contains(p))
                         {
                             if (p.NetName == port.NetName)
-                                list2.Add(p);
+                                linkedPorts.Add(p);
                         }
                     }
-                    if (list2.Count > 0)
+                    if (linkedPorts.Count > 0)
                     {
-                        //5.一度も聞かれたことのないネット名
-                        var flag5 = true;
+                        //一度も聞かれたことのないネット名
+                        var notAskedYet = true;
                         // Each old name is asked about once. It is recorded whether the answer was
                         // Yes or No, so other selected ports with that name do not prompt again.
-                        foreach (var name in list5)
+                        foreach (var name in askedNetNames)
                         {
                             if (name == port.NetName)
                             {
-                                flag5 = false;
+                                notAskedYet = false;
                                 break;
                             }
                         }
                         //ネット名の変更
-                        if (flag5 && MessageBox.Show(string.Format(Framework.CadFramework.Rm.GetString("SchPortPage_RenamePortsMessage"), port.NetName), Framework.CadFramework.Rm.GetString("SchPortPage_RenamePortsCaption"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                        if (notAskedYet && MessageBox.Show(string.Format(Framework.CadFramework.Rm.GetString("SchPortPage_RenamePortsMessage"), port.NetName), Framework.CadFramework.Rm.GetString("SchPortPage_RenamePortsCaption"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
-                            foreach (var p in list2)
+                            foreach (var p in linkedPorts)
                             {
                                 p.NetName = net;
                             }
                         }
-                        if (flag5)
-                            list5.Add(port.NetName);
+                        if (notAskedYet)
+                            askedNetNames.Add(port.NetName);
                     }
                     port.NetName = net;
                 }

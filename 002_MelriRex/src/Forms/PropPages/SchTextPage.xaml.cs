@@ -124,8 +124,8 @@ namespace MelriRex.Forms.PropPages
 				// identically to count as equal.
 				var xpos = DbBase.UnitToSchDbl(text.Location.X);
 				string xpos_str = xpos.ToString();
-				var xpos_str2 = DbBase.UnitToSchDbl(text.Location.Y);
-				string ypos_str = xpos_str2.ToString();
+				var ypos = DbBase.UnitToSchDbl(text.Location.Y);
+				string ypos_str = ypos.ToString();
 
 				if (first_xpos)
 				{

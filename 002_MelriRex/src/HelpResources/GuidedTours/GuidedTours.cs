@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using CadCore;
 using MelriRex;
 
-using MainCanvas = MelriRex.MainWindow;
 using System.Windows.Media;
 
 namespace MelriRex.HelpResources.GuidedTours
@@ -176,11 +175,11 @@ namespace MelriRex.HelpResources.GuidedTours
         private static void BackTipButton_Click(object sender, RoutedEventArgs e)
         {
             // Gets the 'this' button that was clicked
-            var previousButton = sender as Button;
+            var backButton = sender as Button;
 
             // Tag is bound to the CurrentTipNumber TextBlock in the XAML, so its Text is this
             // tip's number. For tip 3, tip 2 opens and every other popup closes.
-            int tipref =  Convert.ToInt32(((TextBlock)previousButton.Tag).Text); // The number of the tip that the user is on
+            int tipref =  Convert.ToInt32(((TextBlock)backButton.Tag).Text); // The number of the tip that the user is on
             var previousTipNumber = (tipref - 1).ToString();
 
             foreach (var tipPopup in _mainWindow.MainGrid.Children.OfType<TipPopup>())
@@ -194,11 +193,11 @@ namespace MelriRex.HelpResources.GuidedTours
         private static void NextTipButton_Click(object sender, RoutedEventArgs e)
         {
             // Gets the 'this' button that was clicked
-            var previousButton = sender as Button;
+            var nextButton = sender as Button;
             
             // Next is disabled on the last tip, so the target number always exists within the
             // tour.
-            int tipref = Convert.ToInt32(((TextBlock)previousButton.Tag).Text); // The number of the tip that the user is on
+            int tipref = Convert.ToInt32(((TextBlock)nextButton.Tag).Text); // The number of the tip that the user is on
             var nextTipNumber = (tipref + 1).ToString();
 
             foreach (var tipPopup in _mainWindow.MainGrid.Children.OfType<TipPopup>())

@@ -2,7 +2,6 @@ using System;
 using CadCore;
 using MelriRex;
 using System.Windows;
-using MainCanvas = MelriRex.MainWindow;
 
 namespace MelriRex.HelpResources.GuidedTours
 {

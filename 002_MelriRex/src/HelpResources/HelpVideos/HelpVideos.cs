@@ -59,16 +59,16 @@ namespace MelriRex.HelpResources.HelpVideos
 			{
 				using (XmlReader reader = XmlReader.Create(new StringReader(s)))
 				{
-					var readerAShape = new XmlSerializer(typeof (HelpVideosList));
-					_listOfHelpVideos = (HelpVideosList) readerAShape.Deserialize(reader);
+					var serializer = new XmlSerializer(typeof (HelpVideosList));
+					_listOfHelpVideos = (HelpVideosList) serializer.Deserialize(reader);
 				}
 			}
 			else
 			{
 				using (XmlReader xmlReader = XmlReader.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HelpVideosXML.xml")))
 				{
-					var readerAShape = new XmlSerializer(typeof(HelpVideosList));
-					_listOfHelpVideos = (HelpVideosList)readerAShape.Deserialize(xmlReader);
+					var serializer = new XmlSerializer(typeof(HelpVideosList));
+					_listOfHelpVideos = (HelpVideosList)serializer.Deserialize(xmlReader);
 				}
 			}
 		}

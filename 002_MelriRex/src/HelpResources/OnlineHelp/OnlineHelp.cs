@@ -40,8 +40,8 @@ namespace MelriRex.HelpResources.OnlineHelp
 		{
 			using (XmlReader xmlReader = XmlReader.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OnlineHelpXML.xml")))
 			{
-				var readerAShape = new XmlSerializer(typeof(OnlineHelpList));
-				_listOfOnlineHelp = (OnlineHelpList)readerAShape.Deserialize(xmlReader);
+				var serializer = new XmlSerializer(typeof(OnlineHelpList));
+				_listOfOnlineHelp = (OnlineHelpList)serializer.Deserialize(xmlReader);
 			}
 		}
 

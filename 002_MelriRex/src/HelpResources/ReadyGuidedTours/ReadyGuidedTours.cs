@@ -61,8 +61,8 @@ namespace MelriRex.HelpResources.ReadyGuidedTours
 			// Reads from the application folder. A missing or malformed file throws here.
 			using (XmlReader xmlReader = XmlReader.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReadyGuidedToursXML.xml")))
 			{
-				var readerAShape = new XmlSerializer(typeof(ReadyGuidedToursList));
-				_listOfReadyGuidedTours = (ReadyGuidedToursList)readerAShape.Deserialize(xmlReader);
+				var serializer = new XmlSerializer(typeof(ReadyGuidedToursList));
+				_listOfReadyGuidedTours = (ReadyGuidedToursList)serializer.Deserialize(xmlReader);
 			}
 		}
 
