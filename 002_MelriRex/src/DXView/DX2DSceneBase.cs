@@ -236,18 +236,18 @@ namespace MelriRex.DXView
             // current minus last, so the view follows the cursor.
             if (view.RightButtonDown)
             {
-                double num = lastScreenLocation.X - view.CurrentScreenLoc.X;
-                double num2 = view.CurrentScreenLoc.Y - lastScreenLocation.Y;
-                Pnt pan = new Pnt((int)(num * (double)view.UnitsPerPix), (int)(num2 * (double)view.UnitsPerPix));
+                double panDx = lastScreenLocation.X - view.CurrentScreenLoc.X;
+                double panDy = view.CurrentScreenLoc.Y - lastScreenLocation.Y;
+                Pnt pan = new Pnt((int)(panDx * view.UnitsPerPix), (int)(panDy * view.UnitsPerPix));
                 view.Pan(pan);
                 rightDragging = true;
             }
             else if ((System.Windows.Input.Keyboard.Modifiers & System.Windows.Input.ModifierKeys.Shift) != 0)
             {
-                double num3 = lastScreenLocation.X - view.CurrentScreenLoc.X;
-                double num4 = view.CurrentScreenLoc.Y - lastScreenLocation.Y;
-                Pnt pan2 = new Pnt((int)(num3 * (double)view.UnitsPerPix), (int)(num4 * (double)view.UnitsPerPix));
-                view.Pan(pan2);
+                double panDx = lastScreenLocation.X - view.CurrentScreenLoc.X;
+                double panDy = view.CurrentScreenLoc.Y - lastScreenLocation.Y;
+                Pnt pan = new Pnt((int)(panDx * view.UnitsPerPix), (int)(panDy * view.UnitsPerPix));
+                view.Pan(pan);
             }
             else if (leftButtonDown && view.DraggingAllowed)
             {
@@ -259,10 +259,10 @@ namespace MelriRex.DXView
                 {
                     // Drag begins once the Manhattan distance from the press point reaches 7
                     // pixels; for example, 4 across and 3 down starts a drag.
-                    double num5 = System.Math.Abs(view.CurrentScreenLoc.X - view.DragStartScreenLoc.X);
-                    double num6 = System.Math.Abs(view.CurrentScreenLoc.Y - view.DragStartScreenLoc.Y);
-                    double num8 = num5 + num6;
-                    if(num8>=7)
+                    double dragDx = System.Math.Abs(view.CurrentScreenLoc.X - view.DragStartScreenLoc.X);
+                    double dragDy = System.Math.Abs(view.CurrentScreenLoc.Y - view.DragStartScreenLoc.Y);
+                    double dragDistance = dragDx + dragDy;
+                    if(dragDistance>=7)
                     {
                         dragging = true;
                         Mapper.SendMessage("BeginDrag");
@@ -361,24 +361,24 @@ namespace MelriRex.DXView
             }
             // Each wheel step scales the radius by 0.618 or its inverse, bounded by MinRadius and
             // MaxRadius.
-            double num = 0.618;
+            double zoomStep = 0.618;
             Pnt pnt = zoomAt - commonView.ViewCenter;
             if (e.Delta < 0 && commonView.ViewRadius < commonView.MaxRadius)
             {
-                double val = System.Math.Min(1.0 / num, 1.0 * commonView.MaxRadius / commonView.ViewRadius);
+                double scale = System.Math.Min(1.0 / zoomStep, 1.0 * commonView.MaxRadius / commonView.ViewRadius);
                 // Moves the center so the design point under the cursor stays at the same screen
                 // spot: center minus offset times (scale - 1).
-                Pnt viewCenter = commonView.ViewCenter - pnt * (val - 1.0);
+                Pnt viewCenter = commonView.ViewCenter - pnt * (scale - 1.0);
                 // The radius is cut to an integer, so small radii may not change exactly in
                 // proportion.
-                int viewRadius = (int)((double)commonView.ViewRadius * val);
+                int viewRadius = (int)((double)commonView.ViewRadius * scale);
                 view.ZoomTo(viewCenter, viewRadius);
             }
             if (e.Delta > 0 && commonView.ViewRadius > commonView.MinRadius)
             {
-                double val2 = System.Math.Max(num, 1.0 * (double)commonView.MinRadius / (double)commonView.ViewRadius);
-                Pnt viewCenter2 = commonView.ViewCenter + pnt * (1.0 - val2);
-                int viewRadius2 = (int)((double)commonView.ViewRadius * val2);
+                double scale = System.Math.Max(zoomStep, 1.0 * (double)commonView.MinRadius / (double)commonView.ViewRadius);
+                Pnt viewCenter2 = commonView.ViewCenter + pnt * (1.0 - scale);
+                int viewRadius2 = (int)((double)commonView.ViewRadius * scale);
                 view.ZoomTo(viewCenter2, viewRadius2);
             }
         }
