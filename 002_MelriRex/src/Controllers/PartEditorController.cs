@@ -230,9 +230,7 @@ namespace MelriRex.Controllers
             // Only objects that have a parent, or are being dragged, go into the spatial map.
             if (dbObj.Parent != null || dbObj.Dragging)
             {
-                Rct oldBounds = obj.WorldBounds;
-
-                SpatialMap.AddObject(obj, oldBounds, -1);
+                SpatialMap.AddObject(obj, obj.WorldBounds, -1);
 
                 CadFramework.Mapper.SendMessage("MapObject", obj);
             }

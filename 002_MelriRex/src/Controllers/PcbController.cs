@@ -275,7 +275,7 @@ namespace MelriRex.Controllers
 
                 case "PcbDRC":
                     MainWindow mW = System.Windows.Application.Current.MainWindow as MainWindow;
-                    ((CadFramework.CurrentDesign.Design as DbDesign).PcbBoard as PcbBoard).RunDrc();
+                    (CadFramework.CurrentDesign.Design as DbDesign).PcbBoard.RunDrc();
                     // The board is remapped after the check, so the new violations are mapped and
                     // shown before the violations pane refreshes.
                     RemapData();

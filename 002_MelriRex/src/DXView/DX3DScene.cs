@@ -276,8 +276,7 @@ namespace MelriRex.DXView
             Pnt delta = -pcbBoard.BoardOutline.WorldBounds.Center;
             poly.Translate(delta);
 
-            var v = pcbBoard.ChildList.Select(obj => !obj.Hidden);
-            int objCount = v.Count();
+            int objCount = pcbBoard.ChildList.Count;
 
             int idx = 0;
 
@@ -631,11 +630,11 @@ namespace MelriRex.DXView
             // otherwise. Only Spoke children are drawn.
             foreach (PcbPoly child in parent.ChildList)
             {
-                if (((PcbPoly)child).Type == PcbPolyType.PourSpoke)
+                if (child.Type == PcbPolyType.PourSpoke)
                 {
                     Geom.Poly spokePoly = child.Corners.CreateFlattenedCopy();
                     spokePoly.Translate(delta);
-                    int lineWidth = ((PcbPoly)child).LineWidth;
+                    int lineWidth = child.LineWidth;
 
                     // Spoke segment ids run from 1 to Count - 1.
                     for (int i = 1; i < child.Count; i++)

@@ -90,8 +90,7 @@ namespace MelriRex.Forms
                 string[] names = name.Split('.');
                 DbBase item = pcbCtrl.PcbBoard;
                 for (int i = 0; i < names.Count(); i++) {
-                    DbBase child = FindChild(names[i], item);
-                    item = child;
+                    item = FindChild(names[i], item);
 
                     if (item == null) {
                         break;
@@ -151,8 +150,7 @@ namespace MelriRex.Forms
                 // found.
                 DbBase item = schCtrl.Schematic.ActivePage;
                 for (int i = 0; i < names.Count(); i++) {
-                    DbBase child = FindChild(names[i], item);
-                    item = child;
+                    item = FindChild(names[i], item);
 
                     if (item == null) {
                         break;

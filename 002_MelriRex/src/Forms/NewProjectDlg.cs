@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Text;
 
 using Framework;
 using Framework.CadObject;
@@ -36,12 +35,9 @@ namespace MelriRex.Forms
         {
             string name = ProjectNameEdit.Text;
             name = name.Trim();
-
-            var sb = new StringBuilder(name);
-            string result = sb.ToString();
             // Uppercased with the invariant culture, so the duplicate check ignores case; e.g.
             // "amp" and "AMP" match.
-            string tempResult = result.ToUpperInvariant();
+            string tempResult = name.ToUpperInvariant();
 
             foreach (string projName in _projectNameList)
             {
@@ -61,13 +57,13 @@ namespace MelriRex.Forms
                 MiniPopupWnd.Hide();
 
                 // A new design gets the current project id so it belongs to the open project.
-                design = new DbDesign(result);
+                design = new DbDesign(name);
                 design[SysPropId.DesignProjectId] = CadFramework.ProjectId.ToString();
             }
             else
             {
                 design = (DbDesign) CadFramework.CurrentDesign.Design;
-                design[SysPropId.DesignName] = result;
+                design[SysPropId.DesignName] = name;
             }
 
             // Setting DialogResult closes the window; a duplicate name returns before this and

@@ -30,7 +30,7 @@ namespace MelriRex.Forms
 		{
 			this.doc = doc;
 			board = doc.PcbBoard;
-			Framework.CadObject.PcbPoly bo = (PcbPoly)board.BoardOutline;
+			Framework.CadObject.PcbPoly bo = board.BoardOutline;
 
 			// Assumes corner 0 is bottom-left, 1 bottom-right and 3 top-left, as the rectangle
 			// written in OK produces.

@@ -32,7 +32,7 @@ namespace MelriRex.Forms
 		{
 			this.doc = doc;
 			this.board = doc.PcbBoard;
-			Framework.CadObject.PcbPoly bo = (PcbPoly)board.BoardOutline;
+			Framework.CadObject.PcbPoly bo = board.BoardOutline;
 			// Only an outline of six corners laid out as two half-arcs (start, centre, end
 			// each) is read as a circle; anything else keeps the radius at zero.
 			if ( bo.Corners.Count == 6 && 

@@ -897,7 +897,7 @@ namespace MelriRex.Models
                 _orderDelegate.Invoke(response.Exception.Message);
                 return;
             }
-            response.State = (Boolean)false;
+            response.State = false;
             XElement root = response.Xml;
             if (root == null)
             {
