@@ -152,7 +152,6 @@ namespace MelriRex.Forms
                                 XElement access = user.Element("access");
                                 if (access != null)
                                 {
-                                    // OP-638
                                     // sys level max value is 10 and min is 0. 
                                     // login server sends '2' for Admin and '10' for Guest. so we need to subtract this value from 10.
                                     // This value will overwrite the SysLevel property

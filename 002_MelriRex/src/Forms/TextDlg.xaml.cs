@@ -66,7 +66,7 @@ namespace MelriRex.Forms
                 }
 
                 // Tags 30 to 40 are always added, whatever the layer count.
-                for (int i = 30; i < 41; ++i)
+                for (int i = (int)Layer.Bot; i < (int)Layer.LastPcbLayer; ++i)
                 {
                     string layerName = docCtrl.PcbBoard[SysPropId.PcbLayerName, i] as string ?? ((Layer)((byte)i)).ToString();
                     ComboBoxItem item = new ComboBoxItem();
@@ -82,7 +82,7 @@ namespace MelriRex.Forms
                 currLayer = (int)_wizView.CurrentLayer;
                 // Footprint layers are tags 42 to 51. Entries are filtered by enum name, so
                 // renaming a member changes what is listed.
-                for (int i = 42; i < 52; ++i)
+                for (int i = (int)Layer.FpSurface; i < (int)Layer.LastFpLayer; ++i)
                 {
                     string layerName = ((Layer)((byte)i)).ToString();
                     ComboBoxItem item = new ComboBoxItem();

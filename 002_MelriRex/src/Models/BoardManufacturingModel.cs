@@ -108,7 +108,7 @@ namespace MelriRex.Models
 
                 // Only the alpha of the two layers changes here (0 hides, 200 shows); their RGB is
                 // kept.
-                ManageLayers(model.CurrentValue, 31, 32);
+                ManageLayers(model.CurrentValue, (int)Layer.SsTop, (int)Layer.SsBot);
             }
         }
 
@@ -126,7 +126,7 @@ namespace MelriRex.Models
                 foreach (ManufacturerModel manuModel in _manufacturerModels)
                     manuModel.SoldermaskSidesModel.CurrentValue = model.CurrentValue;
 
-                ManageLayers(model.CurrentValue, 35, 36);
+                ManageLayers(model.CurrentValue, (int)Layer.SmTop, (int)Layer.SmBot);
             }
         }
 
@@ -137,7 +137,7 @@ namespace MelriRex.Models
             {
                 // The colour goes to the same layer index ManageLayers treats as the solder-mask
                 // top layer.
-                _board[SysPropId.PcbLayerColor, 35] = Color(model.CurrentValue);
+                _board[SysPropId.PcbLayerColor, (int)Layer.SmTop] = Color(model.CurrentValue);
                 foreach (ManufacturerModel manuModel in _manufacturerModels)
                     manuModel.SoldermaskColorModel.CurrentValue = model.CurrentValue;
             }
@@ -150,7 +150,7 @@ namespace MelriRex.Models
             {
                 // The colour goes to the same layer index ManageLayers treats as the silkscreen
                 // top layer.
-                _board[SysPropId.PcbLayerColor, 31] = Color(model.CurrentValue);
+                _board[SysPropId.PcbLayerColor, (int)Layer.SsTop] = Color(model.CurrentValue);
                 foreach (ManufacturerModel manuModel in _manufacturerModels)
                     manuModel.SilkscreenColorModel.CurrentValue = model.CurrentValue;
             }

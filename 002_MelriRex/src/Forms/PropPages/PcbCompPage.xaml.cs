@@ -335,7 +335,7 @@ namespace MelriRex.Forms.PropPages
             }
             MelriRex.Controllers.PcbController pcbController
               =CadFramework.CurrentController as MelriRex.Controllers.PcbController;
-            object color=pcbController.PcbBoard[SysPropId.PcbLayerColor,31];
+            object color=pcbController.PcbBoard[SysPropId.PcbLayerColor,(int)Layer.SsTop];
             textObject[SysPropId.Color]=color;
           }
           else

@@ -52,7 +52,7 @@ namespace MelriRex.Forms.PropPages
             PageTitleEdit.Text = title;
 
             // Add document format names to the combo box
-            for (int i = 1; i < 41; i++)
+            for (int i = 1; i < (int)DocFormatCode.LastDocFormatCode; i++)
             {
                 DocFormat format = DocFormat.GetDocFormat((DocFormatCode)i);
                 string str = format.GetDisplayString();

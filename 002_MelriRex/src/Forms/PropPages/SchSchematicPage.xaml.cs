@@ -63,7 +63,7 @@ namespace MelriRex.Forms.PropPages
                 CompanyAddressEdit.Text = buf;
 
             // Fill combox with standard sizes
-            for ( int i = 1; i < 41; i++ )
+            for ( int i = 1; i < (int) DocFormatCode.LastDocFormatCode; i++ )
                 {
                 DocFormat df = DocFormat.GetDocFormat ( (DocFormatCode) i );
                 string buf1 = df.GetDisplayString ( );
