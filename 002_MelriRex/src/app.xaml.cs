@@ -363,10 +363,10 @@ namespace MelriRex
 
         private string BuildErrorMessage(Exception e)
         {
-            string be = e.Message + "\\n" + e.StackTrace.Replace('"', '\'').Replace("\r\n", "\\n");
+            string message = e.Message + "\\n" + e.StackTrace.Replace('"', '\'').Replace("\r\n", "\\n");
             for (Exception ie = e.InnerException; ie != null; ie = ie.InnerException)
-                be += "\\nInnerException " + ie.Message + "\\n" + ie.StackTrace.Replace('"', '\'').Replace("\r\n", "\\n");
-            return be;
+                message += "\\nInnerException " + ie.Message + "\\n" + ie.StackTrace.Replace('"', '\'').Replace("\r\n", "\\n");
+            return message;
         }
 
         static class Diags
@@ -428,10 +428,10 @@ namespace MelriRex
 
         private string BuildUserErrorMessage(Exception e)
         {
-            string be = "The application encountered an exception. You work has been saved. An attempt to resume will happen when you press OK." + "\n" + e.StackTrace;
+            string message = "The application encountered an exception. You work has been saved. An attempt to resume will happen when you press OK." + "\n" + e.StackTrace;
             for (Exception ie = e.InnerException; ie != null; ie = ie.InnerException)
-                be += "\nInnerException\n" + ie.StackTrace;
-            return be;
+                message += "\nInnerException\n" + ie.StackTrace;
+            return message;
         }
 
         void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)

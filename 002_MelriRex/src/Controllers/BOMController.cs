@@ -111,14 +111,14 @@ namespace MelriRex.Controllers
                     // suspend background mapping to speed up the sync
                     CurrentController.SuspendMapping = true;
                     // create the translation object
-                    var o = new SchToPcb();
+                    var sch2pcb = new SchToPcb();
                     // perform the sync
-                    o.Sync((DbDesign)CurrentDesign.Design);
+                    sch2pcb.Sync((DbDesign)CurrentDesign.Design);
                     // diplay any errors/warnings
-                    if (o.ErrorList.Count > 0)
+                    if (sch2pcb.ErrorList.Count > 0)
                     {
                         var window = new ErrorLogWindow();
-                        foreach (var error in o.ErrorList)
+                        foreach (var error in sch2pcb.ErrorList)
                             window.AddMessage(error);
                         window.Owner = Application.Current.MainWindow as MainWindow;
                         // Modal, so the sync result is not acted on further until the error list

@@ -55,20 +55,20 @@ namespace MelriRex.Forms
 					}
 					else
 					{
-						var ti2 = new TreeViewItem
+						var groupNode = new TreeViewItem
 							{
 								Style = (Style) Resources["TreeViewItemStyle1"],
 								FontWeight = FontWeights.Normal,
 								Header = group.GroupName + "(" + group.ItemList.Count + ")",
 								Tag = group
 							};
-						ti2.Expanded += tvi_GroupExpanded;
+						groupNode.Expanded += tvi_GroupExpanded;
 						foreach (DbBase subObj in group.ItemList)
 						{
-							var ti3 = CreateObjItem( subObj );
-							ti2.Items.Add( ti3 );
+							var childNode = CreateObjItem( subObj );
+							groupNode.Items.Add( childNode );
 						}
-						ti.Items.Add( ti2 );
+						ti.Items.Add( groupNode );
 					}
 				}
 
@@ -93,13 +93,13 @@ namespace MelriRex.Forms
 				valPanel.Children.Add( names );
 				valPanel.Children.Add( values );
 
-				var ti3 = new TreeViewItem
+				var valuesNode = new TreeViewItem
 				{
 					Style = (Style)Resources["TreeViewItemStyle1"],
 					FontWeight = FontWeights.Normal,
 					Header = valPanel
 				};
-				ti.Items.Add( ti3 );
+				ti.Items.Add( valuesNode );
 			}
 			return ti;		
 		}

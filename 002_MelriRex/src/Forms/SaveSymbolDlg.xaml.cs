@@ -34,18 +34,18 @@ namespace MelriRex.Forms
 
         void processList(object context)
         {
-            var lcc = context as EndpointResponse;
-            if (lcc.Exception != null)
+            var response = context as EndpointResponse;
+            if (response.Exception != null)
             {
                 return;
             }
 
-            XElement res = lcc.Xml;
+            XElement res = response.Xml;
 
             XElement partsRoot = res.Element("parts");
             foreach (var partEl in partsRoot.Elements("part"))
             {
-                string id = "", name="", name1="";
+                string id = "", name="", customName="";
                 name = partEl.Element("name").Value;
                 id = partEl.Element("id").Value;
                 // Only parts whose names start with "SS_" are custom symbols. The prefix is
@@ -53,8 +53,8 @@ namespace MelriRex.Forms
                 // repeated name keeps the last id.
                 if (name.StartsWith("SS_"))
                 {
-                    name1 = name.Remove(0,3).ToUpperInvariant();
-                    _custSymNames[name1] = id;
+                    customName = name.Remove(0,3).ToUpperInvariant();
+                    _custSymNames[customName] = id;
                 }
             }
 

@@ -913,12 +913,12 @@ namespace MelriRex.Models
                     Uri.TryCreate(url.Value.Trim(), UriKind.Absolute, out orderUri) &&
                     (orderUri.Scheme == Uri.UriSchemeHttp || orderUri.Scheme == Uri.UriSchemeHttps))
                 {
-                    Dictionary<string, string> data2 = new Dictionary<string, string>();
-                    data2.Add("Operation", "OrderPCBs site launched");
-                    data2.Add("BoardHouse", this.Manufacturer);
-                    data2.Add("BoardQty", this.BoardQuantity.ToString());
+                    Dictionary<string, string> analyticsData = new Dictionary<string, string>();
+                    analyticsData.Add("Operation", "OrderPCBs site launched");
+                    analyticsData.Add("BoardHouse", this.Manufacturer);
+                    analyticsData.Add("BoardQty", this.BoardQuantity.ToString());
                     // The analytics record is sent before the browser is launched.
-                    new AnalyticsEndpoint("PlaceOrderDialog", data2, null, null);
+                    new AnalyticsEndpoint("PlaceOrderDialog", analyticsData, null, null);
                     Process.Start(orderUri.AbsoluteUri);
                     // An empty string tells the consumer the order page opened; "No root." is
                     // passed when the reply had no XML.
