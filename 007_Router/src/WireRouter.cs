@@ -292,16 +292,16 @@ namespace Router {
         /// </summary>
         Poly RunWaveFront() {
             Poly result = new Poly();
-            Boolean done = true;
-            while (done) {
-                done = false;
+            Boolean progressed = true;
+            while (progressed) {
+                progressed = false;
                 for (int i = 0; i < 20; i++) {
                     // Only this first take each pass counts as progress; the loop ends once all
                     // four queues are empty.
                     if (_pq[lo, hi].Count > 0) {
                         WaveCell current = _pq[lo, hi].Dequeue();
                         if (ExpandWaveFront(current, result)) return result;
-                        done = true;
+                        progressed = true;
                     }
                     if (_pq[lo, hi].Count > 0) {
                         WaveCell current = _pq[lo, hi].Dequeue();
@@ -319,22 +319,22 @@ namespace Router {
                 if (_pq[lo, lo].Count > 0) {
                     WaveCell current = _pq[lo, lo].Dequeue();
                     if (ExpandWaveFront(current, result)) return result;
-                    done = true;
+                    progressed = true;
                 }
                 if (_pq[hi, hi].Count > 0) {
                     WaveCell current = _pq[hi, hi].Dequeue();
                     if (ExpandWaveFront(current, result)) return result;
-                    done = true;
+                    progressed = true;
                 }
                 if (_pq[hi, hi].Count > 0) {
                     WaveCell current = _pq[hi, hi].Dequeue();
                     if (ExpandWaveFront(current, result)) return result;
-                    done = true;
+                    progressed = true;
                 }
                 if (_pq[hi, lo].Count > 0) {
                     WaveCell current = _pq[hi, lo].Dequeue();
                     if (ExpandWaveFront(current, result)) return result;
-                    done = true;
+                    progressed = true;
                 }
                 // Stops with null when one side has added more than 1000 cells in a row and the
                 // other side has added none.

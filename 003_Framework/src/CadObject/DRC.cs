@@ -489,8 +489,8 @@ namespace Framework.CadObject
                 {
                     var pad        = (Pad) qto.Item;
                     DbBase obj2    = pad;
-                    var pad2Center = new Circle(pad.WorldLocation, pad.Drill / 2);
-                    CheckDrillDrill(obj1, obj2, drill1, pad2Center);
+                    var drill2 = new Circle(pad.WorldLocation, pad.Drill / 2);
+                    CheckDrillDrill(obj1, obj2, drill1, drill2);
                 }
 
                 else if (qto.Item is Route)

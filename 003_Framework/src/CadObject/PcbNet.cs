@@ -701,8 +701,8 @@ namespace Framework.CadObject
 					int viaDrill = (int)_board[SysPropId.PcbDefaultViaDrill];
 					// This is the via's full diameter: drill plus an annular ring on each side.
 					// For example, drill 12 and annular 6 give 24, so the circle radius is 12.
-					int viaRadius = viaDrill + (int)_board[SysPropId.PcbDefaultViaAnnular] * 2;
-					viaShape = new Geom.Circle(route.GetCornerLoc(ii), viaRadius / 2);
+					int viaDiameter = viaDrill + (int)_board[SysPropId.PcbDefaultViaAnnular] * 2;
+					viaShape = new Geom.Circle(route.GetCornerLoc(ii), viaDiameter / 2);
 					prim = new Primitive();
 					prim._shape = viaShape;
 					prim._connId = connId;

@@ -319,11 +319,11 @@ namespace Framework.CadObject
                 if ((pnt.Flags & CrnFlags.Arcbeg) != 0)
                   arcStart = pnt;
                 else if ((pnt.Flags & CrnFlags.Arcctr) != 0)
-                  arcEnd = pnt;
-                else
                   arcCenter = pnt;
+                else
+                  arcEnd = pnt;
               }
-              Shape result = new Arc(arcStart, arcCenter, arcEnd);
+              Shape result = new Arc(arcStart, arcEnd, arcCenter);
               TransformToWorld(ref result);
               return result;
             }
@@ -1056,7 +1056,7 @@ namespace Framework.CadObject
               {
                 if (spoke.P2.InPoly(corners))
                 {
-                  bool canAdd = false;
+                  bool alreadyInPour = false;
                   List<QtObject<PourConnect>> nearPours2 = new List<QtObject<PourConnect>>();
                   //small rectangle around 
                   qtConnect.Gather(new Rct(spoke.P2, 5, 5), nearPours2);
@@ -1068,14 +1068,14 @@ namespace Framework.CadObject
                       if (spoke.P2.InPoly(poly2.Corners))
                       {
                         //this is inside an already connected pour, skip adding spoke
-                        canAdd = true;
+                        alreadyInPour = true;
                         break;
                       }
                     }
                   }
                   // A true flag means the spoke end already lies inside a registered erase poly,
                   // so no spoke is made there.
-                  if(!canAdd)
+                  if(!alreadyInPour)
                   {
                     PcbPoly segPoly = new PcbPoly {Type = PcbPolyType.PourSpoke};
                     segPoly.AddCorner(new PolyPnt(spoke.P1));
@@ -1105,7 +1105,7 @@ namespace Framework.CadObject
                 spokeEnd += pour.Loc;
                 if (spokeEnd.InPoly(corners))
                 {
-                  bool canAdd = false;
+                  bool alreadyInPour = false;
                   List<QtObject<PourConnect>> nearPours2 = new List<QtObject<PourConnect>>();
                   qtConnect.Gather(new Rct(spokeEnd, 5, 5), nearPours2);
                   foreach (QtObject<PourConnect> pour2 in nearPours2)
@@ -1116,12 +1116,12 @@ namespace Framework.CadObject
                       if (spokeEnd.InPoly(poly2.Corners))
                       {
                         //this is inside an already connected pour, skip adding spoke
-                        canAdd = true;
+                        alreadyInPour = true;
                         break;
                       }
                     }
                   }
-                  if(!canAdd)
+                  if(!alreadyInPour)
                   {
                     PcbPoly segPoly = new PcbPoly { Type = PcbPolyType.PourSpoke };
                     segPoly.AddCorner(new PolyPnt(pour.Loc));

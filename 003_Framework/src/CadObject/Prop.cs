@@ -68,22 +68,22 @@ namespace Framework.CadObject
                 if (((String)Value).Length == 0)
                     return true;
             }
-            SysProp ctf = SystemProps.GetSysProp(Name);
+            SysProp sysProp = SystemProps.GetSysProp(Name);
             // Type checks match the registered Type exactly, so a subclass of a listed type falls
             // through to the generic branch.
-            if (ctf != null && ReferenceEquals(ctf.PropType, typeof(PhysUnit)))
+            if (sysProp != null && ReferenceEquals(sysProp.PropType, typeof(PhysUnit)))
             {
                 // PhysUnit values are held as a boxed int and written in DGN units; DeSerialize
                 // reads them back with UnitFuncs.Parse.
                 elem.Add(new XAttribute("Val", Geom.UnitFuncs.ToString((int)Value, Units.Native)));
             }
-            else if (ctf != null && ReferenceEquals(ctf.PropType, typeof(PhysAreaUnit)))
+            else if (sysProp != null && ReferenceEquals(sysProp.PropType, typeof(PhysAreaUnit)))
             {
                 // Null was returned earlier, so this only unboxes the stored double.
                 double f = (double)((double?)Value);
                 elem.Add(new XAttribute("Val", f.ToString(CultureInfo.InvariantCulture)));
             }
-            else if (ctf != null && ReferenceEquals(ctf.PropType, typeof(Geom.Pnt)))
+            else if (sysProp != null && ReferenceEquals(sysProp.PropType, typeof(Geom.Pnt)))
             {
                 var pnt = Value as Pnt;
                 elem.Add(new XAttribute("Val", pnt.ToString(Units.Native)));
@@ -114,36 +114,36 @@ namespace Framework.CadObject
             Name = (string)elem.Attribute("Nm");
             if (Name == null) 
                 return false;
-            SysProp ctf = SystemProps.GetSysProp(Name);
+            SysProp sysProp = SystemProps.GetSysProp(Name);
             // Unregistered names keep the raw string, and ArePropValuesSame compares them as
             // strings too.
-            if (ctf == null)       // Property no longer in system, so just get as string.
+            if (sysProp == null)       // Property no longer in system, so just get as string.
                 Value = (string)elem.Attribute("Val");
             else                    // Normal system prop, get real value.
             {
                 String val = (string)elem.Attribute("Val");
-                if (ReferenceEquals(ctf.PropType, typeof(bool)))
+                if (ReferenceEquals(sysProp.PropType, typeof(bool)))
                     Value = Boolean.Parse(val);
-                else if (ReferenceEquals(ctf.PropType, typeof(PhysUnit)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(PhysUnit)))
                     Value = Geom.UnitFuncs.Parse(val);
-                else if (ReferenceEquals(ctf.PropType, typeof(PhysAreaUnit)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(PhysAreaUnit)))
                     Value = Double.Parse(val, CultureInfo.InvariantCulture);
-                else if (ReferenceEquals(ctf.PropType, typeof(Geom.Pnt)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(Geom.Pnt)))
                     Value = Geom.Pnt.Parse(val, Units.Native);
-                else if (ReferenceEquals(ctf.PropType, typeof(int)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(int)))
                     Value = int.Parse(val);
-                else if (ReferenceEquals(ctf.PropType, typeof(CadColor)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(CadColor)))
                     Value = CadColor.Parse(val);
-                else if (ReferenceEquals(ctf.PropType, typeof(UInt32)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(UInt32)))
                     Value = UInt32.Parse(val);
-                else if (ReferenceEquals(ctf.PropType, typeof(String)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(String)))
                     Value = val;
-                else if (ReferenceEquals(ctf.PropType, typeof(UpperString)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(UpperString)))
                     Value = val.ToUpper();
-                else if (ReferenceEquals(ctf.PropType, typeof(double)))
+                else if (ReferenceEquals(sysProp.PropType, typeof(double)))
                     Value = Double.Parse(val, CultureInfo.InvariantCulture);
-                else if (ctf.PropType.IsSubclassOf(typeof(Enum)))
-                    Value = Enum.Parse(ctf.PropType, val);
+                else if (sysProp.PropType.IsSubclassOf(typeof(Enum)))
+                    Value = Enum.Parse(sysProp.PropType, val);
                 else
                     throw new DbGeneralException("Property value is of an unknown type.");
             }
@@ -158,32 +158,32 @@ namespace Framework.CadObject
         {
             if (prop1.Name != prop2.Name)
                 return false;
-            SysProp ctf = SystemProps.GetSysProp(prop1.Name);
-            if (ctf == null)        // Property no longer in system, so just get as string.
+            SysProp sysProp = SystemProps.GetSysProp(prop1.Name);
+            if (sysProp == null)        // Property no longer in system, so just get as string.
             {
                 String v1 = (String)prop1.Value;
                 string v2 = (string)prop2.Value;
                 return (v1 == v2);
             }
-            if (ReferenceEquals(ctf.PropType, typeof(bool)))
+            if (ReferenceEquals(sysProp.PropType, typeof(bool)))
             {
                 bool v1 = ((bool?)prop1.Value).GetValueOrDefault();
                 bool v2 = ((bool?)prop2.Value).GetValueOrDefault();
                 return (v1 == v2);
             }
-            if (ReferenceEquals(ctf.PropType, typeof(String)) || ReferenceEquals(ctf.PropType, typeof(UpperString)))
+            if (ReferenceEquals(sysProp.PropType, typeof(String)) || ReferenceEquals(sysProp.PropType, typeof(UpperString)))
             {
                 String v1 = (String)prop1.Value;
                 string v2 = (string)prop2.Value;
                 return (v1 == v2);
             }
-            if (ReferenceEquals(ctf.PropType, typeof(PhysUnit)))
+            if (ReferenceEquals(sysProp.PropType, typeof(PhysUnit)))
             {
                 int v1 = ((int?)prop1.Value).GetValueOrDefault();
                 int v2 = ((int?)prop2.Value).GetValueOrDefault();
                 return v1 == v2;
             }
-            if (ReferenceEquals(ctf.PropType, typeof(Geom.Pnt)))
+            if (ReferenceEquals(sysProp.PropType, typeof(Geom.Pnt)))
             {
                 var v1 = (Geom.Pnt) prop1.Value;
                 var v2 = (Geom.Pnt)prop2.Value;
@@ -192,32 +192,32 @@ namespace Framework.CadObject
                     return false;
                 return v1 == v2;
             }
-            if (ReferenceEquals(ctf.PropType, typeof(int)))
+            if (ReferenceEquals(sysProp.PropType, typeof(int)))
             {
                 int v1 = ((int?)prop1.Value).GetValueOrDefault();
                 int v2 = ((int?)prop2.Value).GetValueOrDefault();
                 return v1 == v2;
             }
-            if (ReferenceEquals(ctf.PropType, typeof(UInt32)))
+            if (ReferenceEquals(sysProp.PropType, typeof(UInt32)))
             {
                 UInt32 v1 = ((UInt32?)prop1.Value).GetValueOrDefault();
                 UInt32 v2 = ((UInt32?)prop2.Value).GetValueOrDefault();
                 return v1 == v2;
             }
-            if (ReferenceEquals(ctf.PropType, typeof(double)) || ReferenceEquals(ctf.PropType, typeof(PhysAreaUnit)))
+            if (ReferenceEquals(sysProp.PropType, typeof(double)) || ReferenceEquals(sysProp.PropType, typeof(PhysAreaUnit)))
             {
                 double v1 = ((double?)prop1.Value).GetValueOrDefault();
                 double v2 = ((double?)prop2.Value).GetValueOrDefault();
                 // Doubles are compared exactly with no tolerance.
                 return v1 == v2;
             }
-            if (ReferenceEquals(ctf.PropType, typeof(CadColor)))
+            if (ReferenceEquals(sysProp.PropType, typeof(CadColor)))
             {
                 CadColor v1 = ((CadColor?)prop1.Value).GetValueOrDefault();
                 CadColor v2 = ((CadColor?)prop2.Value).GetValueOrDefault();
                 return v1 == v2;
             }
-            if (ctf.PropType.IsSubclassOf(typeof(Enum)))
+            if (sysProp.PropType.IsSubclassOf(typeof(Enum)))
             {
                 // Enum values are compared as ints.
                 int v1 = ((int?)prop1.Value).GetValueOrDefault();

@@ -223,12 +223,12 @@ namespace Framework.CadObject
 		}
 		public override void Pick(PickTicket ticket)
 		{
-			int test = WorldLocation.Distance(ticket.PickLoc);
+			int dist = WorldLocation.Distance(ticket.PickLoc);
 
 			// Ignores hits beyond the pick radius and hits no closer than the current best.
-			if(test>ticket.MaxDistance || test >=ticket.BestDistance) return;
+			if(dist>ticket.MaxDistance || dist >=ticket.BestDistance) return;
 
-			ticket.BestDistance = test;
+			ticket.BestDistance = dist;
 			ticket.BestObject = this;
 			ticket.PickCode = PickCode.PickObject;
 			ticket.BestArea = 0;

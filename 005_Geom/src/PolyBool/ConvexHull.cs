@@ -116,13 +116,13 @@ namespace Geom.PolyBool
             // not get it twice.
             points.RemoveAt(points.Count - 1);
           
-            Poly testArr = new Poly();
+            Poly hull = new Poly();
             List<Pnt> hull_points = convex_hull(points);
             foreach (Pnt point in hull_points)
             {
-                testArr.Add(point.X, point.Y);
+                hull.Add(point.X, point.Y);
             }
-            return testArr;
+            return hull;
         }
     }
 }

@@ -229,35 +229,35 @@ namespace Framework.CadObject.Sch
             // Each flag marks the side of the symbol where a pin is attached. Left maps to the
             // left edge and Bottom to the bottom edge, so that edge of the pick box can be
             // trimmed.
-            bool topEmpty = false;
-            bool playEmpty = false;
-            bool rightEmpty = false;
-            bool bottomEmpty = false;
+            bool hasLeftPin = false;
+            bool hasBottomPin = false;
+            bool hasRightPin = false;
+            bool hasTopPin = false;
             foreach (var dbBase in ChildList)
             {
                 if (dbBase is SchPin)
                 {
                     var pin = dbBase as SchPin;
                     if (pin.PinOri == PinOri.Left)
-                        topEmpty = true;
+                        hasLeftPin = true;
                     else if (pin.PinOri == PinOri.Bottom)
-                        playEmpty = true;
+                        hasBottomPin = true;
                     else if (pin.PinOri == PinOri.Right)
-                        rightEmpty = true;
+                        hasRightPin = true;
                     else if (pin.PinOri == PinOri.Top)
-                        bottomEmpty = true;
+                        hasTopPin = true;
                 }
             }
             // The local bounds are cut in by one schematic unit on each side that holds a pin. The
             // pin stub area then does not pick the port body.
             Rct shape = LocalBounds;
-            if (topEmpty)
+            if (hasLeftPin)
                 shape.Left += SchToUnit(1);
-            if (playEmpty)
+            if (hasBottomPin)
                 shape.Bottom += SchToUnit(1);
-            if (rightEmpty)
+            if (hasRightPin)
                 shape.Right -=SchToUnit(1);
-            if (bottomEmpty)
+            if (hasTopPin)
                 shape.Top -= SchToUnit(1);
             Shape s=shape;
             TransformToWorld(ref s);
@@ -303,7 +303,7 @@ namespace Framework.CadObject.Sch
 
             // Attributes
 
-            Units mode = (Units)4;
+            Units mode = Units.Native;
             elem.Add(new XAttribute("X", UnitFuncs.ToString(Location.X, mode)));
             elem.Add(new XAttribute("Y", UnitFuncs.ToString(Location.Y, mode)));
             elem.Add(new XAttribute("Rot", Rotation.ToString()));
@@ -515,16 +515,16 @@ namespace Framework.CadObject.Sch
                 // right.
                 case PortType.OffPageIn:
                     {
-                        SchPoly demon = new SchPoly();
-                        demon.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(0)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-0.5), SchToUnit(0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(-0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-0.5), SchToUnit(-0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(0)));
+                        SchPoly body = new SchPoly();
+                        body.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(0)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-0.5), SchToUnit(0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(-0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-0.5), SchToUnit(-0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(0)));
                         // The fill colour is set on each off-page body.
-                        demon[SysPropId.SchFillColor] = new CadColor(0, 0, 0, 0);
-                        port.AddChild(demon);
+                        body[SysPropId.SchFillColor] = new CadColor(0, 0, 0, 0);
+                        port.AddChild(body);
                         SchText netText = new SchText();
                         netText.String = "$%%SCHPORTNETNAME"; // hard code net name text
                         netText.PointHeight = 6;
@@ -541,15 +541,15 @@ namespace Framework.CadObject.Sch
                     }
                 case PortType.OffPageOut:
                     {
-                        SchPoly demon = new SchPoly();
-                        demon.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-9.5), SchToUnit(-0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(-0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-9.5), SchToUnit(0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0)));
-                        demon[SysPropId.SchFillColor] = new CadColor(0, 0, 0, 0);
-                        port.AddChild(demon);
+                        SchPoly body = new SchPoly();
+                        body.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-9.5), SchToUnit(-0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(-0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-9.5), SchToUnit(0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0)));
+                        body[SysPropId.SchFillColor] = new CadColor(0, 0, 0, 0);
+                        port.AddChild(body);
                         SchText netText = new SchText();
                         netText.String = "$%%SCHPORTNETNAME"; // hard code net name text
                         netText.PointHeight = 6;
@@ -565,16 +565,16 @@ namespace Framework.CadObject.Sch
                     }
                 case PortType.OffPageBiDi:
                     {
-                        SchPoly demon = new SchPoly();
-                        demon.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-9.5), SchToUnit(-0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-0.5), SchToUnit(-0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(0)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-0.5), SchToUnit(0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-9.5), SchToUnit(0.5)));
-                        demon.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0)));
-                        demon[SysPropId.SchFillColor] = new CadColor(0, 0, 0, 0);
-                        port.AddChild(demon);
+                        SchPoly body = new SchPoly();
+                        body.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-9.5), SchToUnit(-0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-0.5), SchToUnit(-0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(0), SchToUnit(0)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-0.5), SchToUnit(0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-9.5), SchToUnit(0.5)));
+                        body.AddCorner(new PolyPnt(SchToUnit(-10), SchToUnit(0)));
+                        body[SysPropId.SchFillColor] = new CadColor(0, 0, 0, 0);
+                        port.AddChild(body);
                         SchText netText = new SchText();
                         netText.String = "$%%SCHPORTNETNAME"; // hard code net name text
                         netText.PointHeight = 6;

@@ -303,10 +303,10 @@ namespace Framework.CadObject.Sch
                 var uid = Int32.Parse((string)attr);
                 // The subnet must already be present in the uid map; an unknown uid makes the
                 // indexer throw KeyNotFoundException.
-                var tie = uidMap[uid];
-                if (tie is SchSubNet)
+                var mapped = uidMap[uid];
+                if (mapped is SchSubNet)
                 {
-                    var subNet = (SchSubNet)tie;
+                    var subNet = (SchSubNet)mapped;
                     SetSubNet(subNet);
                 }
             }

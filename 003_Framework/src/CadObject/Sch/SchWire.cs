@@ -229,7 +229,7 @@ namespace Framework.CadObject.Sch
 
         public override void Pick(PickTicket ticket)
         {
-            int bestSeg = Int32.MaxValue;
+            int bestDist = Int32.MaxValue;
             int bestCrn = 0;
             PickCode bestCode = PickCode.NoPick;
 
@@ -254,7 +254,7 @@ namespace Framework.CadObject.Sch
                     segDist = 0;
                 }
 
-                if (segDist <= bestSeg)
+                if (segDist <= bestDist)
                 {
                     int crnDist1 = ticket.PickLoc.Distance(Corners[idx].Pnt);
                     int crnDist2 = ticket.PickLoc.Distance(Corners[idx + 1].Pnt);
@@ -265,19 +265,19 @@ namespace Framework.CadObject.Sch
                         if (crnDist1 <= (ticket.MaxDistance * 2) && idx != 0 && idx != Count - 1) // don't allow picks of first or last corners
                         {
                             bestCode = PickCode.PickCorner;
-                            bestSeg = segDist;
+                            bestDist = segDist;
                             bestCrn = idx;
                         }
                         else
                         {
                             bestCode = PickCode.PickSeg;
-                            bestSeg = segDist;
+                            bestDist = segDist;
                             bestCrn = idx;
                         }
                     }
                     else
                     {
-                        // A near far corner is picked without updating bestSeg, so it only holds
+                        // A near far corner is picked without updating bestDist, so it only holds
                         // if a closer segment was already found.
                         if (crnDist2 <= (ticket.MaxDistance * 2))
                         {
@@ -292,16 +292,16 @@ namespace Framework.CadObject.Sch
                             // Near the far end of a segment the pick asks for reversal so editing
                             // starts from the other end.
                             bestCode = PickCode.PickReverse;
-                            bestSeg = segDist;
+                            bestDist = segDist;
                             bestCrn = idx;
                         }
                     }
                 }
             }
 
-            if (bestSeg < ticket.MaxDistance)
+            if (bestDist < ticket.MaxDistance)
             {
-                ticket.BestDistance = bestSeg;
+                ticket.BestDistance = bestDist;
                 ticket.BestObject = this;
                 ticket.BestArea = 0;
                 ticket.BestCorner = bestCrn;
@@ -366,10 +366,10 @@ namespace Framework.CadObject.Sch
         {
             base.DeSerialize(elem, uidMap);
 
-            XAttribute isGlobalStart = elem.Attribute("StartRef");
-            XAttribute isGlobalEnd = elem.Attribute("EndRef");
+            XAttribute startRefAttr = elem.Attribute("StartRef");
+            XAttribute endRefAttr = elem.Attribute("EndRef");
 
-            if (isGlobalStart != null && isGlobalEnd != null)
+            if (startRefAttr != null && endRefAttr != null)
             {
                 int startRef = int.Parse((string)elem.Attribute("StartRef"));
                 int endRef = int.Parse((string)elem.Attribute("EndRef"));
