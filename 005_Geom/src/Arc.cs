@@ -571,16 +571,15 @@ namespace Geom
 
 		public override List<Pnt> SnapPoints()
 		{
-			List<Pnt> apex = new List<Pnt>();
-			apex.Add(new Pnt(Center));
+			List<Pnt> snaps = new List<Pnt>();
+			snaps.Add(new Pnt(Center));
 			// Steps from StartAngle to EndAngle in 30 degree increments. It does not wrap, so an
 			// arc that crosses 0 degrees (start above end) adds only the center point.
 			for (double r = StartAngle; r <= EndAngle; r += 30.0)
 			{
-				Shape pt = new Pnt((int)(Center.X + Radius * Math.Cos(r * Math.PI / 180.0)), (int)(Center.Y + Radius * Math.Sin(r * Math.PI / 180.0)));
-				apex.Add(pt as Pnt);
+				snaps.Add(new Pnt((int)(Center.X + Radius * Math.Cos(r * Math.PI / 180.0)), (int)(Center.Y + Radius * Math.Sin(r * Math.PI / 180.0))));
 			}
-			return apex;
+			return snaps;
 		}
 
 		public override Poly GetPath() { return FlattenArc(Geom.MilToUnit(2)); }

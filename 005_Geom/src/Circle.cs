@@ -290,16 +290,15 @@ namespace Geom
 
 		public override List<Pnt> SnapPoints()
 		{
-			List<Pnt> apex = new List<Pnt>();
-			apex.Add(new Pnt(Center));
+			List<Pnt> snaps = new List<Pnt>();
+			snaps.Add(new Pnt(Center));
 			// The loop includes both 0 and 360, so the point at angle 0 appears twice, nine rim
 			// points in total.
 			for (double r = 0; r <= 360.0; r += 45.0)
 			{
-				Shape pt = new Pnt((int)(Center.X + Radius * Math.Cos(r * Math.PI / 180.0)), (int)(Center.Y + Radius * Math.Sin(r * Math.PI / 180.0)));
-				apex.Add(pt as Pnt);
+				snaps.Add(new Pnt((int)(Center.X + Radius * Math.Cos(r * Math.PI / 180.0)), (int)(Center.Y + Radius * Math.Sin(r * Math.PI / 180.0))));
 			}
-			return apex;
+			return snaps;
 		}
 
 		public override Poly GetPath()

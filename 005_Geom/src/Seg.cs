@@ -262,12 +262,12 @@ namespace Geom {
             }
 
             //If both endpoints are outside the same side of the box
-            Seg then;
+            Seg side;
             // A shared outcode bit means both endpoints lie beyond the same side, so that side
             // alone is measured.
             if ((p1Out & p2Out) != 0) {
-                then = r.GetSeg(p1Out);
-                return Distance(then);
+                side = r.GetSeg(p1Out);
+                return Distance(side);
             }
 
             // Otherwise all four sides are measured and the smallest distance is kept.
@@ -276,29 +276,29 @@ namespace Geom {
             //then it crosses at least 2 sides
 
             //Distance to South side
-            then = r.GetSeg(OutCode.DirS);
-            Int32 d = Distance(then);
+            side = r.GetSeg(OutCode.DirS);
+            Int32 d = Distance(side);
             if (d < minDist) {
                 minDist = d;
             }
 
             //Distance to East side
-            then = r.GetSeg(OutCode.DirE);
-            d = Distance(then);
+            side = r.GetSeg(OutCode.DirE);
+            d = Distance(side);
             if (d < minDist) {
                 minDist = d;
             }
 
             //Distance to North side
-            then = r.GetSeg(OutCode.DirN);
-            d = Distance(then);
+            side = r.GetSeg(OutCode.DirN);
+            d = Distance(side);
             if (d < minDist) {
                 minDist = d;
             }
 
             //Distance to West side
-            then = r.GetSeg(OutCode.DirW);
-            d = Distance(then);
+            side = r.GetSeg(OutCode.DirW);
+            d = Distance(side);
             if (d < minDist) {
                 minDist = d;
             }
@@ -312,8 +312,8 @@ namespace Geom {
             // Stops at Count - 1, so the segment from the last point back to the first is measured
             // only if the flattened copy repeats its first point.
             for (Int32 i = 0; i < flat.Count - 1; i++) {
-                Seg then = flat.GetSegment(i);
-                Int32 d = Distance(then);
+                Seg edge = flat.GetSegment(i);
+                Int32 d = Distance(edge);
                 if (d < minDist) {
                     minDist = d;
                 }

@@ -504,7 +504,7 @@ namespace Framework.CadObject
 			// We must skip uid mapping for our children because the parent mapping
 			// does not get completed until we return.  Skip uid mapping is a global setting
 			// so we must save it for restorage.
-			bool skipCache = DbBase.SkipUidMapping;
+			bool savedSkipUidMapping = DbBase.SkipUidMapping;
 			// Routes and polys are added while uid mapping is off, and the caller's setting is
 			// restored afterwards.
 			DbBase.SkipUidMapping = true;
@@ -543,7 +543,7 @@ namespace Framework.CadObject
 						throw new DeserializeGeneralException("Unknown Net child type.");
 				}
 			}
-			DbBase.SkipUidMapping = skipCache;
+			DbBase.SkipUidMapping = savedSkipUidMapping;
 
 			return true;
 		}

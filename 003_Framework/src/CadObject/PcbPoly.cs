@@ -287,17 +287,17 @@ namespace Framework.CadObject
       //Check if it is a circle
       if (Type == PcbPolyType.BoardOutline && _poly.Count == 6 && _poly[0].Flags == CrnFlags.Arcbeg)
       {
-        Shape part2;
+        Shape offsetShape;
         if (oversizeRad != 0)
         {
-          part2 = ClipperPour.OffsetPoly(_poly, oversizeRad);
-          if (part2 == null)
-            part2 = _poly.CreateContour(oversizeRad);
+          offsetShape = ClipperPour.OffsetPoly(_poly, oversizeRad);
+          if (offsetShape == null)
+            offsetShape = _poly.CreateContour(oversizeRad);
         }
         else
-          part2 = new Poly(_poly);
-        TransformToWorld(ref part2);
-        Poly polyOffsetShape = part2 as Poly;
+          offsetShape = new Poly(_poly);
+        TransformToWorld(ref offsetShape);
+        Poly polyOffsetShape = offsetShape as Poly;
         Arc arc = new Arc(polyOffsetShape, 0);
         Circle result = new Circle(arc.Center, arc.Radius);
         return result;
@@ -333,17 +333,17 @@ namespace Framework.CadObject
       {
         if (segIdx == -1)//a poly
         {
-          Shape lpart2;
+          Shape offsetShape;
           if (oversizeRad != 0)
           {
-            lpart2 = ClipperPour.OffsetPoly(_poly, oversizeRad);
-            if (lpart2 == null)
-              lpart2 = _poly.CreateContour(oversizeRad);
+            offsetShape = ClipperPour.OffsetPoly(_poly, oversizeRad);
+            if (offsetShape == null)
+              offsetShape = _poly.CreateContour(oversizeRad);
           }
           else
-            lpart2 = new Poly(_poly);
-          TransformToWorld(ref lpart2);
-          Poly polyOffsetShape = lpart2 as Poly;
+            offsetShape = new Poly(_poly);
+          TransformToWorld(ref offsetShape);
+          Poly polyOffsetShape = offsetShape as Poly;
           // Area types are marked filled so clearance checks treat their interior as copper, not
           // just their edge.
           if ((Type == PcbPolyType.Filled) || (Type == PcbPolyType.Keepout)

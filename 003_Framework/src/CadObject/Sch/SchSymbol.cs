@@ -458,18 +458,18 @@ namespace Framework.CadObject.Sch
             var symList = this.ChildList.OfType<SchLine>().ToList();
             // Keyed by end point, which relies on PolyPnt equality and hashing by value; lines
             // meeting at a point share one list.
-            Dictionary<PolyPnt, List<SchLine>> m_allLines =
+            Dictionary<PolyPnt, List<SchLine>> linesByEnd =
                 new Dictionary<PolyPnt, List<SchLine>>();
             foreach (var line in symList)
             {
                 PolyPnt pnt1 = new PolyPnt( line.Start.X, line.Start.Y);
                 PolyPnt pnt2 =  new PolyPnt( line.End.X, line.End.Y);
-                if ( !m_allLines.ContainsKey( pnt1))
-                    m_allLines[pnt1] = new List<SchLine>();
-                if ( !m_allLines.ContainsKey( pnt2))
-                    m_allLines[pnt2] = new List<SchLine>();
-                m_allLines[pnt1].Add( line);
-                m_allLines[pnt2].Add( line);
+                if ( !linesByEnd.ContainsKey( pnt1))
+                    linesByEnd[pnt1] = new List<SchLine>();
+                if ( !linesByEnd.ContainsKey( pnt2))
+                    linesByEnd[pnt2] = new List<SchLine>();
+                linesByEnd[pnt1].Add( line);
+                linesByEnd[pnt2].Add( line);
             }
             HashSet<SchLine> usedLines = new HashSet<SchLine>();
             foreach( var line in symList)
@@ -484,7 +484,7 @@ namespace Framework.CadObject.Sch
                     PolyPnt crossPnt = new PolyPnt( line.End.X, line.End.Y);
                     newPoly.AddCorner(crossPnt);
                     // Get list
-                    List<SchLine> crossList = m_allLines[crossPnt];
+                    List<SchLine> crossList = linesByEnd[crossPnt];
                     nextLine = crossList.FirstOrDefault(x => x.Uid != line.Uid &&
                                                                 !usedLines.Contains(x));
                     while (nextLine != null)
@@ -506,7 +506,7 @@ namespace Framework.CadObject.Sch
                         }
                         newPoly.AddCorner(crossPnt);
                         // Get list
-                        List<SchLine> theNextList = m_allLines[crossPnt];
+                        List<SchLine> theNextList = linesByEnd[crossPnt];
                         nextLine = theNextList.FirstOrDefault(x => x.Uid != line.Uid &&
                                                                       !usedLines.Contains(x));
                     }

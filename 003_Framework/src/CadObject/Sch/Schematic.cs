@@ -246,7 +246,7 @@ namespace Framework.CadObject.Sch
          {
             var origLocation = sec.Location;
             if (CadFramework.CurrentController != null)
-            CadFramework.CurrentController.AddUndoOperation(sec, rbAction ?? (rbAction = param0 => sec.Location = origLocation), sec);
+            CadFramework.CurrentController.AddUndoOperation(sec, rbAction ?? (rbAction = _ => sec.Location = origLocation), sec);
          }
       }
 
