@@ -10,8 +10,8 @@ namespace Updater
     {
         void Application_Startup(object sender, StartupEventArgs e)
         {
-            Version minVersion = new Version();
-            Version newVersion = minVersion;
+            Version currentVersion = new Version();
+            Version newVersion = currentVersion;
             string updateMessage = "";
             string downloadURL = "";
             string productName = "";
@@ -24,7 +24,7 @@ namespace Updater
                         updateMessage = e.Args[i + 1];
                         break;
                     case "-version":
-                        minVersion = new Version(e.Args[i + 1]);
+                        currentVersion = new Version(e.Args[i + 1]);
                         break;
                     case "-newversion":
                         newVersion = new Version(e.Args[i + 1]);
@@ -42,7 +42,7 @@ namespace Updater
             }
             try {
                 
-                if (newVersion > minVersion) {
+                if (newVersion > currentVersion) {
                     MainWindow = new MainWindow(updateMessage, newVersion, new Uri(downloadURL), filesize,productName);
                     MainWindow.Show();
                 }

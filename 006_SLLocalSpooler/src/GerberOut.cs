@@ -98,13 +98,13 @@ namespace SLLocalSpooler {
                         double angleRadians = Math.PI * aperture.Rotation / 180.0;
                         Pnt holeStart = new Pnt();
                         Pnt holeEnd = new Pnt();
-                        int holeLength, holeWidth, circleRadius;
+                        int holeLength, holeWidth, circleDiameter;
                         // Wide case: the flat part is Width minus Height, and the end circles sit
                         // half of it either side of the centre along the rotated axis.
                         if (aperture.Width > aperture.Height) {
                             holeWidth = aperture.Height;
                             holeLength = aperture.Width - holeWidth;
-                            circleRadius = aperture.Height;
+                            circleDiameter = aperture.Height;
                             // holeLength / 2 is integer division, so an odd length loses half a
                             // unit before the cosine is applied.
                             holeStart.X = (int)((-holeLength / 2) * Math.Cos(angleRadians));
@@ -115,9 +115,9 @@ namespace SLLocalSpooler {
                             // Tall case: a quarter turn more puts the circle centres along the
                             // long vertical axis.
                             angleRadians = Math.PI * (90 + aperture.Rotation) / 180.0;
-                            circleRadius = aperture.Width;
+                            circleDiameter = aperture.Width;
                             holeLength = aperture.Width;
-                            holeWidth = aperture.Height - circleRadius;
+                            holeWidth = aperture.Height - circleDiameter;
                             holeStart.X = (int)((-holeWidth / 2) * Math.Cos(angleRadians));
                             holeEnd.X = (int)((holeWidth / 2) * Math.Cos(angleRadians));
                             holeStart.Y = (int)((-holeWidth / 2) * Math.Sin(angleRadians));
@@ -131,7 +131,7 @@ namespace SLLocalSpooler {
                         UnitToTenKInchDecimal(holeEnd.Y) + "X" +
                         UnitToTenKInchDecimal(holeLength) + "X" +
                         UnitToTenKInchDecimal(holeWidth) + "X" +
-                        UnitToTenKInchDecimal(circleRadius) + "X" +
+                        UnitToTenKInchDecimal(circleDiameter) + "X" +
                         aperture.Rotation.ToString(System.Globalization.CultureInfo.InvariantCulture) + "*%");
 
                         break;

@@ -522,14 +522,14 @@ namespace SLLocalSpooler
                 wireColor = XColor.FromArgb(dbColor.Value.A, dbColor.Value.R, dbColor.Value.G, dbColor.Value.B);
             }
 
-            var textPen = new XPen(wireColor, wireWidth);
+            var wirePen = new XPen(wireColor, wireWidth);
 
             var wireLines = new List<XPoint>(wire.Corners.Count);
             foreach (var pnt in wire.Corners.Pnts)
             {
                 wireLines.Add(new XPoint(ToMils(pnt.X).ToOriginX(origin), ToMils(pnt.Y).ToOriginY(origin)));
             }
-            gfx.DrawLines(textPen, wireLines.ToArray());
+            gfx.DrawLines(wirePen, wireLines.ToArray());
         }
 
         private void SpoolPin(SchPin pin, Pnt origin)
@@ -565,10 +565,10 @@ namespace SLLocalSpooler
 
             // The offsets are multiples of one fifth of the 68-mil font height. The name sits 3
             // fifths past the pin end and the number 2 fifths before it.
-            int deltaY = 3 * Geom.Geom.MilToUnit(defaultFontHeight68 / 5.0); // begin of text relative to end of pinline
-            int deltaX = 2 * Geom.Geom.MilToUnit(defaultFontHeight68 / 5.0); // begin of text relative to end of pinline
-            int deltaYReverse = 0; //nameoffset
-            int deltaXReverse = 0; //nameoffset
+            int nameGap = 3 * Geom.Geom.MilToUnit(defaultFontHeight68 / 5.0); // begin of text relative to end of pinline
+            int numGap = 2 * Geom.Geom.MilToUnit(defaultFontHeight68 / 5.0); // begin of text relative to end of pinline
+            int numYOffset = 0;
+            int nameYOffset = 0;
             Pnt originPinNum = new Pnt();
             Pnt originPinName = new Pnt();
             int rotationPinNum = 0;
@@ -583,32 +583,32 @@ namespace SLLocalSpooler
             switch (pin.CookedPinOri)
             {
                 case PinOri.Left:
-                    originPinNum = new Pnt(pin.OriginalPinSeg.P2.X - deltaX, pin.OriginalPinSeg.P1.Y + deltaYReverse);
-                    originPinName = new Pnt(pin.OriginalPinSeg.P2.X + deltaY, pin.OriginalPinSeg.P2.Y + deltaXReverse);
+                    originPinNum = new Pnt(pin.OriginalPinSeg.P2.X - numGap, pin.OriginalPinSeg.P1.Y + numYOffset);
+                    originPinName = new Pnt(pin.OriginalPinSeg.P2.X + nameGap, pin.OriginalPinSeg.P2.Y + nameYOffset);
                     rotationPinNum = 0;
                     rotationPinName = 0;
                     justPinName = TextJust.CenterLeft;
                     justPinNum = TextJust.UpperRight;
                     break;
                 case PinOri.Right:
-                    originPinNum = new Pnt(pin.OriginalPinSeg.P2.X + deltaX, pin.OriginalPinSeg.P1.Y + deltaYReverse);
-                    originPinName = new Pnt(pin.OriginalPinSeg.P2.X - deltaY, pin.OriginalPinSeg.P2.Y + deltaXReverse);
+                    originPinNum = new Pnt(pin.OriginalPinSeg.P2.X + numGap, pin.OriginalPinSeg.P1.Y + numYOffset);
+                    originPinName = new Pnt(pin.OriginalPinSeg.P2.X - nameGap, pin.OriginalPinSeg.P2.Y + nameYOffset);
                     rotationPinNum = 0;
                     rotationPinName = 0;
                     justPinName = TextJust.CenterRight;
                     justPinNum = TextJust.UpperLeft;
                     break;
                 case PinOri.Top:
-                    originPinNum = new Pnt(pin.OriginalPinSeg.P2.X - deltaX, pin.OriginalPinSeg.P1.Y + deltaYReverse);
-                    originPinName = new Pnt(pin.OriginalPinSeg.P2.X + deltaY, pin.OriginalPinSeg.P2.Y + deltaXReverse);
+                    originPinNum = new Pnt(pin.OriginalPinSeg.P2.X - numGap, pin.OriginalPinSeg.P1.Y + numYOffset);
+                    originPinName = new Pnt(pin.OriginalPinSeg.P2.X + nameGap, pin.OriginalPinSeg.P2.Y + nameYOffset);
                     rotationPinNum = -90;
                     rotationPinName = -90;
                     justPinName = TextJust.CenterLeft;
                     justPinNum = TextJust.UpperRight;
                     break;
                 case PinOri.Bottom:
-                    originPinNum = new Pnt(pin.OriginalPinSeg.P2.X + deltaX, pin.OriginalPinSeg.P1.Y + deltaYReverse);
-                    originPinName = new Pnt(pin.OriginalPinSeg.P2.X - deltaY, pin.OriginalPinSeg.P2.Y + deltaXReverse);
+                    originPinNum = new Pnt(pin.OriginalPinSeg.P2.X + numGap, pin.OriginalPinSeg.P1.Y + numYOffset);
+                    originPinName = new Pnt(pin.OriginalPinSeg.P2.X - nameGap, pin.OriginalPinSeg.P2.Y + nameYOffset);
                     rotationPinNum = -90;
                     rotationPinName = -90;
                     justPinName = TextJust.CenterRight;
@@ -667,20 +667,20 @@ namespace SLLocalSpooler
 
                     // These coordinates are already in page space, yet they pass through ToMils
                     // and ToOriginX/Y again when the line is drawn.
-                    var tie1 = new Seg((int)(centerXtie.X - largeBounds.Width / 2), (int)(largeBounds.Center.Y - largeBounds.Width / 2), (int)(largeBounds.Center.X + largeBounds.Width / 2), (int)(largeBounds.Center.Y + largeBounds.Width / 2));
+                    var crossLine1 = new Seg((int)(centerXtie.X - largeBounds.Width / 2), (int)(largeBounds.Center.Y - largeBounds.Width / 2), (int)(largeBounds.Center.X + largeBounds.Width / 2), (int)(largeBounds.Center.Y + largeBounds.Width / 2));
                     gfx.DrawLine(new XPen(XColor.FromArgb(color2.A, color2.R, color2.G, color2.B), 10),
-                                  tie1.P1.X.ToMils().ToOriginX(origin),
-                                  tie1.P1.Y.ToMils().ToOriginY(origin),
-                                  tie1.P2.X.ToMils().ToOriginX(origin),
-                                  tie1.P2.Y.ToMils().ToOriginY(origin)
+                                  crossLine1.P1.X.ToMils().ToOriginX(origin),
+                                  crossLine1.P1.Y.ToMils().ToOriginY(origin),
+                                  crossLine1.P2.X.ToMils().ToOriginX(origin),
+                                  crossLine1.P2.Y.ToMils().ToOriginY(origin)
                                  );
 
-                    var tie2 = new Seg((int)(centerXtie.X - largeBounds.Width / 2), (int)(largeBounds.Center.Y + largeBounds.Width / 2), (int)(largeBounds.Center.X + largeBounds.Width / 2), (int)(largeBounds.Center.Y - largeBounds.Width / 2));
+                    var crossLine2 = new Seg((int)(centerXtie.X - largeBounds.Width / 2), (int)(largeBounds.Center.Y + largeBounds.Width / 2), (int)(largeBounds.Center.X + largeBounds.Width / 2), (int)(largeBounds.Center.Y - largeBounds.Width / 2));
                     gfx.DrawLine(new XPen(XColor.FromArgb(color2.A, color2.R, color2.G, color2.B), 10),
-                                  tie2.P1.X.ToMils().ToOriginX(origin),
-                                  tie2.P1.Y.ToMils().ToOriginY(origin),
-                                  tie2.P2.X.ToMils().ToOriginX(origin),
-                                  tie2.P2.Y.ToMils().ToOriginY(origin)
+                                  crossLine2.P1.X.ToMils().ToOriginX(origin),
+                                  crossLine2.P1.Y.ToMils().ToOriginY(origin),
+                                  crossLine2.P2.X.ToMils().ToOriginX(origin),
+                                  crossLine2.P2.Y.ToMils().ToOriginY(origin)
                                  );
 
                 }
@@ -702,32 +702,32 @@ namespace SLLocalSpooler
 
             if (pin.PinShape == PinShape.Inverted || pin.PinShape == PinShape.InvertedClock)
             {
-                var center = new Circle();
+                var bubble = new Circle();
                 // The direction is judged from the full PinSeg endpoints. A zero-length segment
                 // leaves the circle at its default.
                 if (pin.PinSeg.P1.X > pin.PinSeg.P2.X)  // Right
                 {
-                    center = new Circle(pin.PinSeg.P2.X + pinShapesize, pin.PinSeg.P2.Y, pinShapesize);
+                    bubble = new Circle(pin.PinSeg.P2.X + pinShapesize, pin.PinSeg.P2.Y, pinShapesize);
                 }
                 else if (pin.PinSeg.P1.X < pin.PinSeg.P2.X) // Left
                 {
-                    center = new Circle(pin.PinSeg.P2.X - pinShapesize, pin.PinSeg.P2.Y, pinShapesize);
+                    bubble = new Circle(pin.PinSeg.P2.X - pinShapesize, pin.PinSeg.P2.Y, pinShapesize);
                 }
                 else if (pin.PinSeg.P1.Y < pin.PinSeg.P2.Y) // up
                 {
-                    center = new Circle(pin.PinSeg.P2.X, pin.PinSeg.P2.Y - pinShapesize, pinShapesize);
+                    bubble = new Circle(pin.PinSeg.P2.X, pin.PinSeg.P2.Y - pinShapesize, pinShapesize);
                 }
                 else if (pin.PinSeg.P1.Y > pin.PinSeg.P2.Y) // down
                 {
-                    center = new Circle(pin.PinSeg.P2.X, pin.PinSeg.P2.Y + pinShapesize, pinShapesize);
+                    bubble = new Circle(pin.PinSeg.P2.X, pin.PinSeg.P2.Y + pinShapesize, pinShapesize);
                 }
 
                 double penThickness1 = (DbBase.SchToUnit(0.1).ToMils());
                 var color1 = new CadCore.CadColor(255, 0, 0, 255);
 
                 gfx.DrawEllipse(new XPen(XColor.FromArgb(color1.A, color1.R, color1.G, color1.B), penThickness1), 
-                    (center.Center.X - center.Radius).ToMils().ToOriginX(origin), (center.Center.Y + center.Radius).ToMils().ToOriginY(origin),
-                    2 * center.Radius.ToMils(), 2 * center.Radius.ToMils());
+                    (bubble.Center.X - bubble.Radius).ToMils().ToOriginX(origin), (bubble.Center.Y + bubble.Radius).ToMils().ToOriginY(origin),
+                    2 * bubble.Radius.ToMils(), 2 * bubble.Radius.ToMils());
 
                 Poly poly = null;
                 // The outer test admits only Inverted and InvertedClock, so of these two names only

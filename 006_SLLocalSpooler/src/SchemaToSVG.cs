@@ -121,8 +121,8 @@ namespace SLLocalSpooler
             Pnt pntNum = new Pnt();
             int rotateName = 0;
             int rotateNum = 0;
-            int nameX = 0;
-            int nameY = 0;
+            int pivotX = 0;
+            int pivotY = 0;
             // For inverted pins the drawn segment is changed at P2 by one circle diameter (2 ×
             // offset), along the pin's orientation.
             if (pin.PinShape == PinShape.Inverted || pin.PinShape == PinShape.InvertedClock)
@@ -196,17 +196,17 @@ namespace SLLocalSpooler
             pntName += pin.NameOffset;
             // Both texts get the pin's world location as their reference point, not their own
             // anchors.
-            nameX = pin.WorldLocation.X;
-            nameY = pin.WorldLocation.Y;
+            pivotX = pin.WorldLocation.X;
+            pivotY = pin.WorldLocation.Y;
             // Used when the pin has no PinNameColor or PinNumColor property.
             CadColor defaultColor = new CadColor(255, 32, 32, 32);
 
-            if (nameColor != null) SVGpins.Add(new SVG.Text.SVGText(name, pntName.X, pntName.Y, rotateName, nameX, nameY, nameSize, nameColor.Value, nameTextJust));
-            else SVGpins.Add(new SVG.Text.SVGText(name, pntName.X, pntName.Y, rotateName, nameX, nameY, nameSize, defaultColor, nameTextJust));
+            if (nameColor != null) SVGpins.Add(new SVG.Text.SVGText(name, pntName.X, pntName.Y, rotateName, pivotX, pivotY, nameSize, nameColor.Value, nameTextJust));
+            else SVGpins.Add(new SVG.Text.SVGText(name, pntName.X, pntName.Y, rotateName, pivotX, pivotY, nameSize, defaultColor, nameTextJust));
 
 
-            if (numColor != null) SVGpins.Add(new SVG.Text.SVGText(num, pntNum.X, pntNum.Y, rotateNum, nameX, nameY, numSize, numColor.Value, numTextJust));
-            else SVGpins.Add(new SVG.Text.SVGText(num, pntNum.X, pntNum.Y, rotateNum, nameX, nameY, numSize, defaultColor, numTextJust));
+            if (numColor != null) SVGpins.Add(new SVG.Text.SVGText(num, pntNum.X, pntNum.Y, rotateNum, pivotX, pivotY, numSize, numColor.Value, numTextJust));
+            else SVGpins.Add(new SVG.Text.SVGText(num, pntNum.X, pntNum.Y, rotateNum, pivotX, pivotY, numSize, defaultColor, numTextJust));
 
 
 
@@ -223,17 +223,17 @@ namespace SLLocalSpooler
 
                 // The rectangle goes into SVGobjects, not SVGpins, so it comes before the pin
                 // graphics in the output list.
-                CadColor wire_color = new CadColor(200, 200, 50, 50);
-                SVGobjects.Add(new SVG.Basic_Shapes.SVGRect(rect, wire_color));
+                CadColor badgeColor = new CadColor(200, 200, 50, 50);
+                SVGobjects.Add(new SVG.Basic_Shapes.SVGRect(rect, badgeColor));
                 // No-connect pins also get an X made of the square's two diagonals.
                 if (pin.PinType == PinType.NC)
                 {
                     Seg seg;
                     seg = new Seg(rect.Center.X - (rect.Width / 2), rect.Center.Y - (rect.Width / 2), rect.Center.X + (rect.Width / 2), rect.Center.Y + (rect.Width / 2));
-                    SVGpins.Add(new SVG.Basic_Shapes.SVGLine(seg, wire_color));
+                    SVGpins.Add(new SVG.Basic_Shapes.SVGLine(seg, badgeColor));
 
                     seg = new Seg(rect.Center.X - (rect.Width / 2), rect.Center.Y + (rect.Width / 2), rect.Center.X + (rect.Width / 2), rect.Center.Y - (rect.Width / 2));
-                    SVGpins.Add(new SVG.Basic_Shapes.SVGLine(seg, wire_color));
+                    SVGpins.Add(new SVG.Basic_Shapes.SVGLine(seg, badgeColor));
                 }
             }
             else

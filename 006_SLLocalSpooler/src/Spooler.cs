@@ -351,14 +351,14 @@ namespace SLLocalSpooler {
 		{
 			// Each corner up to Count-1 starts a segment. A one-corner route draws nothing, and a
 			// via on the last corner is never flashed.
-			for(int rptId = 0; rptId < route.Count - 1; rptId++)
+			for(int crnIdx = 0; crnIdx < route.Count - 1; crnIdx++)
 			{
-				Geom.Shape shape = route.GetGeometry(0, rptId);
-				Layer layer = route.GetCornerLayer(rptId);
+				Geom.Shape shape = route.GetGeometry(0, crnIdx);
+				Layer layer = route.GetCornerLayer(crnIdx);
 				_layerData[(int)layer].Image.Add(new Feature(route, shape, GetDCode(null, shape)));
-				if(route.IsVia(rptId)) // via
+				if(route.IsVia(crnIdx)) // via
 				{
-					Geom.Circle c = new Geom.Circle(route.GetCornerLoc(rptId),
+					Geom.Circle c = new Geom.Circle(route.GetCornerLoc(crnIdx),
 						(( int)_design.PcbBoard[SysPropId.PcbDefaultViaDrill] + (int)_design.PcbBoard[SysPropId.PcbDefaultViaAnnular]*2)/ 2);
 					// Vias go on every copper layer whatever their segment's layer, with power
 					// inner layers oversized like pads.
@@ -1116,21 +1116,21 @@ namespace SLLocalSpooler {
 			CalcBounds();
 
 			XElement root = new XElement("gerber");
-			XElement drd1 = null, drd2 = null;
+			XElement platedDrillDoc = null, nonPlatedDrillDoc = null;
 
 			Excellon ex = new Excellon();
-			drd1 = new XElement("document");
-			drd1.Add(new XAttribute("format", "excellon"));
-			drd1.Add(new XAttribute("filename", "drill"));
-			drd2 = new XElement("document");
-			drd2.Add(new XAttribute("format", "excellon"));
-			drd2.Add(new XAttribute("filename", "drillnpt"));
+			platedDrillDoc = new XElement("document");
+			platedDrillDoc.Add(new XAttribute("format", "excellon"));
+			platedDrillDoc.Add(new XAttribute("filename", "drill"));
+			nonPlatedDrillDoc = new XElement("document");
+			nonPlatedDrillDoc.Add(new XAttribute("format", "excellon"));
+			nonPlatedDrillDoc.Add(new XAttribute("filename", "drillnpt"));
 
-			ex.CreateDrillFile(drd1, "drill", _design.PcbBoard, false);
-			new Excellon().CreateDrillFile(drd2, "drillnpt", _design.PcbBoard, true);
+			ex.CreateDrillFile(platedDrillDoc, "drill", _design.PcbBoard, false);
+			new Excellon().CreateDrillFile(nonPlatedDrillDoc, "drillnpt", _design.PcbBoard, true);
 
-			root.Add(drd1);
-			root.Add(drd2);
+			root.Add(platedDrillDoc);
+			root.Add(nonPlatedDrillDoc);
 
 			for(int i = 0; i < 54; i++)
 			{

@@ -88,7 +88,7 @@ namespace WpfDX.Shapes
             var all = new System.Collections.Generic.List<byte>();
             foreach (GridVertex vertex in this.vertices)
             {
-                all.AddRange(this.SerializeMessage(vertex));
+                all.AddRange(this.VertexToBytes(vertex));
             }
 
             return all.ToArray();

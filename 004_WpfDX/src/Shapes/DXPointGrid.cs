@@ -95,7 +95,7 @@ namespace WpfDX.Shapes
             List<byte> buf = new List<byte>();
             foreach (PointGridVertex v in vertices)
             {
-                buf.AddRange(SerializeMessage(v));
+                buf.AddRange(VertexToBytes(v));
             }
             return buf.ToArray();
         }

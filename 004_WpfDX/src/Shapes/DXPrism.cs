@@ -104,7 +104,7 @@ namespace WpfDX.Shapes
             System.Collections.Generic.List<byte> all = new System.Collections.Generic.List<byte>();
             foreach (PrismVertex vertex in this.vertices)
             {
-                all.AddRange(this.SerializeMessage(vertex));
+                all.AddRange(this.VertexToBytes(vertex));
             }
 
             return all.ToArray();

@@ -36,7 +36,7 @@ namespace WpfDX.Shapes
         /// <summary>
         /// Marshals one vertex struct into its unmanaged byte layout, as the vertex buffer takes it.
         /// </summary>
-        public byte[] SerializeMessage<T>(T vertex) where T : struct
+        public byte[] VertexToBytes<T>(T vertex) where T : struct
         {
             int size = Marshal.SizeOf(typeof(T));
             byte[] bytes = new byte[size];

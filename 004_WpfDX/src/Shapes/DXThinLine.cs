@@ -87,7 +87,7 @@ namespace WpfDX.Shapes
             List<byte> buf = new List<byte>();
             foreach (ThinLineVertex v in vertices)
             {
-                buf.AddRange(SerializeMessage(v));
+                buf.AddRange(VertexToBytes(v));
             }
             return buf.ToArray();
         }

@@ -89,7 +89,7 @@ namespace WpfDX.Texts
             List<byte> buf = new List<byte>();
             foreach (TexturedRectVertex v in vertices)
             {
-                buf.AddRange(SerializeMessage(v));
+                buf.AddRange(VertexToBytes(v));
             }
             return buf.ToArray();
         }

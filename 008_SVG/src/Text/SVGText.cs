@@ -251,13 +251,13 @@ namespace SVG.Text
         {
             string retVal = "";
 
-            string[] x = text.Split('~');
-            bool flip = false;
-            foreach (var t in x)
+            string[] segments = text.Split('~');
+            bool overline = false;
+            foreach (var t in segments)
             {
                 // Escaping each segment keeps characters like < and & from breaking the XML.
-                retVal += String.Format("<tspan {0}>{1}</tspan>", flip ? "text-decoration = \"overline\"" : "", SecurityElement.Escape(t));
-                flip = !flip;
+                retVal += String.Format("<tspan {0}>{1}</tspan>", overline ? "text-decoration = \"overline\"" : "", SecurityElement.Escape(t));
+                overline = !overline;
             }
 
             return retVal;
