@@ -157,7 +157,7 @@ namespace Updater {
             if (e is WebException && (e as WebException).Status != WebExceptionStatus.ProtocolError)
                 MessageBox.Show(Updater.Properties.Resources.InternetConnectionError);
             else
-                MessageBox.Show(string.Format(Updater.Properties.Resources.UpdateFailed, e.Message,DownloadUri.Host.ToString()));
+                MessageBox.Show(string.Format(Updater.Properties.Resources.UpdateFailed, e.Message,DownloadUri.Host));
             this.Close();
         }
 

@@ -342,7 +342,7 @@ namespace Geom
 
 		public Boolean Contains(Rct r) { return Contains(r.GetPath()); }
 
-		public Boolean Contains(Poly p) { foreach (PolyPnt pt in p.Pnts) if (!Contains((Pnt)pt)) return false; return true; }
+		public Boolean Contains(Poly p) { foreach (PolyPnt pt in p.Pnts) if (!Contains(pt)) return false; return true; }
 
 		public Boolean Contains(Seg s) { return Contains(s.P1) && Contains(s.P2); }
 

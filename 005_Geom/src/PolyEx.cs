@@ -197,9 +197,7 @@ namespace Geom
             List<Poly> res = new List<Poly>();
             foreach (Shape hole in list)
             {
-                // Each shape's path is cast to Poly. A path of any other type throws
-                // InvalidCastException.
-                res.Add((Poly)hole.GetPath());
+                res.Add(hole.GetPath());
             }
             return res;
         }

@@ -46,8 +46,8 @@ namespace Router {
             _activePage = page;
             // The maze is a fixed 80 by 80 inch square in grid cells, whatever the page size;
             // anything outside is clipped or rejected.
-            _mazeWidth = (int)DbBase.UnitToSch(Geom.Geom.InchToUnit(80));
-            _mazeHeight = (int)DbBase.UnitToSch(Geom.Geom.InchToUnit(80));
+            _mazeWidth = DbBase.UnitToSch(Geom.Geom.InchToUnit(80));
+            _mazeHeight = DbBase.UnitToSch(Geom.Geom.InchToUnit(80));
             _maze = new SchMazeFlags[_mazeWidth * _mazeHeight];
 
             // Only obstacles are mapped here; source, target and seed marks are added per search.

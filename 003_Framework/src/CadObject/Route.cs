@@ -982,7 +982,7 @@ namespace Framework.CadObject
                     // The tolerance is half a mil, that is 0.0005 inch, converted to board units.
                     // Near-coincident corners are merged when both segments match in width and
                     // layer, or when either one is a Rats segment.
-                    if (_crnList[n].Location.IsCloseTo(_crnList[n + 1].Location, (int)Geom.Geom.InchToUnit(0.0005)))
+                    if (_crnList[n].Location.IsCloseTo(_crnList[n + 1].Location, Geom.Geom.InchToUnit(0.0005)))
                     {
                         // eliminate any redundant corner in case of small number of tracks
                         // within half a mil distance
@@ -1263,7 +1263,7 @@ namespace Framework.CadObject
                 }
 
 
-                AddCorner(new Crn(new Geom.Pnt(x, y), (int)width, layer, flags));
+                AddCorner(new Crn(new Geom.Pnt(x, y), width, layer, flags));
             }
             // remove redundant corners from serialization (that might
             // already exist in this file, albeit unlikely)

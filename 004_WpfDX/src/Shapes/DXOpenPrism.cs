@@ -32,8 +32,8 @@ namespace WpfDX.Shapes
 
             for (int i = 0; i < vertexCount; i++)
             {
-                vertices[i].Position.X = ((Geom.Pnt)poly[i]).X.ToDXCoord();
-                vertices[i].Position.Y = ((Geom.Pnt)poly[i]).Y.ToDXCoord();
+                vertices[i].Position.X = poly[i].X.ToDXCoord();
+                vertices[i].Position.Y = poly[i].Y.ToDXCoord();
                 vertices[i].Position.Z = 0;
                 vertices[i].Position.W = colorIdx;
                 vertices[i].Normal = new SharpDX.Vector3(0, 0, 1);
@@ -41,8 +41,8 @@ namespace WpfDX.Shapes
 
             for (int i = vertexCount; i < 2 * vertexCount; ++i)
             {
-                vertices[i].Position.X = ((Geom.Pnt)poly[i - vertexCount]).X.ToDXCoord();
-                vertices[i].Position.Y = ((Geom.Pnt)poly[i - vertexCount]).Y.ToDXCoord();
+                vertices[i].Position.X = poly[i - vertexCount].X.ToDXCoord();
+                vertices[i].Position.Y = poly[i - vertexCount].Y.ToDXCoord();
                 vertices[i].Position.Z = -height;
                 vertices[i].Position.W = colorIdx;
                 vertices[i].Normal = new SharpDX.Vector3(0, 0, -1);

@@ -10,7 +10,7 @@ namespace WpfDX.Shapes
         { }
 
         public DXPCircle(int id, int idx, Geom.Circle c, int colorIdx, int layer = 0)
-            : base(id, idx, ((Geom.Shape)c).GetPath(), colorIdx, layer)
+            : base(id, idx, c.GetPath(), colorIdx, layer)
         { }
 
         public DXPCircle(int id, Geom.Pnt center, int rad, int colorIdx, int layer = 0)

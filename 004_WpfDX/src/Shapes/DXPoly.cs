@@ -51,7 +51,7 @@ namespace WpfDX.Shapes
 
             // Bounds are taken from the source shape at construction and are not updated by
             // Rotate.
-            bounds = ((Geom.Shape)poly).Bounds(0).ToDXCoord();
+            bounds = poly.Bounds(0).ToDXCoord();
         }
 
         public override void Rotate(float angle)

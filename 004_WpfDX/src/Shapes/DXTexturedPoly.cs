@@ -63,7 +63,7 @@ namespace WpfDX.Shapes
             }
 
             // Bounds come from the source polygon and stay fixed when the shape is rotated.
-            bounds = ((Geom.Shape)poly).Bounds(0).ToDXCoord();
+            bounds = poly.Bounds(0).ToDXCoord();
         }
 
         public override void Rotate(float angle)

@@ -116,7 +116,7 @@ namespace Framework.CadObject.Sch
                ticket.BestDistance = bestDistance;
                ticket.BestObject = this;
                ticket.BestCorner = 0;
-               ticket.BestArea = (double)_circle.Area();
+               ticket.BestArea = _circle.Area();
                ticket.PickCode = PickCode.PickObject;
             }
             else if (bestDistance == ticket.BestDistance)
@@ -126,7 +126,7 @@ namespace Framework.CadObject.Sch
                ticket.BestDistance = bestDistance;
                ticket.BestObject = this;
                ticket.BestCorner = 0;
-               ticket.BestArea = (double)_circle.Area();
+               ticket.BestArea = _circle.Area();
                ticket.PickCode = PickCode.PickObject;
              }
             }

@@ -256,7 +256,7 @@ namespace Framework.CadObject.Sch
                     ticket.BestObject = this;
                     ticket.BestCorner = minCrnIdx;
                     ticket.BestArea = (pickCode == PickCode.PickObject)
-                        ? ((Poly)poly).Bounds(0).Area() : lineWidth;
+                        ? poly.Bounds(0).Area() : lineWidth;
                     ticket.PickCode = pickCode;
                     return;
                 }
@@ -269,11 +269,11 @@ namespace Framework.CadObject.Sch
 
                     if (pickCode == PickCode.PickObject)
                     {
-                        if (((Poly)poly).Bounds(0).Area() < ticket.BestArea)
+                        if (poly.Bounds(0).Area() < ticket.BestArea)
                         {
                             selBest = true;
                         }
-                        else if (((Poly)poly).Bounds(0).Area() == ticket.BestArea)
+                        else if (poly.Bounds(0).Area() == ticket.BestArea)
                         {
                             selBest = true;
                         }
@@ -297,7 +297,7 @@ namespace Framework.CadObject.Sch
                         ticket.BestObject = this;
                         ticket.BestCorner = minCrnIdx;
                         ticket.BestArea = (pickCode == PickCode.PickObject) ?
-                                ((Poly)poly).Bounds(0).Area() : lineWidth;
+                                poly.Bounds(0).Area() : lineWidth;
                         ticket.PickCode = pickCode;
 
                     }

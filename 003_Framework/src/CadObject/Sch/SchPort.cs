@@ -267,7 +267,7 @@ namespace Framework.CadObject.Sch
             {
                 ticket.BestDistance = 0;
                 ticket.BestObject = this;
-                ticket.BestArea = ((Shape)shape).Area();
+                ticket.BestArea = shape.Area();
                 ticket.PickCode = PickCode.PickObject;
             }
         }

@@ -346,11 +346,11 @@ namespace Framework.CadObject.Sch
             // smaller area wins, so the innermost object takes the pick.
             if (shape.Bounds().PntInside(ticket.PickLoc))
             {
-                if ((ticket.BestDistance <= 0) && (ticket.BestArea <= ((Shape)extents).Area())) return;
+                if ((ticket.BestDistance <= 0) && (ticket.BestArea <= extents.Area())) return;
 
                 ticket.BestDistance = 0;
                 ticket.BestObject = this;
-                ticket.BestArea = ((Shape)extents).Area();
+                ticket.BestArea = extents.Area();
                 ticket.PickCode = PickCode.PickObject;
             }
         }

@@ -187,8 +187,8 @@ namespace Framework.CadObject.Sch
                 if (sym.ChildList[i] is SchLine)
                 {
                     SchLine line = sym.ChildList[i] as SchLine;
-                    int xLen = (int)line.LocalSeg.P2.X - (int)line.LocalSeg.P1.X;
-                    int yLen = (int)line.LocalSeg.P2.Y - (int)line.LocalSeg.P1.Y;
+                    int xLen = line.LocalSeg.P2.X - line.LocalSeg.P1.X;
+                    int yLen = line.LocalSeg.P2.Y - line.LocalSeg.P1.Y;
                     if (Math.Abs(xLen) == 410000 &&
                         Math.Abs(yLen) == 205000)
                     {
