@@ -58,7 +58,7 @@ namespace SLLocalSpooler {
 
 		// DCode 0 reserved for blank fill
 
-		readonly LayerFeatures[] _layerData = new LayerFeatures[54];
+		readonly LayerFeatures[] _layerData = new LayerFeatures[(int)Layer.LastLayer];
 
 		string GetApertureHash(int width, int height, ApertureShape shape, double rotation)
 		{
@@ -452,7 +452,7 @@ namespace SLLocalSpooler {
 			// Bounds cover fills, cutouts and images on all 54 layers, but not spokes.
 			_bounds.Invalidate();
 
-			for(int i = 0; i < 54; i++)
+			for(int i = 0; i < (int)Layer.LastLayer; i++)
 			{
 				foreach(Feature feature in _layerData[i].Fills)
 				{
@@ -972,7 +972,7 @@ namespace SLLocalSpooler {
 
 			// Layer data is rebuilt on every call, so features from an earlier run never leak into
 			// this one.
-			for(int i = 0; i < 54; i++)
+			for(int i = 0; i < (int)Layer.LastLayer; i++)
 			{
 				_layerData[i] = new LayerFeatures();
 			}
@@ -995,7 +995,7 @@ namespace SLLocalSpooler {
 			img.Add(new XAttribute("filename", "ProjectImage.svg"));
 			svg.BeginJob(img, "ProjectImage.svg", new Geom.Rct(_bounds));
 
-			for(int i = 0; i < 54; i++)
+			for(int i = 0; i < (int)Layer.LastLayer; i++)
 			{
 				if( _layerData[i].Image.Count() != 0 ||
 					_layerData[i].Fills.Count() != 0)
@@ -1020,7 +1020,7 @@ namespace SLLocalSpooler {
 
 							string layerName = ((Layer)(byte)i).ToString();
 
-							if(i == 53) // board outline
+							if(i == (int)Layer.AllLayers) // board outline
 							{
 								layerName = "Board outline";
 							}
@@ -1103,7 +1103,7 @@ namespace SLLocalSpooler {
 				_innerLayerCount -= 2;
 			}
 
-			for(int i = 0; i < 54; i++)
+			for(int i = 0; i < (int)Layer.LastLayer; i++)
 			{
 				_layerData[i] = new LayerFeatures();
 			}
@@ -1132,7 +1132,7 @@ namespace SLLocalSpooler {
 			root.Add(platedDrillDoc);
 			root.Add(nonPlatedDrillDoc);
 
-			for(int i = 0; i < 54; i++)
+			for(int i = 0; i < (int)Layer.LastLayer; i++)
 			{
 				if( _layerData[i].Image.Count() != 0 ||
 					_layerData[i].Fills.Count() != 0)
@@ -1155,7 +1155,7 @@ namespace SLLocalSpooler {
 
 							string layerName = ((Layer)(byte)i).ToString();
 
-							if(i == 53) // board outline
+							if(i == (int)Layer.AllLayers) // board outline
 							{
 								layerName = "Board outline";
 							}
@@ -1284,7 +1284,7 @@ namespace SLLocalSpooler {
 				_innerLayerCount -= 2;
 			}
 
-			for(int i = 0; i < 54; i++)
+			for(int i = 0; i < (int)Layer.LastLayer; i++)
 			{
 				_layerData[i] = new LayerFeatures();
 			}
@@ -1356,7 +1356,7 @@ namespace SLLocalSpooler {
 
 			string readMe = "";
 
-			for(int i = 0; i < 54; i++)
+			for(int i = 0; i < (int)Layer.LastLayer; i++)
 			{
 				if( _layerData[i].Image.Count() != 0 ||
 					_layerData[i].Fills.Count() != 0)
@@ -1384,7 +1384,7 @@ namespace SLLocalSpooler {
 
 							readMe += thisLine;
 
-							if(i == 53) // board outline
+							if(i == (int)Layer.AllLayers) // board outline
 							{
 								layerName = "Board outline";
 							}

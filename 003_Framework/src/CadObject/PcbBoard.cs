@@ -738,7 +738,7 @@ namespace Framework.CadObject
     public CadColor GetLayerColor(Layer layer)
     {
       // Layer value 0 has no color of its own and is drawn in the rat color.
-      if ((byte)layer == 0)		// Pseudo Layer
+      if (layer == Layer.Rats)		// Pseudo Layer
       {
         return ((CadColor?)this[SysPropId.PcbRatColor]).GetValueOrDefault();
       }

@@ -75,7 +75,7 @@ namespace Framework.CadObject
       get { return _name; }
       set
       {
-        ChangeValue(111, _name,
+        ChangeValue((int)SysPropId.PolyName, _name,
           () => _name = value,
           oldValue => Name = oldValue);
       }
@@ -87,7 +87,7 @@ namespace Framework.CadObject
       get { return _lineWidth; }
       set
       {
-        ChangeValue(112, _lineWidth,
+        ChangeValue((int)SysPropId.PolyLineWidth, _lineWidth,
           () => _lineWidth = value,
           oldValue => LineWidth = oldValue);
       }
@@ -99,7 +99,7 @@ namespace Framework.CadObject
       get { return _layer; }
       set
       {
-        ChangeValue(113, _layer,
+        ChangeValue((int)SysPropId.PolyLayer, _layer,
           () => _layer = value,
           oldValue => Layer = oldValue);
       }
@@ -137,7 +137,7 @@ namespace Framework.CadObject
       get { return _type; }
       set
       {
-        ChangeValue(114, _type,
+        ChangeValue((int)SysPropId.PolyType, _type,
           () => _type = value,
           oldValue => Type = oldValue);
         // Board outlines always span every layer. This goes through the Layer setter, so it adds

@@ -125,7 +125,7 @@ namespace Framework.CadObject
 			{
 				// Starts above every Layer value so the first track always sets both bounds; no
 				// tracks, or all tracks on one layer, give false.
-				int minLayer=54;
+				int minLayer=(int)Layer.LastLayer;
 				int maxLayer=0;
 				foreach(Route track in _trackList)
 				{

@@ -62,11 +62,11 @@ namespace Framework.CadObject.Sch
                 // Each edge setter records its own undo step and then refreshes the derived fields
                 // that depend on this edge, so property views showing center, size or corners stay
                 // current.
-                ChangeValue<int>(153, _rct.Left, delegate() { _rct.Left = value; }, delegate(int oldVal) { Left = oldVal; }, false);
-                RefreshField(157);
-                RefreshField(160);
-                RefreshField(163);
-                RefreshField(158);
+                ChangeValue<int>((int)SysPropId.SchRectLeft, _rct.Left, delegate() { _rct.Left = value; }, delegate(int oldVal) { Left = oldVal; }, false);
+                RefreshField((int)SysPropId.SchRectCenter);
+                RefreshField((int)SysPropId.SchRectLLCorner);
+                RefreshField((int)SysPropId.SchRectULCorner);
+                RefreshField((int)SysPropId.SchRectWidth);
             }
         }
 
@@ -80,11 +80,11 @@ namespace Framework.CadObject.Sch
             }
             set
             {
-                ChangeValue<int>(154, _rct.Bottom, delegate() { _rct.Bottom = value; }, delegate(int oldVal) { Bottom = oldVal; }, false);
-                RefreshField(157);
-                RefreshField(160);
-                RefreshField(161);
-                RefreshField(159);
+                ChangeValue<int>((int)SysPropId.SchRectBottom, _rct.Bottom, delegate() { _rct.Bottom = value; }, delegate(int oldVal) { Bottom = oldVal; }, false);
+                RefreshField((int)SysPropId.SchRectCenter);
+                RefreshField((int)SysPropId.SchRectLLCorner);
+                RefreshField((int)SysPropId.SchRectLRCorner);
+                RefreshField((int)SysPropId.SchRectHeight);
             }
         }
 
@@ -98,11 +98,11 @@ namespace Framework.CadObject.Sch
             }
             set
             {
-                ChangeValue<int>(155, _rct.Right, delegate() { _rct.Right = value; }, delegate(int oldVal) { Right = oldVal; }, false);
-                RefreshField(157);
-                RefreshField(161);
-                RefreshField(162);
-                RefreshField(158);
+                ChangeValue<int>((int)SysPropId.SchRectRight, _rct.Right, delegate() { _rct.Right = value; }, delegate(int oldVal) { Right = oldVal; }, false);
+                RefreshField((int)SysPropId.SchRectCenter);
+                RefreshField((int)SysPropId.SchRectLRCorner);
+                RefreshField((int)SysPropId.SchRectURCorner);
+                RefreshField((int)SysPropId.SchRectWidth);
             }
         }
 
@@ -116,11 +116,11 @@ namespace Framework.CadObject.Sch
             }
             set
             {
-                ChangeValue<int>(156, _rct.Top, delegate() { _rct.Top = value; }, delegate(int oldVal) { Top = oldVal; }, false);
-                RefreshField(157);
-                RefreshField(162);
-                RefreshField(163);
-                RefreshField(159);
+                ChangeValue<int>((int)SysPropId.SchRectTop, _rct.Top, delegate() { _rct.Top = value; }, delegate(int oldVal) { Top = oldVal; }, false);
+                RefreshField((int)SysPropId.SchRectCenter);
+                RefreshField((int)SysPropId.SchRectURCorner);
+                RefreshField((int)SysPropId.SchRectULCorner);
+                RefreshField((int)SysPropId.SchRectHeight);
             }
         }
 
