@@ -64,29 +64,28 @@ namespace Router
                     if (pin.WireCount < 2) continue;
                     SchSubNet subnet = pin.SubNet;
                     var newTie = new SchTie {Location = pin.WorldLocation};
-                    SchTie t = newTie;
                     // The loop runs backwards because SetStart and SetEnd can detach the wire from
                     // the pin's WireList while it is being walked.
                     for (int k = pin.WireCount - 1; k >= 0; k--)
                     {
                         SchWire wire = pin.WireList[k];
                         if (ReferenceEquals(wire.Start, pin))
-                            wire.SetStart(t);
+                            wire.SetStart(newTie);
                         else if (ReferenceEquals(wire.End, pin))
-                            wire.SetEnd(t);
+                            wire.SetEnd(newTie);
                         else
                             throw new Exception("Neither wire start nor end tie to pin.");
                     }
                     // The new tie, and the pin again, get the subnet that was read before the
                     // wires were moved, so both stay in the net they were in.
-                    t.SetSubNet(subnet);
-                    _schPage.AddChild(t);
+                    newTie.SetSubNet(subnet);
+                    _schPage.AddChild(newTie);
                     pin.SetSubNet(subnet);
                     var newWire = new SchWire();
                     newWire.AddCorner(pin.WorldLocation);
                     newWire.AddCorner(pin.WorldLocation);
                     newWire.SetStart(pin);
-                    newWire.SetEnd(t);
+                    newWire.SetEnd(newTie);
                     _schPage.AddChild(newWire);
                 }
             }

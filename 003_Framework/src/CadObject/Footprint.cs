@@ -263,9 +263,8 @@ namespace Framework.CadObject
             // Metrics are recomputed on every save, so the stored values always match the current
             // pads.
             CalcFootprintMetrics(metrics);
-            XElement main = elem;
-            main.Add(new XAttribute("Name", Name));
-            main.Add(new XAttribute("LibGuid", LibGuid.ToString()));
+            elem.Add(new XAttribute("Name", Name));
+            elem.Add(new XAttribute("LibGuid", LibGuid.ToString()));
 
             XElement metricsElem = new XElement("Metrics");
             metricsElem.Add(

@@ -251,8 +251,7 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
     /// <summary>Gets and sets named properties.</summary>
     public override object this[SysPropId propId] {
       get {
-        SysPropId id = propId;
-        switch(id) {
+        switch(propId) {
           case SysPropId.SchPinName:   return PinName;
           case SysPropId.SchPinNum:    return PinNum;
           case SysPropId.SchPinOri:    return PinOri;
@@ -264,8 +263,7 @@ public class SchPin : SchTie, CadCore.IXmlSerialize, INotifyPropertyChanged {
         }
       }
       set {
-        SysPropId id = propId;
-        switch(id) {
+        switch(propId) {
           // A null value is stored as a null name.
           case SysPropId.SchPinName:   PinName = (string)value; break;
           case SysPropId.SchPinNum:    PinNum = (string)value; break;

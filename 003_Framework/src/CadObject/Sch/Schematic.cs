@@ -257,16 +257,15 @@ namespace Framework.CadObject.Sch
       /// </summary>
       public SchSection InstantiatePartType(PartType partType, string sectionName)
       {
-         PartType pt = partType;
-         if (pt == null)
+         if (partType == null)
          {
             throw new DbGeneralException("Part type for '" + sectionName + "' not in design.");
          }
          // Only when no attached section matches is a new part assembled below.
-         if (pt.SymbolSet.SectionCount > 1)
+         if (partType.SymbolSet.SectionCount > 1)
          {
             foreach (SchPart part in _partList)
-               if (ReferenceEquals(pt, part.PartType) && (part.SectionCount > 0))
+               if (ReferenceEquals(partType, part.PartType) && (part.SectionCount > 0))
                {
                   if (!string.IsNullOrEmpty(sectionName))
                   {
@@ -292,7 +291,7 @@ namespace Framework.CadObject.Sch
          }
          // The new part is added to the part list before its section is looked up. If no section
          // has the requested name, null is returned and the part stays in the list.
-         SchPart newPart = DbDesign.AssemblePart(pt);
+         SchPart newPart = DbDesign.AssemblePart(partType);
          newPart.RefDes = newPart.NextRefDes();
          AddPart(newPart);
          if (!string.IsNullOrEmpty(sectionName))
