@@ -287,9 +287,7 @@ namespace MelriRex
             {
                
                 WebClient client = new WebClient();
-				string updateText = null;
-				if (string.IsNullOrEmpty(updateText))
-                	updateText = client.DownloadString(BrandUtils.UpdateUrl);
+				string updateText = client.DownloadString(BrandUtils.UpdateUrl);
                 string[] lines = updateText.Split(new char[2]
                 {
                     '\r',
