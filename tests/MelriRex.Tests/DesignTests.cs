@@ -62,6 +62,19 @@ public class DesignTests
     }
 
     [Fact]
+    public void BoardCopyHasPropsOfItsOwn()
+    {
+        var board = new PcbBoard();
+        board[SysPropId.PcbLayerCount] = 4;
+
+        var copy = (PcbBoard)board.DeepCopy();
+        copy[SysPropId.PcbLayerCount] = 6;
+
+        Assert.Equal(4, board[SysPropId.PcbLayerCount]);
+        Assert.Equal(6, copy[SysPropId.PcbLayerCount]);
+    }
+
+    [Fact]
     public void NewBoardKeepsLayerSettingsForCopperLayersOnly()
     {
         var board = new PcbBoard();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Xml.Linq;
@@ -649,9 +650,15 @@ namespace Framework.CadObject {
             // MemberwiseClone keeps the parent, uid and flags of the source. Only Props is copied
             // further.
             DbBase newNode = (DbBase) MemberwiseClone();
-            // Shallow copy above copies reference for props; replace the ref with
-            // a copy which would have the effect of a deeper copy.
-            if (Props != null) newNode.Props.CopyFrom(Props);
+            // Shallow copy above copies reference for props; replace the ref, in the field of the
+            // derived class that holds it, with a copy which would have the effect of a deeper copy.
+            for (Type type = GetType(); type != typeof(DbBase); type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (Props != null && ReferenceEquals(field.GetValue(this), Props)) {
+                        var props = new Props();
+                        props.CopyFrom(Props);
+                        field.SetValue(newNode, props);
+                    }
             return newNode;
         }
 
