@@ -75,6 +75,16 @@ public class DesignTests
     }
 
     [Fact]
+    public void NetWithAnUnknownChildFailsAndRestoresUidMapping()
+    {
+        Assert.Throws<DeserializeGeneralException>(() =>
+            new PcbNet().DeSerialize(XElement.Parse("<Net Name='GND'><Via/></Net>"), new Dictionary<int, object>()));
+        bool skipped = DbBase.SkipUidMapping;
+        DbBase.SkipUidMapping = false;
+        Assert.False(skipped);
+    }
+
+    [Fact]
     public void NewBoardKeepsLayerSettingsForCopperLayersOnly()
     {
         var board = new PcbBoard();

@@ -539,7 +539,8 @@ namespace Framework.CadObject
 
 					default:
 						// Any element that is not Prop, Track or Poly aborts loading the whole
-						// net.
+						// net, with the caller's uid-mapping setting restored.
+						DbBase.SkipUidMapping = savedSkipUidMapping;
 						throw new DeserializeGeneralException("Unknown Net child type.");
 				}
 			}
