@@ -154,8 +154,8 @@ namespace Framework.CadObject.Sch
       {
          base.Serialize(elem);
 
-         // Coordinates are written in mils but read back as inches in DeSerialize, so a file
-         // written here is not read with the same values.
+         // Coordinates are written in mils with their unit suffix, which DeSerialize's parse
+         // follows over its inch default, so they read back the same.
          Units u = Units.Mil;
 
          elem.Add(new XAttribute("StartX", UnitFuncs.ToString(_arc.Start.X, u)));

@@ -149,7 +149,7 @@ namespace Framework.CadObject.Sch
       {
          base.Serialize(elem);
 
-         // Written in mils while DeSerialize reads inches, the same mismatch as SchArc.
+         // Written in mils with their unit suffix, which DeSerialize follows, as in SchArc.
          Units u = Units.Mil;
 
          elem.Add(new XAttribute("XC", UnitFuncs.ToString(_circle.Center.X, u)));

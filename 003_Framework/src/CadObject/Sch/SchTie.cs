@@ -310,8 +310,7 @@ namespace Framework.CadObject.Sch
                     SetSubNet(subNet);
                 }
             }
-            // The location is read back in screen units although it was written in schematic
-            // units.
+            // The location is read back in the native units it was written in.
             var x = UnitFuncs.Parse((string)elem.Attribute("X"), Units.Native);
             var y = UnitFuncs.Parse((string)elem.Attribute("Y"), Units.Native);
             Location = new Pnt(x, y);
