@@ -313,10 +313,16 @@ namespace MelriRex.Forms
                     // runs there.
                     new LoginEndpoint(id, pw, new SendOrPostCallback(LoginCallback), null);
                 }));
-                // Waits for LoginCallback to set the event. Called on the UI thread, this blocks
-                // the dispatcher the callback may need, so use a worker thread as the summary
-                // says.
-                _loginEvent.WaitOne();
+                // Waits for LoginCallback to set the event. On the UI thread the dispatcher keeps
+                // running meanwhile, since the callback is sent to it.
+                if (Application.Current.Dispatcher.CheckAccess())
+                {
+                    var frame = new DispatcherFrame();
+                    ThreadPool.RegisterWaitForSingleObject(_loginEvent, delegate { frame.Continue = false; }, null, -1, true);
+                    System.Windows.Threading.Dispatcher.PushFrame(frame);
+                }
+                else
+                    _loginEvent.WaitOne();
                 if (CadFramework.LoggedIn) return true;
             }
             //need to login again
