@@ -75,14 +75,14 @@ namespace MelriRex.Forms.PropPages
 
                 if (
                     (bool?)controller.PcbBoard[
-                        SysPropId.PcbHasPaste] == true)
+                        SysPropId.PcbAddSoldermask] == true)
                 {
                     layerList.Add(Layer.SmBot);
                 }
 
                 if (
                     (bool?)controller.PcbBoard[
-                        SysPropId.PcbAddSoldermask] == true)
+                        SysPropId.PcbHasPaste] == true)
                     layerList.Add(Layer.SpTop);
 
                 if (
