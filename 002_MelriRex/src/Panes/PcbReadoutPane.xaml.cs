@@ -73,9 +73,8 @@ namespace MelriRex.Panes
                 return;
             }
 
-            // presets is shared by all four units. When a unit's string is null or empty, the list
-            // from the unit before it is added again. For example, InGrid "1,2" with an empty
-            // CMGrid gives CmGrids "1","2".
+            // presets is shared by all four units and emptied before each, so a unit whose string
+            // is null or empty gets no presets.
             List<string> presets = new List<string>();
             _unitsAndGridsPresetsModel.ClearPresets();
 
@@ -95,6 +94,7 @@ namespace MelriRex.Panes
             }
 
 
+            presets.Clear();
             if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.PcbCmPresets] as string))
             {
                 presets = (controller.PcbBoard[SysPropId.PcbCmPresets] as string).Split(',').ToList<string>();
@@ -106,6 +106,7 @@ namespace MelriRex.Panes
             }
 
 
+            presets.Clear();
             if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.PcbMilPresets] as string))
             {
                 presets = (controller.PcbBoard[SysPropId.PcbMilPresets] as string).Split(',').ToList<string>();
@@ -116,6 +117,7 @@ namespace MelriRex.Panes
                 _unitsAndGridsPresetsModel.MilGrids.Add(preset);
             }
 
+            presets.Clear();
             if (!string.IsNullOrEmpty(controller.PcbBoard[SysPropId.PcbMmPresets] as string))
             {
                 presets = (controller.PcbBoard[SysPropId.PcbMmPresets] as string).Split(',').ToList<string>();
