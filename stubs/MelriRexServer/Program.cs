@@ -312,10 +312,8 @@ namespace MelriRexServer
 
         static void CrashRecovery(Ctx c, string projectId)
         {
-            // Body is "xml=" + the design with only '&' -> %26 and '%%' -> %25%25 escaped: undo just those two.
-            var body = c.Text;
-            if (body.StartsWith("xml=")) body = body.Substring(4);
-            body = body.Replace("%26", "&").Replace("%25%25", "%%");
+            // Body is the form "xml=" + the form-encoded design.
+            var body = c.F("xml") ?? "";
             var dir = Path.Combine(Store, "crash", Slug(c.User?.Email ?? "anonymous"));
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, Slug(projectId) + ".cad"), body);

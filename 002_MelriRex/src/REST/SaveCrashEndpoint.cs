@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Threading;
+using System.Web;
 using System.Xml.Linq;
 
 using CadCore;
@@ -43,10 +44,8 @@ namespace MelriRex.REST
 			StringBuilder sb = new StringBuilder();
 
 			sb.Append("xml=");
-			// Only "%%" and "&" are escaped. The rest of the XML is sent unchanged as the xml=
-			// value.
-			string tmp = str.Replace("%%", "%25%25"); // Escape the params % Symbol
-			tmp = tmp.Replace("&", "%26"); // HACK TO MAKE XML URL ENCODED on & symbol
+			// The whole XML is form-encoded, so '%', '+' and '&' reach the server as written.
+			string tmp = HttpUtility.UrlEncode(str);
 			sb.Append(tmp);
 
 			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(sb.ToString());
