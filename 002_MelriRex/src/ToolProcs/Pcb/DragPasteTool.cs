@@ -24,7 +24,7 @@ namespace MelriRex.ToolProcs.Pcb
 
       /// <summary>
       /// Moves one object by delta in place. A net moves through its children; classes not listed
-      /// stay where they are, including components.
+      /// stay where they are.
       /// </summary>
       private void Shift(DbBase obj, Pnt delta)
       {
@@ -58,6 +58,13 @@ namespace MelriRex.ToolProcs.Pcb
                      p.Translate(delta);
                      route.SetCornerLoc(n, p);
                   }
+               }
+               break;
+
+            case DbClassId.PcbComp:
+               {
+                  var comp = obj as Comp;
+                  comp.Location += delta;
                }
                break;
 
