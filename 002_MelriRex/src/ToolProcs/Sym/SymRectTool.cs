@@ -108,20 +108,19 @@ namespace MelriRex.ToolProcs.Sym {
 							_rect.URCorner = curRect.URCorner;
 	                    } else {
 							Geom.Rct curRect = new Geom.Rct(_rect.LocalRect);
-							// Each side code sets the opposite field of Rct, e.g. Left sets Right;
-							// that mapping is kept as the code stands.
+							// Each side or corner code moves that side or corner of Rct to the cursor.
 							switch (_outCode) {
 								case Geom.OutCode.Left:
-									curRect.Right = _view.GriddedCursorPos.X;
-									break;
-								case Geom.OutCode.Top:
-									curRect.Bottom = _view.GriddedCursorPos.Y;
-									break;
-								case Geom.OutCode.Right:
 									curRect.Left = _view.GriddedCursorPos.X;
 									break;
-								case Geom.OutCode.Bottom:
+								case Geom.OutCode.Top:
 									curRect.Top = _view.GriddedCursorPos.Y;
+									break;
+								case Geom.OutCode.Right:
+									curRect.Right = _view.GriddedCursorPos.X;
+									break;
+								case Geom.OutCode.Bottom:
+									curRect.Bottom = _view.GriddedCursorPos.Y;
 									break;
 								case Geom.OutCode.RightTop:
 									curRect.URCorner = _view.GriddedCursorPos;
