@@ -599,8 +599,11 @@ namespace MelriRex.View.SchDesignView
 			_panned = true;
 			_gv._SchGraphicView.PaintGrid(GridSize.X, ViewCenter, _unitsPerPix);
 			SchController schController = Framework.CadFramework.CurrentController as SchController;
-			schController.Schematic.ActivePage[SysPropId.SchPageViewCenter] = new Pnt(ViewCenter);
-			schController.Schematic.ActivePage[SysPropId.SchPageViewRadius] = ViewRadius;
+			if (schController != null)
+			{
+				schController.Schematic.ActivePage[SysPropId.SchPageViewCenter] = new Pnt(ViewCenter);
+				schController.Schematic.ActivePage[SysPropId.SchPageViewRadius] = ViewRadius;
+			}
 
 			var HasZoomToFit = schController != null ? schController.Schematic.ActivePage.ChildList.Any(x => x.InitView == false) : false;
 			if (HasZoomToFit)
