@@ -121,8 +121,6 @@ namespace MelriRex.PartEditor
                     {
                         RefDesEdit.Text = WizRoot.Part[SysPropId.SchRefDesPrefix] as string;
                     }
-                    WizRoot.Part[SysPropId.PartLabels] = null;
-
                     var labelsstring = WizRoot.Part[SysPropId.PartLabels] as string;
                     List<string> labelslist;
                     if (labelsstring != null)

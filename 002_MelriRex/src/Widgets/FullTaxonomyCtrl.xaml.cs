@@ -836,6 +836,12 @@ namespace MelriRex.Widgets
                 }
                 else
                 {
+                    CustomPart = DbDesign.AssemblePart(CustomPartType);
+                    string labels = libObj.GetCsvLabels();
+                    if (labels.Length > 0)
+                    {
+                        CustomPart[SysPropId.PartLabels] = labels;
+                    }
                     CustomSymbolSet = CustomPartType.SymbolSet;
                     CustomFp = CustomPartType.Footprint;
                     LaunchPartEditor();
