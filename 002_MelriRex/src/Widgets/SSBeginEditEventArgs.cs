@@ -113,10 +113,10 @@ namespace MelriRex.Widgets
                     {
                         SSCell newCell = Ss._cellArr[col, row];
                         Ss.BeginEdit(newCell);
-                        // Handled is set only inside the deferred action, after the key event has
-                        // already been routed, so other handlers still see this key.
-                        e.Handled = true;
                     }));
+                    // Handled is set now, while the key event is routed, so no other handler moves
+                    // focus away from the cell opened above.
+                    e.Handled = true;
                 }
                     break; // up 
 
@@ -135,8 +135,8 @@ namespace MelriRex.Widgets
                         {
                             SSCell newCell = Ss._cellArr[col, row];
                             Ss.BeginEdit(newCell);
-                            e.Handled = true;
                         }));
+                        e.Handled = true;
                     }
                     break; // down
 
@@ -162,8 +162,8 @@ namespace MelriRex.Widgets
                         {
                             SSCell newCell = Ss._cellArr[col, row];
                             Ss.BeginEdit(newCell);
-                            e.Handled = true;
                         }));
+                        e.Handled = true;
                     }
                     break; // TAB
 
@@ -175,8 +175,8 @@ namespace MelriRex.Widgets
                         // Escape cancels rather than raising the end edit event, so the
                         // spreadsheet gets no end edit here.
                         endArgs.CancelEdit();
-                        e.Handled = true;
                     }));
+                    e.Handled = true;
                 }
                     break; // Escape
 
@@ -189,8 +189,8 @@ namespace MelriRex.Widgets
                     {
                         var endArgs = new SSEndEditEventArgs(this);
                         Ss.OnRaiseEndEdit(endArgs);
-                        e.Handled = true;
                     }));
+                    e.Handled = true;
                 }
                     break;
 
