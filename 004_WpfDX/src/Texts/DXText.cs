@@ -153,13 +153,13 @@ namespace WpfDX.Texts
                 case TextJust.LowerLeft:
                 case TextJust.CenterLeft:
                 case TextJust.UpperLeft:
-                    // The left cases shift by half the width, the centre cases not at all, so the
-                    // cases do not match their names.
-                    return loc.X - width / 2;
+                    // The left cases start at the location, the centre cases half the width
+                    // before it.
+                    return loc.X;
                 case TextJust.LowerCenter:
                 case TextJust.CenterCenter:
                 case TextJust.UpperCenter:
-                    return loc.X;
+                    return loc.X - width / 2;
                 case TextJust.LowerRight:
                 case TextJust.CenterRight:
                 case TextJust.UpperRight:
