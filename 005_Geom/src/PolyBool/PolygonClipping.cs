@@ -151,11 +151,11 @@ namespace Geom.PolyBool
                 }
                 else if (v2.Prev.Intersect && !v2.Next.Entry)
                 {
-                    v1.Entry = false;
+                    v1.Entry = true;
                 }
                 else if (v2.Prev.Intersect && v2.Next.Entry)
                 {
-                    v1.Entry = true;
+                    v1.Entry = false;
                 }
                 else if (!v2.Prev.Entry && v2.Next.Intersect)
                 {
