@@ -74,11 +74,14 @@ public class DesignTests
         Assert.Equal(6, copy[SysPropId.PcbLayerCount]);
     }
 
-    [Fact]
-    public void NetWithAnUnknownChildFailsAndRestoresUidMapping()
+    [Theory]
+    [InlineData("<Net Name='GND'><Via/></Net>")]
+    [InlineData("<Footprint Name='R0603' LibGuid='6f9619ff-8b86-d011-b42d-00c04fc964ff'><BitBucket><Via/></BitBucket></Footprint>")]
+    public void UnknownChildFailsAndRestoresUidMapping(string xml)
     {
-        Assert.Throws<DeserializeGeneralException>(() =>
-            new PcbNet().DeSerialize(XElement.Parse("<Net Name='GND'><Via/></Net>"), new Dictionary<int, object>()));
+        XElement elem = XElement.Parse(xml);
+        DbBase obj = elem.Name == "Net" ? new PcbNet() : new Footprint();
+        Assert.Throws<DeserializeGeneralException>(() => obj.DeSerialize(elem, new Dictionary<int, object>()));
         bool skipped = DbBase.SkipUidMapping;
         DbBase.SkipUidMapping = false;
         Assert.False(skipped);

@@ -323,7 +323,8 @@ namespace Framework.CadObject
             if (bitBucket != null) {
                 bool saveUidMapping = DbBase.SkipUidMapping;
                 // UID mapping is turned off while children load and the old value is restored
-                // afterwards. An exception thrown partway leaves it turned off.
+                // afterwards, and before an unknown element throws. An exception thrown by a child
+                // leaves it turned off.
                 DbBase.SkipUidMapping = true;
 
                 IEnumerable<XElement> children = bitBucket.Elements();
@@ -350,6 +351,7 @@ namespace Framework.CadObject
                             AddChild(text);
                             break;
                         default:
+                            DbBase.SkipUidMapping = saveUidMapping;
                             throw new DeserializeGeneralException("Unknown element type.");
                     }
                 }
