@@ -652,11 +652,12 @@ namespace Framework.CadObject {
             DbBase newNode = (DbBase) MemberwiseClone();
             // Shallow copy above copies reference for props; replace the ref, in the field of the
             // derived class that holds it, with a copy which would have the effect of a deeper copy.
-            for (Type type = GetType(); type != typeof(DbBase); type = type.BaseType)
+            Props source = Props;
+            for (Type type = GetType(); source != null && type != typeof(DbBase); type = type.BaseType)
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Props != null && ReferenceEquals(field.GetValue(this), Props)) {
+                    if (ReferenceEquals(field.GetValue(this), source)) {
                         var props = new Props();
-                        props.CopyFrom(Props);
+                        props.CopyFrom(source);
                         field.SetValue(newNode, props);
                     }
             return newNode;
