@@ -62,13 +62,11 @@ namespace SLLocalSpooler {
 
 		string GetApertureHash(int width, int height, ApertureShape shape, double rotation)
 		{
-			// The key joins the values with no separator, so two different apertures can produce
-			// the same key, e.g. width 1 height 23 and width 12 height 3 both start "123". On a
-			// clash the first aperture found is reused. The number formats follow the current
-			// culture.
+			// The values are joined with separators, so width 1 height 23 and width 12 height 3
+			// give different keys. The number formats follow the current culture.
 			string hashKey = 
-				width +
-				height.ToString() +
+				width + "," +
+				height.ToString() + "," +
 				shape +
 				rotation.ToString();
 			return hashKey;
@@ -1431,10 +1429,10 @@ namespace SLLocalSpooler {
 
 			WriteDocument(tmpDirPath, "README.txt", readMe);
 
-			// The design file on disk is bundled with the outputs; this throws if the design has
-			// no saved file name.
-			File.Copy(design[SysPropId.DesignFilename].ToString(),
-				Path.Combine(tmpDirPath, Path.GetFileName(design[SysPropId.DesignFilename].ToString())), true);
+			// The design file on disk is bundled with the outputs; a design never saved has none.
+			if(design[SysPropId.DesignFilename] != null)
+				File.Copy(design[SysPropId.DesignFilename].ToString(),
+					Path.Combine(tmpDirPath, Path.GetFileName(design[SysPropId.DesignFilename].ToString())), true);
 
 			string outputFile = dirPath + "\\" + name + ".zip";
 

@@ -107,6 +107,19 @@ public class SpoolerTests
             "X10000Y10000D02*", "X10000Y20000D01*", "M02*", "" }, Body(el.Value));
     }
 
+    // 2 mm by 10 mil and 0.2 mm by 210 mil: their sizes in units read the same when run together.
+    [Fact]
+    public void PadsWhoseSizesRunTogetherGetTheirOwnApertures()
+    {
+        var board = new PcbBoard();
+        board.AddChild(new Pad { Name = "1", Width = Geom.Geom.MmToUnit(2), Height = Mil(10), Drill = 0, IsRound = false, Location = In(1, 1) });
+        board.AddChild(new Pad { Name = "2", Width = Geom.Geom.MmToUnit(0.2), Height = Mil(210), Drill = 0, IsRound = false, Location = In(2, 1) });
+
+        var body = Body(Gerber(board)["l1m"]);
+
+        Assert.Equal(2, body.Count(l => l.StartsWith("G54D")));
+    }
+
     [Fact]
     public void NonPlatedPadGoesToTheNptDrillFileOnly()
     {
