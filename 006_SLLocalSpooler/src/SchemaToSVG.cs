@@ -273,53 +273,51 @@ namespace SLLocalSpooler
                 CadColor colorCircle = new CadColor(255, 0, 0, 255);
 
                 SVGpins.Add(new SVG.Basic_Shapes.SVGCircle(circle, colorCircle, thicknessCircle));
+            }
 
-                Poly polyShape = null;
-                // This block is only reached for Inverted and InvertedClock, so of the clock shapes only
-                // InvertedClock gets the arrow here.
-                if (pin.PinShape == PinShape.Clock || pin.PinShape == PinShape.InvertedClock)
+            Poly polyShape = null;
+            if (pin.PinShape == PinShape.Clock || pin.PinShape == PinShape.InvertedClock)
+            {
+                
+                Pnt pnt1 = new Pnt();
+                Pnt pnt2 = new Pnt();
+                Pnt pnt3 = new Pnt();
+
+                // The clock mark is three points: two at ±0.4 across the pin and 0.1 out from
+                // P2, and a tip 0.5 out. They form an open "<" shape pointing away from P1.
+                if (pin.PinSeg.P1.X > pin.PinSeg.P2.X)
                 {
-                    
-                    Pnt pnt1 = new Pnt();
-                    Pnt pnt2 = new Pnt();
-                    Pnt pnt3 = new Pnt();
-
-                    // The clock mark is three points: two at ±0.4 across the pin and 0.1 out from
-                    // P2, and a tip 0.5 out. They form an open "<" shape pointing away from P1.
-                    if (pin.PinSeg.P1.X > pin.PinSeg.P2.X)
-                    {
-                        pnt1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.4));
-                        pnt2 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.5), pin.PinSeg.P2.Y);
-                        pnt3 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.4));
-                    }
-                    else if (pin.PinSeg.P1.X < pin.PinSeg.P2.X)
-                    {
-                        pnt1 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.4));
-                        pnt2 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.5), pin.PinSeg.P2.Y);
-                        pnt3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.4));
-                    }
-                    else if (pin.PinSeg.P1.Y < pin.PinSeg.P2.Y)
-                    {
-                        pnt1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.1));
-                        pnt2 = new Pnt(pin.PinSeg.P2.X, pin.PinSeg.P2.Y + DbBase.SchToUnit(0.5));
-                        pnt3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.1));
-                    }
-                    else if (pin.PinSeg.P1.Y > pin.PinSeg.P2.Y)
-                    {
-                        pnt1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.1));
-                        pnt2 = new Pnt(pin.PinSeg.P2.X, pin.PinSeg.P2.Y - DbBase.SchToUnit(0.5));
-                        pnt3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.1));
-                    }
-
-                    polyShape = new Poly();
-                    polyShape.Add(new PolyPnt(pnt1));
-                    polyShape.Add(new PolyPnt(pnt2));
-                    polyShape.Add(new PolyPnt(pnt3));
-                    int thicknessPoly = DbBase.SchToUnit(0.1);
-                    CadColor colorPoly = new CadColor(255, 0, 0, 255);
-
-                    SVGpins.Add(new SVG.Basic_Shapes.SVGPolyline(polyShape, colorPoly, thicknessPoly));
+                    pnt1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.4));
+                    pnt2 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.5), pin.PinSeg.P2.Y);
+                    pnt3 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.4));
                 }
+                else if (pin.PinSeg.P1.X < pin.PinSeg.P2.X)
+                {
+                    pnt1 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.4));
+                    pnt2 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.5), pin.PinSeg.P2.Y);
+                    pnt3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.4));
+                }
+                else if (pin.PinSeg.P1.Y < pin.PinSeg.P2.Y)
+                {
+                    pnt1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.1));
+                    pnt2 = new Pnt(pin.PinSeg.P2.X, pin.PinSeg.P2.Y + DbBase.SchToUnit(0.5));
+                    pnt3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.1));
+                }
+                else if (pin.PinSeg.P1.Y > pin.PinSeg.P2.Y)
+                {
+                    pnt1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.1));
+                    pnt2 = new Pnt(pin.PinSeg.P2.X, pin.PinSeg.P2.Y - DbBase.SchToUnit(0.5));
+                    pnt3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.1));
+                }
+
+                polyShape = new Poly();
+                polyShape.Add(new PolyPnt(pnt1));
+                polyShape.Add(new PolyPnt(pnt2));
+                polyShape.Add(new PolyPnt(pnt3));
+                int thicknessPoly = DbBase.SchToUnit(0.1);
+                CadColor colorPoly = new CadColor(255, 0, 0, 255);
+
+                SVGpins.Add(new SVG.Basic_Shapes.SVGPolyline(polyShape, colorPoly, thicknessPoly));
             }
         }
         #endregion

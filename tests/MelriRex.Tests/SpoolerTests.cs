@@ -164,6 +164,8 @@ public class SpoolerTests
         page.AddChild(new SchLine { Start = In(1, 1), End = In(3, 1) });
         page.AddChild(new SchRect { LocalRect = new Rct(In(1, 2), In(2, 3)) });
         page.AddChild(new SchText { String = "R&D <1>", Location = In(1, 4), PointHeight = 10, Justify = TextJust.CenterLeft });
+        page.AddChild(new SchText { String = "TOP", Location = In(1, 5), PointHeight = 10, Justify = TextJust.UpperLeft });
+        page.AddChild(new SchPin { PinName = "CLK", PinNum = "1", PinShape = PinShape.Clock, Location = In(5, 5) });
 
         string svg = new Spooler().GenerateSchematicSVG(Design(null, schematic));
 
@@ -177,6 +179,10 @@ public class SpoolerTests
         Assert.Contains(sheet.Descendants(ns + "rect"), r => (string)r.Attribute("x") == "1000" && (string)r.Attribute("width") == "1000");
         var text = Assert.Single(sheet.Descendants(ns + "text"), t => t.Value == "R&D <1>");
         Assert.Equal("start", (string)text.Attribute("text-anchor"));
+        // Upper text hangs below its location: the baseline is one font size (10 pt = 136 mils) under it.
+        Assert.Equal("3636", (string)Assert.Single(sheet.Descendants(ns + "text"), t => t.Value == "TOP").Attribute("y"));
+        // A plain clock pin gets its clock mark, pointing into the body from the pin's inner end.
+        Assert.Contains(sheet.Descendants(ns + "polyline"), p => ((string)p.Attribute("points")).Contains("4750,3500"));
     }
 
     [Fact]

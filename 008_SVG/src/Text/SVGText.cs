@@ -50,27 +50,27 @@ namespace SVG.Text
                     break;
                 case TextJust.UpperCenter:
                     horizontalAlign = "middle";
-                    verticalAlign = "text-after-edge";
+                    verticalAlign = "text-before-edge";
                     break;
                 case TextJust.UpperLeft:
                     horizontalAlign = "start";
-                    verticalAlign = "text-after-edge";
+                    verticalAlign = "text-before-edge";
                     break;
                 case TextJust.UpperRight:
                     horizontalAlign = "end";
-                    verticalAlign = "text-after-edge";
+                    verticalAlign = "text-before-edge";
                     break;
                 case TextJust.LowerCenter:
                     horizontalAlign = "middle";
-                    verticalAlign = "text-before-edge";
+                    verticalAlign = "text-after-edge";
                     break;
                 case TextJust.LowerLeft:
                     horizontalAlign = "start";
-                    verticalAlign = "text-before-edge";
+                    verticalAlign = "text-after-edge";
                     break;
                 case TextJust.LowerRight:
                     horizontalAlign = "end";
-                    verticalAlign = "text-before-edge";
+                    verticalAlign = "text-after-edge";
                     break;
                 default:
                     break;
