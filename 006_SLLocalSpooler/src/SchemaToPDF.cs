@@ -156,23 +156,23 @@ namespace SLLocalSpooler
                     format.Alignment = XStringAlignment.Far; break;
 
                 case TextJust.LowerCenter:
-                    format.LineAlignment = XLineAlignment.Near;
+                    format.LineAlignment = XLineAlignment.Far;
                     format.Alignment = XStringAlignment.Center; break;
                 case TextJust.LowerLeft:
-                    format.LineAlignment = XLineAlignment.Near;
+                    format.LineAlignment = XLineAlignment.Far;
                     format.Alignment = XStringAlignment.Near; break;
                 case TextJust.LowerRight:
-                    format.LineAlignment = XLineAlignment.Near;
+                    format.LineAlignment = XLineAlignment.Far;
                     format.Alignment = XStringAlignment.Far; break;
 
                 case TextJust.UpperCenter:
-                    format.LineAlignment = XLineAlignment.Far;
+                    format.LineAlignment = XLineAlignment.Near;
                     format.Alignment = XStringAlignment.Center; break;
                 case TextJust.UpperLeft:
-                    format.LineAlignment = XLineAlignment.Far;
+                    format.LineAlignment = XLineAlignment.Near;
                     format.Alignment = XStringAlignment.Near;  break;
                 case TextJust.UpperRight:
-                    format.LineAlignment = XLineAlignment.Far;
+                    format.LineAlignment = XLineAlignment.Near;
                     format.Alignment = XStringAlignment.Far; break;
             }
             return format;
@@ -316,10 +316,12 @@ namespace SLLocalSpooler
             // otherwise.
             int deltaX = ((format.Alignment == XStringAlignment.Near) ? 1 : -1) * pdfText.FontSize * 6 / 10;
 
-            // stabilisation
+            // Right and centred text is laid out from its end, so the parts are taken in reverse.
+            // With an even number of parts the last one is struck, so the walk then starts struck.
             if (deltaX < 0)
             {
                 arrayOfSubStrings = arrayOfSubStrings.Reverse();
+                isStrikethrough = arrayOfSubStrings.Count() % 2 == 0;
             }
 
             XFont font = null;
@@ -728,54 +730,52 @@ namespace SLLocalSpooler
                 gfx.DrawEllipse(new XPen(XColor.FromArgb(color1.A, color1.R, color1.G, color1.B), penThickness1), 
                     (bubble.Center.X - bubble.Radius).ToMils().ToOriginX(origin), (bubble.Center.Y + bubble.Radius).ToMils().ToOriginY(origin),
                     2 * bubble.Radius.ToMils(), 2 * bubble.Radius.ToMils());
+            }
 
-                Poly poly = null;
-                // The outer test admits only Inverted and InvertedClock, so of these two names only
-                // InvertedClock can reach the triangle.
-                if (pin.PinShape == PinShape.Clock || pin.PinShape == PinShape.InvertedClock)
+            Poly poly = null;
+            if (pin.PinShape == PinShape.Clock || pin.PinShape == PinShape.InvertedClock)
+            {
+                Pnt point1 = new Pnt();
+                Pnt point2 = new Pnt();   
+                Pnt point3 = new Pnt(); 
+                if (pin.PinSeg.P1.X > pin.PinSeg.P2.X)  // Right
                 {
-                    Pnt point1 = new Pnt();
-                    Pnt point2 = new Pnt();   
-                    Pnt point3 = new Pnt(); 
-                    if (pin.PinSeg.P1.X > pin.PinSeg.P2.X)  // Right
-                    {
-                        point1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.4));
-                        point2 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.5), pin.PinSeg.P2.Y);
-                        point3 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.4));
-                    }
-                    else if (pin.PinSeg.P1.X < pin.PinSeg.P2.X) // Left
-                    {
-                        point1 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.4));
-                        point2 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.5), pin.PinSeg.P2.Y);
-                        point3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.4));
-                    }
-                    else if (pin.PinSeg.P1.Y < pin.PinSeg.P2.Y) // up
-                    {
-                        point1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.1));
-                        point2 = new Pnt(pin.PinSeg.P2.X, pin.PinSeg.P2.Y + DbBase.SchToUnit(0.5));
-                        point3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.1));
-                    }
-                    else if (pin.PinSeg.P1.Y > pin.PinSeg.P2.Y) // down
-                    {
-                        point1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.1));
-                        point2 = new Pnt(pin.PinSeg.P2.X, pin.PinSeg.P2.Y - DbBase.SchToUnit(0.5));
-                        point3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.1));
-                    }
-                    poly = new Poly();
-                    poly.Add(new PolyPnt(point1));
-                    poly.Add(new PolyPnt(point2));
-                    poly.Add(new PolyPnt(point3));
-
-                    double penThickness2 = (DbBase.SchToUnit(0.1).ToMils());
-                    var color2 = new CadCore.CadColor(255, 0, 0, 255);
-
-                    var polyPoints = new List<XPoint>();
-                    foreach (var pnt in poly.Pnts)
-                    {
-                        polyPoints.Add(new XPoint(pnt.X.ToMils().ToOriginX(origin), pnt.Y.ToMils().ToOriginY(origin)));
-                    }
-                    gfx.DrawLines(new XPen(XColor.FromArgb(color2.A, color2.R, color2.G, color2.B), penThickness2), polyPoints.ToArray());
+                    point1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.4));
+                    point2 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.5), pin.PinSeg.P2.Y);
+                    point3 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.4));
                 }
+                else if (pin.PinSeg.P1.X < pin.PinSeg.P2.X) // Left
+                {
+                    point1 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.4));
+                    point2 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.5), pin.PinSeg.P2.Y);
+                    point3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.1), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.4));
+                }
+                else if (pin.PinSeg.P1.Y < pin.PinSeg.P2.Y) // up
+                {
+                    point1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.1));
+                    point2 = new Pnt(pin.PinSeg.P2.X, pin.PinSeg.P2.Y + DbBase.SchToUnit(0.5));
+                    point3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y + DbBase.SchToUnit(0.1));
+                }
+                else if (pin.PinSeg.P1.Y > pin.PinSeg.P2.Y) // down
+                {
+                    point1 = new Pnt(pin.PinSeg.P2.X - DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.1));
+                    point2 = new Pnt(pin.PinSeg.P2.X, pin.PinSeg.P2.Y - DbBase.SchToUnit(0.5));
+                    point3 = new Pnt(pin.PinSeg.P2.X + DbBase.SchToUnit(0.4), pin.PinSeg.P2.Y - DbBase.SchToUnit(0.1));
+                }
+                poly = new Poly();
+                poly.Add(new PolyPnt(point1));
+                poly.Add(new PolyPnt(point2));
+                poly.Add(new PolyPnt(point3));
+
+                double penThickness2 = (DbBase.SchToUnit(0.1).ToMils());
+                var color2 = new CadCore.CadColor(255, 0, 0, 255);
+
+                var polyPoints = new List<XPoint>();
+                foreach (var pnt in poly.Pnts)
+                {
+                    polyPoints.Add(new XPoint(pnt.X.ToMils().ToOriginX(origin), pnt.Y.ToMils().ToOriginY(origin)));
+                }
+                gfx.DrawLines(new XPen(XColor.FromArgb(color2.A, color2.R, color2.G, color2.B), penThickness2), polyPoints.ToArray());
             }
         }
 
