@@ -73,7 +73,7 @@ namespace WpfDX.Shapes
             Rotate(angle, this.rotPoint);
         }
 
-        private void Rotate(float angle, SharpDX.Vector2 center)
+        public void Rotate(float angle, SharpDX.Vector2 center)
         {
             var transform = SharpDX.Matrix3x2.Rotation(angle, center);
 

@@ -98,13 +98,17 @@ namespace WpfDX.Texts
         }
 
         /// <summary>
-        /// Only glyphs are rotated; underline segments keep their unrotated position.
+        /// Glyphs and underline segments turn together about the same centre.
         /// </summary>
         private void Rotate(float angle, Geom.Pnt rotCenter)
         {
             foreach (var ch in chars)
             {
                 ch.Rotate(angle, rotCenter.ToVector2());
+            }
+            foreach (var line in lines)
+            {
+                line.Rotate(angle, rotCenter.ToVector2());
             }
             UpdateBounds();
         }
@@ -173,20 +177,21 @@ namespace WpfDX.Texts
             int height = GetHeight(text, fontSize);
             switch (just)
             {
+                // Glyphs stand on their y, so upper text hangs its full height below the location,
+                // centred text half of it (integer division, e.g. height 7 gives 3), and lower
+                // text stands on the location, as SchText's bounds place it.
                 case TextJust.UpperLeft:
                 case TextJust.UpperRight:
                 case TextJust.UpperCenter:
-                    return loc.Y;
+                    return loc.Y - height;
                 case TextJust.LowerLeft:
                 case TextJust.LowerRight:
                 case TextJust.LowerCenter:
-                    // Lower cases shift by half the height and middle cases by the full height,
-                    // with integer division, e.g. height 7 gives 3.
-                    return loc.Y + height / 2;
+                    return loc.Y;
                 case TextJust.CenterLeft:
                 case TextJust.CenterRight:
                 case TextJust.CenterCenter:
-                    return loc.Y + height;
+                    return loc.Y - height / 2;
             }
             return loc.Y;
         }
