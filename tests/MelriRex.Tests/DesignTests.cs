@@ -214,6 +214,36 @@ public class DesignTests
         Assert.EndsWith("???", placed.GetFullRefDes());
     }
 
+    [Fact]
+    public void SectionTypeReadsBack()
+    {
+        var section = new SchSection { Location = new Pnt(0, 0), SectionType = SectionType.Power };
+        var elem = new XElement("Section");
+        section.Serialize(elem);
+
+        var read = new SchSection();
+        read.DeSerialize(XElement.Parse(elem.ToString()), new Dictionary<int, object>());
+
+        Assert.Equal(SectionType.Power, read.SectionType);
+    }
+
+    // Away from the corners, an edge is picked in the direction of its nearer end, as SchLine is.
+    [Theory]
+    [InlineData(0.3, PickCode.PickSeg)]
+    [InlineData(0.7, PickCode.PickReverse)]
+    public void PolyEdgeIsPickedTowardsItsNearerEnd(double xInch, PickCode code)
+    {
+        var poly = new SchPoly();
+        poly.AddCorner(new PolyPnt(0, 0));
+        poly.AddCorner(new PolyPnt(Geom.Geom.InchToUnit(1), 0));
+        var ticket = new PickTicket(new Pnt(Geom.Geom.InchToUnit(xInch), 0), Mil(10));
+
+        poly.Pick(ticket);
+
+        Assert.Same(poly, ticket.BestObject);
+        Assert.Equal((code, 0), (ticket.PickCode, ticket.BestCorner));
+    }
+
     private static List<PcbViolation> RunDrc(params DbBase[] objects) => RunDrc(null, objects);
 
     // As the application does it: a controller with undo and a spatial map that maps each added object,

@@ -228,7 +228,7 @@ namespace Framework.CadObject.Sch
                     if( distIPnt < distJPnt)
                     {
                         pickCode = distIPnt <= ticket.MaxDistance
-                            ? PickCode.PickCorner : PickCode.PickReverse;
+                            ? PickCode.PickCorner : PickCode.PickSeg;
                     }
                     else if(distJPnt <= ticket.MaxDistance)
                     {

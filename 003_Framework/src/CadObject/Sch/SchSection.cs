@@ -396,6 +396,7 @@ namespace Framework.CadObject.Sch
                 new XAttribute("SwapId", SwapId.ToString()));
             // The owning set is saved by uid and resolved on load through uidMap.
             if (OwningSymbolSet != null) elem.Add(new XAttribute("OwningSymbolSet", OwningSymbolSet!.Uid));
+            if (SectionType != SectionType.Normal) elem.Add(new XAttribute("SectionType", SectionType.ToString()));
             return true;
         }
 
@@ -405,10 +406,12 @@ namespace Framework.CadObject.Sch
         public override bool DeSerialize(XElement elem, Dictionary<int, object?> uidMap)
         {
             base.DeSerialize(elem, uidMap);
-            // SectionName is optional on load; the other attributes are required and throw if
-            // missing or malformed.
+            // SectionName and SectionType are optional on load; the other attributes are required
+            // and throw if missing or malformed.
             if (elem.Attribute("SectionName") != null)
                 SectionName = (string)elem.Attribute("SectionName")!;
+            if (elem.Attribute("SectionType") != null)
+                SectionType = (SectionType)Enum.Parse(typeof(SectionType), (string)elem.Attribute("SectionType")!);
             int x = UnitFuncs.Parse((string)elem.Attribute("X")!, Units.Display);
             int y = UnitFuncs.Parse((string)elem.Attribute("Y")!, Units.Display);
             Rotation = double.Parse((string)elem.Attribute("Rot")!);
