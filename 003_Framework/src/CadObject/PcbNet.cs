@@ -959,7 +959,7 @@ namespace Framework.CadObject
 										Primitive prim2 = new Primitive();
 										prim2._connId = connId;
 										prim2._layer = poly.Layer;
-										prim2._shape = child.GetGeometry(0, 0);
+										prim2._shape = child2.GetGeometry(0, 0);
 										primList.Add(prim2);
 										_primMap[connId] = primList;
 									}
