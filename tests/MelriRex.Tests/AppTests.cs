@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
@@ -106,18 +107,23 @@ public class AppTests : IClassFixture<AppTests.StandInServer>
     private sealed class UiContext : SynchronizationContext
     {
         public readonly ManualResetEventSlim Done = new ManualResetEventSlim();
+        public CultureInfo Culture = CultureInfo.CurrentCulture;
 
         public override void Send(SendOrPostCallback d, object state)
         {
+            var old = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = Culture;
             try { d(state); }
             catch (Exception) { }
-            finally { Done.Set(); }
+            finally { CultureInfo.CurrentCulture = old; Done.Set(); }
         }
     }
 
-    private static void Run(Action start)
+    // The reply is handled in the given culture, as on a user's machine.
+    private static void Run(Action start, string culture = null)
     {
         var ui = new UiContext();
+        if (culture != null) ui.Culture = new CultureInfo(culture);
         var old = SynchronizationContext.Current;
         SynchronizationContext.SetSynchronizationContext(ui);
         try { start(); }
@@ -246,8 +252,10 @@ public class AppTests : IClassFixture<AppTests.StandInServer>
         Assert.Equal(skip, DbBase.SkipUidMapping);
     }
 
-    [Fact]
-    public void PricesArriveForALoadedPartTypeAndTheKitIsPricedAtItsWholeQuantity()
+    [Theory]
+    [InlineData("en-US")]
+    [InlineData("de-DE")]
+    public void PricesArriveForALoadedPartTypeAndTheKitIsPricedAtItsWholeQuantity(string culture)
     {
         var pt = new PartType { Name = "AP0603-10K" };
         pt[SysPropId.SchDigikeyNum] = "LB-AP0603-10K";
@@ -256,7 +264,7 @@ public class AppTests : IClassFixture<AppTests.StandInServer>
         var loaded = (CadMsg)RuntimeHelpers.GetUninitializedObject(typeof(CadMsg));
         loaded.Message = "PartTypeLoaded";
         loaded.Extra = pt;
-        Run(() => models.ReceiveMessage(loaded));
+        Run(() => models.ReceiveMessage(loaded), culture);
 
         PartPriceModel price = models.PriceModel("LB-AP0603-10K");
         Assert.True(price.Loaded);

@@ -244,7 +244,7 @@ namespace MelriRex.Models.PartManagerModels
                                     var xprice = xpricebreak.Element("UnitPrice");
                                     if (null != xprice)
                                     {
-                                        decimal.TryParse(xprice.Value, out price);
+                                        decimal.TryParse(xprice.Value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out price);
                                     }
                                     int quantityBreak = 0;
                                     var xquantity = xpricebreak.Element("BreakQuantity");
