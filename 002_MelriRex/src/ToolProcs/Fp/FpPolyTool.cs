@@ -25,6 +25,7 @@ namespace MelriRex.ToolProcs.Fp
 		private int _lastWidth = Geom.Geom.InchToUnit(.01);
 		private PcbPolyType _lastType = PcbPolyType.Outline;
 		private bool _fromDrag;
+		private bool _editingPoly;
 		private int _currentCrn;
 
 		#endregion
@@ -41,10 +42,11 @@ namespace MelriRex.ToolProcs.Fp
 			//  Can pass null to create a new poly, otherwise we are editing an existing poly
 			if (poly != null)
 			{
-				// Editing an existing poly opens an undo frame here; nothing in this class closes
-				// it.
+				// Editing an existing poly opens an undo frame here; EndDrag closes it and Cancel
+				// rolls it back.
 				_doc.OpenUndoFrame("Edit poly");
 				_poly = poly;
+				_editingPoly = true;
 				_doc.SetDraggingAndSelected(_poly);
 			}
 
@@ -102,6 +104,14 @@ namespace MelriRex.ToolProcs.Fp
 						_doc.ClearDraggingAndSelected();
 						return true;
 					}
+					// An edited poly is put back as it was, as SymPolyTool does.
+					if (_editingPoly)
+					{
+						_doc.CancelFrame(true);
+						Framework.Dispatcher.PopTool();
+						_doc.ClearDraggingAndSelected();
+						return true;
+					}
 
 					//  Cancel should mean remove the last corner point and exit, not clear everything.
 					_poly.RemoveCorner(_currentCrn);
@@ -151,6 +161,12 @@ namespace MelriRex.ToolProcs.Fp
 					return true;
 
 				case "EndDrag":
+					if (_editingPoly)
+					{
+						CadFramework.CurrentController.CloseUndoFrame(true);
+						_doc.ClearDraggingAndSelected();
+						Framework.Dispatcher.PopTool();
+					}
 					return true;
 
 				case "ContextMenu":
@@ -171,12 +187,16 @@ namespace MelriRex.ToolProcs.Fp
 					return true;
 
 				case "FilledPoly":
-					// These assume a poly is in progress; with _poly null they throw.
-					_poly.Type = PcbPolyType.Filled;
+					// The type is kept for the next poly, as AddPolyTool does.
+					if (_poly != null)
+						_poly.Type = PcbPolyType.Filled;
+					_lastType = PcbPolyType.Filled;
 					return true;
 
 				case "LinePoly":
-					_poly.Type = PcbPolyType.Outline;
+					if (_poly != null)
+						_poly.Type = PcbPolyType.Outline;
+					_lastType = PcbPolyType.Outline;
 					return true;
 
 				case "Properties":
