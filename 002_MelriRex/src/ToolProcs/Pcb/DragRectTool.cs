@@ -116,8 +116,11 @@ namespace MelriRex.ToolProcs.Pcb
 
                 // A fully enclosed pad selects its component when component bounds are pickable,
                 // and is skipped once the component is already listed.
-                if (obj.Parent != null && obj.Parent is Comp && (_pickFlags & PickableFlags.CompsPickable) == PickableFlags.CompsPickable && !selList.Contains(obj.Parent))
-                    selList.Add(obj.Parent);
+                if (obj.Parent != null && obj.Parent is Comp && (_pickFlags & PickableFlags.CompsPickable) == PickableFlags.CompsPickable)
+                {
+                    if (!selList.Contains(obj.Parent))
+                        selList.Add(obj.Parent);
+                }
                 else
                     selList.Add(obj);
             }
