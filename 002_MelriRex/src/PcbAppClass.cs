@@ -91,9 +91,10 @@ namespace MelriRex
             MainWindow localMainWindow = System.Windows.Application.Current.MainWindow as MainWindow;
             if (null == localMainWindow) return;
             // When offline with no rules decks loaded, the cached copy saved by
-            // ProcessGetRulesDecksResponse is used. Load throws if the cache file has never been
-            // written, and nothing here catches that.
-            XElement root = XElement.Load(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\RulesDecks.xml");
+            // ProcessGetRulesDecksResponse is used. Before the first download there is none.
+            string cachedRulesDecks = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\RulesDecks.xml";
+            if (!File.Exists(cachedRulesDecks)) return;
+            XElement root = XElement.Load(cachedRulesDecks);
             LoadRulesDecks(root);
           }
           break;
@@ -1129,7 +1130,15 @@ namespace MelriRex
           // deleted files and read-only backups all fall through to Save As.
           if (filenameLocal != null && File.Exists(filenameLocal) && (File.GetAttributes(filenameLocal) & FileAttributes.ReadOnly) != FileAttributes.ReadOnly)
           {
-            SaveLocalFile(filenameLocal);
+            try
+            {
+              SaveLocalFile(filenameLocal);
+            }
+            catch (Exception)
+            {
+              MessageBox.Show(CadFramework.Rm.GetString("MainWindow_ProjectSaveFailed"), CadFramework.Rm.GetString("MainWindow_ProjectSaveFailed"));
+              return false;
+            }
             MessageBox.Show(CadFramework.Rm.GetString("MainWindow_ProjectSaved"), CadFramework.Rm.GetString("MainWindow_SaveProject"));
           }
           else
@@ -1376,7 +1385,8 @@ namespace MelriRex
         }
         catch
         {
-          // do nothing...
+          // The callers report the failure and keep the design marked as changed.
+          throw;
         }
       }
     }
