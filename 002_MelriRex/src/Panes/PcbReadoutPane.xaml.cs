@@ -241,12 +241,14 @@ namespace MelriRex.Panes
         }
 
         /// <summary>
-        /// Writes the current units to the board and shows the board grid in those units. It
-        /// assumes the current controller is a CommonController.
+        /// Writes the current units to the board and shows the board grid in those units. Without
+        /// a CommonController there is nothing to show.
         /// </summary>
         private void DisplayGrid()
         {
             var controller = CadFramework.CurrentController as CommonController;
+            if (controller == null)
+                return;
 
             Units units = controller.CurrentUnits;
 
@@ -392,6 +394,9 @@ namespace MelriRex.Panes
         {
             //  we should get the grid value from the text box, because it could be updated via a message
             var controller = CadFramework.CurrentController as CommonController;
+            // Without a CommonController there is no grid to store.
+            if (controller == null)
+                return;
 
             Units units = controller.CurrentUnits;
 
