@@ -176,6 +176,9 @@ namespace MelriRex.PartEditor
 
         void MfgPartNumEdit_LostFocus(object sender, RoutedEventArgs e)
         {
+            // With only a symbol or footprint open there is no part to name.
+            if (WizRoot.Part == null)
+                return;
 
             var mfgpn = MfgPartNumEdit.Text.Trim().ToUpperInvariant();
 
@@ -196,6 +199,8 @@ namespace MelriRex.PartEditor
             // Pending grid edits are committed first so they are not lost when the grid is
             // reloaded below.
             _PropDataGrid.ApplyProps();
+            if (WizRoot.Part == null)
+                return;
 
             var textValue = RefDesEdit.Text.Trim().ToUpperInvariant();
             if(!SetRefDesPrefix(textValue))
