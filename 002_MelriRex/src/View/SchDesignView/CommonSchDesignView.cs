@@ -501,8 +501,9 @@ namespace MelriRex.View.SchDesignView
 			_gv._VScroll.LargeChange = ((ViewRadius * 2) * 10.0) / 9.0;
 			_gv._VScroll.SmallChange = (ViewRadius * 2) / 10.0;
 			// The vertical scrollbar runs top to bottom while page Y grows upward, so the value is
-			// the distance from the page top. _VScroll_Scroll reverses this with Maximum - value.
-			_gv._VScroll.Value = schPageRct.Top - ViewCenter.Y;
+			// the distance from the range's top, which never shrinks below the page top.
+			// _VScroll_Scroll reverses this with Maximum - value.
+			_gv._VScroll.Value = _gv._VScroll.Maximum - ViewCenter.Y;
 		}
 
 		public void CalcPageCenter()
