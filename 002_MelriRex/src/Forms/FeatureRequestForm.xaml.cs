@@ -65,8 +65,10 @@ namespace MelriRex.Forms
             MessageBox.Show(data.Exception != null ? CadFramework.Rm.GetString("FeatureRequestForm_Failure") : CadFramework.Rm.GetString("FeatureRequestForm_Success"));
             
             // The dialog closes only here, after the user has seen whether the request failed or
-            // succeeded.
-            DialogResult = true;
+            // succeeded. A reply that comes after Cancel has closed it is only shown, since setting
+            // DialogResult then would throw, as PlaceOrderDlg does.
+            if (IsLoaded)
+                DialogResult = true;
 
             _featureRequestActive = false;
         }
