@@ -163,7 +163,7 @@ namespace MelriRex.ToolProcs.Fp
 				case "EndDrag":
 					if (_editingPoly)
 					{
-						CadFramework.CurrentController.CloseUndoFrame(true);
+						_doc.CloseUndoFrame(true);
 						_doc.ClearDraggingAndSelected();
 						Framework.Dispatcher.PopTool();
 					}
