@@ -117,9 +117,9 @@ namespace Router {
             if (y2 >= _mazeHeight) y2 = _mazeHeight - 1;
             for (int y = y1; y <= y2; y++) {
                 for (int x = x1; x <= x2; x++) {
-                    // Assignment rather than OR clears any blocked bits here, so the target wave
-                    // can pass along the seeded wire.
-                    _maze[y * _mazeWidth + x] = SchMazeFlags.Target;
+                    // The obstacle bits stay, as ResetMaze keeps only those and cannot put them
+                    // back; every seeded cell is already a target, so the wave need not pass along it.
+                    _maze[y * _mazeWidth + x] = (_maze[y * _mazeWidth + x] & SchMazeFlags.Blocked) | SchMazeFlags.Target;
                     WaveCell seed = new WaveCell(x, y, false);
                     _pq[hi, hi].Enqueue(seed);
                 }

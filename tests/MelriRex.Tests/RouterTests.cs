@@ -41,6 +41,23 @@ public class RouterTests
         Assert.Equal(path.Cast<PolyPnt>().Select(p => p.Pnt), again.Cast<PolyPnt>().Select(p => p.Pnt));
     }
 
+    [Fact]
+    public void WireUsedAsASeedStillBlocksTheNextSearch()
+    {
+        var router = new WireRouter();
+        router.SetActivePage(new SchPage());
+        var corners = new Poly(2);
+        corners.Add(new PolyPnt(In(1, 1)));
+        corners.Add(new PolyPnt(In(3, 1)));
+        var wire = new SchWire { Corners = corners };
+        router.MapObject(wire);
+
+        Assert.NotNull(router.FindPath(In(2, 2), In(2, 3), new List<SchWire> { wire }));
+        Poly path = router.FindPath(In(0.5, 1), In(3.5, 1), new List<SchWire>());
+
+        Assert.Contains(path.Cast<PolyPnt>(), p => p.Y != In(0, 1).Y);
+    }
+
     // A 4 by 4 ball grid at 50 mil pitch; the track from ball A1 (lower left) arrives on Top with no width.
     [Theory]
     [InlineData(Layer.Top, false)]
