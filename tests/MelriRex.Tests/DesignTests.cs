@@ -182,6 +182,35 @@ public class DesignTests
         finally { CadFramework.CurrentController = null; }
     }
 
+    // A rat may end on a plain tie, such as a track's T junction; the connected test needs a pad at both ends.
+    [Fact]
+    public void RatToAPlainTieLeavesConnectivityBuilding()
+    {
+        CadFramework.CurrentController = new BoardController();
+        try
+        {
+            var board = new PcbBoard();
+            var net = new PcbNet { Name = "N1" };
+            board.AddChild(net);
+            Pad pad = NewPad("1", 1, 0, Layer.Top);
+            board.AddChild(pad);
+            pad.SetNet(net);
+            var tie = new Tie { Location = new Pnt(Geom.Geom.InchToUnit(2), Geom.Geom.InchToUnit(1)) };
+            tie.SetNet(net);
+            var rat = new Route();
+            rat.AddCorner(new Crn(pad.WorldLocation, 0, Layer.Rats));
+            rat.AddCorner(new Crn(tie.WorldLocation, 0, Layer.Rats));
+            net.AddChild(rat);
+            rat.SetStart(pad);
+            rat.SetEnd(tie);
+
+            net.BuildConnectivity();
+
+            Assert.False(rat.GetCornerConnected(0));
+        }
+        finally { CadFramework.CurrentController = null; }
+    }
+
     // An edit past the 100-step undo limit still leaves the design changed, so closing asks to save.
     [Fact]
     public void EditBeyondTheUndoLimitStillCountsAsAChange()

@@ -998,13 +998,14 @@ namespace Framework.CadObject
 					for (int crnNum = 0; crnNum < route.Count - 1; crnNum++)
 					{
 						// For an unrouted segment, the corner is marked connected when the route's
-						// start and end pads fell into the same group through other copper. Both
-						// end ties must be pads in the map, or the lookup throws.
+						// start and end pads fell into the same group through other copper. An end
+						// tie that is not a pad has no entry in the map, so the corner stays unconnected.
 						if (route.GetCornerLayer(crnNum) == Layer.Rats)
 						{
-							Primitive prim1 = _padToPrimMap[route.Start];
-							Primitive prim2 = _padToPrimMap[route.End];
-							route.SetCornerConnected(crnNum, (prim1._connId == prim2._connId) ? true : false);
+							Primitive prim1, prim2;
+							_padToPrimMap.TryGetValue(route.Start, out prim1);
+							_padToPrimMap.TryGetValue(route.End, out prim2);
+							route.SetCornerConnected(crnNum, (prim1 != null && prim2 != null && prim1._connId == prim2._connId) ? true : false);
 						}
 					}
 				}
