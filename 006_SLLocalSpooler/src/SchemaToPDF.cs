@@ -667,22 +667,21 @@ namespace SLLocalSpooler
                 {
                     XPoint centerXtie = largeBounds.Center;
 
-                    // These coordinates are already in page space, yet they pass through ToMils
-                    // and ToOriginX/Y again when the line is drawn.
+                    // These coordinates are already in page space, so they are drawn as they are.
                     var crossLine1 = new Seg((int)(centerXtie.X - largeBounds.Width / 2), (int)(largeBounds.Center.Y - largeBounds.Width / 2), (int)(largeBounds.Center.X + largeBounds.Width / 2), (int)(largeBounds.Center.Y + largeBounds.Width / 2));
                     gfx.DrawLine(new XPen(XColor.FromArgb(color2.A, color2.R, color2.G, color2.B), 10),
-                                  crossLine1.P1.X.ToMils().ToOriginX(origin),
-                                  crossLine1.P1.Y.ToMils().ToOriginY(origin),
-                                  crossLine1.P2.X.ToMils().ToOriginX(origin),
-                                  crossLine1.P2.Y.ToMils().ToOriginY(origin)
+                                  crossLine1.P1.X,
+                                  crossLine1.P1.Y,
+                                  crossLine1.P2.X,
+                                  crossLine1.P2.Y
                                  );
 
                     var crossLine2 = new Seg((int)(centerXtie.X - largeBounds.Width / 2), (int)(largeBounds.Center.Y + largeBounds.Width / 2), (int)(largeBounds.Center.X + largeBounds.Width / 2), (int)(largeBounds.Center.Y - largeBounds.Width / 2));
                     gfx.DrawLine(new XPen(XColor.FromArgb(color2.A, color2.R, color2.G, color2.B), 10),
-                                  crossLine2.P1.X.ToMils().ToOriginX(origin),
-                                  crossLine2.P1.Y.ToMils().ToOriginY(origin),
-                                  crossLine2.P2.X.ToMils().ToOriginX(origin),
-                                  crossLine2.P2.Y.ToMils().ToOriginY(origin)
+                                  crossLine2.P1.X,
+                                  crossLine2.P1.Y,
+                                  crossLine2.P2.X,
+                                  crossLine2.P2.Y
                                  );
 
                 }
