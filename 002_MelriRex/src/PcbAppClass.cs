@@ -564,8 +564,9 @@ namespace MelriRex
         if (response.Exception == null && root != null)
         {
           // A successful download is cached to the shared application-data folder for offline
-          // start-up before it is applied.
-          root.Save(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\RulesDecks.xml");
+          // start-up before it is applied. If the cache can't be written, the download is applied all the same.
+          try { root.Save(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\RulesDecks.xml"); }
+          catch (Exception) { }
           LoadRulesDecks(root);
           CadFramework.RulesDecksDownloaded = true;
         }
