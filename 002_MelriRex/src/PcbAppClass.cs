@@ -668,6 +668,7 @@ namespace MelriRex
         if ((!allowNo && dbdesign != null && (dbdesign[SysPropId.DesignFilename] == null)) ||
             (AppPcbController != null && AppPcbController.HasUndoChanged) ||
             (AppSchController != null && AppSchController.HasUndoChanged) ||
+            (AppBomController != null && AppBomController.HasUndoChanged) ||
             (CadFramework.CurrentController != null && CadFramework.CurrentController.HasUndoChanged) ||
             (!String.IsNullOrEmpty(filename) && !File.Exists(filename)))
         {
