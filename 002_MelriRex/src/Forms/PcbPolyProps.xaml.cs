@@ -92,13 +92,10 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
             polyLayersSame = false;
         if (!_board.IsRoutingLayer(poly.Layer))
             routingLayers = false;
-        // firstNet is taken from the first poly that has a net, so netless polys seen before it do
-        // not clear netsSame.
-        if (firstNet == null)
-        {
-            if (poly.Net != null)
-                firstNet = poly.Net;
-        }
+        // firstNet is taken from the first poly, netless or not, so a netless poly anywhere in the
+        // selection clears netsSame.
+        if (poly == _polyList[0])
+            firstNet = poly.Net;
         else if (poly.Net != firstNet)
             netsSame = false;
         if (firstFilledState == null)
@@ -183,8 +180,7 @@ public PcbPolyProps(PcbBoard board, IEnumerable<PcbPoly> polyList)
 
     if (unrouted)
     {
-        // Disabling the net box here means OK will move any routed polys in a mixed selection to
-        // no net, because the disabled branch in OKButton_Click sets newNet to null.
+        // With the layer box disabled too, OK leaves every poly's net as it is.
         NetCombo.IsEnabled = false;
         LayerCombo.IsEnabled = false;
         FilledCheck.IsEnabled = false;
@@ -292,7 +288,8 @@ private void OKButton_Click(object sender, RoutedEventArgs e)
             changeNet = true;
         }
     }
-    else
+    // A disabled net box takes the nets away only when the polys move to a layer that isn't routed.
+    else if (changeLayer)
     {
         newNet = null;
         changeNet = true;
