@@ -689,9 +689,8 @@ namespace MelriRex.Widgets
                         {
                             BrowserCtrl.FetchingResultsStackPanel.Visibility = Visibility.Collapsed;
                             BrowserCtrl._ResultsDataGrid.HeadersVisibility = System.Windows.Controls.DataGridHeadersVisibility.All;
-                            // A part without props ends the whole response. Rows already added
-                            // stay in the grid, and the later parts are not read.
-                            return;
+                            // A part without props is left out, and the later parts are still read.
+                            continue;
                         }
                         IEnumerable<XElement> partPropEls = propParent.Elements("prop");
                         int elCount = partPropEls.Count();
