@@ -222,10 +222,10 @@ namespace SLLocalSpooler {
 					if(noConnect)
 					{
 						// A no-connect pad has no copper geometry on the mask, so the mask opening
-						// is a circle around the drill hole and goes into the cutouts, not the
-						// image.
+						// is a circle around the drill hole. Openings are flashed in the image, as
+						// other pads' are.
 						var soldermaskShape = new Geom.Circle(pad.WorldLocation, pad.Drill / 2 + _smOversizeRad);
-						_layerData[(int)Layer.SmTop].Cutouts.Add(new Feature(pad, soldermaskShape,
+						_layerData[(int)Layer.SmTop].Image.Add(new Feature(pad, soldermaskShape,
 							GetDCode(pad, soldermaskShape, true)));
 					}
 					else
@@ -239,7 +239,7 @@ namespace SLLocalSpooler {
 					if(noConnect)
 					{
 						var soldermaskShape = new Geom.Circle(pad.WorldLocation, pad.Drill / 2 + _smOversizeRad);
-						_layerData[(int)Layer.SmBot].Cutouts.Add(new Feature(pad, soldermaskShape,
+						_layerData[(int)Layer.SmBot].Image.Add(new Feature(pad, soldermaskShape,
 							GetDCode(pad, soldermaskShape, true)));
 					}
 					else

@@ -148,8 +148,8 @@ public class SpoolerTests
 
         Assert.DoesNotContain("X10000Y10000", files["l1m"]);
         Assert.DoesNotContain("l2m", files.Keys);
-        // Drill plus 2 x 5 mil, cleared from the mask, then pad 2's opening.
-        Assert.Equal(new[] { "%LNERASE*%", "%LPC*%", "G54D10*", "X10000Y10000D03*", "%LNSTD*%", "%LPD*%", "G54D12*", "X20000Y10000D03*", "M02*", "" }, Body(files["sm1"]));
+        // Drill plus 2 x 5 mil, flashed as a mask opening like pad 2's.
+        Assert.Equal(new[] { "%LNSTD*%", "%LPD*%", "G54D10*", "X10000Y10000D03*", "G54D12*", "X20000Y10000D03*", "M02*", "" }, Body(files["sm1"]));
         Assert.Contains("%ADD10C,0.04*%", Lines(files["sm1"]));
         Assert.Contains("X1.0000Y1.0000", files["drill"]);
     }
